@@ -1,0 +1,97 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MiraTo.Imaging {
+	/// <summary>ファイルマップ定義構造体です。</summary>
+	[StructLayout(LayoutKind.Sequential, Pack = 1)]
+	public struct FileMapData {
+		/// <summary>ファイルハンドル。</summary>
+		public IntPtr hFile;
+
+		/// <summary>ファイルマップハンドル。</summary>
+		public IntPtr hFileMap;
+
+		/// <summary>データハンドル。</summary>
+		public IntPtr pData;
+	}
+
+	/// <summary>
+	/// Field order and sizes are read by native code, so members must not be reordered.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+	public struct JaldanixCalibration {
+		internal eTiling.Interop.VsMath.JaldanixEquationTypes Type;
+		public VsmCoefficient Coefficient;
+		public JaldanixCalibrationUnit Unit;
+		/// <summary>
+		/// Unmarshalled bool defaults to a 4-byte Win32 BOOL.
+		/// </summary>
+		public bool IsEnableMinus;
+
+		/// <summary>
+		/// Always marshalled as exactly 64 bytes inline. A shorter array fails to marshal, and a
+		/// longer one is truncated.
+		/// </summary>
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+		public byte[] YAxisName;
+	};
+
+	public enum JaldanixCalibrationUnit {
+		/// <summary>
+		/// Member order defines the integer values shared with native code, starting at 0 for
+		/// pixels.
+		/// </summary>
+		JaldanixCalibrationUnitPixel,
+
+		/// <summary>nm</summary>
+		JaldanixCalibrationUnitNm,
+
+		/// <summary>μm</summary>
+		JaldanixCalibrationUnitUm,
+
+		/// <summary>mm</summary>
+		JaldanixCalibrationUnitMm,
+
+		/// <summary>cm</summary>
+		JaldanixCalibrationUnitCm,
+
+		/// <summary>m</summary>
+		JaldanixCalibrationUnitM,
+
+		/// <summary>Km</summary>
+		JaldanixCalibrationUnitKm,
+
+		/// <summary>mil</summary>
+		JaldanixCalibrationUnitMil,
+
+		/// <summary>inch</summary>
+		JaldanixCalibrationUnitInch,
+
+		/// <summary>
+		/// Not a unit. It equals the number of units before it (9) and must stay last.
+		/// </summary>
+		JaldanixCalibrationUnitCount
+	};
+
+	#region JaldanixProcessObject
+
+	/// <summary>係数定義構造体です。</summary>
+	[StructLayout(LayoutKind.Sequential, Pack = 1)]
+	public struct VsmCoefficient {
+		/// <summary>係数ｎ。</summary>
+		public double A;
+
+		/// <summary>係数ｎ－１。</summary>
+		public double B;
+
+		/// <summary>係数ｎ－２。</summary>
+		public double C;
+
+		/// <summary>係数ｎ－３。</summary>
+		public double D;
+
+		/// <summary>係数ｎ－４。</summary>
+		public double E;
+	}
+	#endregion JaldanixProcessObject
+}
