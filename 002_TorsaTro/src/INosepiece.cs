@@ -11,7 +11,7 @@ namespace TorsaTro
    [ComImport]
    [TypeLibType((short)0x1040)]
    [Guid("aacce357-70d3-4a64-b693-61ade12faf55")]
-   public interface INosepiece : ITurretAccessory
+   public partial interface INosepiece : ITurretAccessory
    {
       /// <summary>
       /// DispId 3 matches the base declaration, and changing it here would route the call to a

@@ -12,7 +12,7 @@ namespace TorsaTro
    [DefaultMember("Position")]
    [Guid("5ab19f95-28de-425f-835b-46f3db18e34c")]
    [TypeLibType((short)0x1040)]
-   public interface IObjective : _IElement
+   public partial interface IObjective : _IElement
    {
       #region Accessory Methods
 

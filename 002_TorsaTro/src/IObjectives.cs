@@ -11,7 +11,7 @@ namespace TorsaTro
    [ComImport]
    [TypeLibType((short)0x1040)]
    [Guid("21cbb8ee-2998-4e75-be4e-b3d13969a9a8")]
-   public interface IObjectives : IEnumerable
+   public partial interface IObjectives : IEnumerable
    {
       /// <summary>
       /// The marshaler assembly is pinned by a strong name, so that exact version must be

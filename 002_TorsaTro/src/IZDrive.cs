@@ -11,7 +11,7 @@ namespace TorsaTro
    [ComImport]
    [TypeLibType((short)0x1040)]
    [Guid("962d3580-f901-4ac4-9cf3-49a1ce779e45")]
-   public interface IZDrive : IPositionAccessory
+   public partial interface IZDrive : IPositionAccessory
    {
       #region Accessory methods
 

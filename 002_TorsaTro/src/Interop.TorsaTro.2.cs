@@ -10,7 +10,7 @@ namespace TorsaTro {
     [System.Runtime.InteropServices.GuidAttribute("DB3D3ADF-C358-4A0C-9CDD-5E947310C788")]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
-    public class NosepieceClass : INosepiece, Nosepiece {
+    public partial class NosepieceClass : INosepiece, Nosepiece {
         
         /// <summary>
         /// DispId 3 is repeated on each class because every interface carries its own copy of this
@@ -49,7 +49,7 @@ namespace TorsaTro {
     [System.Runtime.InteropServices.GuidAttribute("FF503DBE-D320-4074-9816-F97F9F1C6215")]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
-    public class NikonLvClass : INikonLv, NikonLv {
+    public partial class NikonLvClass : INikonLv, NikonLv {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(3)]
@@ -272,7 +272,7 @@ namespace TorsaTro {
     [System.Runtime.InteropServices.GuidAttribute("0359B876-5B67-4974-AB2A-E8720139E42D")]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
-    public class NDFilterClass : INDFilter, NDFilter {
+    public partial class NDFilterClass : INDFilter, NDFilter {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(3)]
@@ -295,7 +295,7 @@ namespace TorsaTro {
     [System.Runtime.InteropServices.GuidAttribute("C394D185-D859-42BE-95D9-42FE36DB051D")]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
-    public class ObjectivesClass : IObjectives, Objectives, System.Collections.IEnumerable {
+    public partial class ObjectivesClass : IObjectives, Objectives, System.Collections.IEnumerable {
         
         /// <summary>
         /// DispId -4 is the COM enumeration slot; the custom marshaler turns the returned
@@ -315,7 +315,7 @@ namespace TorsaTro {
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
     [System.Reflection.DefaultMemberAttribute("Position")]
-    public class ObjectiveClass : IObjective, Objective {
+    public partial class ObjectiveClass : IObjective, Objective {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(3)]
@@ -354,7 +354,7 @@ namespace TorsaTro {
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("TorsaTro._IDevicesEvents\0\0")]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
-    public class NikonLvDevicesClass : INikonLvDevices, NikonLvDevices, _IDevicesEvents_Event, System.Collections.IEnumerable {
+    public class NikonLvDevicesClass : IBellerioLvDevices, NikonLvDevices, _IDevicesEvents_Event, System.Collections.IEnumerable {
         
         /// <summary>
         /// Same enumeration slot as on the objectives collection, so a foreach walks the connected

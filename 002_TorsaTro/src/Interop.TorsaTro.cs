@@ -222,7 +222,7 @@ namespace TorsaTro {
 	[Guid("A5E747EF-C28B-4A9E-B3E9-BAC50A39227E")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface IEpiApertureStop : IVolumeAccessory {
+	public partial interface IEpiApertureStop : IVolumeAccessory {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
@@ -244,7 +244,7 @@ namespace TorsaTro {
 	[Guid("05952D05-F83A-49CB-8BB8-DE0E625284BD")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface IEpiLamp : IVolumeAccessory2 {
+	public partial interface IEpiLamp : IVolumeAccessory2 {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
@@ -355,7 +355,7 @@ namespace TorsaTro {
 	[Guid("42DCE3AB-488B-490A-83C2-00153CD925B2")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface INDFilter : IVolumeAccessory {
+	public partial interface INDFilter : IVolumeAccessory {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
@@ -373,7 +373,7 @@ namespace TorsaTro {
 	[Guid("712EC5D6-4EFA-4D5E-B5B3-01D8D2437DF7")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface INikonLv : IDeviceClient {
+	public partial interface INikonLv : IDeviceClient {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]

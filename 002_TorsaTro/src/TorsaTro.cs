@@ -112,7 +112,8 @@ namespace TorsaTro {
 		ControllerUnknown = -1,
 		LV_Controller = 1,
 		E_Controller = 2,
-		AF_Controller = 3
+		AF_Controller = 3,
+		enumControllerAF6000 = AF_Controller
 	}
 	[Guid("812A5D59-50ED-4332-81E3-CF774AF0C451")]
 	public enum EnumDICPosition {
@@ -178,7 +179,9 @@ namespace TorsaTro {
 		LampTypeUnknown = 0,
 		LampTypeInternal = 1,
 		LampTypeOutside = 2,
-		LampTypeLED = 5
+		LampTypeLED = 5,
+		enumLampTypeNone = LampTypeUnknown,
+		enumLampTypePreCenter = LampTypeInternal
 	}
 	[Guid("20DB7939-4BB3-49CD-BB8D-A5F56D2F336E")]
 	public enum EnumLimitation {
@@ -230,7 +233,9 @@ namespace TorsaTro {
 		Fluorescence1Epi = 8,
 		Fluorescence2EpiDia = 9,
 		Fluorescence2Epi = 10,
-		OptionalObservationDia = 11
+		OptionalObservationDia = 11,
+		enumOptionalObsModeDIC = DICEpi,
+		enumOptionalObsModeDIC2P = DICEpiDia
 	}
 	[Guid("DA71811A-45D4-4883-A254-37527E3C3DAE")]
 	public enum EnumSearchMode {
@@ -263,7 +268,9 @@ namespace TorsaTro {
 		/// </summary>
 		StatusUnknown = -1,
 		StatusFalse = 0,
-		StatusTrue = 1
+		StatusTrue = 1,
+		enumStatusOFF = StatusFalse,
+		enumStatusON = StatusTrue
 	}
 	[Guid("8F729E94-7E9B-4A94-990F-F6BB7A4C1129")]
 	public enum EnumTolerance {
@@ -346,7 +353,7 @@ namespace TorsaTro {
 		NIKONLV_ERROR_CREATE_FILE = -536214051
 	}
 	[ComImport, Guid("3AE83DE1-2AF8-4215-BE75-71FD9D324E9B"), TypeLibType((short) 2), ClassInterface((short) 0)]
-	public class EpiApertureStopClass : EpiApertureStop, IEpiApertureStop {
+	public partial class EpiApertureStopClass : EpiApertureStop, IEpiApertureStop {
 		[DispId(3)]
 		public virtual extern void _OnStatusChanged([In, MarshalAs(UnmanagedType.BStr)] string strStatus);
 		[DispId(22)]
@@ -357,7 +364,7 @@ namespace TorsaTro {
 		public virtual extern void SetApertureDefaults();
 	}
 	[ComImport, Guid("F5481148-DE7C-4DBA-A432-C761C6339B00"), TypeLibType((short) 2), ClassInterface((short) 0)]
-	public class EpiLampClass : EpiLamp, IEpiLamp {
+	public partial class EpiLampClass : EpiLamp, IEpiLamp {
 		[DispId(3)]
 		public virtual extern void _OnStatusChanged([In, MarshalAs(UnmanagedType.BStr)] string strStatus);
 		[DispId(22)]

@@ -10,7 +10,7 @@ namespace TorsaTro
     [Guid("F79F5221-2326-4AE4-812A-83B7CE69CDB3")]
     [TypeLibType(TypeLibTypeFlags.FCanCreate)]
     [ClassInterface(ClassInterfaceType.None)]
-    public class ZDriveClass : IZDrive, ZDrive
+    public partial class ZDriveClass : IZDrive, ZDrive
     {
         // Summary:
         //     Method _OnStatusChanged.

@@ -240,7 +240,7 @@ namespace MIPPARAMLib {
     [TypeLibTypeAttribute(2)]
     [ComImportAttribute()]
     [ComSourceInterfacesAttribute("MIPPARAMLib.IMipParameterEvents\0\0")]
-    public class MipParamMemberClass : IMipParameter, MipParamMember, IMipParameterEvents_Event {
+    public partial class MipParamMemberClass : IMipParameter, MipParamMember, IMipParameterEvents_Event {
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         [DispIdAttribute(1)]
@@ -280,7 +280,7 @@ namespace MIPPARAMLib {
     [TypeLibTypeAttribute(2)]
     [ComImportAttribute()]
     [ComSourceInterfacesAttribute("MIPPARAMLib.IMipParameterEvents\0\0")]
-    public class MipParameterClass : IMipParameter, MipParameter, IMipParameterEvents_Event {
+    public partial class MipParameterClass : IMipParameter, MipParameter, IMipParameterEvents_Event {
         
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         [DispIdAttribute(1)]
