@@ -23,7 +23,6 @@ using eTiling.ProjectFile;
 using eTiling.Resources;
 using eTiling.Tiling;
 using MiraTo;
-using MiraTo.Graphics;
 using MiraTo.Imaging;
 using MiraTo.Imaging.Persister;
 using MiraTo.Win32;

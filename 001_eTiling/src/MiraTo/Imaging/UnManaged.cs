@@ -72,26 +72,4 @@ namespace MiraTo.Imaging {
 		/// </summary>
 		JaldanixCalibrationUnitCount
 	};
-
-	#region JaldanixProcessObject
-
-	/// <summary>係数定義構造体です。</summary>
-	[StructLayout(LayoutKind.Sequential, Pack = 1)]
-	public struct VsmCoefficient {
-		/// <summary>係数ｎ。</summary>
-		public double A;
-
-		/// <summary>係数ｎ－１。</summary>
-		public double B;
-
-		/// <summary>係数ｎ－２。</summary>
-		public double C;
-
-		/// <summary>係数ｎ－３。</summary>
-		public double D;
-
-		/// <summary>係数ｎ－４。</summary>
-		public double E;
-	}
-	#endregion JaldanixProcessObject
 }
