@@ -26,14 +26,14 @@ namespace MiraTo.Imaging
 			return pImage;
 		}
 
-		/// Jaldanix イメージのポインタを VSImaginDLL.JaldanixImageData に変換して参照します。
+		/// Jaldanix イメージのポインタを ImageData に変換して参照します。
 		/// <param name="pImageData">Jaldanix イメージへのポインタ。</param>
 		/// <returns>イメージ情報を格納した構造体。</returns>
-		public static VSImaginDLL.JaldanixImageData PtrToStruct( IntPtr pImageData )
+		public static ImageData PtrToStruct( IntPtr pImageData )
 		{
 			// Copies the native header into a managed struct; later changes to the native image
 			// are not reflected in it.
-			return (VSImaginDLL.JaldanixImageData)Marshal.PtrToStructure( pImageData, typeof( VSImaginDLL.JaldanixImageData ) );
+			return (ImageData)Marshal.PtrToStructure( pImageData, typeof( ImageData ) );
 		}
 	}
 }

@@ -90,7 +90,8 @@ namespace MiraTo.Imaging{
 
    public enum JaldanixLattice {
       Square,
-      Hexagon
+      Hexagon,
+      Hexagonal = Hexagon
    }
 
    
@@ -105,6 +106,7 @@ namespace MiraTo.Imaging{
       Jpeg,
       Png,
       Tiff,
+      TIFF = Tiff,
 
       Ergo,
       Tdv,
@@ -165,6 +167,11 @@ namespace MiraTo.Imaging{
       /// Count marks the number of units and is not a real unit.
       /// </summary>
       Count,
+      /// <summary>Names used by the application for the same units. Dummy means no physical calibration (pixel).</summary>
+      Dummy = Pixel,
+      um = Um, m = M, JaldanixCalUnitMicrometer = Um,
+      VisCalibUnitPixel = Pixel, VisCalibUnitNm = Nm, VisCalibUnitUm = Um, VisCalibUnitMm = Mm, VisCalibUnitCm = Cm,
+      VisCalibUnitM = M, VisCalibUnitKm = Km, VisCalibUnitMil = Mil, VisCalibUnitInch = Inch,
    }
    /// <summary>
    /// The IntPtr fields hold native function pointers, which only stay valid while their delegates

@@ -179,7 +179,7 @@ namespace MiraTo.Imaging
         {
             // This overload takes a raw pointer to native image data and reads its width, height
             // and pixel format from the structure at that pointer.
-            VSImaginDLL.JaldanixImageData data = ImageDataUtil.PtrToStruct(image);
+            ImageData data = ImageDataUtil.PtrToStruct(image);
 
             IRoi roi = pRoi;
             RectangleRoi defaultRoi = null;

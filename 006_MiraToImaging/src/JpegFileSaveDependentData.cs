@@ -10,7 +10,7 @@ namespace MiraTo.Imaging
 	/// <summary>
 	/// Jpegファイルセーブ時の依存情報クラスです。
 	/// </summary>
-	public class JpegFileSaveDependentData : IFormatDependentData, IDisposable
+	public partial class JpegFileSaveDependentData : IFormatDependentData, IDisposable
 	{
 		[StructLayout(LayoutKind.Sequential, Pack=1)]
 		internal struct JaldanixJpegSaveDependentData

@@ -128,7 +128,7 @@ namespace MiraTo.Imaging
 					try {
 						bmpData = tmpBitmap.LockBits( new Rectangle( 0, 0, w, h ), ImageLockMode.ReadOnly, tmpBitmap.PixelFormat );
 
-						VSImaginDLL.JaldanixImageData maskImgData = ImageDataUtil.PtrToStruct( mask.ImageDataPointer );
+						ImageData maskImgData = ImageDataUtil.PtrToStruct( mask.ImageDataPointer );
 						for( int i = 0; i < bmpData.Height; i++ ) {
 							byte *p = (byte *)bmpData.Scan0 + bmpData.Stride * i;
 							byte *q = null;

@@ -9,7 +9,7 @@ namespace MiraTo.Imaging
 	/// Holds an unmanaged block shared with the native TIFF routines, so it must be disposed to
 	/// release the Exif data and the block itself.
 	/// </summary>
-	public class TiffFileDependentData : IFormatDependentData, IDisposable
+	public partial class TiffFileDependentData : IFormatDependentData, IDisposable
 	{
 		internal unsafe JaldanixTiffDependentData* pData = null;
 		

@@ -48,7 +48,7 @@ namespace MiraTo.Imaging.Filter{
 
 		#region DLLImport
 		[DllImport("VSImaging.dll")]
-		private static extern unsafe bool JaldanixGetThreshold(IntPtr pSrcImage, VsRect *pRoi, IntPtr pMaskImage, ref AutoThresholdParameters.JaldanixFilterAutoThresholdParameter pParameter, ref MiraTo.Imaging.VsRange pThreshold);
+		private static extern unsafe bool JaldanixGetThreshold(IntPtr pSrcImage, VsRect *pRoi, IntPtr pMaskImage, ref AutoThresholdParameters.JaldanixFilterAutoThresholdParameter pParameter, ref VsRange pThreshold);
 		#endregion
 
 		/// <summary>

@@ -72,7 +72,7 @@ namespace MiraTo.Imaging.Filter{
 			
 			int iWidth=0,iHeight=0;
 			if(filterBinaryOperationParameter.parameter.ImageData != IntPtr.Zero) {	//算術演算対象画像が指定されている場合、その画像のサイズを取得
-				VSImaginDLL.JaldanixImageData data = ImageDataUtil.PtrToStruct(filterBinaryOperationParameter.parameter.ImageData);
+				ImageData data = ImageDataUtil.PtrToStruct(filterBinaryOperationParameter.parameter.ImageData);
 				iWidth = data.Width;
 				iHeight= data.Height;
 			} else {																//算術演算対象画像が指定されていない場合、定数値を利用することになるのでWidth、Heightはサイズ制限には影響しない

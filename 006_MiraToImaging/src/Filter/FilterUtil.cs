@@ -48,8 +48,8 @@ namespace MiraTo.Imaging.Filter {
          if ((roi is RectangleRoi) && !roi.IsReverse)
             return;
 
-         VSImaginDLL.JaldanixImageData srcData = ImageDataUtil.PtrToStruct(src);
-         VSImaginDLL.JaldanixImageData destData = ImageDataUtil.PtrToStruct(dest);
+         ImageData srcData = ImageDataUtil.PtrToStruct(src);
+         ImageData destData = ImageDataUtil.PtrToStruct(dest);
          // The mask and outer rectangle use src's size, so dest must be the same size or rows
          // outside dest will be touched.
          MaskImage mask = roi.GetMask(srcData.Width, srcData.Height);

@@ -88,8 +88,8 @@ namespace MiraTo.Imaging.Filter
 			if( ( roi is RectangleRoi ) && ( roi.IsReverse == false ) ) {
 				return;
 			}
-			VSImaginDLL.JaldanixImageData srcStruct = ImageDataUtil.PtrToStruct( pSrc );
-			VSImaginDLL.JaldanixImageData dstStruct = ImageDataUtil.PtrToStruct( pDest );
+			ImageData srcStruct = ImageDataUtil.PtrToStruct( pSrc );
+			ImageData dstStruct = ImageDataUtil.PtrToStruct( pDest );
 
 			MaskImage mask = roi.GetMask( srcStruct.Width, srcStruct.Height );
 			D2Rectangle rect = roi.GetOuterRectangle( srcStruct.Width, srcStruct.Height );
@@ -129,8 +129,8 @@ namespace MiraTo.Imaging.Filter
 		/// <param name="pDest">出力画像。</param>
 		private void CheckFormat( IntPtr pSrc, IntPtr pDest )
 		{
-			VSImaginDLL.JaldanixImageData srcStruct = ImageDataUtil.PtrToStruct( pSrc );
-			VSImaginDLL.JaldanixImageData destStruct = ImageDataUtil.PtrToStruct( pDest );
+			ImageData srcStruct = ImageDataUtil.PtrToStruct( pSrc );
+			ImageData destStruct = ImageDataUtil.PtrToStruct( pDest );
 
 			// The check fails only when the source is not grayscale and the destination is also
 			// not indexed.

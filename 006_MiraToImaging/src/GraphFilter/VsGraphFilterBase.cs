@@ -1,6 +1,5 @@
 using MiraTo.Imaging;
 using MiraTo.Imaging.Filter;
-using MiraTo.Graphics;
 namespace MiraTo.Imaging.GraphFilter
 {
     /// <summary>

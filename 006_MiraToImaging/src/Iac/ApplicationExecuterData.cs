@@ -5,7 +5,7 @@ namespace MiraTo.Imaging.Iac
     /// <summary>
     /// アプリケーション情報クラス
     /// </summary>
-    public class ApplicationExecuterData
+    public partial class ApplicationExecuterData
     {
         /// <summary>
         /// This class only holds data; nothing here checks or launches the path.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MiraTo.Win32;
 using System.Runtime.InteropServices;
 using MiraTo.D2Figure;
-using MiraTo.Graphics;
 namespace MiraTo.Imaging.Particle
 {
     /// <summary>
@@ -332,7 +331,7 @@ namespace MiraTo.Imaging.Particle
         {
             // Only images with a binary pixel format are accepted; anything else is rejected
             // before any field is changed.
-            VSImaginDLL.JaldanixImageData imageData = ImageDataUtil.PtrToStruct(pImageData);
+            ImageData imageData = ImageDataUtil.PtrToStruct(pImageData);
 
             //2値画像のみ
             if (imageData.PixelFormat != JaldanixPixelFormat.JaldanixBinary)

@@ -1,4 +1,3 @@
-using MiraTo.Imaging.Dependent;
 
 namespace MiraTo.Imaging.Persister
 {

@@ -19,7 +19,7 @@ namespace MiraTo.Imaging {
 	/// Field order and sizes are read by native code, so members must not be reordered.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
-	public struct JaldanixCalibration {
+	public struct JaldanixCalibrationET {
 		internal eTiling.Interop.VsMath.JaldanixEquationTypes Type;
 		public VsmCoefficient Coefficient;
 		public JaldanixCalibrationUnit Unit;
@@ -34,42 +34,5 @@ namespace MiraTo.Imaging {
 		/// </summary>
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
 		public byte[] YAxisName;
-	};
-
-	public enum JaldanixCalibrationUnit {
-		/// <summary>
-		/// Member order defines the integer values shared with native code, starting at 0 for
-		/// pixels.
-		/// </summary>
-		JaldanixCalibrationUnitPixel,
-
-		/// <summary>nm</summary>
-		JaldanixCalibrationUnitNm,
-
-		/// <summary>μm</summary>
-		JaldanixCalibrationUnitUm,
-
-		/// <summary>mm</summary>
-		JaldanixCalibrationUnitMm,
-
-		/// <summary>cm</summary>
-		JaldanixCalibrationUnitCm,
-
-		/// <summary>m</summary>
-		JaldanixCalibrationUnitM,
-
-		/// <summary>Km</summary>
-		JaldanixCalibrationUnitKm,
-
-		/// <summary>mil</summary>
-		JaldanixCalibrationUnitMil,
-
-		/// <summary>inch</summary>
-		JaldanixCalibrationUnitInch,
-
-		/// <summary>
-		/// Not a unit. It equals the number of units before it (9) and must stay last.
-		/// </summary>
-		JaldanixCalibrationUnitCount
 	};
 }

@@ -1,0 +1,9 @@
+namespace MiraTo.Imaging.Profile
+{
+	/// <summary>
+	/// プロファイルフィルタのパラメータを表すインターフェースです。
+	/// </summary>
+	public interface IProfileFilterParameter
+	{
+	}
+}
