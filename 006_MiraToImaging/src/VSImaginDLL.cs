@@ -15,7 +15,7 @@ namespace MiraTo.Imaging
 		/// <summary>JaldanixDibToImageData のヘッダだけを解放します (画素は DIB のもの)。</summary>
 		[DllImport("VSImaging.dll")]
 		internal static extern void JaldanixFreeImageDataHeader(IntPtr pImageData);
-		/// <summary>画像を DIB の画素 (上下逆、行は 4 バイト境界) へ写します。16 ビット以上は range で 8 ビットへ写します。</summary>
+		/// <summary>画像を DIB の画素 (画像の行順のまま、行は 4 バイト境界) へ写します。16 ビット以上は range で 8 ビットへ写します。</summary>
 		[DllImport("VSImaging.dll")]
 		public static extern bool JaldanixCopyDIBDataFromImageData(IntPtr pDibData, uint dibStride, IntPtr pImageData, ref VsRange range, bool parallelProc);
 
