@@ -1,5 +1,4 @@
-using eTiling.Utils;
-using eTiling.Win32API;
+using Win32API;
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -7,9 +6,7 @@ using MiraTo;
 using MiraTo.Camera;
 using MiraTo.Imaging;
 using System.Drawing;
-using eTiling.Properties;
 using System.IO;
-using Nikon.Common.Win32;
 using MiraTo.D2Figure;
 
 namespace eTiling

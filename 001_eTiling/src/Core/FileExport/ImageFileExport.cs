@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using eTiling.Imaging;
-using eTiling.Win32API;
+using Win32API;
 using MiraTo;
 using MiraTo.Imaging;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using Win32API.GDI32;
 using MiraTo;
 using MiraTo.Imaging;
 using Origin = MiraTo.Imaging.Origin;

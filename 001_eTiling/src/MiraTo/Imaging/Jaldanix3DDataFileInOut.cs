@@ -1,7 +1,6 @@
 using System;
 using System.Text;			// StringBuilder
 using System.Runtime.InteropServices;
-using MiraTo.Win32API;
 
 namespace MiraTo.Imaging
 {

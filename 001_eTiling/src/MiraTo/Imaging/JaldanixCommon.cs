@@ -9,7 +9,7 @@ namespace MiraTo.Imaging
     /// <summary>
     /// VSImagingET.DLL을 C#에서 개별적으로 사용하기 위한 DLLImport class
     /// </summary>
-    public class JaldanixCommon
+    public partial class JaldanixCommon
 	{
         #region ---------- Dependency DLLImport
 

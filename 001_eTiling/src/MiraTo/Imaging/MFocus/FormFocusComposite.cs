@@ -149,7 +149,7 @@ namespace MiraTo.Imaging.MFocus
             imagePanelLive.UpdateImage();
 
             _formProgress = new FormProgress();
-            _formProgress.Message = "Processing focus composition ...";
+            _formProgress.MessageText = "Processing focus composition ...";
             _formProgress.Text = "Processing...";
             _formProgress.Shown += new System.EventHandler(this._formProgress_Shown);
         }
