@@ -186,7 +186,7 @@ namespace MiraTo.Camera {
                         }
                         result = this.camera.Capture(image);
                     }
-                    if(result == VsCaptureResults.Error) throw new Exception();
+                    if(result == VsCaptureResults.Failure) throw new Exception();
                     if(!cancelCapture) {
                         if(repainter == null) {
                             // BeginInvoke queues this, so it may run after StopLive has set
@@ -239,7 +239,7 @@ namespace MiraTo.Camera {
                         ImageData = image;
                     }
                     VsCaptureResults result = this.camera.Capture(image);
-                    if(result == VsCaptureResults.Error) throw new Exception();
+                    if(result == VsCaptureResults.Failure) throw new Exception();
                 }
                 ChangeImage();
                 Refresh();

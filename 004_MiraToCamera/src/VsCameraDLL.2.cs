@@ -68,6 +68,10 @@ namespace MiraTo.Camera
         OneShotWaitExposureTime,
         /// <summary>終了時にカメラのリモートに戻す</summary>
         AutoRemoteOffAtQuit,
+        // Names eTiling uses for members above.
+        ExposureMsec = Exposure,
+        ExposureValueRange = MaxExposureValue,
+        SleepExposureTime = OneShotWaitExposureTime,
     }
 
     /// <summary>
@@ -123,6 +127,22 @@ namespace MiraTo.Camera
     /// </summary>
     internal class VsCameraDLL
     {
+        /// <summary>
+        /// Byte size of _VsCameraInfo with Pack = 1: 4 + 520 + 255 + 255 + 255 + 4. VsCameraInfo
+        /// copies exactly this many bytes.
+        /// </summary>
+        public const int VsCameraInfoSize = 1293;
+
+        /// <summary>
+        /// This fills a list owned by the caller. Entries are then read through
+        /// VsCamGetCameraInfoByIndex with an index from 0 to Count - 1.
+        /// </summary>
+        [DllImport(Defines.Module)]
+        public static extern unsafe void VsCamGetCameraInfoList(IntPtr folderName, VsCameraInfoList* pList);
+
+        [DllImport(Defines.Module)]
+        public static extern unsafe IntPtr VsCamGetCameraInfoByIndex(VsCameraInfoList* pList, int index);
+
         /// <summary>
         /// カメラの種類を取得する
         /// </summary>
@@ -309,6 +329,31 @@ namespace MiraTo.Camera
         }
 
         #endregion
+
+        /// <summary>
+        /// FileName is UTF-16; the three 255-byte text fields are ASCII.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct _VsCameraInfo
+        {
+            public VsCameraTypes Type;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 520)]
+            public byte[] FileName;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 255)]
+            public byte[] DeviceName;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 255)]
+            public byte[] DllVersion;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 255)]
+            public byte[] ApiVersionStr;
+            public int ApiVersionNum;
+        }
+
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct VsCameraInfoList
+        {
+            public int Count;
+            public IntPtr List;
+        }
 
         /// <summary>
         /// カメラ機能の算出したカメラの明るさに関するEventArgs
