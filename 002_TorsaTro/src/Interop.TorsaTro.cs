@@ -184,7 +184,7 @@ namespace TorsaTro {
 	[Guid("482F57C3-6D2F-43F2-BAB9-3B4AA2FF4ED6")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface IDiaLamp : IVolumeAccessory2 {
+	public partial interface IDiaLamp : IVolumeAccessory2 {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
@@ -274,7 +274,7 @@ namespace TorsaTro {
 	[Guid("0C3DB625-1025-4E8B-B563-8D085C27C704")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface IEpiShutter : IShutterAccessory {
+	public partial interface IEpiShutter : IShutterAccessory {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
@@ -314,7 +314,7 @@ namespace TorsaTro {
 	[Guid("D2695568-651D-4AA8-9D88-B74FC2E878B5")]
 	[TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	[ComImport]
-	public interface IFilterBlockCassette : ITurretAccessory {
+	public partial interface IFilterBlockCassette : ITurretAccessory {
 	
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]

@@ -11,7 +11,7 @@ namespace TorsaTro {
 	/// equal the server's, because late-bound calls dispatch by that number alone.
 	/// </summary>
 	[ComImport, Guid("4D8E961D-5593-4C7D-BB72-ABF66FADE539"), TypeLibType((short) 2), ClassInterface((short) 0)]
-	public class DiaLampClass : DiaLamp, IDiaLamp {
+	public partial class DiaLampClass : DiaLamp, IDiaLamp {
 		[DispId(3)]
 		public virtual extern void _OnStatusChanged([In, MarshalAs(UnmanagedType.BStr)] string strStatus);
 		[DispId(22)]
@@ -379,7 +379,7 @@ namespace TorsaTro {
 		public virtual extern void SetVoltageForCamera();
 	}
 	[ComImport, Guid("58343FAD-ACC0-449D-B82E-2E0875F46591"), TypeLibType((short) 2), ClassInterface((short) 0)]
-	public class EpiShutterClass : EpiShutter, IEpiShutter {
+	public partial class EpiShutterClass : EpiShutter, IEpiShutter {
 		[DispId(3)]
 		public virtual extern void _OnStatusChanged([In, MarshalAs(UnmanagedType.BStr)] string strStatus);
 		[DispId(20)]
@@ -393,7 +393,7 @@ namespace TorsaTro {
 		public virtual extern void OpenWithTimer([In] int lTimer);
 	}
 	[ComImport, ClassInterface((short) 0), Guid("6BAB6C19-4BB2-4063-82B5-F44C958EC878"), TypeLibType((short) 2)]
-	public class FilterBlockCassetteClass : FilterBlockCassette, IFilterBlockCassette {
+	public partial class FilterBlockCassetteClass : FilterBlockCassette, IFilterBlockCassette {
 		[DispId(3)]
 		public virtual extern void _OnStatusChanged([In, MarshalAs(UnmanagedType.BStr)] string strStatus);
 		[DispId(22)]

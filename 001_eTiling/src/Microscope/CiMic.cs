@@ -174,8 +174,8 @@ namespace eTiling.Microscope
         {
             switch (eEventType)
             {
-                case EMicGeneralCallbackEventType.MIC_GENCALL_PARAM:
-                case EMicGeneralCallbackEventType.MIC_GENCALL_ACCESSORY:
+                case EMicGeneralCallbackEventType.eEventType_DataSet_PositionChanged:
+                case EMicGeneralCallbackEventType.eEventType_RemCtrl_PositionChanged:
                     UpdateNosepiece(ref sDataChanged);
                     break;
                 default:
@@ -218,7 +218,7 @@ namespace eTiling.Microscope
                 if (false == this.isNosepiecePositionUpdating)
                 {
                     MIC_Data data = new MIC_Data();
-                    data.uiDataUsageMask |= (int)EMicParamGroup.MIC_DATA_NOSEPIECE;
+                    data.uiDataUsageMask |= (int)MicDataMask.MIC_DATA_MASK_NOSEPIECE;
                     NikonMicResult ret = CiMicAPI.MIC_DataGet(ref data);
                     if (ret == NikonMicResult.Success)
                     {
@@ -294,7 +294,7 @@ namespace eTiling.Microscope
         private void InitializeNosepiece(ulong uiAccesory)
         {
             // Ensures Lens and Lenses stay null when the accessory mask lacks the nosepiece bit.
-            this.NosepieceEnabled = (uiAccesory & (int)EMicAccesoryMask.MIC_ACCESORY_NOSEPIECE) != 0;
+            this.NosepieceEnabled = (uiAccesory & (int)MicAccesoryMask.MIC_ACCESSORY_MASK_NOSEPIECE) != 0;
 
             if (!this.NosepieceEnabled)
             {
@@ -302,8 +302,8 @@ namespace eTiling.Microscope
             }
 
             MIC_MetaData meta = new MIC_MetaData();
-            meta.uiMetaDataUsageMask |= (uint)EMicMetadataMask.MIC_METAUSE_USEROBJECTIVE;
-            meta.uiMetaDataUsageMask |= (uint)EMicMetadataMask.MIC_METAUSE_DRIVER;
+            meta.uiMetaDataUsageMask |= (uint)MicMetaDataMask.MIC_METADATA_MASK_NosepieceObjective;
+            meta.uiMetaDataUsageMask |= (uint)MicMetaDataMask.MIC_METADATA_MASK_Nosepiece_RangePhys;
 
             NikonMicResult ret = CiMicAPI.MIC_MetadataGet(ref meta);
 
@@ -345,7 +345,7 @@ namespace eTiling.Microscope
                 return;
             }
 
-            if ((sData.uiDataUsageMask & (int)EMicParamGroup.MIC_DATA_NOSEPIECE) != 0)
+            if ((sData.uiDataUsageMask & (int)MicDataMask.MIC_DATA_MASK_NOSEPIECE) != 0)
             {
                 // The flag stays set while handlers run, so reading NosepiecePosition from a
                 // handler returns the cached value without calling the driver.

@@ -1,5 +1,4 @@
 using eTiling.Properties;
-using MiraTo.Extensions;
 using System;
 
 namespace eTiling.Microscope {

@@ -1,13 +1,13 @@
 using System;
 using System.Linq;
-using MiraTo.Extensions;
 
 namespace eTiling.Microscope {
 	/// <summary>
 	/// Simulated microscope: every setter raises its change event only when the stored value really
 	/// changes, as real hardware does.
 	/// </summary>
-	class DummyMicroscope : IMicroscope {
+	class DummyMicroscope : IMicroscope, INosepiece, IEpiLamp, IDiaLamp, IEpiApertureStop,
+		IFilterBlockCassette, IEpiShutter, INDFilter, IObservationModeSet {
 		private Lens[] lenses;
 
 		//---------- ダミー制御（ランプ制御）----------

@@ -38,8 +38,8 @@ namespace eTiling.Microscope
                 // The images are static and shared by every instance. They are loaded once, on the
                 // first construction, and both are set together, so checking onImage alone is
                 // enough.
-                onImage = ApplicationScale.ScaleImage(Resources.epi_on) as Bitmap;
-                offImage = ApplicationScale.ScaleImage(Resources.epi_off) as Bitmap;
+                onImage = ApplicationScale.ScaleImage(Properties.Resources.epi_on) as Bitmap;
+                offImage = ApplicationScale.ScaleImage(Properties.Resources.epi_off) as Bitmap;
             }
         }
 

@@ -33,8 +33,8 @@ namespace eTiling.Microscope
             {
                 // The images are static and shared by every instance. They are loaded once and
                 // both are set together, so checking openImage alone is enough.
-                openImage = ApplicationScale.ScaleImage(Resources.shutter_open) as Bitmap;
-                closeImage = ApplicationScale.ScaleImage(Resources.shutter_close) as Bitmap;
+                openImage = ApplicationScale.ScaleImage(Properties.Resources.shutter_open) as Bitmap;
+                closeImage = ApplicationScale.ScaleImage(Properties.Resources.shutter_close) as Bitmap;
             }
         }
 

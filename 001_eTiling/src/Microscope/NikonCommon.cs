@@ -229,4 +229,52 @@ namespace eTiling.Microscope {
     [MarshalAs( UnmanagedType.U4 )] public uint uiEyepieceCount;
     public System.IntPtr sEyepieceArray;
   }
+
+
+  // Filter, condenser and eyepiece entries of the metadata tables, laid out like MIC_Objective
+  // (only code, product code and description are taken).
+  [StructLayout( LayoutKind.Sequential, CharSet = CharSet.Unicode )]
+  internal struct MIC_Filter {
+    [MarshalAs( UnmanagedType.I4 )] public int iCode;
+
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 16 )]
+    public string wszProductCode;
+
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 256 )]
+    public string wszDescription;
+  }
+
+
+  [StructLayout( LayoutKind.Sequential, CharSet = CharSet.Unicode )]
+  internal struct MIC_Condenser {
+    [MarshalAs( UnmanagedType.I4 )] public int iCode;
+
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 16 )]
+    public string wszProductCode;
+
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 256 )]
+    public string wszDescription;
+  }
+
+
+  [StructLayout( LayoutKind.Sequential, CharSet = CharSet.Unicode )]
+  internal struct MIC_Eyepiece {
+    [MarshalAs( UnmanagedType.I4 )] public int iCode;
+
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 16 )]
+    public string wszProductCode;
+
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 256 )]
+    public string wszDescription;
+  }
+
+
+  // Argument of MIC_DedicatedCommand: the command name and a pointer to its data.
+  [StructLayout( LayoutKind.Sequential, CharSet = CharSet.Unicode )]
+  internal struct MIC_Command {
+    [MarshalAs( UnmanagedType.ByValTStr, SizeConst = 256 )]
+    public string wszCommandString;
+
+    public System.IntPtr pCommandData;
+  }
 }

@@ -34,6 +34,7 @@ namespace eTiling.Microscope {
   /// </summary>
   internal enum NikonMicResult {
     LX_OK = 0,
+    Success = LX_OK,
     LX_ERR_UNEXPECTED = -1,
     LX_ERR_NOTIMPL = -2,
     LX_ERR_OUTOFMEMORY = -3,

@@ -3,6 +3,7 @@ namespace eTiling.Stage
 	using System;
 	using System.Threading;
 	using System.Windows.Forms;
+	using Error = StageCtrl.Error;
 
 	class DummyStageController : IStageController
 	{

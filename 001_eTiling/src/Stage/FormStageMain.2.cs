@@ -1,16 +1,13 @@
 using Logging;
-using BusinessEntity;
 using eTiling.AutoFocus;
 using eTiling.CaptureFileNames;
 using eTiling.CustomControls;
-using eTiling.Device.FocusUnit;
 using eTiling.FocusComposite;
 using eTiling.Imaging;
 using eTiling.Microscope;
 using eTiling.Resources;
 using eTiling.Stage;
 using eTiling.Stage.OperationDevice;
-using eTiling.StageInfo;
 using MiraTo;
 using MiraTo.Camera;
 using MiraTo.Imaging;
@@ -411,7 +408,7 @@ namespace eTiling.Stage
                     // Cancel and error both end the scan without export. Tiles already captured
                     // stay on the map, and the finally block removes only the trailing uncaptured
                     // ones.
-                    if (scanResult == BackgroundWorkerResults.Canceled || scanResult == BackgroundWorkerResults.Error)
+                    if (scanResult == BackgroundWorkerResults.Canceled || scanResult == BackgroundWorkerResults.Failuer)
                     {
                         //キャンセル
                         return false;
@@ -894,7 +891,7 @@ namespace eTiling.Stage
         {
             // BackgroundWorkerET2 is used here so the loop can end with Succeed(), which sets the
             // result checked below.
-            BackgroundWorkerET2 bgw = new BackgroundWorkerET2();// ※どちらも継承しているBackgroundWorkerETから呼ばれるので影響はない。
+            BackgroundWorkerET bgw = new BackgroundWorkerET();// ※どちらも継承しているBackgroundWorkerETから呼ばれるので影響はない。
             bgw.ProgressDialogMessageText = "Focus Composing";
             bgw.ProgressDialogSubMessageText = MessageResource.RemainTime;
             bgw.ViewRemainTime = true;

@@ -3,24 +3,16 @@ using System.Linq;
 using System.Management;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using eTiling.Hardware;
 using eTiling.Imaging;
 using eTiling.Microscope;
-using eTiling.Stage.Health;
 using eTiling.Stage.OperationDevice;
 using MiraTo;
 using MiraTo.D2Figure;
 using MiraTo.Imaging;
-using Win32;
-using AutoFocus;
-using BusinessEntity.Helper;
-using eTiling.Utility.StageDevice;
-using eTiling.View;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 using Rectangle = System.Drawing.Rectangle;
 using eTiling.Resources;
-using eTiling.Utility;
 
 namespace eTiling.Stage
 {
@@ -740,7 +732,7 @@ namespace eTiling.Stage
 
                 var autoOverlap = radioOverlapFix.Checked;
 
-                if (memento.Mode == PositionListCaptureRangeSetting.Modes.Size)
+                if (memento.Mode == PositionListCaptureRangeSettingMode.Size)
                 {
                     // サイズ指定
                     var fx = (double)memento.SizeX / calibManager.CurrentCalibrationItem.CalibrationValueX;

@@ -1,12 +1,5 @@
 using eTiling.Microscope;
-using eTiling.Microscope.Nikon;
-using eTiling.Microscope.Olympus;
 using eTiling.Resources;
-using eTiling.Setting;
-using eTiling.Stage.StageDrive;
-using eTiling.Stage.StageMove;
-using eTiling.Stage.Wizards;
-using eTiling.Tiling;
 using Logging;
 using Microsoft.Win32;
 using System;
@@ -20,22 +13,13 @@ using System.Xml.Serialization;
 using System.Drawing.Drawing2D;
 using MiraTo;
 using MiraTo.Camera;
-using MiraTo.Camera.VisualImagingSystem5;
-using MiraTo.Focus;
 using MiraTo.Imaging;
-using MiraTo.StageCtrl;
-using ImageHolder = MiraTo.ImageHolder;
-using MiraTo.UI;
-using BusinessEntity;
 using System.Reflection;
-using eTiling.BackgroundWork;
 using System.Linq.Expressions;
 using System.Net.Sockets;
 using eTiling.FocusComposite;
 using eTiling.ProtectCheck;
 using eTiling.AutoFocus;
-using AutoFocus = eTiling.AutoFocus.Legacy;
-using MiraTo.Devices;
 using eTiling.Stage.OperationDevice;
 using eTiling.CaptureFileNames;
 using eTiling;
@@ -390,7 +374,7 @@ namespace eTiling.Stage
             {
                 var positions = this.zPositionsByUser.ToArray();
                 var inline = StagePositionList.IsInline( positions );
-                if (inline == StagePositionList.Inline.Not )
+                if (inline == StagePositionList.Inline.None )
                 {
                     this.ApplyZPositionCurveFunction( positions );
                 }

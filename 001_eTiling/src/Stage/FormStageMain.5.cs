@@ -4,24 +4,16 @@ using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using eTiling.Biz;
 using eTiling.Calibration;
 using eTiling.CaptureFileNames;
-using eTiling.ExtendStageAxisControl;
-using eTiling.Focus;
-using eTiling.Focus.AutoFocus;
 using eTiling.Imaging;
 using eTiling.Microscope;
-using eTiling.Microscope.Trace;
-using eTiling.Microscope.Trace.Filter;
 using eTiling.Resources;
 using eTiling.Stage.Operation;
-using eTiling.Utility;
 using MiraTo.Imaging;
 using eTiling;
 using Logging;
 using MiraTo;
-using MiraTo.Fluorescence;
 using MiraTo.Camera;
 using MiraTo.Imaging.Persister;
 
@@ -131,7 +123,7 @@ namespace eTiling.Stage
                                         // display image, not the raw 16-bit data, so the saved
                                         // preview matches the new range.
                                         Size sizeNew = CalculateThumbImageSize(imageData.ImageSize);
-                                        _pThumbImage.AllocMemory(sizeNew.Width, sizeNew.Height, displayImageData.PixelFormat);
+                                        _pThumbImage.AllocMemory(sizeNew.Width, sizeNew.Height, displayImageData.PixelFormat, null);
                                         ImageData newImageData = _pThumbImage.SrcImageData;
                                         ResizeFilter.JaldanixResizeDib(displayImageData.Scan0,
                                                 displayImageData.Width,
@@ -328,7 +320,7 @@ namespace eTiling.Stage
                         }
                     },
                     null,
-                    isCancelable: true);
+                    allowCancel: true);
 
                 // 終了警告.
                 if (bg.Result == BackgroundWorkerResults.Failuer)

@@ -4,28 +4,14 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Management;
 
-using CIP.UILibrary;
-using eTiling.RoundLensCtrl;
 using eTiling.Resources;
-using BioLizardManager.TTLClient;
-using eTiling.UIEvent;
-using BE = BusinessEntity;
 using Logging;
 using MiraTo;
 using MiraTo.Camera;
 using MiraTo.Imaging;
-using MiraTo.Utility;
 using eTiling.Microscope;
 
-using eTiling.Recipe.Application;
-using eTiling.Microscope.VSLoader;
-using eTiling.BusinessLogics.AutoFocus;
-using eTiling.Recipe.Properties;
 using eTiling.Stage.OperationDevice;
-using CIP.UILibrary.MicroDialog;
-using CorelTileScan.HWControl.Autofocus.CorelAreaIF;
-using CorelTileScan.AutoMapping.CorelUsecase;
-using CorelTileScan.HWControl.AREA;
 
 namespace eTiling.Stage {
 	/// <summary>

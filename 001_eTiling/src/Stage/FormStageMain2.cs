@@ -4,8 +4,6 @@ using MiraTo.Imaging;
 using MiraTo.Camera;
 using System.Drawing;
 using eTiling.Microscope;
-using eTiling.AppController;
-using eTiling.Initialize;
 using eTiling.Logging;
 using Win32API;
 using System.Collections.Generic;
@@ -13,13 +11,9 @@ using System.Collections;
 using eTiling.Stage.OperationDevice;
 using System.IO;
 using eTiling;
-using eTiling.Communication;
 using eTiling.ProjectFile;
 using eTiling.Imaging;
-using MiraTo.Focus;
 using eTiling.CaptureFileNames;
-using eTiling.ResultsWorkers;
-using eTiling.BackgroundProcesses;
 using System.Linq;
 using System.Xml;
 
@@ -373,7 +367,7 @@ namespace eTiling.Stage
 			}));
 
 			int imageCount = ImageDataList.Count;
-			ProjectInformation info = projReader.ProjectInformation;
+			var info = projReader.ProjectInformation;
 			captureFileNameCreator.Prefix = projReader.ProjectInformation.ProjectName;
 
             this.capturedCalibration = projReader.ProjectInformation.CalibrationX;
@@ -710,11 +704,11 @@ namespace eTiling.Stage
 			if( checkDemoMode.Checked )
 			{
 				// The device mode is stored as an int in the stage properties.
-				commonProps.StageProp.DemoMode = (int)( DeviceMode.Demo );
+				commonProps.StageProp.DemoMode = DemoModes.CrawlerRelease;
 			}
 			else
 			{
-				commonProps.StageProp.DemoMode = (int)( DeviceMode.PRODUCT );
+				commonProps.StageProp.DemoMode = DemoModes.None;
 			}
 		}
 
@@ -954,7 +948,7 @@ namespace eTiling.Stage
 		/// ListViewの列幅自動調整をする
 		/// </summary>
 		/// <param name="list"></param>
-		private static void AutoAdjustListColumnWidth( ListView list )
+		private void AutoAdjustListColumnWidth( ListView list )
 		{
 			foreach ( ColumnHeader column in list.Columns )
 			{

@@ -88,5 +88,7 @@ namespace eTiling.Stage {
   public enum StageFunctionPropertyId {
     IsDirectionEnable,
     IsAlwaysRemote,
+    AxisX,
+    AxisY,
   }
 }

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 
 using Win32API;
 using MiraTo.Imaging;
-using MiraTo.Geometry;
-using MiraTo.Utility;
 using MiraTo;
 using eTiling;
 

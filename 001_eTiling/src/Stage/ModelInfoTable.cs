@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using eTiling.ApSystem;
 
 namespace eTiling.Stage
 {

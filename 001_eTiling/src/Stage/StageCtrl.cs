@@ -235,6 +235,21 @@ namespace eTiling.Stage
 			EnmAxisInvalid = 0x10000
 		}
 
+		// Results of the stage controllers: success is positive (ReturnToOriginOperator treats <= 0 as an error).
+		public enum Error
+		{
+			NOT_CORRESPOND = -1,		// not supported by this controller
+			SUCCESS = 1,
+		}
+
+		// Process ids for StgcRunProcess: the BX61 Z stage driver's run commands.
+		public enum EnumProcess
+		{
+			INITIALIZE_STAGE_EX = BX61Params.BX61_RUN_INIT,
+			ENABLE_REMOCON = BX61Params.BX61_RUN_REMOTE_ON,
+			DISABLE_REMOCON = BX61Params.BX61_RUN_REMOTE_OFF,
+		}
+
 		private const int				MAX_PATH				= 260;
 	}
 }

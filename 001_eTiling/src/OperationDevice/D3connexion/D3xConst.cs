@@ -35,6 +35,7 @@ namespace eTiling.OperationDevice.D3connexion {
   internal enum D3xMouseFunctions {
     Undefined = -1,
     Application = 0,
+    None,
   }
 
 

@@ -261,9 +261,9 @@ namespace eTiling.Stage.OperationDevice.D3connexion
             short x = 0;
             short y = 0;
             short z = 0;
-            eTiling.StageOperationDeviceParameter.Speed speed_x = null;
-            eTiling.StageOperationDeviceParameter.Speed speed_y = null;
-            eTiling.StageOperationDeviceParameter.Speed speed_z = null;
+            StageOperationDeviceParameter.Speed speed_x = null;
+            StageOperationDeviceParameter.Speed speed_y = null;
+            StageOperationDeviceParameter.Speed speed_z = null;
             if (parameter.XMoveDirection == StageOperationDeviceParameter.StageMoveDirection.Minus)
                 move_z *= -1;
             if (parameter.YMoveDirection == StageOperationDeviceParameter.StageMoveDirection.Minus)
@@ -332,16 +332,16 @@ namespace eTiling.Stage.OperationDevice.D3connexion
         /// divided by 4; for example, Low 400 becomes 100. At full deflection it is an unchanged
         /// copy, and srcSpeed itself is never modified.
         /// </summary>
-        static eTiling.StageOperationDeviceParameter.Speed CalculateSpeed(int mouseMovement, eTiling.StageOperationDeviceParameter.Speed srcSpeed)
+        static StageOperationDeviceParameter.Speed CalculateSpeed(int mouseMovement, StageOperationDeviceParameter.Speed srcSpeed)
         {
             if (mouseMovement == 0) return null;
             if (Math.Abs(mouseMovement) < MaxMouseMovement)
             {
-                var speed = (eTiling.StageOperationDeviceParameter.Speed)srcSpeed.Clone();
+                var speed = (StageOperationDeviceParameter.Speed)srcSpeed.Clone();
                 speed.Low /= 4;
                 return speed;
             }
-            return (eTiling.StageOperationDeviceParameter.Speed)srcSpeed.Clone();
+            return (StageOperationDeviceParameter.Speed)srcSpeed.Clone();
             
         }
     }

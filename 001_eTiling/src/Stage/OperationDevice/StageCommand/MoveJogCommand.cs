@@ -178,7 +178,7 @@ namespace eTiling.Stage.OperationDevice.StageCommand
 					SetMoveSpeedCommand command = new SetMoveSpeedCommand( axisStatus[i].AxisNumber,
 										lowHigh.Low, lowHigh.High, lowHigh.Accel );
 					command.Execute( stage, stageStatus );
-					if( command.Status == eTiling.OperationDevice.StageCommandStatus.Executed )
+					if( command.Status == StageCommandStatus.Executed )
 						changedSpeed = true;
 				}
 			}
@@ -205,7 +205,7 @@ namespace eTiling.Stage.OperationDevice.StageCommand
 				}
 			}
 
-			Status = changedSpeed || executed ? eTiling.OperationDevice.StageCommandStatus.Executed : eTiling.OperationDevice.StageCommandStatus.Deleted;
+			Status = changedSpeed || executed ? StageCommandStatus.Executed : StageCommandStatus.Deleted;
 		}
 
 		/// <summary>

@@ -55,7 +55,7 @@ namespace eTiling.Stage.OperationDevice.StageCommand
 			}
 
 			//戻り値を設定
-			Status = exec ? eTiling.OperationDevice.StageCommandStatus.Executed : eTiling.OperationDevice.StageCommandStatus.Deleted;
+			Status = exec ? StageCommandStatus.Executed : StageCommandStatus.Deleted;
 		}
 	}
 }
