@@ -1,3 +1,5 @@
+using eTiling.Stage;
+
 namespace eTiling
 {
 	/// <summary>

@@ -1,6 +1,4 @@
 using System;
-using Automation;
-using Automation.D3;
 using eTiling.Resources;
 using MiraTo.Imaging;
 

@@ -1,5 +1,4 @@
 using MiraTo;
-using MiraTo.Focus;
 
 namespace eTiling
 {

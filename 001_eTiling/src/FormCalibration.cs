@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows.Forms;
 using MiraTo.Imaging;
 using eTiling.Calibration;
-using eTiling.Pmac;
 using eTiling.Resources;
 using eTiling.CustomControls;
 

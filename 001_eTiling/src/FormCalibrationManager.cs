@@ -7,7 +7,6 @@ using eTiling.Utilities;
 
 using eTiling.Imaging;
 using eTiling.Calibration;
-using eTiling.Imaging.Control;
 using MiraTo.Imaging.Persister;
 
 namespace eTiling

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using MiraTo;
+using MiraTo.D2Figure;
 using MiraTo.Imaging;
 using MiraTo.Imaging.Forms;
 using MiraTo.VsEx.Imaging;

@@ -2,12 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using BusinessEntity;
 using eTiling.CustomControls;
 using eTiling.FileSelector;
 using eTiling.Imaging;
 using eTiling.Microscope;
-using eTiling.Properties;
 using Microsoft.Win32;
 
 using MiraTo.Camera;
@@ -208,8 +206,8 @@ namespace eTiling
             this.menuItemCameraBrightness = new System.Windows.Forms.ToolStripMenuItem();
             this.menuItemMainProperty = new System.Windows.Forms.ToolStripMenuItem();
             this.toolTipButton = new eTiling.CustomControls.CustomToolTip(this.components);
-            this.controlAlignCameraMovingVert = new eTiling.Microscope.ControlAlignment();
-            this.controlAlignCameraMovingHorz = new eTiling.Microscope.ControlAlignment();
+            this.controlAlignCameraMovingVert = new eTiling.ControlAlignment();
+            this.controlAlignCameraMovingHorz = new eTiling.ControlAlignment();
             ((System.ComponentModel.ISupportInitialize)(this.pnlLiveWideVisionMode)).BeginInit();
             this.pnlLiveWideVisionMode.Panel1.SuspendLayout();
             this.pnlLiveWideVisionMode.Panel2.SuspendLayout();

@@ -1,5 +1,4 @@
-using BusinessEntity;
-using eTiling.CaptureFileName;
+using eTiling.CaptureFileNames;
 using eTiling.Resources;
 using System;
 using System.Collections.Generic;

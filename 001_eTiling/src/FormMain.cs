@@ -11,24 +11,15 @@ using eTiling.Core.FileImport;
 using eTiling.Core.ImageProvider;
 using eTiling.FileIO;
 using eTiling.FileSelector;
-using eTiling.FileSystem;
-using eTiling.GenericUtility;
-using eTiling.HeightDataModifier;
-using eTiling.Instrument;
 using eTiling.Logging;
 using eTiling.Microscope;
-using eTiling.Nikon.LightController;
-using eTiling.Overlay;
 using eTiling.ProjectFile;
 using eTiling.Resources;
-using eTiling.Tiling;
 using MiraTo;
 using MiraTo.Imaging;
 using MiraTo.Imaging.Persister;
 using MiraTo.Win32;
-using wv32cpp;
 using Point = System.Drawing.Point;
-using MiraTo.Utility.Exception;
 using Size = System.Drawing.Size;
 
 namespace eTiling

@@ -42,7 +42,12 @@ namespace eTiling
 		Vk7,
 		Frn,
 		Zrp,
-		Zon
+		Zon,
+		VK48,
+		VK64,
+		VK672,
+		VK128,
+		VK346
 	}
 	public enum GrayScaleComponent
 	{
@@ -50,7 +55,8 @@ namespace eTiling
 		Avg,
 		R,
 		G,
-		B
+		B,
+		Luminance = None
 	}
 	/// <summary>
 	/// Unknown is -1 so that Japanese starts at 0.
@@ -150,7 +156,11 @@ namespace eTiling
 		LineMatching,
 		DetailMatchingQuick,
 		DetailMatchingMiddle,
-		DetailMatchingHi
+		DetailMatchingHi,
+		Standard,
+		Old,
+		DetectOverlap,
+		SearchTemplateArea
 	}
 }
 
@@ -361,7 +371,8 @@ namespace eTiling.FileIO
 	{
 		Interpolated,
 		LowestValue,
-		ManualValue
+		ManualValue,
+		LinearInterpolation = Interpolated
 	}
 }
 
@@ -437,7 +448,8 @@ namespace eTiling.Imaging
 	internal enum LextType
 	{
 		ColorLightHeight,
-		LightHeight
+		LightHeight,
+		Color = ColorLightHeight
 	}
 	/// <summary>
 	/// These records have no explicit StructLayout, so they get the C# default of sequential

@@ -175,6 +175,11 @@ namespace MiraTo.Imaging
 		/// <param name="pRoi">処理範囲を指定するROI</param>
         /// <param name="channel">特徴量を求めるチャンネル</param>
 		/// <param name="pGClb">濃度校正テーブル(Nullの場合には、グレイレベル値で記述)</param>
+        public void GetDensityFeatures(IntPtr image)
+        {
+            GetDensityFeatures(image, null, JaldanixChannel.Unknown, null);
+        }
+
         public unsafe void GetDensityFeatures(IntPtr image, IRoi pRoi, JaldanixChannel channel, Calibration pGClb)
         {
             // This overload takes a raw pointer to native image data and reads its width, height

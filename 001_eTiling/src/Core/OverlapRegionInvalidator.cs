@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using MiraTo;
 using MiraTo.Imaging;
 
 namespace eTiling.Core
@@ -237,7 +238,7 @@ namespace eTiling.Core
 							{
 								// Row y is counted from the bottom of the buffer, so rectangle
 								// coordinates take a bottom-up memory layout.
-								ushort* line = (ushort*) ( (IntPtr) pImageScan0 + (IntPtr) ( image.Stride * ( image.Height - y - 1 ) ) );
+								ushort* line = (ushort*) ( (nint) pImageScan0 + (nint) ( image.Stride * ( image.Height - y - 1 ) ) );
 								for ( int x = x0 ; x <= x1 ; x++ )
 								{
 									line[x] = ushort.MinValue;
@@ -254,7 +255,7 @@ namespace eTiling.Core
 						{
 							for ( int y = y0 ; y <= y1 ; y++ )
 							{
-								byte* line = (byte*) ( (IntPtr) pImageScan0 + (IntPtr) ( image.Stride * ( image.Height - y - 1 ) ) );
+								byte* line = (byte*) ( (nint) pImageScan0 + (nint) ( image.Stride * ( image.Height - y - 1 ) ) );
 								for ( int x = x0 ; x <= x1 ; x++ )
 								{
 									line[x] = byte.MinValue;
@@ -270,7 +271,7 @@ namespace eTiling.Core
 						{
 							for ( int y = y0 ; y <= y1 ; y++ )
 							{
-								byte* line = (byte*) ( (IntPtr) pImageScan0 + (IntPtr) ( image.Stride * ( image.Height - y - 1 ) ) );
+								byte* line = (byte*) ( (nint) pImageScan0 + (nint) ( image.Stride * ( image.Height - y - 1 ) ) );
 								for ( int x = x0 ; x <= x1 ; x++ )
 								{
 									// Gray16Color rows are indexed at three bytes per pixel here,
@@ -344,7 +345,7 @@ namespace eTiling.Core
 			{
 				for ( int y = y0 ; y <= y1 ; y++ )
 				{
-					float* line = (float*) ( (IntPtr) pImageScan0 + (IntPtr) ( image.Stride * ( image.Height - y - 1 ) ) );
+					float* line = (float*) ( (nint) pImageScan0 + (nint) ( image.Stride * ( image.Height - y - 1 ) ) );
 					for ( int x = x0 ; x <= x1 ; x++ )
 					{
 						line[x] = fillValue;

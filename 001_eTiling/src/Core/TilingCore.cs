@@ -478,7 +478,7 @@ namespace eTiling.Core
                                     ImageData srcResize = Utility.MarshalPtrToImageData(pImageSource);
                                     IntPtr pResizeSrcImage = srcResize.Scan0;
                                     //リサイズ
-                                    JaldanixResizeDib(pResizeSrcImage, (uint)thumb.Width, (uint)thumb.Height, (uint)thumb.Stride,
+                                    JaldanixResizeDib(pResizeSrcImage, thumb.Width, thumb.Height, (uint)thumb.Stride,
                                         dstResize.Scan0, dstResize.Width, dstResize.Height, (uint)dstResize.Stride, (uint)dstResize.BytesPerPixel, ResizeFilterMethod.Hermite);
 
                                     //ブレンド実行
@@ -820,7 +820,7 @@ namespace eTiling.Core
                                             IntPtr pResizeSrcImage = srcResize.Scan0;
 
                                             //リサイズ
-                                            JaldanixResizeDib(pResizeSrcImage, (uint)thumb.Width, (uint)thumb.Height, (uint)thumb.Stride,
+                                            JaldanixResizeDib(pResizeSrcImage, thumb.Width, thumb.Height, (uint)thumb.Stride,
                                                 dstResize.Scan0, dstResize.Width, dstResize.Height, (uint)dstResize.Stride, (uint)dstResize.BytesPerPixel, ResizeFilterMethod.Hermite);
 
                                             #endregion
@@ -853,7 +853,7 @@ namespace eTiling.Core
                                             try
                                             {
                                                 //リサイズ
-                                                JaldanixResizeDib(pResizeSrcImage, (uint)thumb.Width, (uint)thumb.Height, (uint)thumb.Stride,
+                                                JaldanixResizeDib(pResizeSrcImage, thumb.Width, thumb.Height, (uint)thumb.Stride,
                                                     dstThumbnailResize.Scan0, dstThumbnailResize.Width, dstThumbnailResize.Height,
                                                     (uint)dstThumbnailResize.Stride, (uint)dstThumbnailResize.BytesPerPixel, ResizeFilterMethod.Hermite);
 
@@ -1036,7 +1036,7 @@ namespace eTiling.Core
                                         try
                                         {
                                             ImageData dstResize = Utility.MarshalPtrToImageData(imageSource);
-                                            JaldanixResizeDib(dstResize.Scan0, (uint)thumb.Width, (uint)thumb.Height, (uint)thumb.Stride,
+                                            JaldanixResizeDib(dstResize.Scan0, thumb.Width, thumb.Height, (uint)thumb.Stride,
                                                 dstThumbnailResize.Scan0, dstThumbnailResize.Width, dstThumbnailResize.Height,
                                                 (uint)dstThumbnailResize.Stride, (uint)dstThumbnailResize.BytesPerPixel, ResizeFilterMethod.Hermite);
 

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 
 namespace eTiling.FileIO {
+	using Calibration = MiraTo.Imaging.Calibration;
 	/// <summary>
 	///  OLSファイルにアクセスします。
 	/// </summary>

@@ -9,6 +9,7 @@ using MiraTo.Imaging;
 using MiraTo.Imaging.Persister;
 
 namespace eTiling.FileIO {
+	using Calibration = MiraTo.Imaging.Calibration;
 	/// <summary>
 	///  zrpファイルの情報を扱います。
 	///  JPEGを含んだzrpファイルはなく、高さデータとカラー画像であるビットマップは拡張子.binと.bmpに展開されるため、

@@ -1159,7 +1159,7 @@ namespace eTiling.GridAlignment
             this.multiImageStandard = new MiraTo.Imaging.MultiImagePanel();
             this.multiImageThumbnail = new MiraTo.Imaging.MultiImagePanel();
             this.toolTipButton = new eTiling.CustomControls.CustomToolTip(this.components);
-            this.imageZoomControl = new eTiling.GridAlignment.ImageZoomControl();
+            this.imageZoomControl = new eTiling.ImageZoomControl();
             this.groupSort.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.numericW)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericH)).BeginInit();

@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using MiraTo;
 using MiraTo.Imaging;
-using BusinessEntity;
 
 namespace eTiling.Imaging
 {
@@ -392,7 +391,7 @@ namespace eTiling.Imaging
 			IntPtr pDstImage = JaldanixCommon.JaldanixAllocImageData((int) srcData.Width, (int) srcData.Height, JaldanixPixelFormat.Format1bpp);
 			ImageData dstData = Utility.MarshalPtrToImageData(pDstImage);
 
-			if(1 == srcData.Origin)
+			if(1 == (int)srcData.Origin)
 			{
 				for(uint row = 0; row < srcData.Height; row++)
 				{

@@ -69,7 +69,7 @@ namespace eTiling.Test
 				// 規定シーケンスによるチェック
 				//
 				FileMapDIB fmDIB = new FileMapDIB(inputFilename);
-				ThumbDibImage dib = new ThumbDibImage(fmDIB, Point.Empty, 0, inputFilename);
+				ThumbDibImage dib = new ThumbDibImage(fmDIB, Point.Empty, 0, new ImageFileData(inputFilename, Size.Empty));
 				try
 				{
 					// Passes if the checker can be built over the whole image; its result is never

@@ -7,7 +7,6 @@ using MiraTo;
 using MiraTo.Imaging;
 using MiraTo.Camera;
 
-using BusinessEntity;
 
 namespace eTiling.XD {
 public partial class MultiImageControl : UserControl {

@@ -84,10 +84,10 @@ namespace eTiling.Core.FileExport
                     // The height image is flipped to a bottom-left origin so that the same
                     // rectangle selects the same area as in the texture. It is flipped back after
                     // copying.
-                    if (imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// BottomLeft変更
+                    if ((Origin)imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// BottomLeft変更
                     JaldanixCommon.JaldanixCopyImageDataRect(this.textureImage, tex, rect);
                     JaldanixCommon.JaldanixCopyImageDataRect(this.heightImage, hei, rect);
-                    if (imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// 戻す
+                    if ((Origin)imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// 戻す
 
 
                     SaveTdr(_fileName, tex, hei);

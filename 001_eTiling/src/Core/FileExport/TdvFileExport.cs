@@ -67,10 +67,10 @@ namespace eTiling.Core.FileExport
 
                 // The height image is flipped to a bottom-left origin so that the same rectangle
                 // selects the same area as in the texture. It is flipped back afterwards.
-                if (imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// BottomLeft変更
+                if ((Origin)imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// BottomLeft変更
                 JaldanixCommon.JaldanixCopyImageDataRect(this.textureImage, tex, rect);
                 JaldanixCommon.JaldanixCopyImageDataRect(this.heightImage, hei, rect);
-                if (imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// 戻す
+                if ((Origin)imageData.Origin == Origin.OriginTopLeft) TilingUtility.RotateFlip(this.heightImage); /// 戻す
 
                 JaldanixCommon.JaldanixSaveTDV(tex, hei, this.xyCalibUnit, this.zCalibUnit, this.xyCalib, this.zCalib, this.heightMin, _fileName);
             }

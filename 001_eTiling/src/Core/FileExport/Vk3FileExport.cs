@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using BusinessEntity;
 using eTiling.Core.ImageProvider;
 using eTiling.Imaging;
 using Logging;

@@ -62,7 +62,7 @@ namespace eTiling.Core.ImageProvider
         /// </summary>
         /// <param name="_providers"></param>
         /// <returns></returns>
-        public static bool IsColorImageProvides(Dictionary<string, IImageProvider> _providers)
+        public static bool IsColorImageProvides(this Dictionary<string, IImageProvider> _providers)
         {
             if (_providers == null)
             {

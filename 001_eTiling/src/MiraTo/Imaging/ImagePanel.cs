@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using MiraTo;
-using MiraTo.Figure;
 using MiraTo.Imaging;
 using Win32API;
 
@@ -927,7 +926,7 @@ namespace MiraTo.Imaging
 							//-- DIBの描画 --
 
 							//-- 背景を描画 --
-							ColorRef clrBack = default(ColorRef);
+							MultiImagePanel.ColorRef clrBack = default(MultiImagePanel.ColorRef);
                             clrBack.blue   = SystemColors.ControlDark.B;
                             clrBack.red    = SystemColors.ControlDark.R;
                             clrBack.green  = SystemColors.ControlDark.G;

@@ -154,12 +154,12 @@ namespace MiraTo.Imaging
         [DllImport("VSImagingET.dll", CallingConvention = CallingConvention.StdCall)]
         internal static extern bool JaldanixResizeDib(
           /* IN */ IntPtr pImgSrc
-          , /* IN */ uint uSrcWidth
-          , /* IN */ uint uSrcHeight
+          , /* IN */ int uSrcWidth
+          , /* IN */ int uSrcHeight
           , /* IN */ uint uSrcRowStride
           , /* IN/OUT */ IntPtr pImgDest
-          , /* IN */ uint uDestWidth
-          , /* IN */ uint uDestHeight
+          , /* IN */ int uDestWidth
+          , /* IN */ int uDestHeight
           , /* IN */ uint uOutRowStride
           , /* IN */ uint uBytesPerPixel
           , /* IN */ ResizeFilterMethod uFilter
@@ -172,12 +172,12 @@ namespace MiraTo.Imaging
         [DllImport("VSImagingET.dll", CallingConvention = CallingConvention.StdCall)]
         internal static extern int JaldanixResizeImage16(
             IntPtr pImgSrc
-            , uint uSrcWidthPix
-            , uint uSrcHeight
+            , int uSrcWidthPix
+            , int uSrcHeight
             , uint uSrcRowStride
             , IntPtr pImgDest
-            , uint uDestWidthPix
-            , uint uDestHeight
+            , int uDestWidthPix
+            , int uDestHeight
             , uint uDestRowStride
             , uint uChannelsPerPixel
             );

@@ -625,7 +625,7 @@ namespace MiraTo.Imaging
 		/// </summary>
 		/// <param name="autoZoom">情報取得</param>
 		/// <param name="updateFrame">矩形の更新</param>
-		public void SetAutoZoom(bool autoZoom, bool updateFrame)
+		public void SetAutoZoom(bool autoZoom, bool updateFrame = true)
 		{
 			this._autoZoom = autoZoom;
 			if(updateFrame)
@@ -1638,7 +1638,7 @@ namespace MiraTo.Imaging
 		/// little-endian order. The top byte stays 0 because code is zeroed first.
 		/// </summary>
 		[StructLayout(LayoutKind.Explicit)]
-		private struct ColorRef
+		internal struct ColorRef
 		{
 			[FieldOffset(0)]
 			public uint code;

@@ -20,7 +20,7 @@ namespace MiraTo.Imaging {
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
 	public struct JaldanixCalibrationET {
-		internal eTiling.Interop.VsMath.JaldanixEquationTypes Type;
+		internal JaldanixEquationTypes Type;
 		public VsmCoefficient Coefficient;
 		public JaldanixCalibrationUnit Unit;
 		/// <summary>

@@ -7,9 +7,9 @@ namespace MiraTo.Imaging
 	/// Copies native image structures from unmanaged memory into managed values; the pointer must
 	/// refer to a block laid out like the target type.
 	/// </summary>
-	public class Utility
+	public static class Utility
 	{
-		public static ImageData MarshalPtrToImageData(IntPtr pImageData)
+		public static ImageData MarshalPtrToImageData(this IntPtr pImageData)
 		{
 			// Returns a copy, so later changes to native memory are not seen in the result.
 			return (ImageData)Marshal.PtrToStructure(pImageData, typeof(ImageData));

@@ -45,21 +45,21 @@ namespace eTiling.XD.Test
 			string thirdFile  = GetFileName("右1", 2);
 			
 			FileMapDIB fmd1 = new FileMapDIB(firstFile);
-			ThumbDibImage firstDib = new ThumbDibImage(fmd1, new Point(0,0), 0, firstFile);
-			IntPtr firstPtr = firstDib.GetDib();
+			ThumbDibImage firstDib = new ThumbDibImage(fmd1, new Point(0,0), 0, new ImageFileData(firstFile, Size.Empty));
+			IntPtr firstPtr = firstDib.DibHeader;
 			
 			FileMapDIB fmd2 = new FileMapDIB(secondFile);
-			ThumbDibImage secondDib = new ThumbDibImage(fmd2, new Point(0,0), 0, secondFile);
-			IntPtr secondPtr = secondDib.GetDib();
+			ThumbDibImage secondDib = new ThumbDibImage(fmd2, new Point(0,0), 0, new ImageFileData(secondFile, Size.Empty));
+			IntPtr secondPtr = secondDib.DibHeader;
 
 			FileMapDIB fmd3 = new FileMapDIB(thirdFile);
-			ThumbDibImage thirdDib = new ThumbDibImage(fmd3, new Point(0,0), 0, thirdFile);
-			IntPtr thirdPtr = thirdDib.GetDib();
+			ThumbDibImage thirdDib = new ThumbDibImage(fmd3, new Point(0,0), 0, new ImageFileData(thirdFile, Size.Empty));
+			IntPtr thirdPtr = thirdDib.DibHeader;
 
 			try {
 				// One detector is reused, so SearchBounds reflects the latest Detect call.
-				using (ShiftDetector sd = new ShiftDetector(firstPtr)) {
-					ShiftResult result1 = sd.Detect(secondPtr);
+				using (ShiftDetector sd = new ShiftDetector(firstPtr, JaldanixCommon.JaldanixFindDIBBits(firstPtr))) {
+					ShiftResult result1 = sd.Detect(secondPtr, JaldanixCommon.JaldanixFindDIBBits(secondPtr));
 					Assert.IsNotNull(result1);
 					Console.WriteLine(result1.ShiftSize);
 					Console.WriteLine(sd.SearchBounds);
@@ -71,7 +71,7 @@ namespace eTiling.XD.Test
 					Assert.AreEqual(1024 - result1.ShiftSize.Width, sd.SearchBounds.Width);
 					Assert.AreEqual(768 - result1.ShiftSize.Height, sd.SearchBounds.Height);
 					
-					ShiftResult result2 = sd.Detect(thirdPtr);
+					ShiftResult result2 = sd.Detect(thirdPtr, JaldanixCommon.JaldanixFindDIBBits(thirdPtr));
 					Assert.IsNotNull(result2);
 					Console.WriteLine(result2.ShiftSize);
 					Console.WriteLine(sd.SearchBounds);
@@ -83,9 +83,6 @@ namespace eTiling.XD.Test
 				}
 			} finally {
 				// DIBs are released before the mapped files they came from are disposed.
-				firstDib.ReleaseDib();
-				secondDib.ReleaseDib();
-				thirdDib.ReleaseDib();
 				
 				fmd1.Dispose();
 				fmd2.Dispose();
@@ -105,20 +102,20 @@ namespace eTiling.XD.Test
 			string thirdFile  = GetFileName("左1", 2);
 			
 			FileMapDIB fmd1 = new FileMapDIB(firstFile);
-			ThumbDibImage firstDib = new ThumbDibImage(fmd1, new Point(0,0), 0, firstFile);
-			IntPtr firstPtr = firstDib.GetDib();
+			ThumbDibImage firstDib = new ThumbDibImage(fmd1, new Point(0,0), 0, new ImageFileData(firstFile, Size.Empty));
+			IntPtr firstPtr = firstDib.DibHeader;
 			
 			FileMapDIB fmd2 = new FileMapDIB(secondFile);
-			ThumbDibImage secondDib = new ThumbDibImage(fmd2, new Point(0,0), 0, secondFile);
-			IntPtr secondPtr = secondDib.GetDib();
+			ThumbDibImage secondDib = new ThumbDibImage(fmd2, new Point(0,0), 0, new ImageFileData(secondFile, Size.Empty));
+			IntPtr secondPtr = secondDib.DibHeader;
 
 			FileMapDIB fmd3 = new FileMapDIB(thirdFile);
-			ThumbDibImage thirdDib = new ThumbDibImage(fmd3, new Point(0,0), 0, thirdFile);
-			IntPtr thirdPtr = thirdDib.GetDib();
+			ThumbDibImage thirdDib = new ThumbDibImage(fmd3, new Point(0,0), 0, new ImageFileData(thirdFile, Size.Empty));
+			IntPtr thirdPtr = thirdDib.DibHeader;
 
 			try {
-				using (ShiftDetector sd = new ShiftDetector(firstPtr)) {
-					ShiftResult result1 = sd.Detect(secondPtr);
+				using (ShiftDetector sd = new ShiftDetector(firstPtr, JaldanixCommon.JaldanixFindDIBBits(firstPtr))) {
+					ShiftResult result1 = sd.Detect(secondPtr, JaldanixCommon.JaldanixFindDIBBits(secondPtr));
 					Assert.IsNotNull(result1);
 					Console.WriteLine(result1.ShiftSize);
 					Console.WriteLine(sd.SearchBounds);
@@ -128,7 +125,7 @@ namespace eTiling.XD.Test
 					Assert.AreEqual(1024 - result1.ShiftSize.Width, sd.SearchBounds.Width);
 					Assert.AreEqual(768 - result1.ShiftSize.Height, sd.SearchBounds.Height);
 					
-					ShiftResult result2 = sd.Detect(thirdPtr);
+					ShiftResult result2 = sd.Detect(thirdPtr, JaldanixCommon.JaldanixFindDIBBits(thirdPtr));
 					Assert.IsNotNull(result2);
 					Console.WriteLine(result2.ShiftSize);
 					Console.WriteLine(sd.SearchBounds);
@@ -139,9 +136,6 @@ namespace eTiling.XD.Test
 					Assert.AreEqual(768 - result2.ShiftSize.Height, sd.SearchBounds.Height);
 				}
 			} finally {
-				firstDib.ReleaseDib();
-				secondDib.ReleaseDib();
-				thirdDib.ReleaseDib();
 				
 				fmd1.Dispose();
 				fmd2.Dispose();
@@ -173,13 +167,13 @@ namespace eTiling.XD.Test
 			}
 
 			FileMapDIB liveFmdib = new FileMapDIB(_liveFile);
-			ThumbDibImage liveTdib = new ThumbDibImage(liveFmdib, new Point(0, 0), 0, _liveFile);
+			ThumbDibImage liveTdib = new ThumbDibImage(liveFmdib, new Point(0,0), 0, new ImageFileData(_liveFile, Size.Empty));
 			
 			FileMapDIB baseFmdib = new FileMapDIB(_baseFile);
-			ThumbDibImage baseTdib = new ThumbDibImage(baseFmdib, new Point(0, 0), 0, _baseFile);
+			ThumbDibImage baseTdib = new ThumbDibImage(baseFmdib, new Point(0,0), 0, new ImageFileData(_baseFile, Size.Empty));
 
-			IntPtr livePtr = liveTdib.GetDib();
-			IntPtr basePtr = baseTdib.GetDib();
+			IntPtr livePtr = liveTdib.DibHeader;
+			IntPtr basePtr = baseTdib.DibHeader;
 
 			try {
 				// FileInfo must be built before the working directory changes, because the path is
@@ -194,8 +188,8 @@ namespace eTiling.XD.Test
 				
 				int t1 = Environment.TickCount;
 				
-				ShiftDetector sd = new ShiftDetector(basePtr);
-				ShiftResult result1 = sd.Detect(livePtr);
+				ShiftDetector sd = new ShiftDetector(basePtr, JaldanixCommon.JaldanixFindDIBBits(basePtr));
+				ShiftResult result1 = sd.Detect(livePtr, JaldanixCommon.JaldanixFindDIBBits(livePtr));
 
 				string logFileName = string.Format("{0}\\ShiftDetector.csv", Application.StartupPath);
 					
@@ -271,8 +265,6 @@ namespace eTiling.XD.Test
 				return result1;
 
 			} finally {
-				liveTdib.ReleaseDib();
-				baseTdib.ReleaseDib();
 				
 				liveFmdib.Dispose();
 				baseFmdib.Dispose();

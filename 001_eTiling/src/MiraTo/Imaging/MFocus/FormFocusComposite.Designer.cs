@@ -20,8 +20,8 @@ namespace MiraTo.Imaging.MFocus
 			this.panelContainer = new System.Windows.Forms.Panel();
 			this.labelFocus = new System.Windows.Forms.Label();
 			this.labelLive = new System.Windows.Forms.Label();
-			this.imagePanelFocus = new MiraTo.Imaging.MFocus.ImagePanel();
-			this.imagePanelLive = new MiraTo.Imaging.MFocus.ImagePanel();
+			this.imagePanelFocus = new MiraTo.Imaging.ImagePanel();
+			this.imagePanelLive = new MiraTo.Imaging.ImagePanel();
 			this.timerLive = new System.Windows.Forms.Timer(this.components);
 			this.groupDisplay = new System.Windows.Forms.GroupBox();
 			this.radioButton2 = new eTiling.CustomControls.CustomRadioButton();
@@ -91,7 +91,7 @@ namespace MiraTo.Imaging.MFocus
 			// imagePanelFocus
 			// 
 			resources.ApplyResources(this.imagePanelFocus, "imagePanelFocus");
-			this.imagePanelFocus.AutoZoom = MiraTo.Imaging.MFocus.AutoZoomType.Off;
+			this.imagePanelFocus.AutoZoom = MiraTo.Imaging.AutoZoomType.Off;
 			this.imagePanelFocus.BackColor = System.Drawing.SystemColors.ControlDark;
 			this.imagePanelFocus.FrameColor = System.Drawing.Color.Red;
 			this.imagePanelFocus.GridLineHorizontalInterval = 100;
@@ -115,7 +115,7 @@ namespace MiraTo.Imaging.MFocus
 			// imagePanelLive
 			// 
 			resources.ApplyResources(this.imagePanelLive, "imagePanelLive");
-			this.imagePanelLive.AutoZoom = MiraTo.Imaging.MFocus.AutoZoomType.Off;
+			this.imagePanelLive.AutoZoom = MiraTo.Imaging.AutoZoomType.Off;
 			this.imagePanelLive.BackColor = System.Drawing.SystemColors.ControlDark;
 			this.imagePanelLive.FrameColor = System.Drawing.Color.Red;
 			this.imagePanelLive.GridLineHorizontalInterval = 100;
@@ -380,8 +380,8 @@ namespace MiraTo.Imaging.MFocus
 
         #endregion
 
-        private MiraTo.Imaging.MFocus.ImagePanel imagePanelLive;
-        private MiraTo.Imaging.MFocus.ImagePanel imagePanelFocus;
+        private MiraTo.Imaging.ImagePanel imagePanelLive;
+        private MiraTo.Imaging.ImagePanel imagePanelFocus;
         private System.Windows.Forms.Panel panelContainer;
         private System.Windows.Forms.Timer timerLive;
         private eTiling.CustomControls.CustomToolTip toolTip;

@@ -1,0 +1,517 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using MiraTo;
+using MiraTo.Imaging;
+using MiraTo.Profile;
+using eTiling.Core;
+using eTiling.Core.FileExport;
+using eTiling.Core.HeightAdjusting;
+using eTiling.Core.ImageProvider;
+using eTiling.Imaging;
+
+namespace eTiling
+{
+    /// <summary>
+    /// Export dialog: tiles the images of the main window and writes the result as a 2D image
+    /// (whole or in blocks) or as 3D data (TDV, TDR, FRN height, VK4, LEXT, OLS).
+    /// Export settings (TableHi, LightThreshold, HeightLo/Hi, M3DPath) are kept in ProfileExport.ini.
+    /// </summary>
+    internal class FormExport : Form
+    {
+        protected GroupBox groupResolution = new GroupBox { Text = "Resolution", Location = new Point(5, 6), Size = new Size(191, 93) };
+        protected RadioButton radioPixelSize = new RadioButton { Text = "100%", Location = new Point(8, 16), Size = new Size(80, 20), Checked = true };
+        protected RadioButton radioHalf = new RadioButton { Text = "50%", Location = new Point(8, 40), Size = new Size(80, 20) };
+        protected RadioButton radioQuarter = new RadioButton { Text = "25%", Location = new Point(8, 64), Size = new Size(80, 20) };
+        protected RadioButton radioOptionalSize = new RadioButton { Text = "Other", Location = new Point(96, 16), Size = new Size(80, 20) };
+        protected NumericUpDown numericOptionalSize = new NumericUpDown { Location = new Point(96, 40), Size = new Size(60, 20), Minimum = 1, Maximum = 100, Value = 100 };
+        protected Label label9 = new Label { Text = "%", Location = new Point(160, 42), Size = new Size(20, 20) };
+        protected GroupBox groupColor = new GroupBox { Text = "Color", Location = new Point(5, 106), Size = new Size(191, 55) };
+        protected Button btnDisplayRange = new Button { Text = "Range...", Location = new Point(96, 20), Size = new Size(88, 26) };
+        protected GroupBox groupBox1 = new GroupBox { Text = "Output", Location = new Point(5, 167), Size = new Size(191, 50) };
+        protected RadioButton radOutput2D = new RadioButton { Text = "2D image", Location = new Point(8, 20), Size = new Size(85, 20), Checked = true };
+        protected CheckBox chkBrend = new CheckBox { Text = "Blending", Location = new Point(6, 223), Size = new Size(180, 20), Checked = true };
+        protected Button buttonPreview = new Button { Text = "Preview", Location = new Point(21, 243), Size = new Size(150, 30) };
+        protected Button buttonOK = new Button { Text = "Export...", Location = new Point(21, 283), Size = new Size(150, 30) };
+        protected ComboBox comboDivide = new ComboBox { Location = new Point(14, 330), Size = new Size(170, 21), DropDownStyle = ComboBoxStyle.DropDownList };
+        protected GroupBox groupScale = new GroupBox { Text = "Scale", Location = new Point(5, 367), Size = new Size(191, 50) };
+        protected CheckBox checkScale = new CheckBox { Text = "Draw the scale", Location = new Point(8, 20), Size = new Size(170, 20) };
+        protected GroupBox groupBox2 = new GroupBox { Text = "Transfer", Location = new Point(5, 422), Size = new Size(191, 80) };
+        protected CheckBox chkTransferM3D = new CheckBox { Text = "Open in the 3D viewer", Location = new Point(8, 20), Size = new Size(175, 20) };
+        protected Button buttonSendTo = new Button { Text = "Send to...", Location = new Point(8, 46), Size = new Size(88, 26), Visible = false };
+        protected CheckBox chkFillOverlapFixedValue = new CheckBox { Text = "Fill overlaps", Location = new Point(6, 535), Size = new Size(180, 20) };
+        protected Panel pnlDrawBorderFixedValue = new Panel { Location = new Point(130, 566), Size = new Size(60, 24) };
+        protected CheckBox chkDrawBorderFixedValue = new CheckBox { Text = "Draw borders", Location = new Point(6, 568), Size = new Size(120, 20) };
+        protected CheckBox chkCorrect = new CheckBox { Text = "Correct", Location = new Point(6, 601), Size = new Size(130, 20), Checked = true };
+        protected Button buttonCorrectSetting = new Button { Text = "Setting...", Location = new Point(142, 598), Size = new Size(60, 24) };
+        protected Label label10 = new Label { Text = "Exclude BG", Location = new Point(4, 625), Size = new Size(108, 20) };
+        protected RadioButton radExcludeBGEnabled = new RadioButton { Text = "On", Location = new Point(112, 623), Size = new Size(37, 20) };
+        protected RadioButton radExcludeBGDisabled = new RadioButton { Text = "Off", Location = new Point(149, 623), Size = new Size(45, 20), Checked = true };
+        private readonly RadioButton radOutput3D = new RadioButton { Text = "3D data", Location = new Point(96, 20), Size = new Size(85, 20), Enabled = false };
+        private readonly Button buttonBackColor = new Button { Text = "Back color...", Location = new Point(8, 20), Size = new Size(84, 26) };
+        private readonly NumericUpDown numericBorderWidth = new NumericUpDown { Location = new Point(0, 0), Size = new Size(55, 20), Minimum = 1, Maximum = 20, Value = 1 };
+        private readonly PictureBox picturePreview = new PictureBox { Location = new Point(205, 6), Size = new Size(652, 740), BorderStyle = BorderStyle.FixedSingle, SizeMode = PictureBoxSizeMode.Zoom, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
+
+        private static readonly int[] DivideSizes = { 0, 1024, 2048, 4096 };
+        private readonly Ini profile = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileExport.ini"));
+        private ThumbDibImage[] images = new ThumbDibImage[0];
+        private Dictionary<string, IImageProvider> additionalProviders = new Dictionary<string, IImageProvider>();
+        private ScaleAppearance scaleAppear;
+        private string calibrationName;
+        private double sourceImageCalibration = 1.0;
+        private string calibrationUnit = "pixel";
+        private HeightMapImageInfoTable heightMaps;
+        private VsRange displayRange = CommonProperties.DisplayRange;
+        private Color backColor = Color.Black;
+        private ETImageData preview;
+
+        public FormExport()
+        {
+            Text = "Export";
+            ClientSize = new Size(864, 752);
+            StartPosition = FormStartPosition.CenterParent;
+            MinimizeBox = false;
+            ShowInTaskbar = false;
+            if (TilingConfig.ApplicationIcon != null)
+            {
+                Icon = TilingConfig.ApplicationIcon;
+            }
+            groupResolution.Controls.AddRange(new Control[] { radioPixelSize, radioHalf, radioQuarter, radioOptionalSize, numericOptionalSize, label9 });
+            groupColor.Controls.AddRange(new Control[] { buttonBackColor, btnDisplayRange });
+            groupBox1.Controls.AddRange(new Control[] { radOutput2D, radOutput3D });
+            groupScale.Controls.Add(checkScale);
+            groupBox2.Controls.AddRange(new Control[] { chkTransferM3D, buttonSendTo });
+            pnlDrawBorderFixedValue.Controls.Add(numericBorderWidth);
+            Controls.AddRange(new Control[] { groupResolution, groupColor, groupBox1, chkBrend, buttonPreview, buttonOK, comboDivide, groupScale, groupBox2,
+                chkFillOverlapFixedValue, pnlDrawBorderFixedValue, chkDrawBorderFixedValue, chkCorrect, buttonCorrectSetting, label10, radExcludeBGEnabled, radExcludeBGDisabled, picturePreview });
+            comboDivide.Items.AddRange(new object[] { "Single file", "Blocks of 1024 px", "Blocks of 2048 px", "Blocks of 4096 px" });
+
+            buttonBackColor.Click += delegate
+            {
+                using (ColorDialog dlg = new ColorDialog { Color = backColor })
+                {
+                    if (dlg.ShowDialog(this) == DialogResult.OK)
+                    {
+                        backColor = dlg.Color;
+                    }
+                }
+            };
+            btnDisplayRange.Click += btnDisplayRange_Click;
+            buttonPreview.Click += delegate { ShowPreview(); };
+            buttonOK.Click += buttonOK_Click;
+            buttonCorrectSetting.Click += buttonCorrectSetting_Click;
+        }
+
+        public FormExport(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear, string calibrationName, double sourceImageCalibration, string calibrationUnit)
+            : this()
+        {
+            Initialize(images, additionalProviders, scaleAppear, calibrationName, sourceImageCalibration, calibrationUnit);
+            comboDivide.SelectedIndex = 0;
+        }
+
+        /// <summary>No intensity or height correction (the Correct box cleared).</summary>
+        public bool NotCorrect
+        {
+            get { return !chkCorrect.Checked; }
+            set { chkCorrect.Checked = !value; }
+        }
+
+        /// <summary>
+        /// Takes the images (ThumbDibImage) to tile. Their height data, when the loaded files had
+        /// any, is read back from HeightMapImageInfoList.xml in the temporary folder.
+        /// </summary>
+        protected void Initialize(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear, string calibrationName, double sourceImageCalibration, string calibrationUnit)
+        {
+            this.images = (ThumbDibImage[])images.ToArray(typeof(ThumbDibImage));
+            this.additionalProviders = additionalProviders ?? new Dictionary<string, IImageProvider>();
+            this.scaleAppear = scaleAppear;
+            this.calibrationName = calibrationName;
+            this.sourceImageCalibration = sourceImageCalibration;
+            this.calibrationUnit = calibrationUnit;
+
+            string list = Path.Combine(TemporaryFolder.Path, "HeightMapImageInfoList.xml");
+            if (File.Exists(list))
+            {
+                ArrayList infos;
+                using (FileStream fs = new FileStream(list, FileMode.Open, FileAccess.Read))
+                {
+                    infos = (ArrayList)new XmlSerializer(typeof(ArrayList), new Type[] { typeof(HeightMapImageInfo) }).Deserialize(fs);
+                }
+                HeightMapImageInfoTable table = new HeightMapImageInfoTable();
+                foreach (ThumbDibImage image in this.images)
+                {
+                    foreach (HeightMapImageInfo info in infos)
+                    {
+                        if (info.TextureFileName == Path.GetFileName(image.ImageFileData.TextureFilePath))
+                        {
+                            table[image] = info;
+                        }
+                    }
+                }
+                if (table.Count == this.images.Length && table.Count > 0)
+                {
+                    heightMaps = table;
+                }
+            }
+            radOutput3D.Enabled = heightMaps != null;
+        }
+
+        private double ResizeScale
+        {
+            get
+            {
+                if (radioHalf.Checked) return 0.5;
+                if (radioQuarter.Checked) return 0.25;
+                if (radioOptionalSize.Checked) return (double)numericOptionalSize.Value / 100.0;
+                return 1.0;
+            }
+        }
+
+        private Size GetExportSize(double scale)
+        {
+            Size size = new ThumbDibAnalyze(images).Size;
+            return TilingUtility.CalculateResizeImageSize(size.Width, size.Height, scale);
+        }
+
+        private OverlapRegionInvalidator CreateComplementation()
+        {
+            OverlapRegionInvalidator complementation = new OverlapRegionInvalidator();
+            complementation.FillOverapRegionEnabled = chkFillOverlapFixedValue.Checked;
+            complementation.ImageBorderLineWidth = chkDrawBorderFixedValue.Checked ? (int)numericBorderWidth.Value : 0;
+            return complementation;
+        }
+
+        private TilingCore CreateTilingCore(Size exportSize, double scale, DivideType divideType, int stripSize)
+        {
+            return new TilingCore(images, exportSize, scale, divideType, stripSize, stripSize, chkBrend.Checked, backColor);
+        }
+
+        private int TableHi { get { return profile.GetValue("Export", "TableHi", 255); } }
+
+        /// <summary>
+        /// Runs the work under a progress dialog; false when it failed (the error is shown) or was
+        /// cancelled.
+        /// </summary>
+        private bool Run(string message, Action<BackgroundWorkerET> work)
+        {
+            using (BackgroundWorkerET bgw = new BackgroundWorkerET())
+            {
+                bgw.ProgressDialogMessageText = message;
+                try
+                {
+                    bgw.DoWork(args => work(bgw), null, true);
+                }
+                catch (Exception ex)
+                {
+                    ETMessageBox.Show(this, ex.Message, TilingConfig.ApplicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
+                }
+                if (bgw.Result == BackgroundWorkerResults.Failuer)
+                {
+                    ETMessageBox.Show(this, bgw.ErrorMessage, TilingConfig.ApplicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                return !bgw.Canceled && bgw.Result != BackgroundWorkerResults.Failuer;
+            }
+        }
+
+        /// <summary>Tiles the images as one 2D image, or returns IntPtr.Zero when cancelled.</summary>
+        private IntPtr Tile2D(BackgroundWorkerET bgw, Size exportSize, double scale)
+        {
+            using (TilingCore core = CreateTilingCore(exportSize, scale, DivideType.Combined, 0))
+            {
+                if (!core.IsTileMemoryEnough(false))
+                {
+                    throw new OutOfMemoryException();
+                }
+                return core.TileD2Image(bgw, TableHi, CreateComplementation(), Environment.ProcessorCount);
+            }
+        }
+
+        private void ShowPreview()
+        {
+            if (images.Length == 0)
+            {
+                return;
+            }
+            Size whole = GetExportSize(1.0);
+            double scale = Math.Min(1.0, Math.Min((double)picturePreview.Width / whole.Width, (double)picturePreview.Height / whole.Height));
+            IntPtr tiled = IntPtr.Zero;
+            if (Run("Preview", bgw => tiled = Tile2D(bgw, GetExportSize(scale), scale)) && tiled != IntPtr.Zero)
+            {
+                if (preview != null)
+                {
+                    preview.Dispose();
+                }
+                preview = new ETImageData(tiled);
+                UpdatePreviewImage();
+            }
+            else if (tiled != IntPtr.Zero)
+            {
+                JaldanixCommon.JaldanixFreeImageData(tiled);
+            }
+        }
+
+        private void UpdatePreviewImage()
+        {
+            preview.DisplayRange = displayRange;
+            preview.UpdateImage();
+            Image old = picturePreview.Image;
+            picturePreview.Image = preview.GetDisplayBitmap();
+            if (old != null)
+            {
+                old.Dispose();
+            }
+        }
+
+        private void btnDisplayRange_Click(object sender, EventArgs e)
+        {
+            if (preview == null)
+            {
+                ShowPreview();
+                if (preview == null)
+                {
+                    return;
+                }
+            }
+            using (FormImageDisplayRange dlg = new FormImageDisplayRange(preview.SrcImage, displayRange))
+            {
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    displayRange = dlg.DisplayRange;
+                    UpdatePreviewImage();
+                }
+            }
+        }
+
+        /// <summary>Asks the height range that the height-image correction levels on.</summary>
+        private void buttonCorrectSetting_Click(object sender, EventArgs e)
+        {
+            using (Form dlg = new Form { Text = "Correction", FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(230, 100), MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                NumericUpDown lo = new NumericUpDown { Location = new Point(110, 10), Size = new Size(110, 20), Minimum = -1000000, Maximum = 1000000, DecimalPlaces = 3, Value = (decimal)profile.GetValue("Export", "HeightLo", 0.0) };
+                NumericUpDown hi = new NumericUpDown { Location = new Point(110, 38), Size = new Size(110, 20), Minimum = -1000000, Maximum = 1000000, DecimalPlaces = 3, Value = (decimal)profile.GetValue("Export", "HeightHi", 1000.0) };
+                Button ok = new Button { Text = "OK", Location = new Point(145, 68), Size = new Size(75, 24), DialogResult = DialogResult.OK };
+                dlg.Controls.AddRange(new Control[] { new Label { Text = "Height low", Location = new Point(10, 12), Size = new Size(95, 20) }, lo,
+                    new Label { Text = "Height high", Location = new Point(10, 40), Size = new Size(95, 20) }, hi, ok });
+                dlg.AcceptButton = ok;
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    profile.SetValue("Export", "HeightLo", (double)lo.Value);
+                    profile.SetValue("Export", "HeightHi", (double)hi.Value);
+                }
+            }
+        }
+
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            if (images.Length == 0)
+            {
+                return;
+            }
+            bool is3D = radOutput3D.Checked;
+            using (SaveFileDialog dlg = new SaveFileDialog())
+            {
+                dlg.Filter = is3D ? Get3DFilter() : comboDivide.SelectedIndex > 0 ? "Bitmap Image|*.bmp|Jpeg Image|*.jpg|Vim Image|*.vim" : TilingConfig.Instance.D2SaveFileDialogFilter;
+                dlg.InitialDirectory = TilingConfig.Instance.D2SaveInitialDirectory;
+                dlg.FileName = TilingConfig.Instance.D2SaveInitialFileName;
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                string ext = Path.GetExtension(dlg.FileName).ToLower();
+                if (is3D)
+                {
+                    Output3DFile(dlg.FileName, ext);
+                }
+                else if (comboDivide.SelectedIndex > 0)
+                {
+                    OutputDividedFiles(dlg.FileName, ext == ".vim" ? ImageExportFormat.Vim : ImageExportFormatConverter.ConvertTo(ext));
+                }
+                else
+                {
+                    Output2DFile(dlg.FileName, ImageExportFormatConverter.ConvertTo(ext), Rectangle.Empty, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Tiles the images and saves them as one 2D file, with a calibration text file beside it
+        /// when outputCalibrationText is set.
+        /// </summary>
+        protected virtual void Output2DFile(string filePath, ImageExportFormat format, Rectangle clippingRect, bool outputCalibrationText)
+        {
+            double scale = ResizeScale;
+            Size exportSize = GetExportSize(scale);
+            Run("Export", bgw =>
+            {
+                IntPtr tiled = Tile2D(bgw, exportSize, scale);
+                if (tiled == IntPtr.Zero || bgw.Canceled)
+                {
+                    return;
+                }
+                using (ETImageData image = new ETImageData(tiled))
+                {
+                    image.DisplayRange = displayRange;
+                    image.UpdateImage();
+                    using (ImageFileExport export = new ImageFileExport(image, format, checkScale.Checked, scaleAppear, sourceImageCalibration / scale, calibrationUnit, scale, new VsUFraction(), new VsUFraction(), 0))
+                    {
+                        export.Do(filePath, clippingRect);
+                    }
+                }
+                if (outputCalibrationText)
+                {
+                    new CalibrationText(calibrationName, sourceImageCalibration / scale, calibrationUnit).Save(CalibrationText.ImageFileToCalibFile(filePath), exportSize);
+                }
+            });
+        }
+
+        /// <summary>Tiles the images into blocks and saves each block as its own file.</summary>
+        private void OutputDividedFiles(string filePath, ImageExportFormat format)
+        {
+            double scale = ResizeScale;
+            Size exportSize = GetExportSize(scale);
+            int strip = DivideSizes[comboDivide.SelectedIndex];
+            Run("Export", bgw =>
+            {
+                using (TilingCore core = CreateTilingCore(exportSize, scale, DivideType.Divided, strip))
+                {
+                    IntPtr block = core.TileD2Image(bgw, TableHi, CreateComplementation(), Environment.ProcessorCount);
+                    if (block == IntPtr.Zero)
+                    {
+                        return;
+                    }
+                    try
+                    {
+                        using (DividedImageFileExport export = new DividedImageFileExport(block, format, ImageFileExport.JpegQuality, Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath)))
+                        {
+                            JaldanixPixelFormat outputFormat;
+                            export.Do(bgw, filePath, Rectangle.Empty, displayRange, out outputFormat);
+                        }
+                    }
+                    finally
+                    {
+                        JaldanixCommon.JaldanixFreeBlockImageData(block);
+                    }
+                }
+            });
+        }
+
+        private string Get3DFilter()
+        {
+            string filter = "TDV File|*.tdv|TDR File|*.tdr|FRN Height Data|*.frn";
+            if (ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(additionalProviders)) filter += "|VK4 File|*.vk4";
+            if (ImageProviderUtil.CheckProvideType<LextImageProvider>(additionalProviders)) filter += "|LEXT File|*.lext";
+            if (ImageProviderUtil.CheckProvideType<OlsImageProvider>(additionalProviders)) filter += "|OLS File|*.ols";
+            return filter;
+        }
+
+        /// <summary>
+        /// Levels the heights of overlapping images (when Correct is set), tiles the height and
+        /// texture images and saves them in the format of the file extension.
+        /// </summary>
+        private void Output3DFile(string filePath, string ext)
+        {
+            double scale = ResizeScale;
+            Size exportSize = GetExportSize(scale);
+            double xyCalib = sourceImageCalibration / scale;
+            int correct = chkCorrect.Checked ? 1 : 0;
+            int lightThreshold = radExcludeBGEnabled.Checked ? profile.GetValue("Export", "LightThreshold", 16) : 0;
+            bool isVk = ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(additionalProviders);
+            bool done = Run("Export", bgw =>
+            {
+                if (chkCorrect.Checked)
+                {
+                    IHeightAdjuster adjuster = isVk ? HeightAdjuster.CreateInstanceForVk3(heightMaps, images, additionalProviders, lightThreshold)
+                        : ImageProviderUtil.IsHeightImageProvides(additionalProviders) ? HeightAdjuster.CreateInstanceForHeightImageProvier(heightMaps, images, additionalProviders, profile.GetValue("Export", "HeightLo", 0.0), profile.GetValue("Export", "HeightHi", 1000.0))
+                        : HeightAdjuster.CreateInstance(heightMaps, images);
+                    adjuster.Do(bgw);
+                }
+                if (bgw.Canceled)
+                {
+                    return;
+                }
+                ITilingComplementation complementation = CreateComplementation();
+                IntPtr texture = Tile2D(bgw, exportSize, scale);
+                IntPtr height = IntPtr.Zero;
+                try
+                {
+                    if (texture == IntPtr.Zero || bgw.Canceled)
+                    {
+                        return;
+                    }
+                    if (ext == ".vk4" || ext == ".lext")
+                    {
+                        using (MultiImageExportBase export = ext == ".lext"
+                            ? (MultiImageExportBase)new LextFileExport(images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, TableHi, chkBrend.Checked)
+                            : new Vk3FileExport(texture, images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, lightThreshold, TableHi, chkBrend.Checked, null))
+                        {
+                            export.Do(bgw, filePath, Rectangle.Empty, complementation, Environment.ProcessorCount);
+                        }
+                        return;
+                    }
+                    using (TilingCore core = CreateTilingCore(exportSize, scale, DivideType.Combined, 0))
+                    {
+                        height = core.TileHeightImage(bgw, heightMaps, chkCorrect.Checked, complementation, Environment.ProcessorCount);
+                    }
+                    if (height == IntPtr.Zero || bgw.Canceled)
+                    {
+                        return;
+                    }
+                    if (ext == ".ols")
+                    {
+                        string textureFile = Path.ChangeExtension(filePath, ".bmp");
+                        JaldanixCommon.JaldanixSaveImageDataToBmp(texture, textureFile);
+                        using (OlsFileExport export = new OlsFileExport(height, xyCalib, calibrationUnit, Path.GetFileName(textureFile), images, additionalProviders, exportSize, backColor, scale, correct, TableHi, chkBrend.Checked))
+                        {
+                            export.Do(bgw, filePath, Rectangle.Empty, complementation, Environment.ProcessorCount);
+                        }
+                        return;
+                    }
+                    using (IFileExport export = ext == ".tdr" ? new TdrFileExport(height, texture, xyCalib, calibrationUnit, "um")
+                        : ext == ".frn" ? (IFileExport)new FrnFileHeightDataExport(height, xyCalib, calibrationUnit)
+                        : new TdvFileExport(height, texture, xyCalib, calibrationUnit, "um"))
+                    {
+                        export.Do(filePath, Rectangle.Empty);
+                    }
+                }
+                finally
+                {
+                    if (height != IntPtr.Zero) JaldanixCommon.JaldanixFreeImageData(height);
+                    if (texture != IntPtr.Zero) JaldanixCommon.JaldanixFreeImageData(texture);
+                }
+            });
+            if (done && chkTransferM3D.Checked)
+            {
+                M3D m3d = new M3D(new ExportProfile().M3DPath, null);
+                if (ext == ".tdv")
+                {
+                    m3d.TransferTdvData(filePath);
+                }
+                else
+                {
+                    m3d.Transfer3DDataFile(filePath);
+                }
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (preview != null)
+                {
+                    preview.Dispose();
+                }
+                if (picturePreview.Image != null)
+                {
+                    picturePreview.Image.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

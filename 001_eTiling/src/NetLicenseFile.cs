@@ -1,0 +1,13 @@
+namespace eTiling
+{
+    /// <summary>
+    /// Licence stand-in for the network licence files: no WinROOF free licence is ever found.
+    /// </summary>
+    internal static class NetLicenseFile
+    {
+        public static bool WinROOFFreeLicenseFileExists
+        {
+            get { return false; }
+        }
+    }
+}
