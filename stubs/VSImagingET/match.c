@@ -1,5 +1,6 @@
 /* Replacement of the maker's VSImagingET.dll: matching (Sobel edge images, normalised cross-correlation
- * searches), grey conversion, thresholding and counting, and the filters of the tool forms.
+ * searches), grey conversion, thresholding and counting, the focus and mean-colour indicators, and
+ * the filters of the tool forms.
  * Sobel: magnitude sqrt(gx^2+gy^2), saturated to the destination's range, 1 pixel border left 0.
  * NCC searches score zero-mean normalised cross-correlation of the overlapping pixels; large searches
  * run coarse to fine (2x2 averaged levels, +-2 pixel refinement per level). Correlation maps are
@@ -87,6 +88,50 @@ API int JaldanixGetCharacteristics(ImageData *m, Rect r, uint32_t *n)
     for (int y = r.Y; y < r.Y + r.H; y++)
         for (int x = r.X; x < r.X + r.W; x++) *n += gv(&q, row(&q, y), x, 0) != 0;
     return 1;
+}
+/* Focus (sharpness) of roi: mean squared grey gradient, (I(x+1,y)-I(x,y))^2 + (I(x,y+1)-I(x,y))^2. */
+API int JaldanixGetFocusValue(ImageData *m, Rect r, double *f)
+{
+    *f = 0;
+    F g = gplane(m, r, -1, -INFINITY);
+    if (!g.p) return 0;
+    for (int y = 0; y < g.h; y++)
+        for (int x = 0; x < g.w; x++) {
+            float *p = g.p + y * g.w + x, dx = x + 1 < g.w ? p[1] - p[0] : 0, dy = y + 1 < g.h ? p[g.w] - p[0] : 0;
+            *f += (dx * dx + dy * dy) / ((double)g.w * g.h);
+        }
+    free(g.p);
+    return 1;
+}
+/* Mean B, G, R of roi in the image's sample range (grey images give the grey value three times). */
+static int avg3(ImageData *m, Rect r, double v[3])
+{
+    v[0] = v[1] = v[2] = 0;
+    if (!m || !fok(m->PixelFormat) || !clip(&r, m->Width, m->Height)) return 0;
+    PX q = px(m);
+    for (int y = r.Y; y < r.Y + r.H; y++)
+        for (int x = r.X; x < r.X + r.W; x++)
+            for (int c = 0; c < 3; c++) v[c] += gv(&q, row(&q, y), x, q.ch < 3 ? 0 : c) / ((double)r.W * r.H);
+    return 1;
+}
+API int JaldanixGetAverageValueRGB(ImageData *m, Rect r, int *R, int *G, int *B)
+{
+    double v[3];
+    int ok = avg3(m, r, v);
+    *R = lround(v[2]); *G = lround(v[1]); *B = lround(v[0]);
+    return ok;
+}
+/* HLS of the mean colour: hue in degrees 0..359, lightness and saturation in the sample range. */
+API int JaldanixGetAverageValueHLS(ImageData *m, Rect r, int *H, int *L, int *S)
+{
+    double v[3];
+    int ok = avg3(m, r, v);
+    double b = v[0], g = v[1], R = v[2], mx = MAX(R, MAX(g, b)), mn = MIN(R, MIN(g, b)), d = mx - mn, l = (mx + mn) / 2;
+    double top = m && fok(m->PixelFormat) ? tmax(ftype(m->PixelFormat), FBITS[m->PixelFormat] / FCH[m->PixelFormat]) : 255;
+    double h = d == 0 ? 0 : mx == R ? fmod((g - b) / d + 6, 6) : mx == g ? (b - R) / d + 2 : (R - g) / d + 4;
+    *H = (int)lround(h * 60) % 360; *L = lround(l);
+    *S = d == 0 ? 0 : lround(d / (l <= top / 2 ? mx + mn : 2 * top - mx - mn) * top);
+    return ok;
 }
 API int JaldanixGetOverlapRect(Rect a, Rect b, Rect *o)
 {

@@ -247,7 +247,7 @@ namespace eTiling.Core
             TimeMeasurer.WriteComment("Height BlendDistanceImageCreatorMaxProcess = " + blendDistanceImageCreatorMaxProcess.ToString());
             TimeMeasurer.Start("TileHeightImage");
 
-            IntPtr pOutHeightImageData = JaldanixAllocImageData(this.exportSize.Width, this.exportSize.Height, JaldanixPixelFormat.PixelFormat8bppGray);
+            IntPtr pOutHeightImageData = JaldanixAllocImageData(this.exportSize.Width, this.exportSize.Height, JaldanixPixelFormat.Float);
             if (pOutHeightImageData == IntPtr.Zero)
             {
                 throw new OutOfMemoryException(string.Format("連結結果画像確保NG {0}*{1}", this.exportSize.Width, this.exportSize.Height));
@@ -1461,7 +1461,7 @@ namespace eTiling.Core
             IntPtr pHeightTilingResizeImage = IntPtr.Zero;
             try
             {
-                pHeightTilingImage = JaldanixAllocImageData(this.exportSize.Width, this.exportSize.Height, JaldanixPixelFormat.PixelFormat8bppGray);
+                pHeightTilingImage = JaldanixAllocImageData(this.exportSize.Width, this.exportSize.Height, JaldanixPixelFormat.Float);
                 if (pHeightTilingImage == IntPtr.Zero)
                 {
                     Logging.TraceLog.WriteLine("連結結果画像確保NG {0}*{1}", this.exportSize.Width, this.exportSize.Height);
