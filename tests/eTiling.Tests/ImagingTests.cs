@@ -164,7 +164,7 @@ namespace eTiling.Test
 				Assert.AreEqual(21.25, density.Statistics.Variance, 1e-9);
 
 				roi.Rectangle.SetPosition(1, 1, 3, 3);
-				density.GetDensityFeatures(image, roi, JaldanixChannel.Gray, new Calibration(2));
+				density.GetDensityFeatures(image, roi, JaldanixChannel.Gray, new MiraTo.Imaging.Calibration(2));
 				Assert.AreEqual(4, density.NumberOfPixels);
 				Assert.AreEqual(10, density.Statistics.Min);
 				Assert.AreEqual(20, density.Statistics.Max);
