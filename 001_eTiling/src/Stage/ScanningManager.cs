@@ -857,7 +857,7 @@ namespace eTiling.Stage
             CalculateCaptureCount(overlapFixed, overlapPercent, imageSize.Height, coordinates.PixelYPerPulseY, regionSize.Height, out countY, out pitchY);
         }
 
-        private static StagePositionList[] MakePositionList(MyRegion _region, bool _overlapFixed, int _overlapPercent, Size _imageSize, StageCalibration _coordinates, out Size _gridCount)
+        internal static StagePositionList[] MakePositionList(MyRegion _region, bool _overlapFixed, int _overlapPercent, Size _imageSize, StageCalibration _coordinates, out Size _gridCount)
         {
             TraceLog.WriteLine("MakePositionList");
             RectangleF bounds = _region.GetBounds();
