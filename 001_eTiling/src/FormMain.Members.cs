@@ -575,8 +575,8 @@ namespace eTiling
         }
 
         /// <summary>
-        /// The full-size and thumbnail DIBs of a loaded file: its texture in the file-map folder
-        /// and a reduced copy written beside it.
+        /// The full-size and thumbnail DIBs of a loaded file: its texture and a reduced copy
+        /// written to the file-map folder.
         /// </summary>
         private void CreateFileMapDibs(ImageFileData imageFile, out IFileMapDIB standard, out IFileMapDIB thumbnail)
         {
@@ -587,7 +587,7 @@ namespace eTiling
             standard.ReleaseImageData(data);
             try
             {
-                thumbnail = OpenFileMapDib(SaveFileMapImage(resized, Path.Combine(Path.GetDirectoryName(texture), Path.GetFileNameWithoutExtension(texture) + "_s")));
+                thumbnail = OpenFileMapDib(SaveFileMapImage(resized, Path.Combine(_strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_s")));
             }
             finally
             {

@@ -225,7 +225,7 @@ namespace eTiling.CustomControls
                     IntPtr hdc;
                     // A zero WParam means a normal paint, so BeginPaint and EndPaint must be
                     // paired here; otherwise the caller's device context is used as is.
-                    if (m.WParam == IntPtr.Zero)
+                    if (m.WParam == IntPtr.Zero || !USER32.PaintWParamIsDC)
                     {
                         hdc = USER32.BeginPaint(Handle, ref ps);
                         // WParam is replaced with the device context obtained here.

@@ -72,7 +72,7 @@ namespace eTiling.CustomControls
                     // A non-zero WParam is an HDC supplied by the caller (for example
                     // WM_PRINTCLIENT-style painting), so BeginPaint/EndPaint are only paired when
                     // this method obtained the DC itself.
-                    if (m.WParam == IntPtr.Zero)
+                    if (m.WParam == IntPtr.Zero || !Win32API.USER32.PaintWParamIsDC)
                     {
                         hdc = Win32API.USER32.BeginPaint(this.Handle, ref ps);
                         m.WParam = hdc;
@@ -844,8 +844,8 @@ namespace eTiling.CustomControls
 
         static CustomVerticalTrackBar()
         {
-            TicksRenderer = new VisualStyleRenderer(VisualStyleElement.TrackBar.TicksVertical.Normal);
-            TrackRenderer = new VisualStyleRenderer(VisualStyleElement.TrackBar.TrackVertical.Normal);
+            TicksRenderer = Application.RenderWithVisualStyles ? new VisualStyleRenderer(VisualStyleElement.TrackBar.TicksVertical.Normal) : null;
+            TrackRenderer = Application.RenderWithVisualStyles ? new VisualStyleRenderer(VisualStyleElement.TrackBar.TrackVertical.Normal) : null;
         }
 
         /// <summary>
@@ -942,7 +942,14 @@ namespace eTiling.CustomControls
             }
 
             // ペイント
-            TrackRenderer.DrawBackground(g, channelRect);
+            if (TrackRenderer != null)
+            {
+                TrackRenderer.DrawBackground(g, channelRect);
+            }
+            else
+            {
+                ControlPaint.DrawBorder3D(g, channelRect, Border3DStyle.Sunken);
+            }
 
             int minValue = Minimum; // 自作したのでWindowsが取ってくる値を検証してない
             // Minimum maps to the bottom and Maximum to the top, each inset by half a thumb so the

@@ -10,10 +10,10 @@ namespace eTiling.CustomControls
     public class CustomHorizontalTrackBar : CustomTrackBar
     {
         // Ticks
-        private static readonly VisualStyleRenderer TicksRenderer = new VisualStyleRenderer(VisualStyleElement.TrackBar.Ticks.Normal);
+        private static readonly VisualStyleRenderer TicksRenderer = Application.RenderWithVisualStyles ? new VisualStyleRenderer(VisualStyleElement.TrackBar.Ticks.Normal) : null;
 
         // Track
-        private static readonly VisualStyleRenderer TrackRenderer = new VisualStyleRenderer(VisualStyleElement.TrackBar.Track.Normal);
+        private static readonly VisualStyleRenderer TrackRenderer = Application.RenderWithVisualStyles ? new VisualStyleRenderer(VisualStyleElement.TrackBar.Track.Normal) : null;
 
         public CustomHorizontalTrackBar()
         {
@@ -102,7 +102,14 @@ namespace eTiling.CustomControls
                 int newY = (thumbHeight - channel.Height) / 2 + thumbRect.Top;
                 channel.Y = newY;
             }
-            TrackRenderer.DrawBackground(controlGraphics, channel);
+            if (TrackRenderer != null)
+            {
+                TrackRenderer.DrawBackground(controlGraphics, channel);
+            }
+            else
+            {
+                ControlPaint.DrawBorder3D(controlGraphics, channel, Border3DStyle.Sunken);
+            }
 
             // Position
             int minValue = Minimum;

@@ -111,7 +111,7 @@ namespace eTiling.CustomControls
                             // A WM_PAINT with a DC in WParam comes from a caller painting into its
                             // own DC; only a plain WM_PAINT needs BeginPaint and a matching
                             // EndPaint.
-                            if (m.WParam == IntPtr.Zero)
+                            if (m.WParam == IntPtr.Zero || !Win32API.USER32.PaintWParamIsDC)
                             {
                                 hdc = Win32API.USER32.BeginPaint(this.Handle, ref ps);
                                 m.WParam = hdc;
@@ -483,7 +483,8 @@ namespace eTiling.CustomControls
                 }
 
                 var upDownAlign = this.UpDownAlign; // this is a safe copy since it is a value "copy" type
-                upDownAlign = this.RtlTranslateLeftRight(upDownAlign);
+                // Mono's RtlTranslateLeftRight also swaps sides for an inherited RightToLeft.No.
+                upDownAlign = this.RightToLeft == RightToLeft.Yes ? this.RtlTranslateLeftRight(upDownAlign) : upDownAlign;
 
                 // The rectangles are mirrored for left alignment, including right-to-left layouts
                 // where right is translated to left. Example: with a width of 100, a button

@@ -748,6 +748,13 @@ namespace eTiling.FileSelector
 					tn.ImageIndex = 0;
 					tn.SelectedImageIndex = 0;
 				}
+				else if (!drive.EndsWith(@"\"))
+				{
+					// A mount point where there are no drive letters (Mono on Linux), and no WMI to ask.
+					tn.Text = drive;
+					tn.ImageIndex = 1;
+					tn.SelectedImageIndex = 1;
+				}
 				else
 				{
                     // WMI is queried with DeviceID "C:", without the backslash. DriveType 2 is
@@ -1115,7 +1122,7 @@ namespace eTiling.FileSelector
 			string path = selectedNode.Tag.ToString();
 			// "C:" without the backslash would mean the current directory on drive C, so the root
 			// separator is appended.
-			if (path.Substring(path.Length - 1) != @"\" )
+			if (path.Substring(path.Length - 1) != Path.DirectorySeparatorChar.ToString() )
 			{
 				path += @"\";
 			}

@@ -478,9 +478,7 @@ namespace eTiling.GridAlignment
 		//OKボタン
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
-			// The button's DialogResult is OK, and WinForms assigns it to the form before Click
-			// fires, so a button click always takes this branch.
-			if (this.DialogResult == DialogResult.OK)
+			if (this.DialogResult == DialogResult.None)
 			{
                 // ボタンが離された時に呼ばれる代理人を解除。
                 if (this.trackSynchronizers != null)
@@ -617,6 +615,10 @@ namespace eTiling.GridAlignment
 			xtw.WriteEndElement();// end of Project
 			xtw.WriteEndDocument();
 			xtw.Close();
+
+			// Set here and not on the button: Mono closes the dialog as soon as the button sets
+			// its DialogResult, before this handler runs, and closing clears the panels.
+			this.DialogResult = DialogResult.OK;
 		}
 
         /// <summary>
@@ -1402,7 +1404,6 @@ namespace eTiling.GridAlignment
             // 
             // buttonOK
             // 
-            this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.buttonOK, "buttonOK");
             this.buttonOK.Name = "buttonOK";
             this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);

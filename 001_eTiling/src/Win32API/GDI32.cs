@@ -593,10 +593,14 @@ namespace Win32API
 
         /// <summary>
         /// As in GDI, ySrc of a bottom-up DIB counts from its bottom row. Returns the number of
-        /// rows drawn.
+        /// rows drawn, 0 when there are no bits.
         /// </summary>
         public static int StretchDIBits(IntPtr hdc, int xDest, int yDest, int wDest, int hDest, int xSrc, int ySrc, int wSrc, int hSrc, IntPtr bits, IntPtr bmi, int usage, uint rop)
         {
+            if (bits == IntPtr.Zero)
+            {
+                return 0;
+            }
             Dib dib = new Dib(bmi, bits);
             int top = dib.BottomUp ? dib.Height - ySrc - hSrc : ySrc;
             return Blt(hdc, xDest, yDest, wDest, hDest, dib, xSrc, top, wSrc, hSrc, 255, -1) ? hSrc : 0;

@@ -24,6 +24,10 @@ namespace Win32API
         public const int GWL_STYLE = -16;
         public const int TBS_FIXEDLENGTH = 0x0040;
         public const int TB_ENDTRACK = 8;
+        private const uint TBM_GETTHUMBRECT = 0x0419;
+        private const uint TBM_GETCHANNELRECT = 0x041A;
+        private const uint TBM_SETTHUMBLENGTH = 0x041B;
+        private const uint TBM_GETTHUMBLENGTH = 0x041C;
         public const int SM_CYCAPTION = 4;
         public const int SM_CXHSCROLL = 21;
         public const int SM_CXSIZEFRAME = 32;
@@ -69,9 +73,16 @@ namespace Win32API
             public IntPtr lpData;
         }
 
+        /// <summary>
+        /// Whether a non-zero WParam of WM_PAINT is a DC to paint into. Mono's window driver
+        /// leaves in WParam of WM_PAINT what an earlier message put there, so it never is here.
+        /// </summary>
+        public static readonly bool PaintWParamIsDC = false;
+
         private static readonly Type xplatUI = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
         private static readonly Dictionary<IntPtr, object> paints = new Dictionary<IntPtr, object>();
         private static readonly Dictionary<Tuple<IntPtr, int>, int> windowLongs = new Dictionary<Tuple<IntPtr, int>, int>();
+        private static readonly Dictionary<IntPtr, int> thumbLengths = new Dictionary<IntPtr, int>();
 
         protected USER32()
         {
@@ -79,17 +90,21 @@ namespace Win32API
 
         /// <summary>
         /// Starts painting as the window's own WM_PAINT handling does, which also validates the
-        /// area; the DC is that of the paint's Graphics.
+        /// area. The DC draws on a bitmap of the client size (libgdiplus makes a Graphics from
+        /// the DC of a bitmap only), which EndPaint puts on the window.
         /// </summary>
         public static IntPtr BeginPaint(IntPtr hWnd, ref PAINTSTRUCT ps)
         {
             object[] args = { Message.Create(hWnd, WM_PAINT, IntPtr.Zero, IntPtr.Zero), hWnd, true };
             PaintEventArgs e = (PaintEventArgs)xplatUI.GetMethod("PaintEventStart", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
-            ps.hdc = e.Graphics.GetHdc();
+            Size size = Control.FromHandle(hWnd).ClientSize;
+            Bitmap buffer = new Bitmap(Math.Max(size.Width, 1), Math.Max(size.Height, 1));
+            Graphics g = Graphics.FromImage(buffer);
+            ps.hdc = g.GetHdc();
             ps.rcPaint = new RECT { left = e.ClipRectangle.Left, top = e.ClipRectangle.Top, right = e.ClipRectangle.Right, bottom = e.ClipRectangle.Bottom };
             lock (paints)
             {
-                paints[ps.hdc] = new object[] { args[0], e };
+                paints[ps.hdc] = new object[] { args[0], e, g, buffer };
             }
             return ps.hdc;
         }
@@ -103,8 +118,13 @@ namespace Win32API
                 paints.Remove(ps.hdc);
             }
             PaintEventArgs e = (PaintEventArgs)paint[1];
-            e.Graphics.ReleaseHdc(ps.hdc);
+            Graphics g = (Graphics)paint[2];
+            Bitmap buffer = (Bitmap)paint[3];
+            g.ReleaseHdc(ps.hdc);
+            g.Dispose();
             GDI32.Forget(ps.hdc);
+            e.Graphics.DrawImageUnscaled(buffer, 0, 0);
+            buffer.Dispose();
             xplatUI.GetMethod("PaintEventEnd", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { paint[0], hWnd, true, e });
             return true;
         }
@@ -153,11 +173,58 @@ namespace Win32API
             return (int)Math.Round(GetSystemMetrics(index) * dpi / 96.0);
         }
 
+        /// <summary>
+        /// The trackbar messages TBM_GETTHUMBRECT, TBM_GETCHANNELRECT, TBM_SETTHUMBLENGTH and
+        /// TBM_GETTHUMBLENGTH, which Mono's TrackBar does not know, are answered here; the others
+        /// go to the window.
+        /// </summary>
         public static IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
         {
+            TrackBar bar = Control.FromHandle(hWnd) as TrackBar;
+            if (bar != null && msg >= TBM_GETTHUMBRECT && msg <= TBM_GETTHUMBLENGTH)
+            {
+                return TrackBarMessage(bar, msg, wParam, lParam);
+            }
             Type msgType = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
             MethodInfo send = xplatUI.GetMethod("SendMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null);
             return (IntPtr)send.Invoke(null, new object[] { hWnd, Enum.ToObject(msgType, (int)msg), wParam, lParam });
+        }
+
+        /// <summary>
+        /// Geometry as comctl32 lays out a trackbar: the thumb 19 pixels long unless set, 2 pixels
+        /// in from the top (left), half its length wide, moving over the channel, which is 4
+        /// pixels thick, a quarter thumb length plus 3 in from the edges. A vertical bar has its
+        /// minimum at the bottom and reports its channel transposed, as comctl32 does.
+        /// </summary>
+        private static IntPtr TrackBarMessage(TrackBar bar, uint msg, IntPtr wParam, IntPtr lParam)
+        {
+            int length;
+            lock (thumbLengths)
+            {
+                if (msg == TBM_SETTHUMBLENGTH)
+                {
+                    thumbLengths[bar.Handle] = wParam.ToInt32();
+                    bar.Invalidate();
+                    return IntPtr.Zero;
+                }
+                if (!thumbLengths.TryGetValue(bar.Handle, out length))
+                {
+                    length = 19;
+                }
+            }
+            if (msg == TBM_GETTHUMBLENGTH)
+            {
+                return new IntPtr(length);
+            }
+            bool vertical = bar.Orientation == Orientation.Vertical;
+            int size = vertical ? bar.ClientSize.Height : bar.ClientSize.Width;
+            int edge = length / 4 + 3, width = length / 2 | 1, range = Math.Max(bar.Maximum - bar.Minimum, 1);
+            int offset = (size - 2 * edge - width) * (vertical ? bar.Maximum - bar.Value : bar.Value - bar.Minimum) / range;
+            RECT r = msg == TBM_GETCHANNELRECT ? new RECT { left = edge, top = edge, right = size - edge, bottom = edge + 4 }
+                : !vertical ? new RECT { left = edge + offset, top = 2, right = edge + offset + width, bottom = 2 + length }
+                : new RECT { left = 2, top = edge + offset, right = 2 + length, bottom = edge + offset + width };
+            Marshal.StructureToPtr(r, lParam, false);
+            return IntPtr.Zero;
         }
 
         /// <summary>Styles are those the control was created with, changed by SetWindowLong.</summary>

@@ -441,7 +441,8 @@ namespace MiraTo.Imaging
                 if (id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat8bppIndexed ||
                      id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat8bppIndexedPacked ||
                      id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat8bppIndexedPalletTable ||
-					 id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat24bppLab)
+					 id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat24bppLab ||
+					 id.PixelFormat == JaldanixPixelFormat.Bgr24)
                 {
                     _bitmapData = JaldanixCommon.JaldanixGetDibData(_pImageData);
 				}
