@@ -71,6 +71,8 @@ namespace eTiling
                 EndLiveWideVisionMode();
             }
             QuitCamera();
+            // The start menu is the program's main form: closing it ends the program.
+            startMenu?.Close();
         }
 
         private void btnExit_Click(object sender, EventArgs e)

@@ -628,9 +628,17 @@ namespace eTiling.CustomControls
         {
             // The background and text colour come from the visual style. The text is centred on
             // one line, and '&' is shown literally.
-            var renderer = new VisualStyleRenderer(VisualStyleElement.ToolTip.Standard.Normal);
-            renderer.DrawBackground(e.Graphics, e.Bounds);
-            var color = renderer.GetColor(ColorProperty.TextColor);
+            var renderer = Application.RenderWithVisualStyles ? new VisualStyleRenderer(VisualStyleElement.ToolTip.Standard.Normal) : null;
+            if (renderer != null)
+            {
+                renderer.DrawBackground(e.Graphics, e.Bounds);
+            }
+            else
+            {
+                e.DrawBackground();
+                e.DrawBorder();
+            }
+            var color = renderer != null ? renderer.GetColor(ColorProperty.TextColor) : SystemColors.InfoText;
 
             using (var sf = new StringFormat(StringFormat.GenericTypographic))
             {

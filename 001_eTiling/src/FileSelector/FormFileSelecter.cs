@@ -806,7 +806,7 @@ namespace eTiling.FileSelector
 				foreach (string childDir in Directory.GetDirectories(myDocument))
 				{
 					TreeNode tn = new TreeNode();
-					tn.Text		= childDir.Substring(childDir.LastIndexOf(@"\") + 1);
+					tn.Text		= childDir.Substring(childDir.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 					tn.Tag		= childDir;
 
 					this.SetFolderTreeIcon(tn, (string)tn.Tag);
@@ -831,7 +831,7 @@ namespace eTiling.FileSelector
 				foreach (string childDir in Directory.GetDirectories(desktop))
 				{
 					TreeNode tn = new TreeNode();
-					tn.Text		= childDir.Substring(childDir.LastIndexOf(@"\") + 1);
+					tn.Text		= childDir.Substring(childDir.LastIndexOfAny(new[] { '\\', '/' }) + 1);
 					tn.Tag		= childDir;
 
 					this.SetFolderTreeIcon(tn, (string)tn.Tag);

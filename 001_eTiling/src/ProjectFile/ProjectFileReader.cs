@@ -76,7 +76,7 @@ namespace eTiling.ProjectFile
             int nFilePathLength = projectInformation.ProjectPath.Length;
             // LastIndexOf returns -1 when the path has no backslash, so Substring(0, 0) gives an
             // empty base folder and bare image names then resolve against the current directory.
-            int nLastYenPosInFilePath = projectInformation.ProjectPath.LastIndexOf('\\');
+            int nLastYenPosInFilePath = projectInformation.ProjectPath.LastIndexOfAny(new[] { '\\', '/' });
             string strFilePathSource = projectInformation.ProjectPath.Substring(0, nLastYenPosInFilePath + 1);
 
             // All results are built in locals and copied to fields only after the settings pass,
@@ -409,7 +409,7 @@ namespace eTiling.ProjectFile
 
                             // A name with no backslash is taken as relative to the project folder.
                             // Any path containing a backslash is used as written.
-                            if (filePath.IndexOf('\\') == -1)
+                            if (filePath.IndexOfAny(new[] { '\\', '/' }) == -1)
                             {
                                 // プロジェクトファイルと同一フォルダの相対パスと仮定
                                 filePathRelative = strFilePathSource + filePath;

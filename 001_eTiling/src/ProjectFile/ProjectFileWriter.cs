@@ -51,7 +51,7 @@ namespace eTiling.ProjectFile
         return;
       }
       // プロジェクトフォルダパスの取得
-      int index = _projectInformation.ProjectPath.LastIndexOf("\\");
+      int index = _projectInformation.ProjectPath.LastIndexOfAny(new[] { '\\', '/' });
       if (index < 0)
       {
         return;
@@ -185,7 +185,7 @@ namespace eTiling.ProjectFile
             int len = sImageFile.Length;
             // Keeps only the file name, because images are stored in the project folder. With no
             // backslash, fl is -1 and the whole path is kept.
-            int fl = sImageFile.LastIndexOf('\\', len - 1);
+            int fl = sImageFile.LastIndexOfAny(new[] { '\\', '/' }, len - 1);
             string strFileName = sImageFile.Substring(fl + 1, sImageFile.Length - fl - 1);
 
             writer.WriteStartElement("Image");
@@ -223,7 +223,7 @@ namespace eTiling.ProjectFile
                 ThumbDibImage image = _images[i];
                 string sImageFile = GetSrcFilePath(image);
                 int len = sImageFile.Length;
-                int fl = sImageFile.LastIndexOf('\\', len - 1);
+                int fl = sImageFile.LastIndexOfAny(new[] { '\\', '/' }, len - 1);
                 string strFileName = sImageFile.Substring(fl + 1, sImageFile.Length - fl - 1);
                 // Overwrites any file with the same name in the project folder. Two sources with
                 // the same name end up as one file.
@@ -240,7 +240,7 @@ namespace eTiling.ProjectFile
             ThumbDibImage image = _images[i];
             string sImageFile = GetSrcFilePath(image);
             int len = sImageFile.Length;
-            int fl = sImageFile.LastIndexOf('\\', len - 1);
+            int fl = sImageFile.LastIndexOfAny(new[] { '\\', '/' }, len - 1);
             string strFileName = sImageFile.Substring(fl + 1, sImageFile.Length - fl - 1);
             int dot = strFileName.LastIndexOf('.');
             // The extension is replaced with "bmp", because the bitmap in memory is saved instead
@@ -284,7 +284,7 @@ namespace eTiling.ProjectFile
                 {
                   string strImageFile = GetSrcFilePath(image);
                   int len = strImageFile.Length;
-                  int fl = strImageFile.LastIndexOf('\\', len - 1);
+                  int fl = strImageFile.LastIndexOfAny(new[] { '\\', '/' }, len - 1);
                   string strFileName = strImageFile.Substring(fl + 1, strImageFile.Length - fl - 1);
                   int dot = strFileName.LastIndexOf('.');
                   strFileName = strFileName.Substring(0, dot + 1) + "bmp";
@@ -308,7 +308,7 @@ namespace eTiling.ProjectFile
           ThumbDibImage image = _images[i];
           string sImageFile = GetSrcFilePath(image);
           int len = sImageFile.Length;
-          int fl = sImageFile.LastIndexOf('\\', len - 1);
+          int fl = sImageFile.LastIndexOfAny(new[] { '\\', '/' }, len - 1);
           string strFileName = sImageFile.Substring(fl + 1, sImageFile.Length - fl - 1);
           writer.WriteStartElement("Image");
           writer.WriteElementString("FilePath", strFileName);
