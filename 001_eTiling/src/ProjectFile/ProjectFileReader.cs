@@ -74,7 +74,7 @@ namespace eTiling.ProjectFile
 
             // 画像パスの解決のためのパス文字列を作成
             int nFilePathLength = projectInformation.ProjectPath.Length;
-            // LastIndexOf returns -1 when the path has no backslash, so Substring(0, 0) gives an
+            // LastIndexOfAny returns -1 when the path has no separator, so Substring(0, 0) gives an
             // empty base folder and bare image names then resolve against the current directory.
             int nLastYenPosInFilePath = projectInformation.ProjectPath.LastIndexOfAny(new[] { '\\', '/' });
             string strFilePathSource = projectInformation.ProjectPath.Substring(0, nLastYenPosInFilePath + 1);
@@ -407,8 +407,8 @@ namespace eTiling.ProjectFile
                         {
                             string filePathRelative = string.Empty;
 
-                            // A name with no backslash is taken as relative to the project folder.
-                            // Any path containing a backslash is used as written.
+                            // A name with no path separator is taken as relative to the project folder.
+                            // Any path containing a separator is used as written.
                             if (filePath.IndexOfAny(new[] { '\\', '/' }) == -1)
                             {
                                 // プロジェクトファイルと同一フォルダの相対パスと仮定

@@ -34,7 +34,7 @@ namespace eTiling.ProjectFile
 
     /// <summary>
     /// Returns silently without writing when the path or name is empty, or the path has no
-    /// backslash. Pass bProjectFileOnly to write only the XML and skip copying or converting
+    /// path separator. Pass bProjectFileOnly to write only the XML and skip copying or converting
     /// images.
     /// </summary>
     public void WriteProjectFile(bool bProjectFileOnly)
@@ -184,7 +184,7 @@ namespace eTiling.ProjectFile
             string sImageFile = GetSrcFilePath(image);
             int len = sImageFile.Length;
             // Keeps only the file name, because images are stored in the project folder. With no
-            // backslash, fl is -1 and the whole path is kept.
+            // path separator, fl is -1 and the whole path is kept.
             int fl = sImageFile.LastIndexOfAny(new[] { '\\', '/' }, len - 1);
             string strFileName = sImageFile.Substring(fl + 1, sImageFile.Length - fl - 1);
 
