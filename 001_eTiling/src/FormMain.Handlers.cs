@@ -994,28 +994,20 @@ namespace eTiling
 
         private void menuItemCameraSelect_Click(object sender, EventArgs e)
         {
-            var menu = new ContextMenuStrip();
-            foreach (VsCameraInfo info in CameraList.Items)
+            CameraList.ShowSelectionMenu(_strVcamFileName, file =>
             {
-                var item = (ToolStripMenuItem)menu.Items.Add(info.DeviceName);
-                item.Checked = info.FilePath == _strVcamFileName;
-                string file = info.FilePath;
-                item.Click += (s, args) =>
+                _strVcamFileName = file;
+                _profile.SetValue("Camera", "VcamFile", file);
+                if (currentViewingMode == ViewingMode.LiveWideVision)
                 {
-                    _strVcamFileName = file;
-                    _profile.SetValue("Camera", "VcamFile", file);
-                    if (currentViewingMode == ViewingMode.LiveWideVision)
-                    {
-                        EndLiveWideVisionMode();
-                        BeginLiveWideVisionMode();
-                    }
-                    else
-                    {
-                        BeginCameraMode(true);
-                    }
-                };
-            }
-            menu.Show(Cursor.Position);
+                    EndLiveWideVisionMode();
+                    BeginLiveWideVisionMode();
+                }
+                else
+                {
+                    BeginCameraMode(true);
+                }
+            });
         }
 
         private void menuItemCameraControl_Click(object sender, EventArgs e) => ShowCameraProperty("Setting");

@@ -66,6 +66,23 @@ namespace eTiling.Camera
 				}
 			}
 		}
+
+		/// <summary>
+		/// Shows the listed cameras as a menu at the cursor, the current one checked; a click
+		/// hands its camera file to select.
+		/// </summary>
+		public static void ShowSelectionMenu(string currentFile, Action<string> select)
+		{
+			var menu = new ContextMenuStrip();
+			foreach (VsCameraInfo info in items)
+			{
+				var item = (ToolStripMenuItem)menu.Items.Add(info.DeviceName);
+				item.Checked = info.FilePath == currentFile;
+				string file = info.FilePath;
+				item.Click += (s, e) => select(file);
+			}
+			menu.Show(Cursor.Position);
+		}
 		#endregion
 
 		#region フィールド

@@ -1318,20 +1318,12 @@ namespace eTiling.Stage
 
         private void cmenuCameraSelection_Click(object sender, EventArgs e)
         {
-            var menu = new ContextMenuStrip();
-            foreach (VsCameraInfo info in CameraList.Items)
+            CameraList.ShowSelectionMenu(_strVcamFileName, file =>
             {
-                var item = (ToolStripMenuItem)menu.Items.Add(info.DeviceName);
-                item.Checked = info.FilePath == _strVcamFileName;
-                string file = info.FilePath;
-                item.Click += (s, args) =>
-                {
-                    _strVcamFileName = file;
-                    _profileMain.SetValue("Camera", "VcamFile", file);
-                    InitCamera();
-                };
-            }
-            menu.Show(Cursor.Position);
+                _strVcamFileName = file;
+                _profileMain.SetValue("Camera", "VcamFile", file);
+                InitCamera();
+            });
         }
 
         private void cmenuCameraResolution_Click(object sender, EventArgs e)
