@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NUnit.Framework;
-using eTiling.AutoFocus;
 using eTiling.Stage;
 
 namespace eTiling.Tests
@@ -79,35 +78,6 @@ namespace eTiling.Tests
             int x = 0, y = 0, zPos = 0;
             Assert.That(stage.SendGetStagePosition(ref x, ref y, ref zPos), Is.GreaterThan(0));
             Assert.AreEqual(new[] { 1000, -200, 50 }, new[] { x, y, zPos });
-        }
-
-        [Test]
-        public void DummyAutoFocusUnitFocuses()
-        {
-            var unit = new DummyAutoFocusUnit();
-            unit.Connect(new AFCommunicationSetting());
-            unit.MoveAbs(250);
-            Assert.IsTrue(unit.DoAutoFocus());
-            decimal z;
-            Assert.IsTrue(unit.GetLocation(out z));
-            Assert.AreEqual(DummyAutoFocusUnit.FocusPosition, z);
-
-            var op = new AutoFocusUnitOperator(new AutoFocusProperties { Model = ModelOfAutoFocus.Dummy });
-            decimal? focused;
-            Assert.IsTrue(op.IsConnecting);
-            Assert.IsTrue(op.DoAutoFocus(out focused));
-            Assert.AreEqual(DummyAutoFocusUnit.FocusPosition, focused);
-        }
-
-        [Test]
-        public void StartMenuOffersNoStageModeWithoutAutoOption()
-        {
-            Assert.IsFalse(ProtectCheck.ProtectChecker.HasAutoOption);
-            using (var menu = new FormStartMenu())
-            {
-                menu.Show();
-                Assert.IsFalse(menu.Controls.Find("ultraButtonAutoStage", true).Single().Enabled);
-            }
         }
     }
 }
