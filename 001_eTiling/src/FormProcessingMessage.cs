@@ -1,4 +1,3 @@
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace eTiling
@@ -6,25 +5,18 @@ namespace eTiling
     /// <summary>
     /// A small window that shows a message while the caller works (closed by the caller).
     /// </summary>
-    public class FormProcessingMessage : Form
+    public partial class FormProcessingMessage : Form
     {
-        private readonly Label labelMessage = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter };
-
         public FormProcessingMessage()
         {
-            Text = TilingConfig.ApplicationTitle;
-            ClientSize = new Size(300, 80);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            ControlBox = false;
-            ShowInTaskbar = false;
-            Controls.Add(labelMessage);
+            InitializeComponent();
+            this.Text = TilingConfig.ApplicationTitle;
         }
 
         public string MessageText
         {
-            get { return labelMessage.Text; }
-            set { labelMessage.Text = value; }
+            get { return this.labelMessage.Text; }
+            set { this.labelMessage.Text = value; }
         }
     }
 }
