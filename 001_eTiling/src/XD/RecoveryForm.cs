@@ -9,42 +9,46 @@ namespace eTiling.XD
     /// Lets the user put the live image back onto the last snapped image by dragging it.
     /// ShiftSize is then the live image's place relative to the snapped one.
     /// </summary>
-    class RecoveryForm : Form
+    partial class RecoveryForm : Form
     {
         private readonly RecoveryImageControl imageControl;
         private readonly MouseOperationManager mouseOperation;
 
         public RecoveryForm(FileImageSource fileImage, LiveImageSource liveImage)
         {
+            InitializeComponent();
+
             Point shift = new Point(liveImage.Location.X - fileImage.Location.X, liveImage.Location.Y - fileImage.Location.Y);
-            imageControl = new RecoveryImageControl(fileImage, liveImage) { Dock = DockStyle.Fill };
-            imageControl.SetShift(new ShiftResult(new Size(shift), 1, 0));
+            this.imageControl = new RecoveryImageControl(fileImage, liveImage);
+            this.imageControl.Dock = DockStyle.Fill;
+            this.imageControl.TabIndex = 0;
+            this.imageControl.SetShift(new ShiftResult(new Size(shift), 1, 0));
 
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Right };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
-            Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 30 };
-            buttons.Controls.Add(ok);
-            buttons.Controls.Add(cancel);
-            Controls.Add(imageControl);
-            Controls.Add(buttons);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            ClientSize = new Size(Math.Max(fileImage.Size.Width, 320), Math.Max(fileImage.Size.Height, 240) + buttons.Height);
+            // The image control is made here from the two images; in front of the button panel it
+            // fills what the docked panel leaves.
+            this.Controls.Add(this.imageControl);
+            this.imageControl.BringToFront();
+            this.ClientSize = new Size(Math.Max(fileImage.Size.Width, 320),
+                Math.Max(fileImage.Size.Height, 240) + this.panelButtons.Height);
 
-            mouseOperation = new MouseOperationManager(imageControl);
-            mouseOperation.SetOperation(new RecoveryingMouseOperation(imageControl));
+            this.mouseOperation = new MouseOperationManager(this.imageControl);
+            this.mouseOperation.SetOperation(new RecoveryingMouseOperation(this.imageControl));
         }
 
         public Size ShiftSize
         {
-            get { return imageControl.ShiftSize; }
+            get { return this.imageControl.ShiftSize; }
         }
 
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
-                mouseOperation.Dispose();
+                this.mouseOperation.Dispose();
+            }
+            if (disposing && (components != null))
+            {
+                components.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -63,7 +67,7 @@ namespace eTiling.XD
         {
             this.fileImage = fileImage;
             this.liveImage = liveImage;
-            DoubleBuffered = true;
+            this.DoubleBuffered = true;
         }
 
         /// <summary>Screen pixels per image pixel.</summary>
@@ -71,26 +75,26 @@ namespace eTiling.XD
 
         public Size ShiftSize
         {
-            get { return shiftSize; }
+            get { return this.shiftSize; }
         }
 
         public void SetShift(ShiftResult shift)
         {
-            shiftSize = shift.ShiftSize;
-            Invalidate();
+            this.shiftSize = shift.ShiftSize;
+            this.Invalidate();
         }
 
         public bool IsInLiveImage(Point location)
         {
-            return LiveBounds.Contains(location);
+            return this.LiveBounds.Contains(location);
         }
 
         private Rectangle LiveBounds
         {
             get
             {
-                return new Rectangle(shiftSize.Width * Magnification, shiftSize.Height * Magnification,
-                    liveImage.Size.Width * Magnification, liveImage.Size.Height * Magnification);
+                return new Rectangle(this.shiftSize.Width * this.Magnification, this.shiftSize.Height * this.Magnification,
+                    this.liveImage.Size.Width * this.Magnification, this.liveImage.Size.Height * this.Magnification);
             }
         }
 
@@ -100,14 +104,15 @@ namespace eTiling.XD
             IntPtr hdc = e.Graphics.GetHdc();
             try
             {
-                fileImage.Draw(hdc, new Rectangle(0, 0, fileImage.Size.Width * Magnification, fileImage.Size.Height * Magnification));
+                this.fileImage.Draw(hdc, new Rectangle(0, 0,
+                    this.fileImage.Size.Width * this.Magnification, this.fileImage.Size.Height * this.Magnification));
             }
             finally
             {
                 e.Graphics.ReleaseHdc(hdc);
             }
 
-            Rectangle live = LiveBounds;
+            Rectangle live = this.LiveBounds;
             using (Bitmap bitmap = new Bitmap(live.Width, live.Height))
             using (ImageAttributes attributes = new ImageAttributes())
             {
@@ -116,7 +121,7 @@ namespace eTiling.XD
                     IntPtr liveHdc = g.GetHdc();
                     try
                     {
-                        liveImage.Draw(liveHdc, new Rectangle(Point.Empty, live.Size));
+                        this.liveImage.Draw(liveHdc, new Rectangle(Point.Empty, live.Size));
                     }
                     finally
                     {
