@@ -360,6 +360,7 @@ namespace eTiling
             var menu = new ContextMenuStrip();
             using (var setting = new ApplicationScaleSetting())
             {
+                setting.Reload();
                 foreach (int scale in new[] { 100, 150, 200 })
                 {
                     var item = (ToolStripMenuItem)menu.Items.Add(scale + "%");
@@ -368,6 +369,7 @@ namespace eTiling
                     {
                         using (var changed = new ApplicationScaleSetting())
                         {
+                            changed.Reload();
                             if (changed.ApplicationScale == scale)
                                 return;
                             changed.ApplicationScale = scale;

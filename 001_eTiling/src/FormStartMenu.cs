@@ -464,7 +464,7 @@ namespace eTiling
             foreach (string arg in args)
             {
                 // Each argument is lower-cased before matching, so "/D" and "X.EPROJ" are also
-                // accepted. The stored project path is the lower-cased text.
+                // accepted. The project path is kept as given.
                 string value = arg.ToLower().Trim();
                 if (!string.IsNullOrEmpty(value))
                 {
@@ -476,7 +476,7 @@ namespace eTiling
                     }
                     else if (value.EndsWith(".eproj"))
                     {
-                        projectFile = value;
+                        projectFile = arg.Trim();
                     }
                 }
             }

@@ -526,12 +526,16 @@ namespace eTiling.FileSelector
 				}
 
 				// マルチパス対応のため、パスで展開
-				char[] split = {'\\'};
+				char[] split = {'\\', '/'};
 				// Trailing empty parts are dropped, so "C:\Data\" becomes {"C:", "Data"} and not
-				// {"C:", "Data", ""}.
+				// {"C:", "Data", ""}. A path from the root ("/home") starts at the root's node.
 				string[] directories = this._defaultExpandPath.Split(split);
 				List<string> dirList = new List<string>();
 				dirList.AddRange(directories);
+				if (dirList[0] == "")
+				{
+					dirList[0] = Path.GetPathRoot(this._defaultExpandPath);
+				}
 				while( dirList.Count > 0 && dirList[dirList.Count-1]=="")
 				{
 					dirList.RemoveAt(dirList.Count-1);
