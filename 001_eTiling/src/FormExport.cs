@@ -68,6 +68,7 @@ namespace eTiling
         private VsRange displayRange = CommonProperties.DisplayRange;
         private Color backColor = Color.Black;
         private ETImageData preview;
+        private WinROOFBridge wrBridge;
 
         public FormExport()
         {
@@ -104,6 +105,7 @@ namespace eTiling
             buttonPreview.Click += delegate { ShowPreview(); };
             buttonOK.Click += buttonOK_Click;
             buttonCorrectSetting.Click += buttonCorrectSetting_Click;
+            buttonSendTo.Click += buttonSendTo_Click;
         }
 
         public FormExport(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear, string calibrationName, double sourceImageCalibration, string calibrationUnit)
@@ -111,6 +113,18 @@ namespace eTiling
         {
             Initialize(images, additionalProviders, scaleAppear, calibrationName, sourceImageCalibration, calibrationUnit);
             comboDivide.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// The WinROOF session that started the program; the "Send to" button hands it the result.
+        /// </summary>
+        public WinROOFBridge WinROOFBridge
+        {
+            set
+            {
+                this.wrBridge = value;
+                this.buttonSendTo.Visible = value != null;
+            }
         }
 
         /// <summary>No intensity or height correction (the Correct box cleared).</summary>
@@ -339,6 +353,28 @@ namespace eTiling
         }
 
         /// <summary>
+        /// Tiles the images (with their heights when 3D data is chosen) and hands the result with
+        /// its calibration to WinROOF, which receives it when the program ends.
+        /// </summary>
+        private void buttonSendTo_Click(object sender, EventArgs e)
+        {
+            double scale = this.ResizeScale;
+            this.wrBridge.ClearImages();
+            this.wrBridge.XYCalibration = this.sourceImageCalibration / scale;
+            this.wrBridge.XYCalibrationUnit = this.calibrationUnit;
+            this.wrBridge.ZCalibrationUnit = "um";
+            this.wrBridge.DispRange = this.displayRange;
+            if (this.radOutput3D.Checked)
+            {
+                this.Output3DFile(null, null);
+            }
+            else
+            {
+                this.Run("Export", bgw => this.wrBridge.LastTiling2DImage = this.Tile2D(bgw, this.GetExportSize(scale), scale));
+            }
+        }
+
+        /// <summary>
         /// Tiles the images and saves them as one 2D file, with a calibration text file beside it
         /// when outputCalibrationText is set.
         /// </summary>
@@ -411,7 +447,8 @@ namespace eTiling
 
         /// <summary>
         /// Levels the heights of overlapping images (when Correct is set), tiles the height and
-        /// texture images and saves them in the format of the file extension.
+        /// texture images and saves them in the format of the file extension, or hands them to
+        /// WinROOF when there is no file (ext null).
         /// </summary>
         private void Output3DFile(string filePath, string ext)
         {
@@ -461,6 +498,13 @@ namespace eTiling
                     {
                         return;
                     }
+                    if (ext == null)
+                    {
+                        this.wrBridge.LastTiling3DImage = height;
+                        this.wrBridge.LastTiling2DImage = texture;
+                        height = texture = IntPtr.Zero;
+                        return;
+                    }
                     if (ext == ".ols")
                     {
                         string textureFile = Path.ChangeExtension(filePath, ".bmp");
@@ -484,9 +528,9 @@ namespace eTiling
                     if (texture != IntPtr.Zero) JaldanixCommon.JaldanixFreeImageData(texture);
                 }
             });
-            if (done && chkTransferM3D.Checked)
+            if (done && chkTransferM3D.Checked && ext != null)
             {
-                M3D m3d = new M3D(new ExportProfile().M3DPath, null);
+                M3D m3d = new M3D(new ExportProfile().M3DPath, this.wrBridge);
                 if (ext == ".tdv")
                 {
                     m3d.TransferTdvData(filePath);

@@ -211,7 +211,7 @@ namespace eTiling
 
         /// <summary>
         /// Takes the common settings, makes the file-map cache folder and loads the calibrations
-        /// and the camera chosen last.
+        /// (selecting the one a WinROOF command gives) and the camera chosen last.
         /// </summary>
         public void Initialize(CommonProperties props)
         {
@@ -234,6 +234,11 @@ namespace eTiling
                 _strVcamFileName = Camera.CameraList.Items[0].FilePath;
             }
             LoadCalibrations();
+            if (wrBridge != null && wrBridge.HasCalibration)
+            {
+                SelectCalibrationValueAddNew(new CalibrationItem(wrBridge.CalibrationName,
+                    wrBridge.CalibrationValueX, wrBridge.CalibrationValueY, wrBridge.CalibrationUnit));
+            }
             UpdateOverlapDirection();
             UpdateControls();
         }
@@ -1180,6 +1185,7 @@ namespace eTiling
                 using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(multiImageStandard.Images.ToArray()), additionalProviders,
                     multiImageStandard.ScaleAppear, currentCalibration.CalibrationName, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
                 {
+                    form.WinROOFBridge = wrBridge;
                     form.ShowDialog(this);
                 }
             });

@@ -335,6 +335,9 @@ namespace eTiling
                     lstImgFiles.Add(dicImgFiles[i]);
                 }
                 imageFiles = lstImgFiles;
+
+                // The calibration the tiled result is to carry, as in a camera command.
+                LoadCalibration(doc.DocumentElement);
             }
         }
 
