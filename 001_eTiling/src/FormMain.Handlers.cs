@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using eTiling.Camera;
+using eTiling.CircuitAnalysisSystem;
 using eTiling.D2DrawFigure;
 using eTiling.GridAlignment;
 using eTiling.Imaging;
@@ -35,7 +36,10 @@ namespace eTiling
             UpdateControls();
         }
 
-        /// <summary>Opens the start-up project, or the files WinROOF handed over.</summary>
+        /// <summary>
+        /// Opens the start-up project, or the files WinROOF handed over, or those of a
+        /// circuit-analysis session laid out on its grid (its saved result when there is one).
+        /// </summary>
         private void FormMain_Shown(object sender, EventArgs e)
         {
             if (!string.IsNullOrEmpty(startupProjectFile))
@@ -47,6 +51,18 @@ namespace eTiling
             else if (wrBridge != null && wrBridge.CommandMode == WinROOFBridge.CommandModes.File && wrBridge.ImageFiles.Count > 0)
             {
                 LoadFileList(new List<string>(wrBridge.ImageFiles));
+            }
+            else if (CircuitAnalysisSystemBridge.Instance != null)
+            {
+                CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
+                if (cas.ResultExists)
+                {
+                    OpenProject(cas.ProjectFileName, false);
+                }
+                else if (LoadFileList(new List<string>(cas.Files)))
+                {
+                    GridAlignTrayImages(false);
+                }
             }
         }
 
@@ -140,8 +156,8 @@ namespace eTiling
         }
 
         /// <summary>
-        /// Lays the tray images out in the grid dialog (confirmed at once when auto) and opens
-        /// the project it writes.
+        /// Lays the tray images out in the grid dialog (confirmed at once when auto), on the grid
+        /// of a circuit-analysis session when there is one, and opens the project it writes.
         /// </summary>
         private void GridAlignTrayImages(bool auto)
         {
@@ -158,7 +174,9 @@ namespace eTiling
                 imageFiles.Add(imageFile);
             }
             string projectPath;
-            using (var form = new FormGridAlignment(imageFiles, _resizeScale, 0, 0, auto))
+            CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
+            using (var form = cas == null ? new FormGridAlignment(imageFiles, _resizeScale, 0, 0, auto)
+                : new FormGridAlignment(imageFiles, _resizeScale, cas.GridRow, cas.GridCol, cas.OverlapX, cas.OverlapY, -1, false, auto))
             {
                 if (form.ShowDialog(this) != DialogResult.OK || form.ProjectPath == null)
                 {

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using eTiling.Calibration;
 using eTiling.CaptureFileNames;
+using eTiling.CircuitAnalysisSystem;
 using eTiling.Core.ImageProvider;
 using eTiling.CustomControls;
 using eTiling.FileSelector;
@@ -1135,7 +1136,11 @@ namespace eTiling
             UpdateMagnification();
         }
 
-        /// <summary>Writes the project: to its own file, or to one chosen in the save dialog.</summary>
+        /// <summary>
+        /// Writes the project: to its own file, or to one chosen in the save dialog. A
+        /// circuit-analysis session's own file is its result project, and the offsets go to the
+        /// host's Result.txt.
+        /// </summary>
         private void SaveProject(bool saveAs)
         {
             if (multiImageStandard.Count == 0)
@@ -1144,7 +1149,16 @@ namespace eTiling
             }
             bool visibleScale = multiImageStandard.VisibleScale;
             ScaleAppearance scale = multiImageStandard.ScaleAppear;
-            if (!saveAs && _projectInfomation != null && !string.IsNullOrEmpty(_projectInfomation.ProjectPath) && File.Exists(_projectInfomation.ProjectPath))
+            CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
+            if (cas != null)
+            {
+                _projectInfomation = _projectInfomation ?? new ProjectInformation();
+                _projectInfomation.ProjectName = Path.GetFileNameWithoutExtension(cas.ProjectFileName);
+                _projectInfomation.ProjectPath = cas.ProjectFileName;
+                cas.SaveProject(multiImageStandard.Images.ToArray());
+            }
+            if (!saveAs && _projectInfomation != null && !string.IsNullOrEmpty(_projectInfomation.ProjectPath)
+                && (File.Exists(_projectInfomation.ProjectPath) || cas != null))
             {
                 _projectInfomation.CalibrationX = _projectInfomation.CalibrationY = currentCalibration.CalibrationValueX;
                 new ProjectFileWriter(multiImageStandard.Images, _projectInfomation, visibleScale, scale, fileType).WriteProjectFile(true);
