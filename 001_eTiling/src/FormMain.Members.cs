@@ -1079,7 +1079,7 @@ namespace eTiling
         /// Opens a project: its images are loaded and placed at the stored offsets; matched again
         /// when asked or set so.
         /// </summary>
-        private bool OpenProject(string path, bool match)
+        public bool OpenProject(string path, bool match)
         {
             var reader = new ProjectFileReader();
             var list = new ProjectImageDataList();

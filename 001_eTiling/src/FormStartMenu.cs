@@ -956,7 +956,9 @@ namespace eTiling
         /// <summary>
         /// [ファイル入力]モードを起動
         /// </summary>
-        public void ShowFileMode()
+        /// <param name="projectFile">開くプロジェクト(null ならファイルを選ばせる)</param>
+        /// <param name="match">プロジェクトを開いてからマッチングするか</param>
+        public void ShowFileMode(string projectFile = null, bool match = false)
         {
             if (this._formMain == null)
             {
@@ -983,8 +985,15 @@ namespace eTiling
             //描画を待つ(画面表示イメージは置いておいた方が良い)
             this._formMain.Refresh();
 
-            //起動時にファイルを開く確認ダイアログを出す変更 20200414
-            this._formMain.OpenFile();
+            if (projectFile != null)
+            {
+                this._formMain.OpenProject(projectFile, match);
+            }
+            else
+            {
+                //起動時にファイルを開く確認ダイアログを出す変更 20200414
+                this._formMain.OpenFile();
+            }
 
             HideForm();
         }

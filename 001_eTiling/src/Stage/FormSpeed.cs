@@ -82,7 +82,14 @@ public class FormSpeed : System.Windows.Forms.Form
 			}
 				//bind to Speed class
 			foreach (TextBox tbx in allTextBox ) {
-				tbx.DataBindings[0].WriteValue(); 
+				try {
+					tbx.DataBindings[0].WriteValue(); 
+				}
+				catch (Exception ex) {
+					// Mono throws the conversion error instead of reporting it to BindingComplete.
+					FormSpeed_BindingComplete(tbx, new BindingCompleteEventArgs(tbx.DataBindings[0], BindingCompleteState.Exception,
+						BindingCompleteContext.DataSourceUpdate, ex.Message, ex));
+				}
 			}
 				//操作の詳細を取得
 			StageSpeed speed = this.Speed;
@@ -98,9 +105,12 @@ public class FormSpeed : System.Windows.Forms.Form
 			}
 			
 			if( bindingSuccess == false ) {
-				// btnOK carries DialogResult.OK; None keeps the dialog open so the bad value can
-				// be corrected.
+				// None keeps the dialog open so the bad value can be corrected; btnOK carries no
+				// DialogResult, because Mono closes the dialog before this handler runs.
 				DialogResult = DialogResult.None;
+			}
+			else {
+				DialogResult = DialogResult.OK;
 			}
 			
 		}
@@ -257,7 +267,6 @@ public class FormSpeed : System.Windows.Forms.Form
             // 
             // btnOK
             // 
-            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.btnOK, "btnOK");
             this.btnOK.Name = "btnOK";
             this.btnOK.UseVisualStyleBackColor = true;

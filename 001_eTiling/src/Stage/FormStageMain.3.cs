@@ -1201,5 +1201,21 @@ namespace eTiling.Stage
                 isThumbnailMove = true;
             }
         }
+
+        /// <summary>
+        /// A left click on the map moves the stage to the clicked point; a drag is left to the
+        /// panel, which moves the thumbnails.
+        /// </summary>
+        private void mapViewPanel_OnImageMouseUpAfter(object sender, EventArgs e)
+        {
+            StageCalibration coordinates = mapViewPanel.ImageCoordinates ?? calibManager.SynthesizedCoordinates;
+            if (this.chkEditPositionsRange.Checked || isThumbnailMove || coordinates == null || (e as MouseEventArgs).Button != MouseButtons.Left)
+            {
+                return;
+            }
+            Point imagePos = mapViewPanel.ScreenPosToImagePos(moveStart);
+            Point imagePosFull = new Point((int)(imagePos.X / this.ResizeScale), (int)(imagePos.Y / this.ResizeScale));
+            MoveStageTo(coordinates.ImagePosToStagePos(imagePosFull, this.calibManager.YDirection));
+        }
     }
 }

@@ -127,6 +127,11 @@ namespace eTiling.Stage
             };
 
             ConnectStage();
+            // The calibration that converts the loaded coordinates (at the stage's pulse size).
+            if (calibManager.CurrentCoordinatesIndex >= 0)
+            {
+                calibManager.SelectCalibrationByCoordinates();
+            }
 
             checkDemoMode.Checked = commonProps.StageProp.DemoMode != DemoModes.None;
             nudPitch.Value = Math.Min(Math.Max(commonProps.StageProp.PitchZ, nudPitch.Minimum), nudPitch.Maximum);
@@ -386,7 +391,7 @@ namespace eTiling.Stage
             textPosX.Text = (x * calibManager.XYMovementPerPulse).ToString("0.000");
             textPosY.Text = (y * calibManager.XYMovementPerPulse).ToString("0.000");
             decimal zUm = (decimal)(z * calibManager.ZMovementPerPulse);
-            textPosZ.Text = IsUseZStage ? zUm.ToString("0.000") : "";
+            textPosZ.Text = IsUseZStage ? zUm.ToString("0.000") : _autoFocusUnitOperator.IsConnecting ? capturePosZUm.ToString("0.000") : "";
             picZUp.Image = zUm > oldZ ? stageUpImage : stageUpStopImage;
             picZDown.Image = zUm < oldZ ? stageDownImage : stageDownStopImage;
             oldZ = zUm;
@@ -946,6 +951,17 @@ namespace eTiling.Stage
             Cursor.Current = Cursors.Default;
             if (!focused)
                 ETMessageBox.Show(this, MessageResource.ProcessingFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            // The focus height is kept as the scan's auto focus keeps it: the Z stage is moved
+            // there, without one it is shown as Z.
+            if (zPosUm.HasValue)
+            {
+                capturePosZUm = zPosUm.Value;
+                if (IsUseZStage)
+                {
+                    MoveStageZ((int)Math.Round(capturePosZUm / (decimal)calibManager.ZMovementPerPulse));
+                }
+                ShowStagePosition();
+            }
         }
 
         /// <summary>Captures one image and saves it where the user chooses.</summary>
@@ -1068,7 +1084,7 @@ namespace eTiling.Stage
                 _oneShotImage.UpdateImage();
                 if (zSlices)
                 {
-                    string slice = Path.Combine(_strTempCaptureFolderPath, Z_TEMPORARY_IMAGE + slices.Count.ToString("D3") + ".tif");
+                    string slice = Path.Combine(_strTempCaptureFolderPath, Z_TEMPORARY_IMAGE + i.ToString("D4") + "_" + slices.Count.ToString("D3") + ".tif");
                     JaldanixCommon.JaldanixSaveImageDataToTiff(_oneShotImage.SrcImage, slice);
                     slices.Add(slice);
                 }
@@ -1251,12 +1267,15 @@ namespace eTiling.Stage
         }
 
         /// <summary>
-        /// Goes on to tiling: the file mode, where the project written by the scan is opened.
+        /// Goes on to tiling: the file mode, where the project written by the scan is opened and,
+        /// when the scan asks for tiling after it, matched.
         /// </summary>
         private void ultraButtonExport_Click(object sender, EventArgs e)
         {
             if (scanDataCompleted && !string.IsNullOrEmpty(_strProjectFolderPath))
-                _formStartMenu.ShowFileMode();
+            {
+                _formStartMenu.ShowFileMode(Path.Combine(_strProjectFolderPath, captureFileNameCreator.Prefix + ".eproj"), needsAutoTiling);
+            }
         }
 
         #endregion

@@ -323,6 +323,9 @@ namespace eTiling.Stage
             this.mapViewPanel.VisibleScale = false;
             this.mapViewPanel.Zoom = 0.9386281588447654D;
             this.mapViewPanel.MouseMove += new System.Windows.Forms.MouseEventHandler(this.mapViewPanel_MouseMove);
+            this.mapViewPanel.OnImageMouseDown += new System.EventHandler(this.mapViewPanel_OnImageMouseDown);
+            this.mapViewPanel.OnImageMouseMove += new System.EventHandler(this.mapViewPanel_OnImageMouseMove);
+            this.mapViewPanel.OnImageMouseUpAfter += new System.EventHandler(this.mapViewPanel_OnImageMouseUpAfter);
             // 
             // panel4
             // 

@@ -124,7 +124,7 @@ namespace eTiling.Stage
         private const string PROFILE_MFOCUS_INI = "ProfileMFocus.ini";
 
         // Zスタック制御で使用する
-        private const string Z_TEMPORARY_IMAGE = "TempZ";           // TempZ + 連番(3桁) で保存
+        private const string Z_TEMPORARY_IMAGE = "TempZ";           // TempZ + 位置番号(4桁) + "_" + 連番(3桁) で保存
 
         private const string TempThumbImageFilePrefix = "TmpScan";
         private const string PositionListNameForRestore = "PositionList.xml";

@@ -269,6 +269,11 @@ namespace eTiling.Stage
 						// プロジェクトを開く処理に合流
 						OpenProject( projectFilePath ); // ここで全部やる。
                         bNotfoundRestoreData = false;
+
+						// 一覧とボタンを[読込み]と同じく更新する
+						SetPositionListColumnHeader();
+						UpdatePositionList();
+						SetLayoutDefault();
 					}
 				}
 			}
