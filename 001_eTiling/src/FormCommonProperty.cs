@@ -1,20 +1,22 @@
 using System;
-using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using MiraTo.Profile;
+using MiraTo.Stage;
+using eTiling.AutoFocus;
 using eTiling.Imaging;
 using eTiling.Stage;
 
 namespace eTiling
 {
     /// <summary>
-    /// Settings dialog of the common properties: matching, capture, background removal and
-    /// others. The values are kept in ProfileCommon.ini (capture settings in their own store) and
-    /// read when the form is made, so a form that is never shown hands out the stored defaults.
+    /// Settings dialog of the common properties: matching, capture, background removal, others
+    /// and the stage. The values are kept in ProfileCommon.ini (capture settings in their own
+    /// store, the stage and auto focus unit in ProfileStage.ini) and read when the form is made, so
+    /// a form that is never shown hands out the stored defaults.
     /// </summary>
-    public class FormCommonProperty : Form
+    public partial class FormCommonProperty : Form
     {
         /// <summary>The pages of the dialog; a tiling configuration can disable some.</summary>
         public enum PropertyGroup { Matching, Capture, BackRemove, Others }
@@ -37,56 +39,23 @@ namespace eTiling
         private const string KeyBackGroundFilePath = "BackGroundFilePath";
 
         private readonly Ini profile = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini"));
-        private readonly TabControl tabs = new TabControl { Location = new Point(8, 8), Size = new Size(460, 480) };
-        private readonly ComboBox comboTemplateSize = Combo(new Point(160, 12), "8", "16", "32", "64", "128");
-        private readonly ComboBox comboSearchSize = Combo(new Point(160, 40), "4", "8", "16", "32", "64", "128");
-        private readonly ComboBox comboQuality = Combo(new Point(160, 68), "Standard", "High");
-        private readonly CheckBox chkSize = Check("Thumbnail resolution", new Point(8, 96));
-        private readonly ComboBox comboSize = Combo(new Point(160, 96), "100", "140", "180");
-        private readonly CheckBox chkEdge = Check("Edge", new Point(8, 124));
-        private readonly ComboBox comboEdgeType = Combo(new Point(160, 124), "Image", "Edge image");
-        private readonly NumericUpDown numericEdgeThreshold = new NumericUpDown { Location = new Point(290, 124), Size = new Size(60, 20), Minimum = 0, Maximum = 255 };
-        private readonly CheckBox chkRange = Check("Overlap search (%)", new Point(8, 152));
-        private readonly NumericUpDown numericRange = new NumericUpDown { Location = new Point(160, 152), Size = new Size(60, 20), Minimum = 1, Maximum = 100 };
-        private readonly CheckBox chkGrayScale = Check("Gray scale component", new Point(8, 180));
-        private readonly ComboBox comboGrayScale = Combo(new Point(160, 180), "Average", "R", "G", "B");
-        private readonly CheckBox chkHorizontalVerticalOnly = Check("Horizontal and vertical only", new Point(8, 208), 300);
-        private readonly CheckBox chkShading = Check("Shading correction of captured images", new Point(8, 232), 300);
-        private readonly CheckBox chkPreviewTransparent = Check("Transparent preview", new Point(8, 256), 300);
-        private readonly CheckBox chkMatchAfterGrid = Check("Match after grid alignment", new Point(8, 280), 300);
-        private readonly CheckBox chkMatchAfterOpenProject = Check("Match after opening a project", new Point(8, 304), 300);
-        private readonly CheckBox chkMatchAfterScan = Check("Match after a scan", new Point(8, 328), 300);
-        private readonly CheckBox chkTilingAfterScan = Check("Tile after a scan", new Point(8, 352), 300);
-        private readonly CapturePropertyControl captureControl = new CapturePropertyControl { Location = new Point(4, 4) };
-        private readonly RadioButton radioBackRemove = new RadioButton { Text = "Remove the background by filter", Location = new Point(8, 12), Size = new Size(300, 20) };
-        private readonly Button buttonBackRemove = new Button { Text = "Setting...", Location = new Point(28, 36), Size = new Size(90, 26) };
-        private readonly RadioButton radioBackGroundImage = new RadioButton { Text = "Subtract a background image", Location = new Point(8, 72), Size = new Size(300, 20) };
-        private readonly TextBox textBackGround = new TextBox { Location = new Point(28, 96), Size = new Size(280, 20), ReadOnly = true };
-        private readonly Button buttonBackGround = new Button { Text = "...", Location = new Point(314, 94), Size = new Size(40, 24) };
-        private readonly CheckBox chkD3ShapeInvert = Check("Invert the shape of 3D data", new Point(8, 12), 300);
+        private readonly AutoFocusProperties autoFocusProperties = new AutoFocusProperties();
         private PropertyMatching propMatching;
         private ParamBackRemove paramBackRemove;
         private CaptureProperties captureProperties = new CaptureProperties();
+        private StageProperties stageProperties;
 
         public FormCommonProperty(PropertyGroup[] disabledGroups)
         {
-            Text = "Settings";
-            ClientSize = new Size(476, 526);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
+            this.InitializeComponent();
             if (TilingConfig.ApplicationIcon != null)
             {
                 Icon = TilingConfig.ApplicationIcon;
             }
-            AddPage("Matching", new Control[] { Caption("Template size", 12), comboTemplateSize, Caption("Search size", 40), comboSearchSize, Caption("Quality", 68), comboQuality,
-                chkSize, comboSize, chkEdge, comboEdgeType, numericEdgeThreshold, chkRange, numericRange, chkGrayScale, comboGrayScale,
-                chkHorizontalVerticalOnly, chkShading, chkPreviewTransparent, chkMatchAfterGrid, chkMatchAfterOpenProject, chkMatchAfterScan, chkTilingAfterScan });
-            AddPage("Capture", new Control[] { captureControl });
-            AddPage("Background", new Control[] { radioBackRemove, buttonBackRemove, radioBackGroundImage, textBackGround, buttonBackGround });
-            AddPage("Others", new Control[] { chkD3ShapeInvert });
+            // The stage page lists the models by their names.
+            this.comboXYStageModel.Items.AddRange(Enum.GetNames(typeof(ModelOfStage)));
+            this.comboZStageModel.Items.AddRange(Enum.GetNames(typeof(ModelOfStage)));
+            this.comboAutoFocusModel.Items.AddRange(Enum.GetNames(typeof(ModelOfAutoFocus)));
             if (disabledGroups != null)
             {
                 foreach (PropertyGroup group in disabledGroups)
@@ -94,20 +63,21 @@ namespace eTiling
                     tabs.TabPages[(int)group].Enabled = false;
                 }
             }
-            Button ok = new Button { Text = "OK", Location = new Point(312, 494), Size = new Size(75, 26), DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = "Cancel", Location = new Point(393, 494), Size = new Size(75, 26), DialogResult = DialogResult.Cancel };
-            Controls.AddRange(new Control[] { tabs, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
-            ok.Click += delegate { SaveParameter(); };
-            buttonBackRemove.Click += buttonBackRemove_Click;
-            buttonBackGround.Click += buttonBackGround_Click;
             LoadParameter();
         }
 
         public PropertyMatching PropMatching { get { return propMatching; } }
 
-        public StageProperties StageProp { get; set; }
+        /// <summary>The stage settings the stage page shows and, on OK, edits.</summary>
+        public StageProperties StageProp
+        {
+            get { return this.stageProperties; }
+            set
+            {
+                this.stageProperties = value;
+                this.LoadStageParameter();
+            }
+        }
 
         public CaptureProperties CaptureProp { get { return captureProperties; } }
 
@@ -126,30 +96,6 @@ namespace eTiling
         public string BackRemoveImageCalibrationUnit { get; set; }
 
         public bool D3ShapeInvert { get { return chkD3ShapeInvert.Checked; } }
-
-        private static ComboBox Combo(Point location, params object[] items)
-        {
-            ComboBox combo = new ComboBox { Location = location, Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-            combo.Items.AddRange(items);
-            return combo;
-        }
-
-        private static CheckBox Check(string text, Point location, int width = 150)
-        {
-            return new CheckBox { Text = text, Location = location, Size = new Size(width, 20) };
-        }
-
-        private static Label Caption(string text, int y)
-        {
-            return new Label { Text = text, Location = new Point(8, y + 2), Size = new Size(150, 20) };
-        }
-
-        private void AddPage(string text, Control[] controls)
-        {
-            TabPage page = new TabPage(text) { AutoScroll = true };
-            page.Controls.AddRange(controls);
-            tabs.TabPages.Add(page);
-        }
 
         private int Get(string key, int defaultValue, int max)
         {
@@ -189,6 +135,46 @@ namespace eTiling
             paramBackRemove.ColorType = profile.GetValue(SectionBackRemove, "ColorType", 0);
 
             chkD3ShapeInvert.Checked = profile.GetValue("D3", "ShapeInvert", false);
+
+            this.comboAutoFocusModel.SelectedItem = this.autoFocusProperties.Model.ToString();
+            this.numericAutoFocusComPort.Value = Math.Min(Math.Max(this.autoFocusProperties.Communication.ComPortNum, 1), 256);
+        }
+
+        /// <summary>Shows the stage models, their COM ports and baud rates and the Y axis setting.</summary>
+        private void LoadStageParameter()
+        {
+            if (this.stageProperties == null)
+            {
+                return;
+            }
+            this.comboXYStageModel.SelectedItem = this.stageProperties.XYStageModel.ToString();
+            this.comboZStageModel.SelectedItem = this.stageProperties.ZStageModel.ToString();
+            this.numericXYComPort.Value = Math.Min(Math.Max(this.stageProperties.XYCommunication.ComNo, (short)1), (short)256);
+            this.numericXYBaudRate.Value = Math.Max(this.stageProperties.XYCommunication.BaudRate, (short)300);
+            this.numericZComPort.Value = Math.Min(Math.Max(this.stageProperties.ZCommunication.ComNo, (short)1), (short)256);
+            this.numericZBaudRate.Value = Math.Max(this.stageProperties.ZCommunication.BaudRate, (short)300);
+            this.chkYAxisDisabled.Checked = this.stageProperties.YAxisDisabled;
+        }
+
+        private void SaveStageParameter()
+        {
+            if (this.stageProperties != null)
+            {
+                this.stageProperties.XYStageModel = (ModelOfStage)Enum.Parse(typeof(ModelOfStage), (string)this.comboXYStageModel.SelectedItem);
+                this.stageProperties.ZStageModel = (ModelOfStage)Enum.Parse(typeof(ModelOfStage), (string)this.comboZStageModel.SelectedItem);
+                StageCommunicationParameter xy = this.stageProperties.XYCommunication;
+                xy.ComNo = (short)this.numericXYComPort.Value;
+                xy.BaudRate = (short)this.numericXYBaudRate.Value;
+                this.stageProperties.XYCommunication = xy;
+                StageCommunicationParameter z = this.stageProperties.ZCommunication;
+                z.ComNo = (short)this.numericZComPort.Value;
+                z.BaudRate = (short)this.numericZBaudRate.Value;
+                this.stageProperties.ZCommunication = z;
+                this.stageProperties.YAxisDisabled = this.chkYAxisDisabled.Checked;
+            }
+            this.autoFocusProperties.Model = (ModelOfAutoFocus)Enum.Parse(typeof(ModelOfAutoFocus), (string)this.comboAutoFocusModel.SelectedItem);
+            this.autoFocusProperties.Communication.ComPortNum = (int)this.numericAutoFocusComPort.Value;
+            this.autoFocusProperties.SaveParameter();
         }
 
         private void ReadMatching()
@@ -231,6 +217,13 @@ namespace eTiling
             profile.SetValue(SectionBackRemove, "ColorType", paramBackRemove.ColorType);
 
             profile.SetValue("D3", "ShapeInvert", D3ShapeInvert);
+
+            this.SaveStageParameter();
+        }
+
+        private void buttonOK_Click(object sender, EventArgs e)
+        {
+            this.SaveParameter();
         }
 
         private void buttonBackRemove_Click(object sender, EventArgs e)

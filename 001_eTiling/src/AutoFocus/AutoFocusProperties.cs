@@ -27,5 +27,13 @@ namespace eTiling.AutoFocus
         public ModelOfAutoFocus Model { get; set; }
 
         internal AFCommunicationSetting Communication { get; }
+
+        /// <summary>Keeps the unit and its COM port; the other values stay as the file has them.</summary>
+        public void SaveParameter()
+        {
+            var ini = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileStage.ini"));
+            ini.SetValue(Section, "Model", this.Model);
+            ini.SetValue(Section, "ComPort", this.Communication.ComPortNum);
+        }
     }
 }

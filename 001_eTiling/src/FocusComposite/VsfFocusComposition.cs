@@ -2,14 +2,15 @@ using System;
 using System.IO;
 using MiraTo;
 using MiraTo.Imaging;
+using MiraTo.Profile;
 
 namespace eTiling.FocusComposite
 {
     /// <summary>
     /// Focus composition: from images of one field taken at several heights it builds the image
     /// that is sharp everywhere. Each pixel is taken from the image with the strongest local
-    /// contrast there (the 3x3 sum of the absolute Laplacian of the grey value); the height of that
-    /// image is kept per pixel as the height map. The result is updated as each image is added, so
+    /// contrast there (the sum of the absolute Laplacian of the grey value over a square window,
+    /// FocusWindowSize); the height of that image is kept per pixel as the height map. The result is updated as each image is added, so
     /// the continuous ("Kurutto") mode and the multi-shot mode work the same way. All data stays in
     /// memory; no temporary files are made.
     /// </summary>
@@ -23,12 +24,42 @@ namespace eTiling.FocusComposite
 
         public static MicroscopeTypes MicroscopeType { get; set; }
 
-        /// <summary>The composition has no parameters of its own to set.</summary>
-        public static void StartParameterSetting(bool modal)
+        /// <summary>
+        /// Side in pixels (odd, 3 to 15) of the square over which the focus value of each pixel is
+        /// summed; kept in ProfileMFocus.ini and read when a composition takes its first image.
+        /// </summary>
+        public static int FocusWindowSize
         {
+            get { return Math.Min(Math.Max(GetProfile().GetValue(Section, "FocusWindowSize", 3), 3), 15) | 1; }
+            set { GetProfile().SetValue(Section, "FocusWindowSize", value); }
         }
 
+        /// <summary>Shows the setting dialog of the composition, modal or not.</summary>
+        public static void StartParameterSetting(bool modal)
+        {
+            FormFocusCompositionSetting form = new FormFocusCompositionSetting();
+            if (modal)
+            {
+                using (form)
+                {
+                    form.ShowDialog();
+                }
+            }
+            else
+            {
+                form.Show();
+            }
+        }
+
+        private static Ini GetProfile()
+        {
+            return new Ini(ApplicationSetting.CombineAppDataFolder("ProfileMFocus.ini"));
+        }
+
+        private const string Section = "FocusComposition";
+
         private IntPtr result = IntPtr.Zero;
+        private int windowSize;
         private float[] bestFocus;
         private double[] heights;
 
@@ -83,6 +114,7 @@ namespace eTiling.FocusComposite
             ImageData s = pImageData.MarshalPtrToImageData();
             if (result == IntPtr.Zero)
             {
+                windowSize = FocusWindowSize;
                 result = JaldanixCommon.JaldanixAllocImageDataEx(s.Width, s.Height, s.PixelFormat, (Origin)s.Origin, MemMode.PointerMultiple4Mode);
                 JaldanixCommon.JaldanixCopyImageData(pImageData, result);
                 bestFocus = new float[s.Width * s.Height];
@@ -94,7 +126,7 @@ namespace eTiling.FocusComposite
             {
                 return false;
             }
-            float[] focus = FocusValues(s);
+            float[] focus = FocusValues(s, windowSize);
             for (int y = 0; y < s.Height; y++)
             {
                 byte* src = (byte*)s.Scan0 + y * s.Stride;
@@ -187,8 +219,11 @@ namespace eTiling.FocusComposite
             heights = null;
         }
 
-        /// <summary>The 3x3 sum of the absolute Laplacian of the grey value, per pixel (memory row order).</summary>
-        private static unsafe float[] FocusValues(ImageData s)
+        /// <summary>
+        /// The sum of the absolute Laplacian of the grey value over the size x size square around
+        /// each pixel (memory row order); 0 where the square leaves the image.
+        /// </summary>
+        private static unsafe float[] FocusValues(ImageData s, int size)
         {
             int w = s.Width, h = s.Height;
             float[] grey = new float[w * h];
@@ -210,15 +245,28 @@ namespace eTiling.FocusComposite
                     laplacian[i] = Math.Abs(4 * grey[i] - grey[i - 1] - grey[i + 1] - grey[i - w] - grey[i + w]);
                 }
             }
+            // Summed along the rows, then down the columns.
+            int r = size / 2;
+            float[] rows = new float[w * h];
             float[] focus = new float[w * h];
-            for (int y = 1; y < h - 1; y++)
+            for (int y = 0; y < h; y++)
             {
-                for (int x = 1; x < w - 1; x++)
+                for (int x = r; x < w - r; x++)
                 {
-                    int i = y * w + x;
-                    focus[i] = laplacian[i - w - 1] + laplacian[i - w] + laplacian[i - w + 1]
-                        + laplacian[i - 1] + laplacian[i] + laplacian[i + 1]
-                        + laplacian[i + w - 1] + laplacian[i + w] + laplacian[i + w + 1];
+                    for (int d = -r; d <= r; d++)
+                    {
+                        rows[y * w + x] += laplacian[y * w + x + d];
+                    }
+                }
+            }
+            for (int y = r; y < h - r; y++)
+            {
+                for (int x = 0; x < w; x++)
+                {
+                    for (int d = -r; d <= r; d++)
+                    {
+                        focus[y * w + x] += rows[(y + d) * w + x];
+                    }
                 }
             }
             return focus;

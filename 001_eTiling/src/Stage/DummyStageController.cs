@@ -44,6 +44,12 @@ namespace eTiling.Stage
 			get { return this.axisSetting; }
 		}
 
+		/// <summary>The limits the stage window keeps the position in.</summary>
+		internal DummyStageSettings Settings
+		{
+			get { return this.form.Settings; }
+		}
+
 		void IsBackground()
 		{
 #if !DEBUG

@@ -9,28 +9,25 @@ namespace eTiling.Stage
     /// within the limits of DummyStageSettings, shows it with the data the program sent, and
     /// writes the reply typed into it to the file the controller reads as received data.
     /// </summary>
-    internal class DummyStageForm : Form
+    internal partial class DummyStageForm : Form
     {
         readonly DummyStageSettings settings;
         readonly string sendDataFilePath;
-        readonly Label labelPosition = new Label { Dock = DockStyle.Top, AutoSize = true };
-        readonly TextBox textReceived = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
-        readonly TextBox textReply = new TextBox { Dock = DockStyle.Bottom };
         int x, y, z;
 
         public DummyStageForm(string name, string sendDataFilePath)
         {
+            this.InitializeComponent();
             this.settings = DummyStageSettingsPersister.Load(name);
             this.sendDataFilePath = sendDataFilePath;
-            Text = "Dummy Stage " + name;
-            ShowInTaskbar = false;
-            Controls.AddRange(new Control[] { textReceived, textReply, labelPosition });
-            textReply.KeyDown += (sender, e) =>
-            {
-                if (e.KeyCode == Keys.Enter)
-                    File.WriteAllText(this.sendDataFilePath, textReply.Text);
-            };
-            ShowPosition();
+            this.Text += " " + name;
+            this.ShowPosition();
+        }
+
+        /// <summary>The limits this window keeps the position in; edited in place by the settings dialog.</summary>
+        public DummyStageSettings Settings
+        {
+            get { return this.settings; }
         }
 
         public int X
@@ -54,6 +51,14 @@ namespace eTiling.Stage
         public void OutputReceiveData(string data)
         {
             textReceived.AppendText(data + Environment.NewLine);
+        }
+
+        private void textReply_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter)
+            {
+                File.WriteAllText(this.sendDataFilePath, textReply.Text);
+            }
         }
 
         // The controller also moves the stage from worker threads.

@@ -1291,7 +1291,8 @@ namespace eTiling.Stage
         {
             if (_stageCtrler is DummyStageController)
             {
-                DummyStageSettings settings = DummyStageSettingsPersister.Load("XY");
+                // The running stage's own limits, so that they apply at once.
+                DummyStageSettings settings = ((DummyStageController)_stageCtrler).Settings;
                 using (var form = new DummyStageSettingForm(settings))
                 {
                     if (form.ShowDialog(this) == DialogResult.OK)
