@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -144,6 +146,27 @@ namespace eTiling.Test
 			{
 				Assert.AreEqual("CoordA", stage.Controls.Find("comboCoordinates", true).Single().Text);
 				Assert.AreEqual("CoordA", stage.Controls.Find("cmbCalibration", true).Single().Text);
+			});
+		}
+
+		/// <summary>A click on the map moves the stage to the clicked position (to the pulse).</summary>
+		[Test]
+		public void ClickOnTheMapMovesTheStageThere()
+		{
+			InAutoStageMode((menu, stage) =>
+			{
+				var map = (MapViewPanel)stage.Controls.Find("mapViewPanel", true).Single();
+				MapGrid grid = map.Grids[2];
+				Rectangle bounds = map.ImagePosToScreenPos(grid.Bounds);
+				var click = new MouseEventArgs(MouseButtons.Left, 1, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2, 0);
+				foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+				{
+					typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, new object[] { click });
+				}
+				int x = 0, y = 0, z = 0;
+				Assert.IsTrue(stage.GetStagePos(ref x, ref y, ref z));
+				Assert.AreEqual(2000, x);
+				Assert.AreEqual(2000, y, 1);
 			});
 		}
 
