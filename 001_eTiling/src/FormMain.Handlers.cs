@@ -524,6 +524,7 @@ namespace eTiling
                 var images = multiImageStandard.Images.ToArray().Skip(first).ToArray();
                 var thumbs = multiImageThumbnail.Images.ToArray().Skip(first).ToArray();
                 RunMatching(bgw => new ImageMapMatcher(images, thumbs, _pPreviousImage, _pRecentImage, _resizeScale, matchingPare, multiImageStandard, multiImageThumbnail).FreeMatch(bgw));
+                SetMatchedImages(multiImageStandard.Count - 2, multiImageStandard.Count - 1);
             }
             UpdateMagnification();
             UpdateControls();

@@ -471,8 +471,8 @@ namespace eTiling
         }
 
         /// <summary>
-        /// Adds a camera image at the place the overlap settings give, or at offset when it is not
-        /// null, and shows the new image over the live view.
+        /// Adds a camera image matched to the last image, or at offset when it is not null, and
+        /// shows the new image over the live view.
         /// </summary>
         private bool AddCameraImage(FlexibleResizeImageData image, Point? offset)
         {
@@ -488,7 +488,7 @@ namespace eTiling
             try
             {
                 bool first = multiImageStandard.Count == 0;
-                if (!AddCaptureImage(image.SrcImagePtr, thumb, offset ?? NextImageOffset(image.Size)))
+                if (!AddCaptureImage(image.SrcImagePtr, thumb, offset ?? NextImageOffset()))
                 {
                     return false;
                 }
@@ -626,19 +626,16 @@ namespace eTiling
         }
 
         /// <summary>
-        /// Place for a new image of the size: beside the last image in the overlap direction,
-        /// overlapping it by the overlap percentage.
+        /// Place for a new image: on the last image, so that the matching searches the whole
+        /// overlap from a zero initial offset (as the live matching does).
         /// </summary>
-        private Point NextImageOffset(Size size)
+        private Point NextImageOffset()
         {
             if (multiImageStandard.Count == 0)
             {
                 return Point.Empty;
             }
-            double step = 1.0 - (double)numericOverlap.Value / 100.0;
-            Point p = multiImageStandard[multiImageStandard.Count - 1].Offset;
-            p.Offset(OverlapDirection.X * (int)(size.Width * step), OverlapDirection.Y * (int)(size.Height * step));
-            return p;
+            return multiImageStandard[multiImageStandard.Count - 1].Offset;
         }
 
         /// <summary>
@@ -658,7 +655,7 @@ namespace eTiling
 
         /// <summary>
         /// Matches images[floating] to images[baseIndex] (rough matching around their present
-        /// places) and moves it, with its thumbnail.
+        /// places) and moves it, with its thumbnail; the pair becomes the base and floating images.
         /// </summary>
         private void MatchImages(int baseIndex, int floating)
         {
@@ -669,6 +666,18 @@ namespace eTiling
             var images = new[] { multiImageStandard[baseIndex], multiImageStandard[floating] };
             var thumbs = new[] { multiImageThumbnail[baseIndex], multiImageThumbnail[floating] };
             RunMatching(bgw => new ImageMapMatcher(images, thumbs, _pPreviousImage, _pRecentImage, _resizeScale, matchingPare, multiImageStandard, multiImageThumbnail).FreeMatch(bgw));
+            SetMatchedImages(baseIndex, floating);
+        }
+
+        /// <summary>
+        /// Makes the pair matched last the base and floating images of both panels (the matcher
+        /// numbers them in the part of the images it was handed).
+        /// </summary>
+        private void SetMatchedImages(int baseIndex, int floating)
+        {
+            multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = baseIndex;
+            multiImageStandard.FloatingImageIndex = multiImageThumbnail.FloatingImageIndex = floating;
+            UpdateMultiImageFrame();
         }
 
         /// <summary>Runs a matching job on a worker with the progress dialog.</summary>
@@ -1118,7 +1127,7 @@ namespace eTiling
         }
 
         /// <summary>
-        /// Moves tray image index onto the panels at offset (next to the last image when null).
+        /// Moves tray image index onto the panels at offset (on the last image when null).
         /// </summary>
         private void PlaceTrayImage(int index, Point? offset)
         {
@@ -1126,7 +1135,7 @@ namespace eTiling
             IFileMapDIB standard, thumbnail;
             CreateFileMapDibs(imageFile, out standard, out thumbnail);
             imageTray.DeleteThumbImage(index);
-            AddImage(imageFile, standard, thumbnail, offset ?? NextImageOffset(imageFile.TextureImageSize));
+            AddImage(imageFile, standard, thumbnail, offset ?? NextImageOffset());
             UpdateMagnification();
         }
 

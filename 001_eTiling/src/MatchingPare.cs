@@ -149,8 +149,8 @@ namespace eTiling
 		}
 
 		/// <summary>
-		/// Places the recent tile over the previous one, searching the OverlapSearchPercentage of
-		/// the image size around initialOffset, and sets DetailMatchingPoint. Returns 1 or -1.
+		/// Places the recent tile over the previous one, searching the whole image size around
+		/// initialOffset, and sets DetailMatchingPoint. Returns 1 or -1.
 		/// </summary>
 		public int RoughMatching(BackgroundWorkerET bgw, Point initialOffset)
 		{
@@ -167,7 +167,7 @@ namespace eTiling
 			{
 				Point offset;
 				int ret = JaldanixProcessing.JaldanixAutoOverlapDetectNCM(previous, recent, initialOffset,
-					(int)(size.Width * TilingProp.OverlapSearchPercentage), (int)(size.Height * TilingProp.OverlapSearchPercentage),
+					size.Width, size.Height,
 					TilingProp.HorizontalVerticalOnly ? 0.7 : 0.1, TilingProp.EdgeThreshold, out offset, out map);
 				if (ret == 0)
 				{

@@ -19,7 +19,7 @@ namespace eTiling
 		public bool HorizontalVerticalOnly { get; set; }
 		public bool ShadingOption { get; set; }
 		public bool PreviewTransparent { get; set; }
-		/// <summary>Part of the image size searched by rough matching (0.1 = 10%).</summary>
+		/// <summary>Overlap search range set in the dialog (0.1 = 10%).</summary>
 		public double OverlapSearchPercentage { get; set; } = 0.1;
 		/// <summary>1 selects the managed template area search.</summary>
 		public int MatchingQuality { get; set; }
