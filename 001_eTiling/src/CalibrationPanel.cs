@@ -73,8 +73,11 @@ namespace eTiling
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
+			{
+				timerScroll.Dispose();
 				if (components != null)
 					components.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -12,7 +12,7 @@ namespace eTiling
         /// <summary>Path of the 3D viewer (3DMeasurement) that 3D results are sent to.</summary>
         public string M3DPath
         {
-            get { return ini.GetValue("Export", "M3DPath", ""); }
+            get { return ini.GetValue("Export", "M3DPath", TransferApplicationFiles.Default3DMApplicationPath); }
         }
     }
 }

@@ -179,6 +179,7 @@ namespace eTiling.Core
 					break;
 
 				case JaldanixPixelFormat.Gray16Color:
+				case JaldanixPixelFormat.Bgr24:
 					{
 						for ( int y = 0 ; y < dstMaskImage.Height ; y++ )
 						{
@@ -266,6 +267,7 @@ namespace eTiling.Core
 					break;
 
 				case JaldanixPixelFormat.Gray16Color:
+				case JaldanixPixelFormat.Bgr24:
 					{
 						fill = delegate ( int y0, int y1, int x0, int x1 )
 						{

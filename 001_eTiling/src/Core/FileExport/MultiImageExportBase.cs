@@ -75,10 +75,10 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileColorImage(IBackgroundWorker bgw, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess)
         {
-            // This per-pixel float buffer is handed to every blend call and to the complementation
+            // This per-pixel 8-bit mask is handed to every blend call and to the complementation
             // step. It is freed in the outer finally block whether the method succeeds, is
             // cancelled or throws.
-            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             try
             {
                 nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Rgb24);
@@ -197,7 +197,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileColorLightImage(IBackgroundWorker bgw, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess)
         {
-            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             try
             {
                 nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Rgb24);
@@ -290,7 +290,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileLightImage(IBackgroundWorker bgw, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess)
         {
-            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             try
             {
                 nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Grayscale16);
@@ -381,7 +381,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileHeightImage16(IBackgroundWorker bgw, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess)
         {
-            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            nint pixelNumsImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             try
             {
                 nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Grayscale32);
@@ -496,7 +496,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileHeightImage32(IBackgroundWorker bgw, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess, out nint maskImage)
         {
-            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Grayscale32);
             JaldanixProcessing.JaldanixInitFloatImage(result, 1.1754944e-38f);
 
@@ -604,7 +604,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileHeightImage32WithMask(IBackgroundWorker bgw, nint _lightImage, int _lightThreshold, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess, out nint maskImage)
         {
-            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Grayscale32);
             JaldanixProcessing.JaldanixInitFloatImage(result, 1.1754944e-38f);
 

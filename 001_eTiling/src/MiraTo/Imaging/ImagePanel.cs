@@ -442,7 +442,8 @@ namespace MiraTo.Imaging
                      id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat8bppIndexedPacked ||
                      id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat8bppIndexedPalletTable ||
 					 id.PixelFormat == JaldanixPixelFormat.JaldanixPixelFormat24bppLab ||
-					 id.PixelFormat == JaldanixPixelFormat.Bgr24)
+					 id.PixelFormat == JaldanixPixelFormat.Bgr24 ||
+					 id.PixelFormat == JaldanixPixelFormat.Gray8)
                 {
                     _bitmapData = JaldanixCommon.JaldanixGetDibData(_pImageData);
 				}
