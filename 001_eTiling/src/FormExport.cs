@@ -339,6 +339,15 @@ namespace eTiling
         }
 
         /// <summary>
+        /// Tiles the images and saves them as one 2D file in the format of its extension, without
+        /// the dialog (auto grid tiling).
+        /// </summary>
+        public void Export2DFile(string filePath)
+        {
+            Output2DFile(filePath, ImageExportFormatConverter.ConvertTo(Path.GetExtension(filePath).ToLower()), Rectangle.Empty, true);
+        }
+
+        /// <summary>
         /// Tiles the images and saves them as one 2D file, with a calibration text file beside it
         /// when outputCalibrationText is set.
         /// </summary>

@@ -675,6 +675,7 @@ namespace eTiling
             // 
             resources.ApplyResources(this.checkBackRemove, "checkBackRemove");
             this.checkBackRemove.Name = "checkBackRemove";
+            this.checkBackRemove.CheckedChanged += new System.EventHandler(this.checkBackRemove_CheckedChanged);
             // 
             // splitContainerVert
             // 

@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using eTiling.AutoGridTiling;
 using eTiling.Camera;
 using eTiling.D2DrawFigure;
 using eTiling.GridAlignment;
@@ -129,13 +131,55 @@ namespace eTiling
             }
         }
 
-        /// <summary>Opens files and lays them out on the grid saved last, without asking.</summary>
+        /// <summary>
+        /// Auto grid tiling (ProfileAutoGridTiling.ini): the files, split into TilingFileCount sets,
+        /// are laid out set by set on the grid saved last, without asking, and each tiled 2D image
+        /// is written to the output file asked first (numbered _1, _2, ... for more than one set).
+        /// </summary>
         private void openFileAutoGridTilingMenuItem_Click(object sender, EventArgs e)
         {
+            var settings = new AutoGridTilingSettings();
+            int count = settings.Output2DFile ? Math.Max(settings.TilingFileCount, 1) : 1;
             List<string> files = SelectFiles();
-            if (files != null && LoadFileList(files))
+            if (files == null || files.Count < count)
             {
+                return;
+            }
+            string format = null;
+            if (settings.Output2DFile)
+            {
+                string ext = settings.Output2DFileExtension;
+                saveAutoGridTilingFileDialog.Filter = string.Format("*{0}|*{0}", ext);
+                if (saveAutoGridTilingFileDialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                string path = Path.ChangeExtension(saveAutoGridTilingFileDialog.FileName, ext);
+                format = count == 1 ? path : Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_{0}" + ext);
+                if (!new AutoGridTilingSaveAsChecker().Check(count, format))
+                {
+                    return;
+                }
+            }
+            for (int i = 0; i < count; i++)
+            {
+                if (i > 0)
+                {
+                    CloseProject();
+                }
+                if (!LoadFileList(files.Skip(i * files.Count / count).Take((i + 1) * files.Count / count - i * files.Count / count).ToList()))
+                {
+                    return;
+                }
                 GridAlignTrayImages(true);
+                if (format != null && multiImageStandard.Count > 0)
+                {
+                    using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(multiImageStandard.Images.ToArray()), additionalProviders,
+                        multiImageStandard.ScaleAppear, currentCalibration.CalibrationName, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
+                    {
+                        form.Export2DFile(string.Format(format, i + 1));
+                    }
+                }
             }
         }
 
@@ -604,8 +648,18 @@ namespace eTiling
             commonProps.Configure(image?.SourceFilePath, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit);
             matchingPare.TilingProp = commonProps.TilingProperty;
             multiImageStandard.TransparentOverlap = multiImageThumbnail.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;
+            checkBackRemove.Checked = commonProps.TilingProperty.ShadingOption;
             SetLiveWideVisionTilingProperty();
             UpdateMultiImageFrame();
+        }
+
+        /// <summary>
+        /// Background removal (the shading of the settings) of the images tiled from now on and of
+        /// camera captures.
+        /// </summary>
+        private void checkBackRemove_CheckedChanged(object sender, EventArgs e)
+        {
+            commonProps.TilingProperty.ShadingOption = checkBackRemove.Checked;
         }
 
         /// <summary>The shading (background removal) settings, tried on the selected image.</summary>

@@ -228,6 +228,7 @@ namespace eTiling
             Directory.CreateDirectory(_strFileMapFolderPath);
             matchingPare.TilingProp = commonProps.TilingProperty;
             multiImageStandard.TransparentOverlap = multiImageThumbnail.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;
+            checkBackRemove.Checked = commonProps.TilingProperty.ShadingOption;
             _strVcamFileName = _profile.GetValue("Camera", "VcamFile", "");
             if (string.IsNullOrEmpty(_strVcamFileName) && Camera.CameraList.Items.Length > 0)
             {
@@ -465,6 +466,12 @@ namespace eTiling
             RunWithLivePaused(() => captured = _vcamHelper.CamCaptureOneShot(_pCameraCaptureImage.SrcImagePtr) != 0);
             if (captured)
             {
+                IntPtr shaded = Stage.FormStageMain.DoShading(commonProps, _pCameraCaptureImage.SrcImagePtr);
+                if (shaded != IntPtr.Zero)
+                {
+                    JaldanixCommon.JaldanixCopyImageData(shaded, _pCameraCaptureImage.SrcImagePtr);
+                    JaldanixCommon.JaldanixFreeImageData(shaded);
+                }
                 _pCameraCaptureImage.UpdateImage();
             }
             return captured;
@@ -583,6 +590,16 @@ namespace eTiling
             string texture = imageFile.TextureFilePath;
             standard = OpenFileMapDib(texture);
             IntPtr data = standard.GetImageData();
+            IntPtr shaded = Stage.FormStageMain.DoShading(commonProps, data);
+            if (shaded != IntPtr.Zero)
+            {
+                standard.ReleaseImageData(data);
+                standard.Dispose();
+                texture = SaveFileMapImage(shaded, Path.Combine(_strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_b"));
+                JaldanixCommon.JaldanixFreeImageData(shaded);
+                standard = OpenFileMapDib(texture);
+                data = standard.GetImageData();
+            }
             IntPtr resized = TilingUtility.ResizeImageData(data, _resizeScale);
             standard.ReleaseImageData(data);
             try

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -7,6 +8,8 @@ using System.Linq;
 using System.Windows.Forms;
 using NUnit.Framework;
 using MiraTo.Imaging;
+using MiraTo.Profile;
+using eTiling.AutoGridTiling;
 using eTiling.FileSelector;
 
 namespace eTiling.Test
@@ -59,26 +62,75 @@ namespace eTiling.Test
 			return (T)form.Controls.Find(name, true).Single();
 		}
 
+		private static ToolStripItem Item(FormMain form, string name)
+		{
+			return (ToolStripItem)typeof(FormMain).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+		}
+
 		/// <summary>
 		/// Runs action while a timer answers the dialogs it opens: the file selector gets the
-		/// files, the tiling mode selection the button named mode.
+		/// files, other dialogs the button with the text answer (or named answer). A dialog is
+		/// answered a tick after it was first seen: Mono's file dialog locks up when its button is
+		/// pressed while it still makes thumbnails.
 		/// </summary>
-		private void Answering(string mode, Action action)
+		private void Answering(string answer, Action action)
 		{
-			using (var timer = new Timer { Interval = 100 })
+			var seen = new HashSet<Form>();
+			using (var timer = new Timer { Interval = 300 })
 			{
 				timer.Tick += (s, e) =>
 				{
-					foreach (FormFileSelecter selector in Application.OpenForms.OfType<FormFileSelecter>().ToArray())
+					foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
 					{
-						selector.FileList = files;
-						selector.DialogResult = DialogResult.OK;
+						var selector = dialog as FormFileSelecter;
+						if (selector != null)
+						{
+							selector.FileList = files;
+							selector.DialogResult = DialogResult.OK;
+							continue;
+						}
+						if (seen.Add(dialog))
+							continue;
+						Button button = dialog.Controls.Find(answer, true).OfType<Button>().FirstOrDefault()
+							?? Descendants(dialog).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+						if (button != null)
+							button.PerformClick();
 					}
-					foreach (FormTilingModeSelection selection in Application.OpenForms.OfType<FormTilingModeSelection>().ToArray())
-						Find<Button>(selection, mode).PerformClick();
 				};
 				timer.Start();
 				action();
+			}
+		}
+
+		private static IEnumerable<Control> Descendants(Control control)
+		{
+			return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+		}
+
+		/// <summary>The pixels of a 24-bit image file, top row first.</summary>
+		private static byte[] Pixels(string path, Size size)
+		{
+			using (var bitmap = new Bitmap(path))
+			{
+				Assert.AreEqual(size, bitmap.Size);
+				BitmapData data = bitmap.LockBits(new Rectangle(Point.Empty, bitmap.Size), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+				var bytes = new byte[size.Width * 3 * size.Height];
+				for (int y = 0; y < size.Height; y++)
+					System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, bytes, y * size.Width * 3, size.Width * 3);
+				bitmap.UnlockBits(data);
+				return bytes;
+			}
+		}
+
+		/// <summary>Writes the images of the window as one 2D file the way auto grid tiling does.</summary>
+		private static void Export(FormMain form, string path, bool fillOverlaps)
+		{
+			var panel = Find<MultiImagePanel>(form, "multiImageStandard");
+			using (FormExport export = TilingFactory.Instance.CreateFormExport(new ArrayList(panel.Images.ToArray()), null, panel.ScaleAppear, "default", 1.0, "pixel"))
+			{
+				var fill = (CheckBox)typeof(FormExport).GetField("chkFillOverlapFixedValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(export);
+				fill.Checked = fillOverlaps;
+				export.Export2DFile(path);
 			}
 		}
 
@@ -129,12 +181,86 @@ namespace eTiling.Test
 				AssertPlaced(panel, 3);
 				Assert.AreEqual(new[] { 1, 2 }, new[] { panel.BaseImageIndex, panel.FloatingImageIndex });
 
-				var toTray = (ToolStripItem)typeof(FormMain).GetField("backImageToImageTrayTool", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
-				toTray.PerformClick();
+				Item(form, "backImageToImageTrayTool").PerformClick();
 				var tray = Find<ThumbnailPanel>(form, "imageTray");
 				Assert.AreEqual(new[] { files[3], files[2] }, new[] { tray[0].SrcImageFileData.SrcFilePath, tray[1].SrcImageFileData.SrcFilePath });
 				AssertPlaced(panel, 2);
 				form.Close();
+			}
+		}
+
+		/// <summary>
+		/// The colour export of the tiled set: Fill overlaps blackens exactly the overlaps; with
+		/// background removal checked the images tiled again (All to tray, Tile all) export otherwise.
+		/// </summary>
+		[Test]
+		public void ColourExportFillOverlapsAndBackgroundRemoval()
+		{
+			using (FormMain form = FileModeWindow())
+			{
+				Answering("ultraButtonFreeMode", form.OpenFile);
+				Size size = new Size(1020, 780);
+				string plain = Path.Combine(dir, "plain.bmp"), filled = Path.Combine(dir, "filled.bmp"), removed = Path.Combine(dir, "removed.bmp");
+				Export(form, plain, false);
+				Export(form, filled, true);
+				byte[] a = Pixels(plain, size), b = Pixels(filled, size);
+				var tiles = Places.Select(p => new Rectangle(p, TileSize)).ToArray();
+				for (int y = 0; y < size.Height; y++)
+					for (int x = 0; x < size.Width; x++)
+					{
+						bool overlap = tiles.Count(t => t.Contains(x, y)) > 1;
+						for (int c = 0; c < 3; c++)
+							Assert.AreEqual(overlap ? 0 : a[(y * size.Width + x) * 3 + c], b[(y * size.Width + x) * 3 + c], "({0}, {1}) overlap {2}", x, y, overlap);
+					}
+
+				Find<CheckBox>(form, "checkBackRemove").Checked = true;
+				Item(form, "backAllImagesToImageTrayTool").PerformClick();
+				Find<Button>(form, "ultraButtonDoAll").PerformClick();
+				AssertPlaced(Find<MultiImagePanel>(form, "multiImageStandard"), 4);
+				Export(form, removed, false);
+				CollectionAssert.AreNotEqual(a, Pixels(removed, size));
+				form.Close();
+			}
+		}
+
+		/// <summary>
+		/// Auto grid tiling with two sets of four files (ProfileAutoGridTiling.ini) on a saved 2 x 2
+		/// grid: the output name is asked and each set is written tiled (out_1.bmp, out_2.bmp); run
+		/// again, the replace question answered No writes nothing.
+		/// </summary>
+		[Test]
+		public void AutoGridTilingWritesEachSet()
+		{
+			var grid = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileGridAlignment.ini"));
+			string settings = ApplicationSetting.CombineAppDataFolder("ProfileAutoGridTiling.ini");
+			try
+			{
+				grid.SetValue("GridAlignment", "Row", 2);
+				grid.SetValue("GridAlignment", "Column", 2);
+				grid.SetValue("GridAlignment", "OverlapX", 180);
+				grid.SetValue("GridAlignment", "OverlapY", 120);
+				new AutoGridTilingSettings().TilingFileCount = 2;
+				files = files.Concat(files).ToList();
+				string output = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "out")).FullName, "out.bmp");
+				using (FormMain form = FileModeWindow())
+				{
+					var dialog = (SaveFileDialog)typeof(FormMain).GetField("saveAutoGridTilingFileDialog", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+					dialog.FileName = output;
+					Answering("Save", Item(form, "openFileAutoGridTilingMenuItem").PerformClick);
+					foreach (int i in new[] { 1, 2 })
+						Pixels(Path.Combine(dir, "out", "out_" + i + ".bmp"), new Size(1020, 780));
+
+					File.Delete(Path.Combine(dir, "out", "out_2.bmp"));
+					dialog.FileName = output;
+					Answering("No", () => Answering("Save", Item(form, "openFileAutoGridTilingMenuItem").PerformClick));
+					Assert.IsFalse(File.Exists(Path.Combine(dir, "out", "out_2.bmp")));
+					form.Close();
+				}
+			}
+			finally
+			{
+				File.Delete(grid.Name);
+				File.Delete(settings);
 			}
 		}
 	}

@@ -769,9 +769,10 @@ namespace eTiling.Stage
         /// <summary>
         /// シェーディングを実行する
         /// </summary>
+        /// <param name="commonProps">シェーディングの設定</param>
         /// <param name="_image">処理する画像</param>
         /// <returns>シェーディング結果の画像。処理しない場合はIntPtr.Zero</returns>
-        private IntPtr DoShading(IntPtr _image)
+        internal static IntPtr DoShading(CommonProperties commonProps, IntPtr _image)
         {
             // IntPtr.Zero means "no shading applied". The caller must keep the original image in
             // that case, and it owns any non-zero result.

@@ -1059,7 +1059,7 @@ namespace eTiling.Stage
                 OneShotImageCapture();
                 if (bgw.Canceled || bgw.Result == BackgroundWorkerResults.Failuer)
                     return;
-                IntPtr shaded = DoShading(_oneShotImage.SrcImage);
+                IntPtr shaded = DoShading(commonProps, _oneShotImage.SrcImage);
                 if (shaded != IntPtr.Zero)
                 {
                     JaldanixCommon.JaldanixCopyImageData(shaded, _oneShotImage.SrcImage);
