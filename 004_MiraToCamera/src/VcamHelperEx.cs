@@ -90,11 +90,19 @@ namespace MiraTo.Camera
         }
 
         /// <summary>
-        /// Shows the camera's setting dialog; the window and parameter name are not used.
+        /// Shows the camera's format dialog for "Resolution", otherwise its setting dialog; the
+        /// window is not used.
         /// </summary>
         public void CamShowControlProperty(IntPtr hWnd, string name)
         {
-            camera.ShowSettingDialog();
+            if (name == "Resolution")
+            {
+                camera.ShowFormatDialog();
+            }
+            else
+            {
+                camera.ShowSettingDialog();
+            }
         }
     }
 }
