@@ -2,8 +2,9 @@
  * (004_MiraToCamera/src/VsCameraDLL.2.cs). It knows one camera, "Emulator": a folder lists it when
  * the folder holds Emulator.vcam, and any camera file that exists opens it. The camera reports a
  * fixed 640x480 Bgr24 frame (live and one-shot), fills the caller's ImageData with a test pattern
- * that moves with every frame and keeps the property values set on it. It has no dialogs,
- * parameter files or auto exposure / white balance. */
+ * that moves with every frame and keeps the property values set on it, of which the exposure
+ * (33 ms) is set from the start. It has no dialogs, parameter files or auto exposure / white
+ * balance. */
 #include <math.h>
 #include <stdlib.h>
 #include <string.h>
@@ -94,6 +95,7 @@ Camera *VsCamAttachCamera(const uint16_t *file)
     Camera *c = calloc(1, sizeof *c);
     if (!c || !camera_file(file, &c->info)) { free(c); return NULL; }
     for (int i = 0; i < NPROP; i++) c->prop[i] = NAN;
+    c->prop[1] = 33; /* Exposure [ms] */
     return c;
 }
 
