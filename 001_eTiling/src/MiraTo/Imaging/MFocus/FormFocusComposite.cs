@@ -826,15 +826,15 @@ namespace MiraTo.Imaging.MFocus
             buttonMultiComposition.Enabled = false;
             timerLive.Stop();
 
-            // ShowDialog blocks until the progress form is hidden; its Shown event starts the
-            // worker, and the completion handler hides it, so the worker never starts before the
+            // ShowDialog blocks until the progress form is closed; its Shown event starts the
+            // worker, and the completion handler closes it, so the worker never starts before the
             // dialog is visible.
             _formProgress.ShowDialog();
         }
 
         /// <summary>
         /// Starting the worker from Shown rather than before ShowDialog ensures the progress window
-        /// exists when the completion handler calls Hide on it.
+        /// exists when the completion handler calls Close on it.
         /// </summary>
         void _formProgress_Shown(object sender, EventArgs e)
         {
@@ -894,7 +894,7 @@ namespace MiraTo.Imaging.MFocus
             // reset to zero right after.
             InitializeFocusComposition();
 
-            _formProgress.Hide();
+            _formProgress.Close();
             timerLive.Start();
 
             _nCaptureNum = 0;
