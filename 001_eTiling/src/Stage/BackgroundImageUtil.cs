@@ -4,6 +4,7 @@ using eTiling.Resources;
 using MiraTo;
 using MiraTo.Camera;
 using MiraTo.Imaging;
+using MiraTo.Profile;
 
 namespace eTiling.Stage
 {
@@ -14,8 +15,8 @@ namespace eTiling.Stage
     internal static class BackgroundImageUtil
     {
         /// <summary>
-        /// Captures and saves the background; it becomes the shading background when noConfirm
-        /// is set or the user agrees.
+        /// Captures and saves the background; it becomes the shading background, kept in the
+        /// settings, when noConfirm is set or the user agrees.
         /// </summary>
         public static void Setup(IntPtr liveImage, VcamHelperEx camera, CommonProperties props, Form owner, bool noConfirm)
         {
@@ -35,6 +36,9 @@ namespace eTiling.Stage
                 {
                     props.BackGroundImagePath = path;
                     props.UseBackGroundImage = 1;
+                    var profile = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini"));
+                    profile.SetValue("BackRemove", "UseBackGroundImage", props.UseBackGroundImage);
+                    profile.SetValue("BackRemove", "BackGroundFilePath", path);
                 }
             }
             finally
