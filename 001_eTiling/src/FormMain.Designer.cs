@@ -798,6 +798,9 @@ namespace eTiling
             this.multiImageThumbnail.Zoom = 1;
             this.multiImageThumbnail.OnImageMouseUp += new System.EventHandler(this.multiImageThumbnail_OnImageMouseUp);
             this.multiImageThumbnail.OnImageMouseDown += new System.EventHandler(this.thumbImage_OnImageMouseDown);
+            this.multiImageThumbnail.MouseDown += new System.Windows.Forms.MouseEventHandler(this.multiImage_MouseDown);
+            this.multiImageThumbnail.MouseMove += new System.Windows.Forms.MouseEventHandler(this.multiImage_MouseMove);
+            this.multiImageThumbnail.MouseUp += new System.Windows.Forms.MouseEventHandler(this.multiImage_MouseUp);
             this.multiImageThumbnail.OnImageCursorKeyPress += new System.EventHandler(this.multiImageThumbnail_OnImageCursorKeyPress);
             this.multiImageThumbnail.DragDrop += new System.Windows.Forms.DragEventHandler(this.multiImage_DragDrop);
             this.multiImageThumbnail.DragEnter += new System.Windows.Forms.DragEventHandler(this.multiImage_DragEnter);
@@ -832,6 +835,9 @@ namespace eTiling
             this.multiImageStandard.Zoom = 1;
             this.multiImageStandard.OnImageMouseUp += new System.EventHandler(this.multiImageStandard_OnImageMouseUp);
             this.multiImageStandard.OnImageMouseDown += new System.EventHandler(this.multiImageStandard_OnImageMouseDown);
+            this.multiImageStandard.MouseDown += new System.Windows.Forms.MouseEventHandler(this.multiImage_MouseDown);
+            this.multiImageStandard.MouseMove += new System.Windows.Forms.MouseEventHandler(this.multiImage_MouseMove);
+            this.multiImageStandard.MouseUp += new System.Windows.Forms.MouseEventHandler(this.multiImage_MouseUp);
             this.multiImageStandard.OnImageCursorKeyPress += new System.EventHandler(this.multiImageStandard_OnImageCursorKeyPress);
             this.multiImageStandard.DragDrop += new System.Windows.Forms.DragEventHandler(this.multiImage_DragDrop);
             this.multiImageStandard.DragEnter += new System.Windows.Forms.DragEventHandler(this.multiImage_DragEnter);

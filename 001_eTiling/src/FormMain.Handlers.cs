@@ -14,6 +14,7 @@ using eTiling.Resources;
 using eTiling.Stage;
 using MiraTo;
 using MiraTo.Camera;
+using MiraTo.D2Figure;
 using MiraTo.Imaging;
 using MiraTo.Profile;
 
@@ -994,20 +995,23 @@ namespace eTiling
 
         private void menuItemCameraSelect_Click(object sender, EventArgs e)
         {
-            CameraList.ShowSelectionMenu(_strVcamFileName, file =>
+            CameraList.ShowSelectionMenu(_strVcamFileName, SelectCamera);
+        }
+
+        /// <summary>Opens the chosen camera; Live Wide Vision keeps its tiles while the frame fits.</summary>
+        private void SelectCamera(string file)
+        {
+            _strVcamFileName = file;
+            _profile.SetValue("Camera", "VcamFile", file);
+            if (currentViewingMode == ViewingMode.LiveWideVision)
             {
-                _strVcamFileName = file;
-                _profile.SetValue("Camera", "VcamFile", file);
-                if (currentViewingMode == ViewingMode.LiveWideVision)
-                {
-                    EndLiveWideVisionMode();
-                    BeginLiveWideVisionMode();
-                }
-                else
-                {
-                    BeginCameraMode(true);
-                }
-            });
+                EndLiveWideVisionMode();
+                BeginLiveWideVisionMode();
+            }
+            else
+            {
+                BeginCameraMode(true);
+            }
         }
 
         private void menuItemCameraControl_Click(object sender, EventArgs e) => ShowCameraProperty("Setting");
@@ -1042,14 +1046,63 @@ namespace eTiling
             }
         }
 
-        /// <summary>The indicator measures the middle of the live image again.</summary>
+        /// <summary>The next rectangle dragged on the live image becomes the indicator's area.</summary>
         private void ultraButtonSetIndicatorRect_Click(object sender, EventArgs e)
         {
             if (_liveWideVisionImage != null)
             {
-                liveWideVisionIndicatorArea = LiveWideVisionIndicatorDefaultArea;
-                ultraButtonFocusReset_Click(sender, e);
+                indicatorAreaFigure = new D2DrawRectangle();
+                multiImageStandard.EnableMouseMove = multiImageThumbnail.EnableMouseMove = false;
+                multiImageStandard.Cursor = multiImageThumbnail.Cursor = Cursors.Cross;
             }
+        }
+
+        private void multiImage_MouseDown(object sender, MouseEventArgs e)
+        {
+            var panel = (MultiImagePanel)sender;
+            if (indicatorAreaFigure != null && _liveWideVisionImage != null)
+            {
+                indicatorAreaStart = panel.ScreenPosToImagePos(e.Location);
+                panel.D2Figures.Add(indicatorAreaFigure);
+            }
+        }
+
+        private void multiImage_MouseMove(object sender, MouseEventArgs e)
+        {
+            var panel = (MultiImagePanel)sender;
+            if (indicatorAreaFigure != null && panel.D2Figures.Contains(indicatorAreaFigure))
+            {
+                Point p = panel.ScreenPosToImagePos(e.Location);
+                indicatorAreaFigure.Figure.Figure = new D2Rectangle(indicatorAreaStart.X, indicatorAreaStart.Y, p.X, p.Y);
+                panel.Invalidate();
+            }
+        }
+
+        /// <summary>The rectangle drawn, in pixels of the live image, is measured from now on.</summary>
+        private void multiImage_MouseUp(object sender, MouseEventArgs e)
+        {
+            var panel = (MultiImagePanel)sender;
+            if (indicatorAreaFigure == null)
+            {
+                return;
+            }
+            if (panel.D2Figures.Remove(indicatorAreaFigure))
+            {
+                double scale = panel == multiImageStandard ? 1 : _resizeScale;
+                Rectangle r = indicatorAreaFigure.Figure.Figure?.Rectangle ?? Rectangle.Empty;
+                r = new Rectangle((int)((r.X - panel.ForeDibImage.Offset.X) / scale), (int)((r.Y - panel.ForeDibImage.Offset.Y) / scale),
+                                  (int)(r.Width / scale), (int)(r.Height / scale));
+                r.Intersect(new Rectangle(Point.Empty, _liveWideVisionImage.Size));
+                if (!r.IsEmpty)
+                {
+                    liveWideVisionIndicatorArea = r;
+                    ultraButtonFocusReset_Click(sender, e);
+                }
+                panel.Invalidate();
+            }
+            indicatorAreaFigure = null;
+            multiImageStandard.EnableMouseMove = multiImageThumbnail.EnableMouseMove = true;
+            multiImageStandard.Cursor = multiImageThumbnail.Cursor = Cursors.Default;
         }
 
         private void radioPixelValue_CheckedChanged(object sender, EventArgs e)

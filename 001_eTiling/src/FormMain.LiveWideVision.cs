@@ -120,6 +120,7 @@ namespace eTiling
                 ultraCheckLiveWideVisionVisible.Checked = true;
             else
                 UpdateLiveWideVisionControls();
+            UpdateControls();
         }
 
 
@@ -133,12 +134,11 @@ namespace eTiling
             multiImageStandard.Images.ItemRemoved -= new EventHandler<ImageCollectionChangedEventArgs>(LiveWideVisionMultiImagePanelImageRemoved);
             multiImageThumbnail.Images.ItemRemoved -= new EventHandler<ImageCollectionChangedEventArgs>(LiveWideVisionMultiImagePanelImageRemoved);
             // Tiling is stopped and live is unchecked before the camera quits, so no tick reaches
-            // a closed camera. The images are freed last.
+            // a closed camera. The images stay for the tiles until the mode changes.
             LiveWideVisionStopTiling();
             if (ultraCheckLiveWideVisionVisible.Checked)
                 ultraCheckLiveWideVisionVisible.Checked = false;
             QuitCamera();
-            DisposeLiveWideVisionImages();
         }
 
 

@@ -120,6 +120,9 @@ namespace eTiling
         private LiveWideVisionLiveMatching liveWideVisionLiveMatching;
         private LiveWideVisionCaptureMatching liveWideVisionCaptureMathching;
         private Rectangle liveWideVisionIndicatorArea;
+        // The measuring area being drawn on the live image, and the point it started at.
+        private D2DrawFigure.D2DrawRectangle indicatorAreaFigure;
+        private Point indicatorAreaStart;
         private JaldanixPixelFormat liveWideVisionPixelFormat;
         private bool isLiveWideVisionTiling;
         private DateTime _firstCaptureDate;
@@ -307,6 +310,7 @@ namespace eTiling
                 if (currentViewingMode == ViewingMode.LiveWideVision)
                 {
                     EndLiveWideVisionMode();
+                    DisposeLiveWideVisionImages();
                 }
                 else
                 {
