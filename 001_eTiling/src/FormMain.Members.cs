@@ -272,7 +272,7 @@ namespace eTiling
         /// <summary>Starts the microscope control when the edition and the licence allow it.</summary>
         public void InitMicroscope()
         {
-            if (TilingConfig.Instance.MicroscopeEnabled && ProtectCheck.ProtectChecker.HasMicroscopeOption)
+            if (MicroscopeManager.Enabled)
             {
                 try
                 {
@@ -347,6 +347,7 @@ namespace eTiling
             ultraButtonInputCameraCapture.Enabled = ultraButtonFocus.Enabled = ultraButtonSaveBackImage.Enabled = camera;
             ultraButtonInputLive.Enabled = ultraButtonInputFreeze.Enabled = checkInputModeLive.Enabled = camera;
             menuItemCameraControl.Enabled = menuItemCameraResolution.Enabled = menuItemCameraBrightness.Enabled = camera;
+            menuItemDeviceSetting.Enabled = MicroscopeManager.Enabled;
             chkLevelCorrection.Enabled = _bExist3DData && images;
             btnLevelCorrectionSpecify.Enabled = btnLevelCorrectionClear.Enabled = btnLevelCorrectionCancel.Enabled = chkLevelCorrection.Checked;
             englishMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.English;
