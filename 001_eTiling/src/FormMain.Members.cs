@@ -121,6 +121,9 @@ namespace eTiling
         private LiveWideVisionLiveMatching liveWideVisionLiveMatching;
         private LiveWideVisionCaptureMatching liveWideVisionCaptureMathching;
         private Rectangle liveWideVisionIndicatorArea;
+        // The measuring area being drawn on the live image, and the point it started at.
+        private D2DrawFigure.D2DrawRectangle indicatorAreaFigure;
+        private Point indicatorAreaStart;
         private JaldanixPixelFormat liveWideVisionPixelFormat;
         private bool isLiveWideVisionTiling;
         private DateTime _firstCaptureDate;
@@ -276,7 +279,7 @@ namespace eTiling
         /// <summary>Starts the microscope control when the edition and the licence allow it.</summary>
         public void InitMicroscope()
         {
-            if (TilingConfig.Instance.MicroscopeEnabled && ProtectCheck.ProtectChecker.HasMicroscopeOption)
+            if (MicroscopeManager.Enabled)
             {
                 try
                 {
@@ -314,6 +317,7 @@ namespace eTiling
                 if (currentViewingMode == ViewingMode.LiveWideVision)
                 {
                     EndLiveWideVisionMode();
+                    DisposeLiveWideVisionImages();
                 }
                 else
                 {
@@ -350,6 +354,7 @@ namespace eTiling
             ultraButtonInputCameraCapture.Enabled = ultraButtonFocus.Enabled = ultraButtonSaveBackImage.Enabled = camera;
             ultraButtonInputLive.Enabled = ultraButtonInputFreeze.Enabled = checkInputModeLive.Enabled = camera;
             menuItemCameraControl.Enabled = menuItemCameraResolution.Enabled = menuItemCameraBrightness.Enabled = camera;
+            menuItemDeviceSetting.Enabled = MicroscopeManager.Enabled;
             chkLevelCorrection.Enabled = _bExist3DData && images;
             btnLevelCorrectionSpecify.Enabled = btnLevelCorrectionClear.Enabled = btnLevelCorrectionCancel.Enabled = chkLevelCorrection.Checked;
             englishMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.English;
