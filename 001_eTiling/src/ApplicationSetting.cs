@@ -37,8 +37,7 @@ namespace eTiling
                     AppName = "e-Tiling";
                 //PCŒŸ¸—p
                 string localAppDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                appDataFolder = string.Format(@"{0}\{1}\{2}\"
-                    , localAppDataPath, "Welvania Corporation", AppName);
+                appDataFolder = Path.Combine(localAppDataPath, "Welvania Corporation", AppName) + Path.DirectorySeparatorChar;
             }
 
             string folder = AppDataFolder;

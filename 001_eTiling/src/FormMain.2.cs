@@ -489,10 +489,10 @@ namespace eTiling
                                 }
                             }
 
-                            IntPtr textureImage = JaldanixCommon.JaldanixAllocImageData(imageFileWidth, imageFileHeight, (JaldanixPixelFormat)heightPixelFormat);
-                            IntPtr heightImage = JaldanixCommon.JaldanixAllocImageData(imageFileWidth, imageFileHeight, (JaldanixPixelFormat)texturePixelFormat);
+                            IntPtr textureImage = JaldanixCommon.JaldanixAllocImageData(imageFileWidth, imageFileHeight, (JaldanixPixelFormat)texturePixelFormat);
+                            IntPtr heightImage = JaldanixCommon.JaldanixAllocImageData(imageFileWidth, imageFileHeight, (JaldanixPixelFormat)heightPixelFormat);
 
-                            JaldanixCommon.JaldanixLoad3DDataTDV(strFileName, heightImage, textureImage, out textureMin, out textureMax,
+                            JaldanixCommon.JaldanixLoad3DDataTDV(strFileName, textureImage, heightImage, out textureMin, out textureMax,
                                 out heightMin, out heightMax);
 
                             ImageData tex = Utility.MarshalPtrToImageData(textureImage);
@@ -526,8 +526,8 @@ namespace eTiling
                                     break;
                             }
 
-                            string strTexturePath = this.SaveTextureImageToFileMapFolder(strFileName, heightImage, clippingRect);
-                            string strHeightPath = this.SaveHeightDataToFileMapFolder(strFileName, textureImage, clippingRect);
+                            string strTexturePath = this.SaveTextureImageToFileMapFolder(strFileName, textureImage, clippingRect);
+                            string strHeightPath = this.SaveHeightDataToFileMapFolder(strFileName, heightImage, clippingRect);
 
                             // Both buffers are freed as soon as the cache files are written, so
                             // nothing native is held across iterations.

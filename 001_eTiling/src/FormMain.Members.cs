@@ -224,7 +224,7 @@ namespace eTiling
                 Bounds = new Rectangle(bounds.Location, bounds.Size);
                 WindowState = bounds.WindowState;
             }
-            _strFileMapFolderPath = Path.Combine(TemporaryFolder.Path, "FileMap");
+            _strFileMapFolderPath = TemporaryFolder.Path;
             Directory.CreateDirectory(_strFileMapFolderPath);
             matchingPare.TilingProp = commonProps.TilingProperty;
             multiImageStandard.TransparentOverlap = multiImageThumbnail.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;

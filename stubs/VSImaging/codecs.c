@@ -1,15 +1,15 @@
 /* Replacement of the maker's VSImaging.dll: BMP, JPEG (libjpeg), PNG (libpng) and TIFF (libtiff)
  * load/save for the 006 persisters, and the resolution data (ExifDependentData) of the files.
  * File names are UTF-16. Loaded images are new JaldanixAllocImageData images:
- *   BMP 1 bit -> Bit1, 4/8 bit -> Indexed8 (Gray8 when the palette is the grey ramp), 24 -> Bgr24,
- *       32 -> BGRColor32 (uncompressed only); resolution from biXPelsPerMeter (unit 3, n/100).
+ *   BMP 1 bit -> Bit1, 4/8 bit -> Indexed8 (Gray8 when the palette is the grey ramp), 16 -> Gray16,
+ *       24 -> Bgr24, 32 -> BGRColor32 (uncompressed only); resolution from biXPelsPerMeter (unit 3, n/100).
  *   JPEG grey -> Gray8, colour -> Bgr24; resolution from EXIF IFD0, else from JFIF density.
  *   PNG grey 1..8 -> Gray8, 16 -> Gray16, palette -> Indexed8, RGB -> Bgr24/Bgr48, RGBA8 -> BGRColor32
  *       (grey alpha and 16-bit alpha dropped); resolution from pHYs (unit 3, n/100).
  *   TIFF strips of grey 1/8/16/32/64 bits, 8-bit palette, RGB 8/16, RGBA 8 -> the matching
  *       format; anything else through TIFFReadRGBAImage -> BGRColor32.
- * Save takes Bit1, Gray8, Indexed8, Bgr24, BGRColor32 (all four), Gray16 and Bgr48 (PNG, TIFF),
- * Float, Gray64, 32U (TIFF). JPEG writes resolution as JFIF density, TIFF as tags. */
+ * Save takes Bit1, Gray8, Indexed8, Bgr24, BGRColor32 (all four), Gray16 (BMP as 16-bit levels, PNG, TIFF),
+ * Bgr48 (PNG, TIFF), Float, Gray64, 32U (TIFF). JPEG writes resolution as JFIF density, TIFF as tags. */
 #include "vsimaging.h"
 #include <setjmp.h>
 #include <jpeglib.h>
@@ -98,7 +98,7 @@ static int load_bmp(const char *path, ImageData **out, ExifDep *e)
         fseek(f, 14 + bi.biSize, SEEK_SET);
         if (np && fread(pal, 4, np, f) != (size_t)np) goto end;
         for (int i = 0; gray && i < 256; i++) gray = pal[i].rgbBlue == i && pal[i].rgbGreen == i && pal[i].rgbRed == i;
-        if (!(m = JaldanixAllocImageData(w, h, b == 1 ? JPF_Bit1 : gray ? JPF_Gray8 : b <= 8 ? JPF_PixelFormat8bppIndexed : b == 24 ? JPF_Bgr24 : b == 32 ? JPF_BGRColor32 : -1))) goto end;
+        if (!(m = JaldanixAllocImageData(w, h, b == 1 ? JPF_Bit1 : gray ? JPF_Gray8 : b <= 8 ? JPF_PixelFormat8bppIndexed : b == 16 ? JPF_Gray16 : b == 24 ? JPF_Bgr24 : b == 32 ? JPF_BGRColor32 : -1))) goto end;
         if (m->Palette) memcpy(m->Palette->Palette, pal, 4 * (np < (int)m->Palette->PaletteCount ? np : (int)m->Palette->PaletteCount));
         uint8_t *buf = malloc(fs);
         fseek(f, off, SEEK_SET);
@@ -119,7 +119,7 @@ static int save_bmp(const char *path, const ImageData *m, int q, const ExifDep *
 {
     int pf = m->PixelFormat, b = pfbits(pf), w = m->Width, h = m->Height, np = b == 1 ? 2 : b == 8 ? 256 : 0;
     int fs = ((w * b + 31) / 32) * 4, off = 54 + 4 * np, ok = 1;
-    if (pf != JPF_Bit1 && pf != JPF_Gray8 && pf != JPF_PixelFormat8bppIndexed && pf != JPF_Bgr24 && pf != JPF_BGRColor32) return 0;
+    if (pf != JPF_Bit1 && pf != JPF_Gray8 && pf != JPF_PixelFormat8bppIndexed && pf != JPF_Gray16 && pf != JPF_Bgr24 && pf != JPF_BGRColor32) return 0;
     FILE *f = fopen(path, "wb");
     if (!f) return 0;
     uint32_t size = (uint32_t)(off + (int64_t)fs * h);

@@ -10,7 +10,7 @@
  *  TDV/VK1: "JTDV", int32 w, h, texture format (-1 none), height format, double xyCalib, zCalib,
  *           offset, uint16 xyUnit[32], zUnit[32], texture rows, height rows; height = offset + v*zCalib.
  *  FRN: "JFRN", int32 w, h, format, double calib, uint16 unit[32], the 84-byte JaldanixFrnCalibration,
- *       rows. */
+ *       rows. SaveFrnRawData writes "JFRR": its raw image (the height data FrnFileImport reads) is Float levels. */
 #include <stdio.h>
 #include <sys/stat.h>
 #include <tiffio.h>
@@ -168,23 +168,23 @@ API int JaldanixLoad3DDataVK3(const wchr *path, int type, ImageData *m, double *
 typedef struct { int32_t Type; double Coef[5]; int32_t Unit, IsEnableMinus; uint8_t YAxisName[32]; } FrnCal;
 typedef struct { char mg[4]; int32_t w, h, pf; double cal; uint16_t unit[32]; FrnCal g; } Frn;
 #pragma pack(pop)
-static uint8_t frnsave(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g)
+static uint8_t frnsave(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g, char kind)
 {
     if (!m || !fok(m->PixelFormat)) return 0;
     FILE *f = wopen(path, "wb");
     if (!f) return 0;
-    Frn h = { "JFRN", m->Width, m->Height, m->PixelFormat, cal };
+    Frn h = { { 'J', 'F', 'R', kind }, m->Width, m->Height, m->PixelFormat, cal };
     wunit(h.unit, unit);
     h.g = g;
     int ok = fwrite(&h, sizeof h, 1, f) && wrows(f, m);
     return !fclose(f) && ok;
 }
-API uint8_t JaldanixSaveFrn(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g); }
-API uint8_t JaldanixSaveFrnRawData(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g); }
+API uint8_t JaldanixSaveFrn(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g, 'N'); }
+API uint8_t JaldanixSaveFrnRawData(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g, 'R'); }
 static FILE *frnhdr(const wchr *path, Frn *h)
 {
     FILE *f = wopen(path, "rb");
-    if (f && (fread(h, sizeof *h, 1, f) != 1 || memcmp(h->mg, "JFRN", 4) || h->w <= 0 || h->h <= 0 || !fok(h->pf))) { fclose(f); f = NULL; }
+    if (f && (fread(h, sizeof *h, 1, f) != 1 || memcmp(h->mg, "JFR", 3) || h->w <= 0 || h->h <= 0 || !fok(h->pf))) { fclose(f); f = NULL; }
     return f;
 }
 API uint8_t JaldanixGetFrnData(const wchr *path, int *w, int *h, int *pf, double *cal, wchr *unit, FrnCal *g)
@@ -203,7 +203,7 @@ API uint8_t JaldanixGetFrnRawImageFormat(const wchr *path, int *pf)
     FILE *f = frnhdr(path, &r);
     if (!f) return 0;
     fclose(f);
-    *pf = r.pf;
+    *pf = r.mg[3] == 'R' ? JPF_Float : r.pf;
     return 1;
 }
 static uint8_t frnload(const wchr *path, ImageData *m, int memorder)

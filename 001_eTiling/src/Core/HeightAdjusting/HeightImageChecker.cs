@@ -24,7 +24,10 @@ namespace eTiling.Core.HeightAdjusting {
 			this.heightLo = (realHeightLo - this.provider.RealLowPos) / this.provider.ZCalibration;
 			this.heightHi = (realHeightHi - this.provider.RealLowPos) / this.provider.ZCalibration;
 			this.pHeightImage = this.provider.GetHeightImage();
-			ImageData heightData = Utility.MarshalPtrToImageData(this.pHeightImage);
+			// The provider gives a DIB; the view over its rows is freed at once, the rows stay.
+			IntPtr view = JaldanixCommon.JaldanixDibToImageData(this.pHeightImage);
+			ImageData heightData = Utility.MarshalPtrToImageData(view);
+			JaldanixCommon.JaldanixFreeImageDataHeader(view);
 			this.imageHeight = (int)heightData.Height;
 			this.imageWidth = (int)heightData.Width;
 			int stride = heightData.Stride;

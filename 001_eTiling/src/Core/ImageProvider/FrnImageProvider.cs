@@ -1,5 +1,6 @@
 using System;
 using eTiling.Core.FileImport;
+using MiraTo;
 using MiraTo.Imaging;
 
 namespace eTiling.Core.ImageProvider
@@ -38,14 +39,22 @@ namespace eTiling.Core.ImageProvider
         }
 
         /// <summary>
-        /// The height data as a DIB; free it with FreeHeightImage.
+        /// The height data as a DIB of 16-bit levels (as HeightImageChecker reads them); free it with FreeHeightImage.
         /// </summary>
         public IntPtr GetHeightImage()
         {
             using (FrnFileImport import = new FrnFileImport(this.fileName))
             {
                 import.LoadHeightData(true);
-                return TilingUtility.ImageDataToDib(import.HeightImage);
+                IntPtr levels = TilingUtility.ConvertPixelFormat(Utility.MarshalPtrToImageData(import.HeightImage), JaldanixPixelFormat.Gray16);
+                try
+                {
+                    return TilingUtility.ImageDataToDib(levels);
+                }
+                finally
+                {
+                    JaldanixCommon.JaldanixFreeImageData(levels);
+                }
             }
         }
 
