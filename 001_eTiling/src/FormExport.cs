@@ -120,6 +120,9 @@ namespace eTiling
             set { chkCorrect.Checked = !value; }
         }
 
+        /// <summary>The four level-correction reference points (full-size coordinates), or null.</summary>
+        public Point[] LevelCorrectionPoints { get; set; }
+
         /// <summary>
         /// Takes the images (ThumbDibImage) to tile. Their height data, when the loaded files had
         /// any, is read back from HeightMapImageInfoList.xml in the temporary folder.
@@ -447,7 +450,7 @@ namespace eTiling
                     {
                         using (MultiImageExportBase export = ext == ".lext"
                             ? (MultiImageExportBase)new LextFileExport(images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, TableHi, chkBrend.Checked)
-                            : new Vk3FileExport(texture, images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, lightThreshold, TableHi, chkBrend.Checked, null))
+                            : new Vk3FileExport(texture, images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, lightThreshold, TableHi, chkBrend.Checked, LevelCorrectionPoints))
                         {
                             export.Do(bgw, filePath, Rectangle.Empty, complementation, Environment.ProcessorCount);
                         }

@@ -1180,6 +1180,7 @@ namespace eTiling
                 using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(multiImageStandard.Images.ToArray()), additionalProviders,
                     multiImageStandard.ScaleAppear, currentCalibration.CalibrationName, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
                 {
+                    form.LevelCorrectionPoints = levelCorrectionPoints.Count == 4 ? levelCorrectionPoints.ToArray() : null;
                     form.ShowDialog(this);
                 }
             });

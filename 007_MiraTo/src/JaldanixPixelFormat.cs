@@ -90,12 +90,12 @@ namespace MiraTo
         GrayFloat32 = Float,
         PixelGrey32BitFloat = Float,
         Grayscale32 = Float,
-        PF_32BIT = Float,
         FloatingPoint = Float,
         Gray32 = Float,
         // 32-bit unsigned
         JaldanixPixelFormat32U = 9,
         Bit_32 = JaldanixPixelFormat32U,
+        PF_32BIT = JaldanixPixelFormat32U,
         // 64-bit float
         Gray64 = 10,
         Float64 = Gray64,

@@ -144,7 +144,8 @@ API int JaldanixGet3DDataInfoVK3(const wchr *path, int type, int *w, int *h, int
     *w = ih[0]; *h = ih[1]; *pf = vkfmt(ih[2]);
     return 1;
 }
-/* rawMin/rawMax of the plane, realLowPos = rawMin * calibZ, depth = the plane's bit depth. */
+/* rawMin/rawMax of the plane, realLowPos = rawMin * calibZ, depth = the plane's bit depth; a height plane
+ * comes as levels above rawMin. */
 API int JaldanixLoad3DDataVK3(const wchr *path, int type, ImageData *m, double *rmin, double *rmax, double *low, double *cxy, double *cz,
                               int *depth, wchr *uxy, wchr *uz, JaldanixRect clip)
 {
@@ -157,6 +158,9 @@ API int JaldanixLoad3DDataVK3(const wchr *path, int type, ImageData *m, double *
     ImageData *t = vkfmt(ih[2]) >= 0 ? rrows(f, ih[0], ih[1], vkfmt(ih[2]), rmin, rmax) : NULL;
     fclose(f);
     if (!t) return 0;
+    PX q = px(t);
+    for (int y = 0; type == 2 && y < q.h; y++)   /* heights above rawMin, the level realLowPos gives */
+        for (int x = 0; x < q.w; x++) pv(&q, row(&q, y), x, 0, gv(&q, row(&q, y), x, 0) - *rmin);
     wput8(uxy, vkunit(c[38], &dxy), 255); wput8(uz, vkunit(c[39], &dz), 255);
     *cxy = c[42] / dxy; *cz = c[44] / dz; *low = *rmin * *cz; *depth = ih[2];
     put(t, m, clip.Width ? clip.X : 0, clip.Height ? clip.Y : 0);

@@ -496,7 +496,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileHeightImage32(IBackgroundWorker bgw, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess, out nint maskImage)
         {
-            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Grayscale32);
             JaldanixProcessing.JaldanixInitFloatImage(result, 1.1754944e-38f);
 
@@ -604,7 +604,7 @@ namespace eTiling.Core.FileExport
         /// </summary>
         protected nint TileHeightImage32WithMask(IBackgroundWorker bgw, nint _lightImage, int _lightThreshold, ITilingComplementation tilingComplementation, int blendDistanceImageCreatorMaxProcess, out nint maskImage)
         {
-            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Float);
+            maskImage = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.PixelFormat8bppIndexed);
             nint result = JaldanixCommon.JaldanixAllocImageData(exportSize.Width, exportSize.Height, JaldanixPixelFormat.Grayscale32);
             JaldanixProcessing.JaldanixInitFloatImage(result, 1.1754944e-38f);
 

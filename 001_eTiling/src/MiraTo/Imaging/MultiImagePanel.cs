@@ -1683,7 +1683,7 @@ namespace MiraTo.Imaging
 			}
 			// Figures are drawn in screen space, with the rectangle of the whole image area and
 			// the current zoom.
-			using(System.Drawing.Graphics g = System.Drawing.Graphics.FromHdcInternal(memDC))
+			using(System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(memDC))
 			{
 				double ratio = this._zoom;
 				System.Drawing.Size viewSize = this.ImageSize;

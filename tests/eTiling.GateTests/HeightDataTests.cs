@@ -1,0 +1,268 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using NUnit.Framework;
+using MiraTo;
+using MiraTo.Imaging;
+using eTiling.Core.FileExport;
+using eTiling.Imaging;
+
+namespace eTiling.GateTests
+{
+	/// <summary>
+	/// Height data (3D option, open behind the gate) through the main window in file mode: tiles
+	/// written by the program's own exporters are opened as a project at the offsets they were cut
+	/// at, exported as 3D data from the export dialog and the export is opened again. Message boxes
+	/// are closed by a timer and fail the test.
+	/// </summary>
+	[TestFixture]
+	public class HeightDataTests
+	{
+		private static readonly Size TileSize = new Size(240, 200);
+		private string dir;
+		private Timer timer;
+		private readonly List<string> messages = new List<string>();
+
+		[SetUp]
+		public void SetUp()
+		{
+			dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			messages.Clear();
+			timer = new Timer { Interval = 100 };
+			timer.Tick += (s, e) =>
+			{
+				foreach (ETMessageBoxForm box in Application.OpenForms.OfType<ETMessageBoxForm>().ToArray())
+				{
+					messages.Add(string.Join(" ", box.Controls.Cast<Control>().Select(c => c.Text)));
+					box.Close();
+				}
+			};
+			timer.Start();
+		}
+
+		[TearDown]
+		public void TearDown()
+		{
+			timer.Dispose();
+			Directory.Delete(dir, true);
+			CollectionAssert.IsEmpty(messages);
+		}
+
+		/// <summary>Heights of the scene in um.</summary>
+		private static double Height(int x, int y)
+		{
+			return 2.0 + 0.01 * (x + 2 * y);
+		}
+
+		/// <summary>Address of pixel (x, y), counted from the top row.</summary>
+		private static unsafe byte* At(ImageData image, int x, int y)
+		{
+			int row = image.Origin == JaldanixOrigin.BottomLeft ? image.Height - 1 - y : y;
+			return (byte*)image.Scan0 + row * image.Stride + x * image.BytesPerPixel;
+		}
+
+		/// <summary>The main window in file mode with the files opened as a project at the places.</summary>
+		private FormMain Open(Point[] places, params string[] files)
+		{
+			string project = Path.Combine(dir, Path.GetRandomFileName() + ".eproj");
+			File.WriteAllText(project, "<Project><ProjectInformation><ImageNum>" + files.Length + "</ImageNum></ProjectInformation>"
+				+ string.Concat(files.Select((f, i) => "<Image><FilePath>" + f + "</FilePath><OffsetX>" + places[i].X
+					+ "</OffsetX><OffsetY>" + places[i].Y + "</OffsetY></Image>")) + "</Project>");
+			var props = new CommonProperties();
+			props.Load();
+			FormMain form = TilingFactory.Instance.CreateFormMain();
+			form.Initialize(props);
+			Assert.IsTrue(form.ChangeModeFile());
+			form.StartupProjectFile = project;
+			form.Show();
+			Application.DoEvents();
+			Assert.AreEqual(places, Panel(form).Images.Select(image => image.Offset).ToArray());
+			return form;
+		}
+
+		private static MultiImagePanel Panel(FormMain form)
+		{
+			return (MultiImagePanel)form.Controls.Find("multiImageStandard", true).Single();
+		}
+
+		/// <summary>The Export button; in the dialog 3D data (Correct checked) is written to output.</summary>
+		private static void Export(FormMain form, string output)
+		{
+			using (var opened = new Timer { Interval = 100 })
+			{
+				opened.Tick += (s, e) =>
+				{
+					FormExport export = Application.OpenForms.OfType<FormExport>().FirstOrDefault();
+					if (export == null)
+					{
+						return;
+					}
+					opened.Stop();
+					var output3D = (RadioButton)typeof(FormExport).GetField("radOutput3D", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(export);
+					if (output3D.Enabled)
+					{
+						output3D.Checked = true;
+						typeof(FormExport).GetMethod("Output3DFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(export, new object[] { output, Path.GetExtension(output) });
+					}
+					export.Close();
+				};
+				opened.Start();
+				typeof(FormMain).GetMethod("ultraButtonExport_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+			}
+			Assert.IsTrue(File.Exists(output), "no 3D export");
+		}
+
+		/// <summary>The heights the window holds for its one loaded file (cache and HeightMapImageInfoList.xml).</summary>
+		private static unsafe double[,] LoadedHeights()
+		{
+			HeightMapImageInfo info;
+			using (FileStream fs = File.OpenRead(Path.Combine(TemporaryFolder.Path, "HeightMapImageInfoList.xml")))
+			{
+				info = (HeightMapImageInfo)((ArrayList)new XmlSerializer(typeof(ArrayList), new[] { typeof(HeightMapImageInfo) }).Deserialize(fs))[0];
+			}
+			IntPtr vim = JaldanixCommon.JaldanixLoadImageDataFromVim(Path.Combine(TemporaryFolder.Path, info.FileName));
+			try
+			{
+				ImageData data = vim.MarshalPtrToImageData();
+				var heights = new double[data.Width, data.Height];
+				for (int y = 0; y < data.Height; y++)
+					for (int x = 0; x < data.Width; x++)
+						heights[x, y] = info.RealLowPos + info.CalibZ * (data.PixelFormat == JaldanixPixelFormat.Float ? *(float*)At(data, x, y) : *(ushort*)At(data, x, y));
+				return heights;
+			}
+			finally
+			{
+				JaldanixCommon.JaldanixFreeImageData(vim);
+			}
+		}
+
+		/// <summary>
+		/// Two tiles of the scene (the second 3 um too high) written as TDV, TDR or FRN height data
+		/// load, show at their places and are tiled with the height adjustment; the export opens
+		/// again with the scene's heights (TDR files carry no base: heights above the lowest).
+		/// </summary>
+		[TestCase(".tdv")]
+		[TestCase(".tdr")]
+		[TestCase(".frn")]
+		public unsafe void HeightTilesLoadTileExportAndReadBack(string ext)
+		{
+			Point[] places = { new Point(0, 0), new Point(140, 30) };
+			var random = new Random(7);
+			byte[] cells = Enumerable.Range(0, 64 * 64).Select(i => (byte)random.Next(256)).ToArray();
+			string[] tiles = places.Select(place =>
+			{
+				string path = Path.Combine(dir, "t" + place.X + ext);
+				using (var height = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Float))
+				using (var texture = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Bgr24))
+				{
+					ImageData h = height.ImageDataPointer.MarshalPtrToImageData(), t = texture.ImageDataPointer.MarshalPtrToImageData();
+					for (int y = 0; y < TileSize.Height; y++)
+						for (int x = 0; x < TileSize.Width; x++)
+						{
+							*(float*)At(h, x, y) = (float)(Height(place.X + x, place.Y + y) + (place.X > 0 ? 3.0 : 0.0));
+							byte* p = At(t, x, y);
+							p[0] = p[2] = cells[(place.Y + y) / 8 * 64 + (place.X + x) / 8];
+							p[1] = (byte)(255 - p[0]);
+						}
+					using (IFileExport export = ext == ".tdr" ? new TdrFileExport(height.ImageDataPointer, texture.ImageDataPointer, 1.0, "um", "um")
+						: ext == ".frn" ? (IFileExport)new FrnFileHeightDataExport(height.ImageDataPointer, 1.0, "um")
+						: new TdvFileExport(height.ImageDataPointer, texture.ImageDataPointer, 1.0, "um", "um"))
+					{
+						export.Do(path, Rectangle.Empty);
+					}
+				}
+				return path;
+			}).ToArray();
+			string output = Path.Combine(dir, "tiled" + ext);
+			using (FormMain form = Open(places, tiles))
+			{
+				// The TDV texture shows in colour; TDR and FRN textures are 16-bit grey.
+				Assert.AreEqual(ext == ".tdv" ? JaldanixPixelFormat.Bgr24 : JaldanixPixelFormat.Gray16, Panel(form)[0].PixelFormat);
+				Export(form, output);
+				form.Close();
+			}
+			using (FormMain form = Open(new[] { Point.Empty }, output))
+			{
+				double[,] heights = LoadedHeights();
+				double offset = ext == ".tdr" ? Height(0, 0) : 0;
+				Assert.AreEqual(new[] { 380, 230 }, new[] { heights.GetLength(0), heights.GetLength(1) });
+				for (int y = 0; y < 230; y++)
+					for (int x = 0; x < 380; x++)
+						if (places.Any(p => new Rectangle(p, TileSize).Contains(x, y)))
+							Assert.AreEqual(Height(x, y), heights[x, y] + offset, 1e-3, "{0},{1}", x, y);
+				form.Close();
+			}
+		}
+
+		/// <summary>
+		/// Level correction: two flat VK4 tiles, 1 um and 4 um high, with a gap between them. Four
+		/// reference points clicked after Specify reach the VK4 export, which levels both blocks to
+		/// the middle of the reference heights (LevelCorrection), 2.5 um; the export opens again.
+		/// </summary>
+		[Test]
+		public unsafe void LevelCorrectionPointsReachVk4Export()
+		{
+			// The base of Vk3.Save: a VK4 without images, 1 um per pixel and 1 nm per height digit.
+			string template = Path.Combine(dir, "base.vk4");
+			int[] sizes = { 12, 68, 4, Marshal.SizeOf(typeof(Vk3ConditionBlock)), Marshal.SizeOf(typeof(Vk4ConditionBlock)), 16 };
+			var offsets = new Vk3OffsetTable { PatchWorkOffset = (uint)(sizes.Sum() - 16), Height0Offset = (uint)sizes.Sum() };
+			offsets.StringDataOffset = offsets.Height0Offset + (uint)Marshal.SizeOf(typeof(Vk3PaletteImageHeader));
+			var condition = new Vk3ConditionBlock { XYLengthUnit = 1, XLengthPerPixel = 1000000, YLengthPerPixel = 1000000, ZLengthUnit = 1, ZLengthPerDigit = 1000 };
+			MethodInfo write = typeof(Vk3).GetMethod("WriteObject", BindingFlags.NonPublic | BindingFlags.Static);
+			using (FileStream stream = File.Create(template))
+			{
+				foreach (object block in new object[] { new Vk3Header(), offsets, new Vk4OffsetTable(), condition, new Vk4ConditionBlock(), new Vk3CombineBlock(),
+					new Vk3PaletteImageHeader { Palette = new Vk3Palette[256] } })
+				{
+					write.Invoke(null, new[] { block, stream });
+				}
+				stream.Write(new byte[8], 0, 8);
+			}
+			Point[] places = { new Point(0, 0), new Point(300, 0) };
+			string[] tiles = new[] { 1.0, 4.0 }.Select((level, i) =>
+			{
+				string path = Path.Combine(dir, "v" + i + ".vk4");
+				using (var height = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.JaldanixPixelFormat32U))
+				using (var texture = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Bgr24))
+				{
+					ImageData h = height.ImageDataPointer.MarshalPtrToImageData();
+					for (int y = 0; y < TileSize.Height; y++)
+						for (int x = 0; x < TileSize.Width; x++)
+							*(uint*)At(h, x, y) = (uint)(level * 1000);
+					Vk3.Save(path, null, texture.ImageDataPointer.MarshalPtrToImageData(), h, null, new Vk3(template, true), 1.0, "um");
+				}
+				return path;
+			}).ToArray();
+			string output = Path.Combine(dir, "tiled.vk4");
+			using (FormMain form = Open(places, tiles))
+			{
+				((CheckBox)form.Controls.Find("chkLevelCorrection", true).Single()).Checked = true;
+				((Button)form.Controls.Find("btnLevelCorrectionSpecify", true).Single()).PerformClick();
+				MethodInfo mouseDown = typeof(MultiImagePanel).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+				foreach (Point p in new[] { new Point(50, 100), new Point(200, 100), new Point(350, 100), new Point(500, 100) })
+				{
+					Point screen = Panel(form).ImagePosToScreenPos(p);
+					mouseDown.Invoke(Panel(form), new object[] { new MouseEventArgs(MouseButtons.Left, 1, screen.X, screen.Y, 0) });
+				}
+				Assert.AreEqual(4, Panel(form).D2Figures.Count);
+				Export(form, output);
+				form.Close();
+			}
+			using (FormMain form = Open(new[] { Point.Empty }, output))
+			{
+				double[,] heights = LoadedHeights();
+				Assert.AreEqual(2.5, heights[100, 100], 1e-3);
+				Assert.AreEqual(2.5, heights[400, 100], 1e-3);
+				form.Close();
+			}
+		}
+	}
+}
