@@ -37,7 +37,8 @@ namespace eTiling
                     AppName = "e-Tiling";
                 //PCŒŸ¸—p
                 string localAppDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                appDataFolder = Path.Combine(localAppDataPath, "Welvania Corporation", AppName) + Path.DirectorySeparatorChar;
+                appDataFolder = Path.Combine(localAppDataPath, "Welvania Corporation", AppName)
+                    + Path.DirectorySeparatorChar;
             }
 
             string folder = AppDataFolder;

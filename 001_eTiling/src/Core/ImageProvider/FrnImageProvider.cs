@@ -39,14 +39,16 @@ namespace eTiling.Core.ImageProvider
         }
 
         /// <summary>
-        /// The height data as a DIB of 16-bit levels (as HeightImageChecker reads them); free it with FreeHeightImage.
+        /// The height data as a DIB of 16-bit levels, as HeightImageChecker reads them; free it with
+        /// FreeHeightImage.
         /// </summary>
         public IntPtr GetHeightImage()
         {
             using (FrnFileImport import = new FrnFileImport(this.fileName))
             {
                 import.LoadHeightData(true);
-                IntPtr levels = TilingUtility.ConvertPixelFormat(Utility.MarshalPtrToImageData(import.HeightImage), JaldanixPixelFormat.Gray16);
+                ImageData height = Utility.MarshalPtrToImageData(import.HeightImage);
+                IntPtr levels = TilingUtility.ConvertPixelFormat(height, JaldanixPixelFormat.Gray16);
                 try
                 {
                     return TilingUtility.ImageDataToDib(levels);
