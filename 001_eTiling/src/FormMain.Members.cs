@@ -228,7 +228,7 @@ namespace eTiling
                 Bounds = new Rectangle(bounds.Location, bounds.Size);
                 WindowState = bounds.WindowState;
             }
-            _strFileMapFolderPath = Path.Combine(TemporaryFolder.Path, "FileMap");
+            _strFileMapFolderPath = TemporaryFolder.Path;
             Directory.CreateDirectory(_strFileMapFolderPath);
             matchingPare.TilingProp = commonProps.TilingProperty;
             multiImageStandard.TransparentOverlap = multiImageThumbnail.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;
@@ -1231,6 +1231,7 @@ namespace eTiling
                     multiImageStandard.ScaleAppear, currentCalibration.CalibrationName, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
                 {
                     form.WinROOFBridge = wrBridge;
+                    form.LevelCorrectionPoints = levelCorrectionPoints.Count == 4 ? levelCorrectionPoints.ToArray() : null;
                     form.ShowDialog(this);
                 }
             });

@@ -10,7 +10,7 @@
  *  TDV/VK1: "JTDV", int32 w, h, texture format (-1 none), height format, double xyCalib, zCalib,
  *           offset, uint16 xyUnit[32], zUnit[32], texture rows, height rows; height = offset + v*zCalib.
  *  FRN: "JFRN", int32 w, h, format, double calib, uint16 unit[32], the 84-byte JaldanixFrnCalibration,
- *       rows. */
+ *       rows. SaveFrnRawData writes "JFRR": its raw image (the height data FrnFileImport reads) is Float levels. */
 #include <stdio.h>
 #include <sys/stat.h>
 #include <tiffio.h>
@@ -144,7 +144,8 @@ API int JaldanixGet3DDataInfoVK3(const wchr *path, int type, int *w, int *h, int
     *w = ih[0]; *h = ih[1]; *pf = vkfmt(ih[2]);
     return 1;
 }
-/* rawMin/rawMax of the plane, realLowPos = rawMin * calibZ, depth = the plane's bit depth. */
+/* rawMin/rawMax of the plane, realLowPos = rawMin * calibZ, depth = the plane's bit depth; a height plane
+ * comes as levels above rawMin. */
 API int JaldanixLoad3DDataVK3(const wchr *path, int type, ImageData *m, double *rmin, double *rmax, double *low, double *cxy, double *cz,
                               int *depth, wchr *uxy, wchr *uz, JaldanixRect clip)
 {
@@ -157,6 +158,9 @@ API int JaldanixLoad3DDataVK3(const wchr *path, int type, ImageData *m, double *
     ImageData *t = vkfmt(ih[2]) >= 0 ? rrows(f, ih[0], ih[1], vkfmt(ih[2]), rmin, rmax) : NULL;
     fclose(f);
     if (!t) return 0;
+    PX q = px(t);
+    for (int y = 0; type == 2 && y < q.h; y++)   /* heights above rawMin, the level realLowPos gives */
+        for (int x = 0; x < q.w; x++) pv(&q, row(&q, y), x, 0, gv(&q, row(&q, y), x, 0) - *rmin);
     wput8(uxy, vkunit(c[38], &dxy), 255); wput8(uz, vkunit(c[39], &dz), 255);
     *cxy = c[42] / dxy; *cz = c[44] / dz; *low = *rmin * *cz; *depth = ih[2];
     put(t, m, clip.Width ? clip.X : 0, clip.Height ? clip.Y : 0);
@@ -168,23 +172,23 @@ API int JaldanixLoad3DDataVK3(const wchr *path, int type, ImageData *m, double *
 typedef struct { int32_t Type; double Coef[5]; int32_t Unit, IsEnableMinus; uint8_t YAxisName[32]; } FrnCal;
 typedef struct { char mg[4]; int32_t w, h, pf; double cal; uint16_t unit[32]; FrnCal g; } Frn;
 #pragma pack(pop)
-static uint8_t frnsave(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g)
+static uint8_t frnsave(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g, char kind)
 {
     if (!m || !fok(m->PixelFormat)) return 0;
     FILE *f = wopen(path, "wb");
     if (!f) return 0;
-    Frn h = { "JFRN", m->Width, m->Height, m->PixelFormat, cal };
+    Frn h = { { 'J', 'F', 'R', kind }, m->Width, m->Height, m->PixelFormat, cal };
     wunit(h.unit, unit);
     h.g = g;
     int ok = fwrite(&h, sizeof h, 1, f) && wrows(f, m);
     return !fclose(f) && ok;
 }
-API uint8_t JaldanixSaveFrn(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g); }
-API uint8_t JaldanixSaveFrnRawData(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g); }
+API uint8_t JaldanixSaveFrn(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g, 'N'); }
+API uint8_t JaldanixSaveFrnRawData(const wchr *path, ImageData *m, double cal, const wchr *unit, FrnCal g) { return frnsave(path, m, cal, unit, g, 'R'); }
 static FILE *frnhdr(const wchr *path, Frn *h)
 {
     FILE *f = wopen(path, "rb");
-    if (f && (fread(h, sizeof *h, 1, f) != 1 || memcmp(h->mg, "JFRN", 4) || h->w <= 0 || h->h <= 0 || !fok(h->pf))) { fclose(f); f = NULL; }
+    if (f && (fread(h, sizeof *h, 1, f) != 1 || memcmp(h->mg, "JFR", 3) || h->w <= 0 || h->h <= 0 || !fok(h->pf))) { fclose(f); f = NULL; }
     return f;
 }
 API uint8_t JaldanixGetFrnData(const wchr *path, int *w, int *h, int *pf, double *cal, wchr *unit, FrnCal *g)
@@ -203,7 +207,7 @@ API uint8_t JaldanixGetFrnRawImageFormat(const wchr *path, int *pf)
     FILE *f = frnhdr(path, &r);
     if (!f) return 0;
     fclose(f);
-    *pf = r.pf;
+    *pf = r.mg[3] == 'R' ? JPF_Float : r.pf;
     return 1;
 }
 static uint8_t frnload(const wchr *path, ImageData *m, int memorder)
