@@ -21,41 +21,8 @@ namespace eTiling
     /// (whole or in blocks) or as 3D data (TDV, TDR, FRN height, VK4, LEXT, OLS).
     /// Export settings (TableHi, LightThreshold, HeightLo/Hi, M3DPath) are kept in ProfileExport.ini.
     /// </summary>
-    internal class FormExport : Form
+    internal partial class FormExport : Form
     {
-        protected GroupBox groupResolution = new GroupBox { Text = "Resolution", Location = new Point(5, 6), Size = new Size(191, 93) };
-        protected RadioButton radioPixelSize = new RadioButton { Text = "100%", Location = new Point(8, 16), Size = new Size(80, 20), Checked = true };
-        protected RadioButton radioHalf = new RadioButton { Text = "50%", Location = new Point(8, 40), Size = new Size(80, 20) };
-        protected RadioButton radioQuarter = new RadioButton { Text = "25%", Location = new Point(8, 64), Size = new Size(80, 20) };
-        protected RadioButton radioOptionalSize = new RadioButton { Text = "Other", Location = new Point(96, 16), Size = new Size(80, 20) };
-        protected NumericUpDown numericOptionalSize = new NumericUpDown { Location = new Point(96, 40), Size = new Size(60, 20), Minimum = 1, Maximum = 100, Value = 100 };
-        protected Label label9 = new Label { Text = "%", Location = new Point(160, 42), Size = new Size(20, 20) };
-        protected GroupBox groupColor = new GroupBox { Text = "Color", Location = new Point(5, 106), Size = new Size(191, 55) };
-        protected Button btnDisplayRange = new Button { Text = "Range...", Location = new Point(96, 20), Size = new Size(88, 26) };
-        protected GroupBox groupBox1 = new GroupBox { Text = "Output", Location = new Point(5, 167), Size = new Size(191, 50) };
-        protected RadioButton radOutput2D = new RadioButton { Text = "2D image", Location = new Point(8, 20), Size = new Size(85, 20), Checked = true };
-        protected CheckBox chkBrend = new CheckBox { Text = "Blending", Location = new Point(6, 223), Size = new Size(180, 20), Checked = true };
-        protected Button buttonPreview = new Button { Text = "Preview", Location = new Point(21, 243), Size = new Size(150, 30) };
-        protected Button buttonOK = new Button { Text = "Export...", Location = new Point(21, 283), Size = new Size(150, 30) };
-        protected ComboBox comboDivide = new ComboBox { Location = new Point(14, 330), Size = new Size(170, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-        protected GroupBox groupScale = new GroupBox { Text = "Scale", Location = new Point(5, 367), Size = new Size(191, 50) };
-        protected CheckBox checkScale = new CheckBox { Text = "Draw the scale", Location = new Point(8, 20), Size = new Size(170, 20) };
-        protected GroupBox groupBox2 = new GroupBox { Text = "Transfer", Location = new Point(5, 422), Size = new Size(191, 80) };
-        protected CheckBox chkTransferM3D = new CheckBox { Text = "Open in the 3D viewer", Location = new Point(8, 20), Size = new Size(175, 20) };
-        protected Button buttonSendTo = new Button { Text = "Send to...", Location = new Point(8, 46), Size = new Size(88, 26), Visible = false };
-        protected CheckBox chkFillOverlapFixedValue = new CheckBox { Text = "Fill overlaps", Location = new Point(6, 535), Size = new Size(180, 20) };
-        protected Panel pnlDrawBorderFixedValue = new Panel { Location = new Point(130, 566), Size = new Size(60, 24) };
-        protected CheckBox chkDrawBorderFixedValue = new CheckBox { Text = "Draw borders", Location = new Point(6, 568), Size = new Size(120, 20) };
-        protected CheckBox chkCorrect = new CheckBox { Text = "Correct", Location = new Point(6, 601), Size = new Size(130, 20), Checked = true };
-        protected Button buttonCorrectSetting = new Button { Text = "Setting...", Location = new Point(142, 598), Size = new Size(60, 24) };
-        protected Label label10 = new Label { Text = "Exclude BG", Location = new Point(4, 625), Size = new Size(108, 20) };
-        protected RadioButton radExcludeBGEnabled = new RadioButton { Text = "On", Location = new Point(112, 623), Size = new Size(37, 20) };
-        protected RadioButton radExcludeBGDisabled = new RadioButton { Text = "Off", Location = new Point(149, 623), Size = new Size(45, 20), Checked = true };
-        private readonly RadioButton radOutput3D = new RadioButton { Text = "3D data", Location = new Point(96, 20), Size = new Size(85, 20), Enabled = false };
-        private readonly Button buttonBackColor = new Button { Text = "Back color...", Location = new Point(8, 20), Size = new Size(84, 26) };
-        private readonly NumericUpDown numericBorderWidth = new NumericUpDown { Location = new Point(0, 0), Size = new Size(55, 20), Minimum = 1, Maximum = 20, Value = 1 };
-        private readonly PictureBox picturePreview = new PictureBox { Location = new Point(205, 6), Size = new Size(652, 740), BorderStyle = BorderStyle.FixedSingle, SizeMode = PictureBoxSizeMode.Zoom, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
-
         private static readonly int[] DivideSizes = { 0, 1024, 2048, 4096 };
         private readonly Ini profile = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileExport.ini"));
         private ThumbDibImage[] images = new ThumbDibImage[0];
@@ -72,40 +39,11 @@ namespace eTiling
 
         public FormExport()
         {
-            Text = "Export";
-            ClientSize = new Size(864, 752);
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
+            InitializeComponent();
             if (TilingConfig.ApplicationIcon != null)
             {
-                Icon = TilingConfig.ApplicationIcon;
+                this.Icon = TilingConfig.ApplicationIcon;
             }
-            groupResolution.Controls.AddRange(new Control[] { radioPixelSize, radioHalf, radioQuarter, radioOptionalSize, numericOptionalSize, label9 });
-            groupColor.Controls.AddRange(new Control[] { buttonBackColor, btnDisplayRange });
-            groupBox1.Controls.AddRange(new Control[] { radOutput2D, radOutput3D });
-            groupScale.Controls.Add(checkScale);
-            groupBox2.Controls.AddRange(new Control[] { chkTransferM3D, buttonSendTo });
-            pnlDrawBorderFixedValue.Controls.Add(numericBorderWidth);
-            Controls.AddRange(new Control[] { groupResolution, groupColor, groupBox1, chkBrend, buttonPreview, buttonOK, comboDivide, groupScale, groupBox2,
-                chkFillOverlapFixedValue, pnlDrawBorderFixedValue, chkDrawBorderFixedValue, chkCorrect, buttonCorrectSetting, label10, radExcludeBGEnabled, radExcludeBGDisabled, picturePreview });
-            comboDivide.Items.AddRange(new object[] { "Single file", "Blocks of 1024 px", "Blocks of 2048 px", "Blocks of 4096 px" });
-
-            buttonBackColor.Click += delegate
-            {
-                using (ColorDialog dlg = new ColorDialog { Color = backColor })
-                {
-                    if (dlg.ShowDialog(this) == DialogResult.OK)
-                    {
-                        backColor = dlg.Color;
-                    }
-                }
-            };
-            btnDisplayRange.Click += btnDisplayRange_Click;
-            buttonPreview.Click += delegate { ShowPreview(); };
-            buttonOK.Click += buttonOK_Click;
-            buttonCorrectSetting.Click += buttonCorrectSetting_Click;
-            buttonSendTo.Click += buttonSendTo_Click;
         }
 
         public FormExport(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear, string calibrationName, double sourceImageCalibration, string calibrationUnit)
@@ -282,6 +220,22 @@ namespace eTiling
             {
                 old.Dispose();
             }
+        }
+
+        private void buttonBackColor_Click(object sender, EventArgs e)
+        {
+            using (ColorDialog dlg = new ColorDialog { Color = backColor })
+            {
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    backColor = dlg.Color;
+                }
+            }
+        }
+
+        private void buttonPreview_Click(object sender, EventArgs e)
+        {
+            ShowPreview();
         }
 
         private void btnDisplayRange_Click(object sender, EventArgs e)
@@ -565,6 +519,10 @@ namespace eTiling
                 if (picturePreview.Image != null)
                 {
                     picturePreview.Image.Dispose();
+                }
+                if (components != null)
+                {
+                    components.Dispose();
                 }
             }
             base.Dispose(disposing);
