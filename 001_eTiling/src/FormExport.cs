@@ -261,18 +261,14 @@ namespace eTiling
         /// <summary>Asks the height range that the height-image correction levels on.</summary>
         private void buttonCorrectSetting_Click(object sender, EventArgs e)
         {
-            using (Form dlg = new Form { Text = "Correction", FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(230, 100), MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            using (FormExportCorrectionSetting dlg = new FormExportCorrectionSetting())
             {
-                NumericUpDown lo = new NumericUpDown { Location = new Point(110, 10), Size = new Size(110, 20), Minimum = -1000000, Maximum = 1000000, DecimalPlaces = 3, Value = (decimal)profile.GetValue("Export", "HeightLo", 0.0) };
-                NumericUpDown hi = new NumericUpDown { Location = new Point(110, 38), Size = new Size(110, 20), Minimum = -1000000, Maximum = 1000000, DecimalPlaces = 3, Value = (decimal)profile.GetValue("Export", "HeightHi", 1000.0) };
-                Button ok = new Button { Text = "OK", Location = new Point(145, 68), Size = new Size(75, 24), DialogResult = DialogResult.OK };
-                dlg.Controls.AddRange(new Control[] { new Label { Text = "Height low", Location = new Point(10, 12), Size = new Size(95, 20) }, lo,
-                    new Label { Text = "Height high", Location = new Point(10, 40), Size = new Size(95, 20) }, hi, ok });
-                dlg.AcceptButton = ok;
+                dlg.HeightLo = this.profile.GetValue("Export", "HeightLo", 0.0);
+                dlg.HeightHi = this.profile.GetValue("Export", "HeightHi", 1000.0);
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
-                    profile.SetValue("Export", "HeightLo", (double)lo.Value);
-                    profile.SetValue("Export", "HeightHi", (double)hi.Value);
+                    this.profile.SetValue("Export", "HeightLo", dlg.HeightLo);
+                    this.profile.SetValue("Export", "HeightHi", dlg.HeightHi);
                 }
             }
         }
