@@ -23,6 +23,9 @@ namespace eTiling
     /// </summary>
     internal partial class FormExport : Form
     {
+        #region Fields
+
+        /// <summary>The block sizes of the divide choices (0: one file).</summary>
         private static readonly int[] DivideSizes = { 0, 1024, 2048, 4096 };
         private readonly Ini profile = new Ini(ApplicationSetting.CombineAppDataFolder("ProfileExport.ini"));
         private ThumbDibImage[] images = new ThumbDibImage[0];
@@ -37,6 +40,10 @@ namespace eTiling
         private ETImageData preview;
         private WinROOFBridge wrBridge;
 
+        #endregion
+
+        #region Constructor
+
         public FormExport()
         {
             InitializeComponent();
@@ -46,40 +53,20 @@ namespace eTiling
             }
         }
 
-        public FormExport(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear, string calibrationName, double sourceImageCalibration, string calibrationUnit)
+        public FormExport(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear,
+            string calibrationName, double sourceImageCalibration, string calibrationUnit)
             : this()
         {
-            Initialize(images, additionalProviders, scaleAppear, calibrationName, sourceImageCalibration, calibrationUnit);
-            comboDivide.SelectedIndex = 0;
+            this.Initialize(images, additionalProviders, scaleAppear, calibrationName, sourceImageCalibration, calibrationUnit);
+            this.comboDivide.SelectedIndex = 0;
         }
-
-        /// <summary>
-        /// The WinROOF session that started the program; the "Send to" button hands it the result.
-        /// </summary>
-        public WinROOFBridge WinROOFBridge
-        {
-            set
-            {
-                this.wrBridge = value;
-                this.buttonSendTo.Visible = value != null;
-            }
-        }
-
-        /// <summary>No intensity or height correction (the Correct box cleared).</summary>
-        public bool NotCorrect
-        {
-            get { return !chkCorrect.Checked; }
-            set { chkCorrect.Checked = !value; }
-        }
-
-        /// <summary>The four level-correction reference points (full-size coordinates), or null.</summary>
-        public Point[] LevelCorrectionPoints { get; set; }
 
         /// <summary>
         /// Takes the images (ThumbDibImage) to tile. Their height data, when the loaded files had
         /// any, is read back from HeightMapImageInfoList.xml in the temporary folder.
         /// </summary>
-        protected void Initialize(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear, string calibrationName, double sourceImageCalibration, string calibrationUnit)
+        protected void Initialize(ArrayList images, Dictionary<string, IImageProvider> additionalProviders, ScaleAppearance scaleAppear,
+            string calibrationName, double sourceImageCalibration, string calibrationUnit)
         {
             this.images = (ThumbDibImage[])images.ToArray(typeof(ThumbDibImage));
             this.additionalProviders = additionalProviders ?? new Dictionary<string, IImageProvider>();
@@ -109,43 +96,89 @@ namespace eTiling
                 }
                 if (table.Count == this.images.Length && table.Count > 0)
                 {
-                    heightMaps = table;
+                    this.heightMaps = table;
                 }
             }
-            radOutput3D.Enabled = heightMaps != null;
+            this.radOutput3D.Enabled = this.heightMaps != null;
         }
 
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The WinROOF session that started the program; the "Send to" button hands it the result.
+        /// </summary>
+        public WinROOFBridge WinROOFBridge
+        {
+            set
+            {
+                this.wrBridge = value;
+                this.buttonSendTo.Visible = value != null;
+            }
+        }
+
+        /// <summary>No intensity or height correction (the Correct box cleared).</summary>
+        public bool NotCorrect
+        {
+            get { return !this.chkCorrect.Checked; }
+            set { this.chkCorrect.Checked = !value; }
+        }
+
+        /// <summary>The four level-correction reference points (full-size coordinates), or null.</summary>
+        public Point[] LevelCorrectionPoints { get; set; }
+
+        /// <summary>The scale of the chosen resolution.</summary>
         private double ResizeScale
         {
             get
             {
-                if (radioHalf.Checked) return 0.5;
-                if (radioQuarter.Checked) return 0.25;
-                if (radioOptionalSize.Checked) return (double)numericOptionalSize.Value / 100.0;
+                if (this.radioHalf.Checked)
+                {
+                    return 0.5;
+                }
+                if (this.radioQuarter.Checked)
+                {
+                    return 0.25;
+                }
+                if (this.radioOptionalSize.Checked)
+                {
+                    return (double)this.numericOptionalSize.Value / 100.0;
+                }
                 return 1.0;
             }
         }
 
+        /// <summary>TableHi of ProfileExport.ini (255 when not set), handed to the tiling.</summary>
+        private int TableHi
+        {
+            get { return this.profile.GetValue("Export", "TableHi", 255); }
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        /// <summary>The size of the tiled image at the scale.</summary>
         private Size GetExportSize(double scale)
         {
-            Size size = new ThumbDibAnalyze(images).Size;
+            Size size = new ThumbDibAnalyze(this.images).Size;
             return TilingUtility.CalculateResizeImageSize(size.Width, size.Height, scale);
         }
 
+        /// <summary>The overlap filling and border drawing that the check boxes choose.</summary>
         private OverlapRegionInvalidator CreateComplementation()
         {
             OverlapRegionInvalidator complementation = new OverlapRegionInvalidator();
-            complementation.FillOverapRegionEnabled = chkFillOverlapFixedValue.Checked;
-            complementation.ImageBorderLineWidth = chkDrawBorderFixedValue.Checked ? (int)numericBorderWidth.Value : 0;
+            complementation.FillOverapRegionEnabled = this.chkFillOverlapFixedValue.Checked;
+            complementation.ImageBorderLineWidth = this.chkDrawBorderFixedValue.Checked ? (int)this.numericBorderWidth.Value : 0;
             return complementation;
         }
 
         private TilingCore CreateTilingCore(Size exportSize, double scale, DivideType divideType, int stripSize)
         {
-            return new TilingCore(images, exportSize, scale, divideType, stripSize, stripSize, chkBrend.Checked, backColor);
+            return new TilingCore(this.images, exportSize, scale, divideType, stripSize, stripSize, this.chkBrend.Checked, this.backColor);
         }
-
-        private int TableHi { get { return profile.GetValue("Export", "TableHi", 255); } }
 
         /// <summary>
         /// Runs the work under a progress dialog; false when it failed (the error is shown) or was
@@ -176,33 +209,35 @@ namespace eTiling
         /// <summary>Tiles the images as one 2D image, or returns IntPtr.Zero when cancelled.</summary>
         private IntPtr Tile2D(BackgroundWorkerET bgw, Size exportSize, double scale)
         {
-            using (TilingCore core = CreateTilingCore(exportSize, scale, DivideType.Combined, 0))
+            using (TilingCore core = this.CreateTilingCore(exportSize, scale, DivideType.Combined, 0))
             {
                 if (!core.IsTileMemoryEnough(false))
                 {
                     throw new OutOfMemoryException();
                 }
-                return core.TileD2Image(bgw, TableHi, CreateComplementation(), Environment.ProcessorCount);
+                return core.TileD2Image(bgw, this.TableHi, this.CreateComplementation(), Environment.ProcessorCount);
             }
         }
 
+        /// <summary>Tiles the images at the size of the preview box and shows them there.</summary>
         private void ShowPreview()
         {
-            if (images.Length == 0)
+            if (this.images.Length == 0)
             {
                 return;
             }
-            Size whole = GetExportSize(1.0);
-            double scale = Math.Min(1.0, Math.Min((double)picturePreview.Width / whole.Width, (double)picturePreview.Height / whole.Height));
+            Size whole = this.GetExportSize(1.0);
+            double scale = Math.Min(1.0, Math.Min((double)this.picturePreview.Width / whole.Width,
+                (double)this.picturePreview.Height / whole.Height));
             IntPtr tiled = IntPtr.Zero;
-            if (Run("Preview", bgw => tiled = Tile2D(bgw, GetExportSize(scale), scale)) && tiled != IntPtr.Zero)
+            if (this.Run("Preview", bgw => tiled = this.Tile2D(bgw, this.GetExportSize(scale), scale)) && tiled != IntPtr.Zero)
             {
-                if (preview != null)
+                if (this.preview != null)
                 {
-                    preview.Dispose();
+                    this.preview.Dispose();
                 }
-                preview = new ETImageData(tiled);
-                UpdatePreviewImage();
+                this.preview = new ETImageData(tiled);
+                this.UpdatePreviewImage();
             }
             else if (tiled != IntPtr.Zero)
             {
@@ -210,50 +245,55 @@ namespace eTiling
             }
         }
 
+        /// <summary>Shows the preview in the display range.</summary>
         private void UpdatePreviewImage()
         {
-            preview.DisplayRange = displayRange;
-            preview.UpdateImage();
-            Image old = picturePreview.Image;
-            picturePreview.Image = preview.GetDisplayBitmap();
+            this.preview.DisplayRange = this.displayRange;
+            this.preview.UpdateImage();
+            Image old = this.picturePreview.Image;
+            this.picturePreview.Image = this.preview.GetDisplayBitmap();
             if (old != null)
             {
                 old.Dispose();
             }
         }
 
+        #endregion
+
+        #region Event Handlers
+
         private void buttonBackColor_Click(object sender, EventArgs e)
         {
-            using (ColorDialog dlg = new ColorDialog { Color = backColor })
+            using (ColorDialog dlg = new ColorDialog { Color = this.backColor })
             {
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
-                    backColor = dlg.Color;
+                    this.backColor = dlg.Color;
                 }
             }
         }
 
         private void buttonPreview_Click(object sender, EventArgs e)
         {
-            ShowPreview();
+            this.ShowPreview();
         }
 
         private void btnDisplayRange_Click(object sender, EventArgs e)
         {
-            if (preview == null)
+            if (this.preview == null)
             {
-                ShowPreview();
-                if (preview == null)
+                this.ShowPreview();
+                if (this.preview == null)
                 {
                     return;
                 }
             }
-            using (FormImageDisplayRange dlg = new FormImageDisplayRange(preview.SrcImage, displayRange))
+            using (FormImageDisplayRange dlg = new FormImageDisplayRange(this.preview.SrcImage, this.displayRange))
             {
                 if (dlg.ShowDialog(this) == DialogResult.OK)
                 {
-                    displayRange = dlg.DisplayRange;
-                    UpdatePreviewImage();
+                    this.displayRange = dlg.DisplayRange;
+                    this.UpdatePreviewImage();
                 }
             }
         }
@@ -275,14 +315,16 @@ namespace eTiling
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            if (images.Length == 0)
+            if (this.images.Length == 0)
             {
                 return;
             }
-            bool is3D = radOutput3D.Checked;
+            bool is3D = this.radOutput3D.Checked;
             using (SaveFileDialog dlg = new SaveFileDialog())
             {
-                dlg.Filter = is3D ? Get3DFilter() : comboDivide.SelectedIndex > 0 ? "Bitmap Image|*.bmp|Jpeg Image|*.jpg|Vim Image|*.vim" : TilingConfig.Instance.D2SaveFileDialogFilter;
+                dlg.Filter = is3D ? this.Get3DFilter()
+                    : this.comboDivide.SelectedIndex > 0 ? "Bitmap Image|*.bmp|Jpeg Image|*.jpg|Vim Image|*.vim"
+                    : TilingConfig.Instance.D2SaveFileDialogFilter;
                 dlg.InitialDirectory = TilingConfig.Instance.D2SaveInitialDirectory;
                 dlg.FileName = TilingConfig.Instance.D2SaveInitialFileName;
                 if (dlg.ShowDialog(this) != DialogResult.OK)
@@ -292,15 +334,15 @@ namespace eTiling
                 string ext = Path.GetExtension(dlg.FileName).ToLower();
                 if (is3D)
                 {
-                    Output3DFile(dlg.FileName, ext);
+                    this.Output3DFile(dlg.FileName, ext);
                 }
-                else if (comboDivide.SelectedIndex > 0)
+                else if (this.comboDivide.SelectedIndex > 0)
                 {
-                    OutputDividedFiles(dlg.FileName, ext == ".vim" ? ImageExportFormat.Vim : ImageExportFormatConverter.ConvertTo(ext));
+                    this.OutputDividedFiles(dlg.FileName, ext == ".vim" ? ImageExportFormat.Vim : ImageExportFormatConverter.ConvertTo(ext));
                 }
                 else
                 {
-                    Output2DFile(dlg.FileName, ImageExportFormatConverter.ConvertTo(ext), Rectangle.Empty, true);
+                    this.Output2DFile(dlg.FileName, ImageExportFormatConverter.ConvertTo(ext), Rectangle.Empty, true);
                 }
             }
         }
@@ -327,13 +369,17 @@ namespace eTiling
             }
         }
 
+        #endregion
+
+        #region Export
+
         /// <summary>
         /// Tiles the images and saves them as one 2D file in the format of its extension, without
         /// the dialog (auto grid tiling).
         /// </summary>
         public void Export2DFile(string filePath)
         {
-            Output2DFile(filePath, ImageExportFormatConverter.ConvertTo(Path.GetExtension(filePath).ToLower()), Rectangle.Empty, true);
+            this.Output2DFile(filePath, ImageExportFormatConverter.ConvertTo(Path.GetExtension(filePath).ToLower()), Rectangle.Empty, true);
         }
 
         /// <summary>
@@ -342,27 +388,29 @@ namespace eTiling
         /// </summary>
         protected virtual void Output2DFile(string filePath, ImageExportFormat format, Rectangle clippingRect, bool outputCalibrationText)
         {
-            double scale = ResizeScale;
-            Size exportSize = GetExportSize(scale);
-            Run("Export", bgw =>
+            double scale = this.ResizeScale;
+            Size exportSize = this.GetExportSize(scale);
+            this.Run("Export", bgw =>
             {
-                IntPtr tiled = Tile2D(bgw, exportSize, scale);
+                IntPtr tiled = this.Tile2D(bgw, exportSize, scale);
                 if (tiled == IntPtr.Zero || bgw.Canceled)
                 {
                     return;
                 }
                 using (ETImageData image = new ETImageData(tiled))
                 {
-                    image.DisplayRange = displayRange;
+                    image.DisplayRange = this.displayRange;
                     image.UpdateImage();
-                    using (ImageFileExport export = new ImageFileExport(image, format, checkScale.Checked, scaleAppear, sourceImageCalibration / scale, calibrationUnit, scale, new VsUFraction(), new VsUFraction(), 0))
+                    using (ImageFileExport export = new ImageFileExport(image, format, this.checkScale.Checked, this.scaleAppear,
+                        this.sourceImageCalibration / scale, this.calibrationUnit, scale, new VsUFraction(), new VsUFraction(), 0))
                     {
                         export.Do(filePath, clippingRect);
                     }
                 }
                 if (outputCalibrationText)
                 {
-                    new CalibrationText(calibrationName, sourceImageCalibration / scale, calibrationUnit).Save(CalibrationText.ImageFileToCalibFile(filePath), exportSize);
+                    new CalibrationText(this.calibrationName, this.sourceImageCalibration / scale, this.calibrationUnit)
+                        .Save(CalibrationText.ImageFileToCalibFile(filePath), exportSize);
                 }
             });
         }
@@ -370,24 +418,25 @@ namespace eTiling
         /// <summary>Tiles the images into blocks and saves each block as its own file.</summary>
         private void OutputDividedFiles(string filePath, ImageExportFormat format)
         {
-            double scale = ResizeScale;
-            Size exportSize = GetExportSize(scale);
-            int strip = DivideSizes[comboDivide.SelectedIndex];
-            Run("Export", bgw =>
+            double scale = this.ResizeScale;
+            Size exportSize = this.GetExportSize(scale);
+            int strip = DivideSizes[this.comboDivide.SelectedIndex];
+            this.Run("Export", bgw =>
             {
-                using (TilingCore core = CreateTilingCore(exportSize, scale, DivideType.Divided, strip))
+                using (TilingCore core = this.CreateTilingCore(exportSize, scale, DivideType.Divided, strip))
                 {
-                    IntPtr block = core.TileD2Image(bgw, TableHi, CreateComplementation(), Environment.ProcessorCount);
+                    IntPtr block = core.TileD2Image(bgw, this.TableHi, this.CreateComplementation(), Environment.ProcessorCount);
                     if (block == IntPtr.Zero)
                     {
                         return;
                     }
                     try
                     {
-                        using (DividedImageFileExport export = new DividedImageFileExport(block, format, ImageFileExport.JpegQuality, Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath)))
+                        using (DividedImageFileExport export = new DividedImageFileExport(block, format, ImageFileExport.JpegQuality,
+                            Path.GetDirectoryName(filePath), Path.GetFileNameWithoutExtension(filePath)))
                         {
                             JaldanixPixelFormat outputFormat;
-                            export.Do(bgw, filePath, Rectangle.Empty, displayRange, out outputFormat);
+                            export.Do(bgw, filePath, Rectangle.Empty, this.displayRange, out outputFormat);
                         }
                     }
                     finally
@@ -398,12 +447,22 @@ namespace eTiling
             });
         }
 
+        /// <summary>The save-dialog filter of the 3D formats (VK4, LEXT and OLS when their images are loaded).</summary>
         private string Get3DFilter()
         {
             string filter = "TDV File|*.tdv|TDR File|*.tdr|FRN Height Data|*.frn";
-            if (ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(additionalProviders)) filter += "|VK4 File|*.vk4";
-            if (ImageProviderUtil.CheckProvideType<LextImageProvider>(additionalProviders)) filter += "|LEXT File|*.lext";
-            if (ImageProviderUtil.CheckProvideType<OlsImageProvider>(additionalProviders)) filter += "|OLS File|*.ols";
+            if (ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(this.additionalProviders))
+            {
+                filter += "|VK4 File|*.vk4";
+            }
+            if (ImageProviderUtil.CheckProvideType<LextImageProvider>(this.additionalProviders))
+            {
+                filter += "|LEXT File|*.lext";
+            }
+            if (ImageProviderUtil.CheckProvideType<OlsImageProvider>(this.additionalProviders))
+            {
+                filter += "|OLS File|*.ols";
+            }
             return filter;
         }
 
@@ -414,27 +473,30 @@ namespace eTiling
         /// </summary>
         private void Output3DFile(string filePath, string ext)
         {
-            double scale = ResizeScale;
-            Size exportSize = GetExportSize(scale);
-            double xyCalib = sourceImageCalibration / scale;
-            int correct = chkCorrect.Checked ? 1 : 0;
-            int lightThreshold = radExcludeBGEnabled.Checked ? profile.GetValue("Export", "LightThreshold", 16) : 0;
-            bool isVk = ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(additionalProviders);
-            bool done = Run("Export", bgw =>
+            double scale = this.ResizeScale;
+            Size exportSize = this.GetExportSize(scale);
+            double xyCalib = this.sourceImageCalibration / scale;
+            int correct = this.chkCorrect.Checked ? 1 : 0;
+            int lightThreshold = this.radExcludeBGEnabled.Checked ? this.profile.GetValue("Export", "LightThreshold", 16) : 0;
+            bool isVk = ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(this.additionalProviders);
+            bool done = this.Run("Export", bgw =>
             {
-                if (chkCorrect.Checked)
+                if (this.chkCorrect.Checked)
                 {
-                    IHeightAdjuster adjuster = isVk ? HeightAdjuster.CreateInstanceForVk3(heightMaps, images, additionalProviders, lightThreshold)
-                        : ImageProviderUtil.IsHeightImageProvides(additionalProviders) ? HeightAdjuster.CreateInstanceForHeightImageProvier(heightMaps, images, additionalProviders, profile.GetValue("Export", "HeightLo", 0.0), profile.GetValue("Export", "HeightHi", 1000.0))
-                        : HeightAdjuster.CreateInstance(heightMaps, images);
+                    IHeightAdjuster adjuster = isVk
+                        ? HeightAdjuster.CreateInstanceForVk3(this.heightMaps, this.images, this.additionalProviders, lightThreshold)
+                        : ImageProviderUtil.IsHeightImageProvides(this.additionalProviders)
+                        ? HeightAdjuster.CreateInstanceForHeightImageProvier(this.heightMaps, this.images, this.additionalProviders,
+                            this.profile.GetValue("Export", "HeightLo", 0.0), this.profile.GetValue("Export", "HeightHi", 1000.0))
+                        : HeightAdjuster.CreateInstance(this.heightMaps, this.images);
                     adjuster.Do(bgw);
                 }
                 if (bgw.Canceled)
                 {
                     return;
                 }
-                ITilingComplementation complementation = CreateComplementation();
-                IntPtr texture = Tile2D(bgw, exportSize, scale);
+                ITilingComplementation complementation = this.CreateComplementation();
+                IntPtr texture = this.Tile2D(bgw, exportSize, scale);
                 IntPtr height = IntPtr.Zero;
                 try
                 {
@@ -445,16 +507,18 @@ namespace eTiling
                     if (ext == ".vk4" || ext == ".lext")
                     {
                         using (MultiImageExportBase export = ext == ".lext"
-                            ? (MultiImageExportBase)new LextFileExport(images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, TableHi, chkBrend.Checked)
-                            : new Vk3FileExport(texture, images, additionalProviders, xyCalib, calibrationUnit, exportSize, backColor, scale, correct, lightThreshold, TableHi, chkBrend.Checked, LevelCorrectionPoints))
+                            ? (MultiImageExportBase)new LextFileExport(this.images, this.additionalProviders, xyCalib, this.calibrationUnit,
+                                exportSize, this.backColor, scale, correct, this.TableHi, this.chkBrend.Checked)
+                            : new Vk3FileExport(texture, this.images, this.additionalProviders, xyCalib, this.calibrationUnit, exportSize,
+                                this.backColor, scale, correct, lightThreshold, this.TableHi, this.chkBrend.Checked, this.LevelCorrectionPoints))
                         {
                             export.Do(bgw, filePath, Rectangle.Empty, complementation, Environment.ProcessorCount);
                         }
                         return;
                     }
-                    using (TilingCore core = CreateTilingCore(exportSize, scale, DivideType.Combined, 0))
+                    using (TilingCore core = this.CreateTilingCore(exportSize, scale, DivideType.Combined, 0))
                     {
-                        height = core.TileHeightImage(bgw, heightMaps, chkCorrect.Checked, complementation, Environment.ProcessorCount);
+                        height = core.TileHeightImage(bgw, this.heightMaps, this.chkCorrect.Checked, complementation, Environment.ProcessorCount);
                     }
                     if (height == IntPtr.Zero || bgw.Canceled)
                     {
@@ -471,26 +535,33 @@ namespace eTiling
                     {
                         string textureFile = Path.ChangeExtension(filePath, ".bmp");
                         JaldanixCommon.JaldanixSaveImageDataToBmp(texture, textureFile);
-                        using (OlsFileExport export = new OlsFileExport(height, xyCalib, calibrationUnit, Path.GetFileName(textureFile), images, additionalProviders, exportSize, backColor, scale, correct, TableHi, chkBrend.Checked))
+                        using (OlsFileExport export = new OlsFileExport(height, xyCalib, this.calibrationUnit, Path.GetFileName(textureFile),
+                            this.images, this.additionalProviders, exportSize, this.backColor, scale, correct, this.TableHi, this.chkBrend.Checked))
                         {
                             export.Do(bgw, filePath, Rectangle.Empty, complementation, Environment.ProcessorCount);
                         }
                         return;
                     }
-                    using (IFileExport export = ext == ".tdr" ? new TdrFileExport(height, texture, xyCalib, calibrationUnit, "um")
-                        : ext == ".frn" ? (IFileExport)new FrnFileHeightDataExport(height, xyCalib, calibrationUnit)
-                        : new TdvFileExport(height, texture, xyCalib, calibrationUnit, "um"))
+                    using (IFileExport export = ext == ".tdr" ? new TdrFileExport(height, texture, xyCalib, this.calibrationUnit, "um")
+                        : ext == ".frn" ? (IFileExport)new FrnFileHeightDataExport(height, xyCalib, this.calibrationUnit)
+                        : new TdvFileExport(height, texture, xyCalib, this.calibrationUnit, "um"))
                     {
                         export.Do(filePath, Rectangle.Empty);
                     }
                 }
                 finally
                 {
-                    if (height != IntPtr.Zero) JaldanixCommon.JaldanixFreeImageData(height);
-                    if (texture != IntPtr.Zero) JaldanixCommon.JaldanixFreeImageData(texture);
+                    if (height != IntPtr.Zero)
+                    {
+                        JaldanixCommon.JaldanixFreeImageData(height);
+                    }
+                    if (texture != IntPtr.Zero)
+                    {
+                        JaldanixCommon.JaldanixFreeImageData(texture);
+                    }
                 }
             });
-            if (done && chkTransferM3D.Checked && ext != null)
+            if (done && this.chkTransferM3D.Checked && ext != null)
             {
                 M3D m3d = new M3D(new ExportProfile().M3DPath, this.wrBridge);
                 if (ext == ".tdv")
@@ -504,24 +575,30 @@ namespace eTiling
             }
         }
 
+        #endregion
+
+        #region Dispose
+
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
-                if (preview != null)
+                if (this.preview != null)
                 {
-                    preview.Dispose();
+                    this.preview.Dispose();
                 }
-                if (picturePreview.Image != null)
+                if (this.picturePreview.Image != null)
                 {
-                    picturePreview.Image.Dispose();
+                    this.picturePreview.Image.Dispose();
                 }
-                if (components != null)
+                if (this.components != null)
                 {
-                    components.Dispose();
+                    this.components.Dispose();
                 }
             }
             base.Dispose(disposing);
         }
+
+        #endregion
     }
 }
