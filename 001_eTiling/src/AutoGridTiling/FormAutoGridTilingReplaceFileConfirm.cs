@@ -1,4 +1,4 @@
-using System.Drawing;
+using System;
 using System.Windows.Forms;
 
 namespace eTiling.AutoGridTiling
@@ -6,40 +6,45 @@ namespace eTiling.AutoGridTiling
     /// <summary>
     /// Asks whether an existing output file may be replaced: this one, all, or none.
     /// </summary>
-    public class FormAutoGridTilingReplaceFileConfirm : Form
+    public partial class FormAutoGridTilingReplaceFileConfirm : Form
     {
         public enum Results { Yes, YesAll, No }
 
-        private readonly Label labelMessage = new Label { Location = new Point(12, 12), Size = new Size(336, 40) };
+        /// <summary>
+        /// The message with {0} for the file name, as the designer sets it; the dialog is
+        /// shown again for each existing file.
+        /// </summary>
+        private readonly string messageFormat;
 
         public FormAutoGridTilingReplaceFileConfirm()
         {
-            Text = TilingConfig.ApplicationTitle;
-            ClientSize = new Size(360, 100);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            Controls.Add(labelMessage);
-            AddButton("Yes", Results.Yes, 100);
-            AddButton("Yes to all", Results.YesAll, 185);
-            AddButton("No", Results.No, 270);
-            ControlBox = false;
+            InitializeComponent();
+
+            this.messageFormat = this.labelMessage.Text;
+            this.labelMessage.Text = string.Empty;
+            this.Text = TilingConfig.ApplicationTitle;
         }
 
         public string FileName
         {
-            set { labelMessage.Text = string.Format("{0} already exists. Replace it?", value); }
+            set { this.labelMessage.Text = string.Format(this.messageFormat, value); }
         }
 
         public Results Result { get; private set; }
 
-        private void AddButton(string text, Results result, int x)
+        private void buttonYes_Click(object sender, EventArgs e)
         {
-            Button button = new Button { Text = text, Location = new Point(x, 64), Size = new Size(80, 26), DialogResult = DialogResult.OK };
-            button.Click += delegate { Result = result; };
-            Controls.Add(button);
+            this.Result = Results.Yes;
+        }
+
+        private void buttonYesAll_Click(object sender, EventArgs e)
+        {
+            this.Result = Results.YesAll;
+        }
+
+        private void buttonNo_Click(object sender, EventArgs e)
+        {
+            this.Result = Results.No;
         }
     }
 }
