@@ -26,6 +26,8 @@ namespace eTiling.Stage
     /// </summary>
     public partial class FormStageMain : Form, IMicroscopeListener, IStageControlWindow
     {
+        #region ユーザ定義変数
+
         const string SectionStageMain = "StageMain";
 
         // State of the running scan, shared with the capture helpers of FormStageMain.6.
@@ -37,6 +39,10 @@ namespace eTiling.Stage
 
         private bool useXYZStage;
         private double depthOfFocus = double.NaN;
+
+        #endregion
+
+        #region プロパティ
 
         public event EventHandler ExitRequest;
         public event WndProcEventHandler WindowMessage;
@@ -53,7 +59,10 @@ namespace eTiling.Stage
             set { wrBridge = value; }
         }
 
-        public StagePanel DisplayPanel => stagePanel;
+        public StagePanel DisplayPanel
+        {
+            get { return stagePanel; }
+        }
 
         public bool AddCoordinatesMode
         {
@@ -61,15 +70,26 @@ namespace eTiling.Stage
             set { _bAddCoordinatesMode = value; }
         }
 
-        public System.Windows.Forms.Timer TimerStagePos => _timerStagePos;
+        public System.Windows.Forms.Timer TimerStagePos
+        {
+            get { return _timerStagePos; }
+        }
 
         /// <summary>Z is driven: by its own controller or by the XY stage as its third axis.</summary>
-        private bool IsUseZStage => _stageCtrlerZ != null || useXYZStage;
+        private bool IsUseZStage
+        {
+            get { return _stageCtrlerZ != null || useXYZStage; }
+        }
 
-        private bool IsUseZStageController => _stageCtrlerZ != null;
+        private bool IsUseZStageController
+        {
+            get { return _stageCtrlerZ != null; }
+        }
 
         /// <summary>Scale of the map thumbnails to the captured images.</summary>
         private double ResizeScale { get; set; } = ThumbImageResizeScale;
+
+        #endregion
 
         #region 起動
 
@@ -96,13 +116,7 @@ namespace eTiling.Stage
             commonProps = props;
             _profileMain = new Ini(TilingConfig.Instance.ProfileMainIniFilePath);
             Location = LoadLocation(_profileMain);
-            FormClosed += (sender, e) =>
-            {
-                _profileMain.SetValue(SectionStageMain, "Left", Location.X);
-                _profileMain.SetValue(SectionStageMain, "Top", Location.Y);
-                scanManager.Save(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
-                CameraQuit();
-            };
+            FormClosed += FormStageMain_SaveOnClosed;
 
             _strTempCaptureFolderPath = Path.Combine(TemporaryFolder.Path, "StageCapture");
             _strTempMatchingImageFolderPath = Path.Combine(TemporaryFolder.Path, "StageMatching");
@@ -110,21 +124,14 @@ namespace eTiling.Stage
             Directory.CreateDirectory(_strTempMatchingImageFolderPath);
 
             calibManager.Load();
-            calibManager.CalibrationChanged += (sender, e) => UpdateCalibrationCombo();
+            calibManager.CalibrationChanged += calibManager_CalibrationChanged;
             LoadScanningManager(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
             _pThumbImage = new FlexibleResizeImageData();
 
             _timerStagePos = new System.Windows.Forms.Timer { Interval = commonProps.StageProp.WaitForWatchStage * 5 };
-            _timerStagePos.Tick += (sender, e) => ShowStagePosition();
+            _timerStagePos.Tick += timerStagePos_Tick;
             _timerLive = new System.Windows.Forms.Timer { Interval = 50 };
-            _timerLive.Tick += (sender, e) =>
-            {
-                if (_vcamHelper.CamCapture(_liveImage.SrcImage) != 0)
-                {
-                    _liveImage.UpdateImage();
-                    stagePanel.UpdateImage();
-                }
-            };
+            _timerLive.Tick += timerLive_Tick;
 
             ConnectStage();
             // The calibration that converts the loaded coordinates (at the stage's pulse size).
@@ -153,6 +160,40 @@ namespace eTiling.Stage
         }
 
         /// <summary>
+        /// Keeps the window position and the position list for the next start and closes the
+        /// camera.
+        /// </summary>
+        private void FormStageMain_SaveOnClosed(object sender, FormClosedEventArgs e)
+        {
+            _profileMain.SetValue(SectionStageMain, "Left", Location.X);
+            _profileMain.SetValue(SectionStageMain, "Top", Location.Y);
+            scanManager.Save(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
+            CameraQuit();
+        }
+
+        private void calibManager_CalibrationChanged(object sender, EventArgs e)
+        {
+            UpdateCalibrationCombo();
+        }
+
+        private void timerStagePos_Tick(object sender, EventArgs e)
+        {
+            ShowStagePosition();
+        }
+
+        /// <summary>
+        /// Shows the next live frame of the camera.
+        /// </summary>
+        private void timerLive_Tick(object sender, EventArgs e)
+        {
+            if (_vcamHelper.CamCapture(_liveImage.SrcImage) != 0)
+            {
+                _liveImage.UpdateImage();
+                stagePanel.UpdateImage();
+            }
+        }
+
+        /// <summary>
         /// Makes the XY and Z controllers from the stage settings: the simulator when no real XY
         /// stage is set, BX61Stage for a BX61 Z drive, StageController for the other models.
         /// </summary>
@@ -160,38 +201,54 @@ namespace eTiling.Stage
         {
             StageProperties sp = commonProps.StageProp;
             ModelOfStage xyModel = sp.XYStageModel == ModelOfStage.None ? ModelOfStage.Dummy : sp.XYStageModel;
-            StageAxisSettings xyAxes = sp.ZStageModel == ModelOfStage.None ? StageAxisSettings.GetUseAsXYZStage(xyModel, sp.YAxisDisabled) : null;
+            StageAxisSettings xyAxes = sp.ZStageModel == ModelOfStage.None
+                ? StageAxisSettings.GetUseAsXYZStage(xyModel, sp.YAxisDisabled) : null;
             useXYZStage = xyAxes != null;
-            _stageCtrler = CreateStageController(xyModel, xyAxes ?? StageAxisSettings.GetUseAsXYStage(xyModel, sp.YAxisDisabled), "XY", sp.XYCommunication, sp.XYSpeed);
+            _stageCtrler = CreateStageController(xyModel, xyAxes ?? StageAxisSettings.GetUseAsXYStage(xyModel, sp.YAxisDisabled),
+                "XY", sp.XYCommunication, sp.XYSpeed);
             calibManager.XYMovementPerPulse = ModelInfoTable.GetInfo(xyModel)?.DefaultResolution ?? 1.0;
             if (sp.ZStageModel != ModelOfStage.None)
             {
-                _stageCtrlerZ = CreateStageController(sp.ZStageModel, StageAxisSettings.GetUseAsZStage(sp.ZStageModel), "Z", sp.ZCommunication, sp.ZSpeed);
+                _stageCtrlerZ = CreateStageController(sp.ZStageModel, StageAxisSettings.GetUseAsZStage(sp.ZStageModel),
+                    "Z", sp.ZCommunication, sp.ZSpeed);
                 calibManager.ZMovementPerPulse = ModelInfoTable.GetInfo(sp.ZStageModel)?.DefaultResolution ?? 1.0;
                 _compStageCtrler = new ComplexedStageController(_stageCtrler, _stageCtrlerZ);
                 _activeStageCtrler = _compStageCtrler;
             }
             else
             {
-                if (useXYZStage) calibManager.ZMovementPerPulse = calibManager.XYMovementPerPulse;
+                if (useXYZStage)
+                {
+                    calibManager.ZMovementPerPulse = calibManager.XYMovementPerPulse;
+                }
                 _activeStageCtrler = _stageCtrler;
             }
             stageConnected = true;
 
             bool bx61 = _stageCtrlerZ is BX61Stage;
             btnZStageUp.Enabled = btnZStageDown.Enabled = cmbOnepushLength.Enabled = chkRemote.Enabled = bx61;
-            if (bx61) ApplyOnepushLength();
+            if (bx61)
+            {
+                ApplyOnepushLength();
+            }
         }
 
-        private IStageController CreateStageController(ModelOfStage model, StageAxisSettings axes, string name, StageCommunicationParameter com, StageSpeed speed)
+        private IStageController CreateStageController(ModelOfStage model, StageAxisSettings axes, string name,
+            StageCommunicationParameter com, StageSpeed speed)
         {
             IStageController stage;
             if (model == ModelOfStage.BX61)
+            {
                 stage = new BX61Stage(this);
+            }
             else if (model == ModelOfStage.Dummy)
+            {
                 stage = new DummyStageController(name, axes);
+            }
             else
+            {
                 stage = new StageController(model, axes);
+            }
 
             stage.SendStageCtrl();
             ModelInfo info = ModelInfoTable.GetInfo(model);
@@ -201,8 +258,11 @@ namespace eTiling.Stage
                 stage.SendSetUseMakerType((short)info.MakerType);
             }
             if (stage is StageController real && axes != null)
+            {
                 real.SetAxisNum(axes.AxisX, axes.AxisY, axes.AxisZ);
-            stage.SendSetCommunicationParams(com.ComNo, com.BaudRate, com.Parity, com.BitLength, com.Stopbit, com.Flow, com.Delimit, com.Timeout);
+            }
+            stage.SendSetCommunicationParams(com.ComNo, com.BaudRate, com.Parity, com.BitLength,
+                com.Stopbit, com.Flow, com.Delimit, com.Timeout);
             stage.SendOpenComPort();
             ApplySpeed(stage, speed, model == ModelOfStage.BX61 || axes == null || axes.AxisY < 0 ? 1 : 2);
             return stage;
@@ -212,7 +272,9 @@ namespace eTiling.Stage
         {
             StageSpeed.Speed s = speed.SelectedSpeed;
             for (short axis = 0; axis < axes; axis++)
+            {
                 stage.SendSetMoveSpeeds(axis, s.Low, s.High, s.Accel);
+            }
         }
 
         /// <summary>
@@ -230,7 +292,9 @@ namespace eTiling.Stage
             {
                 _strVcamFileName = _profileMain.GetValue("Camera", "VcamFile", "");
                 if (string.IsNullOrEmpty(_strVcamFileName) && CameraList.Items.Length > 0)
+                {
                     _strVcamFileName = CameraList.Items[0].FilePath;
+                }
             }
             InitCamera();
         }
@@ -239,13 +303,16 @@ namespace eTiling.Stage
         {
             CameraQuit();
             if (string.IsNullOrEmpty(_strVcamFileName))
+            {
                 return false;
+            }
             _vcamHelper = new VcamHelperEx(_strVcamFileName);
             if (_vcamHelper.CamInit() != 1)
             {
                 _vcamHelper.Dispose();
                 _vcamHelper = null;
-                ETMessageBox.Show(this, MessageResource.StringCamInitFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                ETMessageBox.Show(this, MessageResource.StringCamInitFailed, MessageResource.Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
             _bInitCamera = true;
@@ -281,7 +348,9 @@ namespace eTiling.Stage
             _vcamHelper.CamGetOneShotSize(out oneShotWidth, out oneShotHeight, out stride, out oneShotFormat);
             _liveImage = new ETImageData(width, height, format) { DisplayRange = CommonProperties.DisplayRange };
             _bOneShotImageAllocated = oneShotWidth != width || oneShotHeight != height || oneShotFormat != format;
-            _oneShotImage = _bOneShotImageAllocated ? new ETImageData(oneShotWidth, oneShotHeight, oneShotFormat) { DisplayRange = CommonProperties.DisplayRange } : _liveImage;
+            _oneShotImage = _bOneShotImageAllocated
+                ? new ETImageData(oneShotWidth, oneShotHeight, oneShotFormat) { DisplayRange = CommonProperties.DisplayRange }
+                : _liveImage;
             ResizeScale = CalcThumbnailResizeScale(_oneShotImage.ImageWidth);
             stagePanel.pImageData = _liveImage.DisplayImage;
             stagePanel.UpdateImage();
@@ -291,7 +360,9 @@ namespace eTiling.Stage
         {
             stagePanel.pImageData = IntPtr.Zero;
             if (_bOneShotImageAllocated)
+            {
                 _oneShotImage.Dispose();
+            }
             _liveImage?.Dispose();
             _liveImage = _oneShotImage = null;
             _bOneShotImageAllocated = false;
@@ -300,7 +371,9 @@ namespace eTiling.Stage
         public void StartLive()
         {
             if (_vcamHelper == null || liveOff)
+            {
                 return;
+            }
             _vcamHelper.StartLive();
             _timerLive.Start();
         }
@@ -323,7 +396,8 @@ namespace eTiling.Stage
             catch (Exception ex)
             {
                 Logging.TraceLog.WriteExceptionInfo(ex);
-                ETMessageBox.Show(this, MessageResource.InitMicroscopeFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                ETMessageBox.Show(this, MessageResource.InitMicroscopeFailed, MessageResource.Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
         }
@@ -348,7 +422,9 @@ namespace eTiling.Stage
         {
             depthOfFocus = _depthOfFocus;
             if (chkZPitchMicroscope.Checked)
+            {
                 ApplyMicroscopePitch();
+            }
         }
 
         /// <summary>
@@ -358,7 +434,8 @@ namespace eTiling.Stage
         {
             if (double.IsNaN(depthOfFocus) || depthOfFocus <= 0)
             {
-                ETMessageBox.Show(this, MessageResource.InvalidLensDepthOfFocus, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                ETMessageBox.Show(this, MessageResource.InvalidLensDepthOfFocus, MessageResource.Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 chkZPitchMicroscope.Checked = false;
                 return;
             }
@@ -387,11 +464,14 @@ namespace eTiling.Stage
         {
             int x = 0, y = 0, z = 0;
             if (!GetStagePos(ref x, ref y, ref z))
+            {
                 return;
+            }
             textPosX.Text = (x * calibManager.XYMovementPerPulse).ToString("0.000");
             textPosY.Text = (y * calibManager.XYMovementPerPulse).ToString("0.000");
             decimal zUm = (decimal)(z * calibManager.ZMovementPerPulse);
-            textPosZ.Text = IsUseZStage ? zUm.ToString("0.000") : _autoFocusUnitOperator.IsConnecting ? capturePosZUm.ToString("0.000") : "";
+            textPosZ.Text = IsUseZStage ? zUm.ToString("0.000")
+                : _autoFocusUnitOperator.IsConnecting ? capturePosZUm.ToString("0.000") : "";
             picZUp.Image = zUm > oldZ ? stageUpImage : stageUpStopImage;
             picZDown.Image = zUm < oldZ ? stageDownImage : stageDownStopImage;
             oldZ = zUm;
@@ -404,7 +484,9 @@ namespace eTiling.Stage
         {
             int x = 0, y = 0, z = 0;
             if (!GetStagePos(ref x, ref y, ref z))
+            {
                 return;
+            }
             MoveStageAndWait(position.X, position.Y, z);
         }
 
@@ -415,7 +497,9 @@ namespace eTiling.Stage
             {
                 _activeStageCtrler.SendMoveABS(x, y, z);
                 while (_activeStageCtrler.SendIsStageRunning() != 0)
+                {
                     Thread.Sleep(commonProps.StageProp.WaitForWatchStage);
+                }
             }
             catch (StageException)
             {
@@ -432,7 +516,9 @@ namespace eTiling.Stage
         {
             int x = 0, y = 0, current = 0;
             if (GetStagePos(ref x, ref y, ref current))
+            {
                 MoveStageAndWait(x, y, z);
+            }
         }
 
         #endregion
@@ -447,11 +533,18 @@ namespace eTiling.Stage
             _markerImagePos = stagePanel.MarkerPoint;
         }
 
-        public bool ContainsCoordinates(string name) => calibManager.ContainsCoordinates(name);
+        public bool ContainsCoordinates(string name)
+        {
+            return calibManager.ContainsCoordinates(name);
+        }
 
-        public bool ContainsCalibration(string name) => calibManager.ContainsCalibration(name);
+        public bool ContainsCalibration(string name)
+        {
+            return calibManager.ContainsCalibration(name);
+        }
 
-        public void AddCoordinates(string name, double pixelXPerPulseX, double pixelYPerPulseX, double pixelXPerPulseY, double pixelYPerPulseY)
+        public void AddCoordinates(string name, double pixelXPerPulseX, double pixelYPerPulseX,
+            double pixelXPerPulseY, double pixelYPerPulseY)
         {
             calibManager.AddCoordinates(name, pixelXPerPulseX, pixelYPerPulseX, pixelXPerPulseY, pixelYPerPulseY);
             calibManager.SelectCoordinates(name);
@@ -476,7 +569,9 @@ namespace eTiling.Stage
         public void DisplayOneShotCaptureImage()
         {
             if (_vcamHelper == null || _vcamHelper.CamCaptureOneShot(_oneShotImage.SrcImage) == 0)
+            {
                 return;
+            }
             _oneShotImage.UpdateImage();
             stagePanel.pImageData = _oneShotImage.DisplayImage;
             stagePanel.UpdateImage();
@@ -510,7 +605,9 @@ namespace eTiling.Stage
         private void comboCoordinates_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (comboCoordinates.SelectedIndex < 0 || comboCoordinates.SelectedIndex == _coordinatesSelectedIndex)
+            {
                 return;
+            }
             _coordinatesSelectedIndex = comboCoordinates.SelectedIndex;
             calibManager.SelectCoordinates(_coordinatesSelectedIndex);
             calibManager.SelectCalibrationByCoordinates();
@@ -522,7 +619,9 @@ namespace eTiling.Stage
         private void cmbCalibration_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (cmbCalibration.SelectedIndex < 0 || cmbCalibration.SelectedIndex == _calibrationSelectedIndex)
+            {
                 return;
+            }
             _calibrationSelectedIndex = cmbCalibration.SelectedIndex;
             calibManager.SelectCalibration((string)cmbCalibration.SelectedItem);
             ApplyCalibration();
@@ -532,14 +631,17 @@ namespace eTiling.Stage
         private void ApplyCalibration()
         {
             if (_oneShotImage != null && scanManager.HasStagePositionList)
+            {
                 scanManager.RemakePositions(radioOverlapFix.Checked, (int)nudOverlap.Value, _oneShotImage.ImageSize);
+            }
             UpdatePositionList();
             ShowMapGrid();
         }
 
         private void ultraButtonAddCoordinates_Click(object sender, EventArgs e)
         {
-            _formAdd = new FormAddCoordinates(calibManager.GetDefaultCoordinateName(), _timerLive.Enabled, commonProps.StageProp.YAxisDisabled);
+            _formAdd = new FormAddCoordinates(calibManager.GetDefaultCoordinateName(), _timerLive.Enabled,
+                commonProps.StageProp.YAxisDisabled);
             _formAdd.MainWindow = this;
             _bAddCoordinatesMode = true;
             ultraButtonAddCoordinates.Enabled = false;
@@ -564,9 +666,13 @@ namespace eTiling.Stage
         private void cmenuCalibration_Click(object sender, EventArgs e)
         {
             if (sender == cmenuCalibrationSetting)
+            {
                 calibManager.RunCalibrationSetting(this);
+            }
             else
+            {
                 calibManager.RunCalibrationManager(this);
+            }
         }
 
         #endregion
@@ -578,7 +684,9 @@ namespace eTiling.Stage
             listViewPosition.Columns.Clear();
             listViewPosition.Columns.Add(columnNo);
             if (scanManager.IsGroupRegist)
+            {
                 listViewPosition.Columns.Add(columnGroup);
+            }
             listViewPosition.Columns.Add(columnX);
             listViewPosition.Columns.Add(columnY);
             listViewPosition.Columns.Add(columnZ);
@@ -596,10 +704,14 @@ namespace eTiling.Stage
                 {
                     var lvi = new ListViewItem((no++).ToString()) { Tag = spl };
                     if (scanManager.IsGroupRegist)
+                    {
                         lvi.SubItems.Add((spl.GroupNo + 1).ToString());
+                    }
                     lvi.SubItems.Add((spl.X * calibManager.XYMovementPerPulse).ToString("000.000"));
                     lvi.SubItems.Add((spl.Y * calibManager.XYMovementPerPulse).ToString("000.000"));
-                    lvi.SubItems.Add(string.Join(",", new[] { spl.Up * calibManager.ZMovementPerPulse, spl.Low * calibManager.ZMovementPerPulse, Math.Ceiling(spl.Pitch * calibManager.ZMovementPerPulse) }.Select(v => v.ToString("000.000"))));
+                    double[] zRange = new[] { spl.Up * calibManager.ZMovementPerPulse, spl.Low * calibManager.ZMovementPerPulse,
+                        Math.Ceiling(spl.Pitch * calibManager.ZMovementPerPulse) };
+                    lvi.SubItems.Add(string.Join(",", zRange.Select(v => v.ToString("000.000"))));
                     listViewPosition.Items.Add(lvi);
                 }
             }
@@ -613,7 +725,9 @@ namespace eTiling.Stage
         private void listViewPosition_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (listViewPosition.SelectedItems.Count != 1)
+            {
                 return;
+            }
             var spl = (StagePositionList)listViewPosition.SelectedItems[0].Tag;
             MoveStageTo(spl.XYPosition);
         }
@@ -655,8 +769,11 @@ namespace eTiling.Stage
         private void ultraButtonNewPositionList_Click(object sender, EventArgs e)
         {
             if (scanManager.HasStagePositionList &&
-                ETMessageBox.Show(this, MessageResource.ClearAllPositionList, MessageResource.ClearAll, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+                ETMessageBox.Show(this, MessageResource.ClearAllPositionList, MessageResource.ClearAll,
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+            {
                 return;
+            }
             scanManager.Clear();
             _stageProject = null;
             zPositionsByUser.Clear();
@@ -670,7 +787,9 @@ namespace eTiling.Stage
             using (var dialog = new SaveFileDialog { Filter = MessageResource.XmlFilter, DefaultExt = "xml" })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
                     scanManager.Save(dialog.FileName);
+                }
             }
         }
 
@@ -679,7 +798,9 @@ namespace eTiling.Stage
             using (var dialog = new OpenFileDialog { Filter = MessageResource.XmlFilter })
             {
                 if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
                     return;
+                }
                 LoadScanningManager(dialog.FileName);
             }
             UpdateCoordinatesCombo();
@@ -724,7 +845,14 @@ namespace eTiling.Stage
             panelAddPosXY.Visible = false;
             panelAddPosZ.Visible = true;
             chdZPositionGroup.Width = scanManager.IsGroupRegist ? chdZPositionX.Width : 0;
-            if (IsUseZStageController) ShowPnlControlStage(); else HidePnlControlStage();
+            if (IsUseZStageController)
+            {
+                ShowPnlControlStage();
+            }
+            else
+            {
+                HidePnlControlStage();
+            }
 
             lvwZPosition.BeginUpdate();
             try
@@ -734,7 +862,9 @@ namespace eTiling.Stage
                 var positions = scanManager.Positions;
                 bool specified = positions.Length > 0 && positions.All(p => p.Up != 0 || p.Low != 0);
                 foreach (var spl in specified ? positions : zPositionsByUser.ToArray())
+                {
                     AddZPositionList((StagePositionList)spl.Clone());
+                }
                 AutoAdjustListColumnWidth(lvwZPosition);
             }
             finally
@@ -760,7 +890,9 @@ namespace eTiling.Stage
         {
             var rows = lvwZPosition.Items.Cast<ListViewItem>().Select(i => (StagePositionList)i.Tag).ToArray();
             foreach (MapGrid grid in mapViewPanel.Grids)
+            {
                 grid.ZPositionExists = rows.Any(r => r.X == grid.StagePosition.X && r.Y == grid.StagePosition.Y);
+            }
             mapViewPanel.Invalidate();
         }
 
@@ -787,7 +919,9 @@ namespace eTiling.Stage
         private int GetZPitch(int up, int low)
         {
             if (radioZPitch.Checked)
+            {
                 return (int)nudPitch.Value;
+            }
             int slices = (int)numericZNumber.Value;
             return slices <= 1 ? 0 : (int)Math.Ceiling(Math.Abs(up - low) / (double)(slices - 1));
         }
@@ -818,15 +952,30 @@ namespace eTiling.Stage
             ShowRegisteredZ();
         }
 
-        private void radMoveZUp_Click(object sender, EventArgs e) => MoveStageZ(commonProps.StageProp.PositionUp);
+        private void radMoveZUp_Click(object sender, EventArgs e)
+        {
+            MoveStageZ(commonProps.StageProp.PositionUp);
+        }
 
-        private void radMoveZRef_Click(object sender, EventArgs e) => MoveStageZ((commonProps.StageProp.PositionUp + commonProps.StageProp.PositionLow) / 2);
+        private void radMoveZRef_Click(object sender, EventArgs e)
+        {
+            MoveStageZ((commonProps.StageProp.PositionUp + commonProps.StageProp.PositionLow) / 2);
+        }
 
-        private void radMoveZLow_Click(object sender, EventArgs e) => MoveStageZ(commonProps.StageProp.PositionLow);
+        private void radMoveZLow_Click(object sender, EventArgs e)
+        {
+            MoveStageZ(commonProps.StageProp.PositionLow);
+        }
 
-        private void nudPitch_ValueChanged(object sender, EventArgs e) => ShowRegisteredZ();
+        private void nudPitch_ValueChanged(object sender, EventArgs e)
+        {
+            ShowRegisteredZ();
+        }
 
-        private void numericZNumber_ValueChanged(object sender, EventArgs e) => ShowRegisteredZ();
+        private void numericZNumber_ValueChanged(object sender, EventArgs e)
+        {
+            ShowRegisteredZ();
+        }
 
         private void radioZNumber_CheckedChanged(object sender, EventArgs e)
         {
@@ -845,7 +994,9 @@ namespace eTiling.Stage
         {
             nudPitch.Enabled = radioZPitch.Checked && !chkZPitchMicroscope.Checked;
             if (chkZPitchMicroscope.Checked)
+            {
                 ApplyMicroscopePitch();
+            }
         }
 
         /// <summary>Registers the current XY with the registered Up/Low range.</summary>
@@ -858,7 +1009,10 @@ namespace eTiling.Stage
                 return;
             }
             var sp = commonProps.StageProp;
-            var spl = new StagePositionList { X = x, Y = y, Up = sp.PositionUp, Low = sp.PositionLow, Pitch = GetZPitch(sp.PositionUp, sp.PositionLow) };
+            var spl = new StagePositionList
+            {
+                X = x, Y = y, Up = sp.PositionUp, Low = sp.PositionLow, Pitch = GetZPitch(sp.PositionUp, sp.PositionLow)
+            };
             zPositionsByUser.Add(spl);
             AddZPositionList(spl);
             AutoAdjustListColumnWidth(lvwZPosition);
@@ -869,7 +1023,9 @@ namespace eTiling.Stage
         private void btnRemoveZPosition_Click(object sender, EventArgs e)
         {
             if (lvwZPosition.SelectedItems.Count == 0)
+            {
                 return;
+            }
             ListViewItem item = lvwZPosition.SelectedItems[0];
             zPositionsByUser.Remove((StagePositionList)item.Tag);
             lvwZPosition.Items.Remove(item);
@@ -905,7 +1061,12 @@ namespace eTiling.Stage
             {
                 lvwZPosition.Items.Clear();
                 foreach (var sp in scanManager.Positions)
-                    AddZPositionList(new StagePositionList { X = sp.X, Y = sp.Y, Up = up, Low = low, Pitch = GetZPitch(up, low), GroupNo = sp.GroupNo });
+                {
+                    AddZPositionList(new StagePositionList
+                    {
+                        X = sp.X, Y = sp.Y, Up = up, Low = low, Pitch = GetZPitch(up, low), GroupNo = sp.GroupNo
+                    });
+                }
                 AutoAdjustListColumnWidth(lvwZPosition);
             }
             finally
@@ -922,15 +1083,21 @@ namespace eTiling.Stage
             var positions = zPositionsByUser.ToArray();
             var inline = StagePositionList.IsInline(positions);
             if (inline == StagePositionList.Inline.None)
+            {
                 ApplyZPositionPlaneFunction(positions);
+            }
             else
+            {
                 ApplyZPositionInlinePlaneFunction(positions, inline);
+            }
         }
 
         private void lvwZPosition_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (lvwZPosition.SelectedItems.Count != 1)
+            {
                 return;
+            }
             MoveStageTo(((StagePositionList)lvwZPosition.SelectedItems[0].Tag).XYPosition);
         }
 
@@ -950,7 +1117,10 @@ namespace eTiling.Stage
             bool focused = _autoFocusUnitOperator.DoAutoFocus(out zPosUm);
             Cursor.Current = Cursors.Default;
             if (!focused)
-                ETMessageBox.Show(this, MessageResource.ProcessingFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            {
+                ETMessageBox.Show(this, MessageResource.ProcessingFailed, MessageResource.Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
             // The focus height is kept as the scan's auto focus keeps it: the Z stage is moved
             // there, without one it is shown as Z.
             if (zPosUm.HasValue)
@@ -968,7 +1138,9 @@ namespace eTiling.Stage
         private void ultraButtonCapture_Click(object sender, EventArgs e)
         {
             if (_vcamHelper == null)
+            {
                 return;
+            }
             StopLive();
             try
             {
@@ -979,7 +1151,9 @@ namespace eTiling.Stage
                 }
                 _oneShotImage.UpdateImage();
                 if (dlgSaveCaptureImage.ShowDialog(this) == DialogResult.OK)
+                {
                     SaveImage(_oneShotImage, dlgSaveCaptureImage.FileName);
+                }
             }
             finally
             {
@@ -1048,9 +1222,11 @@ namespace eTiling.Stage
         /// correction, saves the image and its thumbnail and records the position.
         /// </summary>
         private void PositionScanVector(BackgroundWorkerET bgw, int i, StagePositionList p, List<string> matchingImageFiles,
-            List<List<string>> focusImageFiles, ref bool autoFocusFailed, Dictionary<int, AutoScanResultPositionList> groupAutoScanResultPositionList,
-            AutoScanResultPositionList autoScanResultPositionList, bool yPosValid, bool zPosValid, ref int captureCount, List<string> thumbFileList,
-            ref JaldanixPixelFormat focusImagePixelFormat, Size oneImageSize, Size oneThumbImageSize, int jpegQuality)
+            List<List<string>> focusImageFiles, ref bool autoFocusFailed,
+            Dictionary<int, AutoScanResultPositionList> groupAutoScanResultPositionList,
+            AutoScanResultPositionList autoScanResultPositionList, bool yPosValid, bool zPosValid, ref int captureCount,
+            List<string> thumbFileList, ref JaldanixPixelFormat focusImagePixelFormat, Size oneImageSize, Size oneThumbImageSize,
+            int jpegQuality)
         {
             this.bgw = bgw;
             this.captureCount = captureCount;
@@ -1061,8 +1237,15 @@ namespace eTiling.Stage
             bool useZ = IsUseZStage && !checkUseXYOnly.Checked;
             bool zSlices = useZ && !doAutoFocus && p.ZPositions.Length > 1;
             int z = 0;
-            RunOnForegroundThread(() => { int x = 0, y = 0; GetStagePos(ref x, ref y, ref z); });
-            if (useZ) z = p.Ref;
+            RunOnForegroundThread(delegate()
+            {
+                int x = 0, y = 0;
+                GetStagePos(ref x, ref y, ref z);
+            });
+            if (useZ)
+            {
+                z = p.Ref;
+            }
 
             var slices = new List<string>();
             foreach (int sliceZ in zSlices ? p.ZPositions : new[] { z })
@@ -1074,7 +1257,9 @@ namespace eTiling.Stage
                 } while (IsStageRunning() && !bgw.Canceled);
                 OneShotImageCapture();
                 if (bgw.Canceled || bgw.Result == BackgroundWorkerResults.Failuer)
+                {
                     return;
+                }
                 IntPtr shaded = DoShading(commonProps, _oneShotImage.SrcImage);
                 if (shaded != IntPtr.Zero)
                 {
@@ -1084,7 +1269,8 @@ namespace eTiling.Stage
                 _oneShotImage.UpdateImage();
                 if (zSlices)
                 {
-                    string slice = Path.Combine(_strTempCaptureFolderPath, Z_TEMPORARY_IMAGE + i.ToString("D4") + "_" + slices.Count.ToString("D3") + ".tif");
+                    string slice = Path.Combine(_strTempCaptureFolderPath,
+                        Z_TEMPORARY_IMAGE + i.ToString("D4") + "_" + slices.Count.ToString("D3") + ".tif");
                     JaldanixCommon.JaldanixSaveImageDataToTiff(_oneShotImage.SrcImage, slice);
                     slices.Add(slice);
                 }
@@ -1095,7 +1281,8 @@ namespace eTiling.Stage
             decimal xUm = (decimal)(p.X * calibManager.XYMovementPerPulse);
             decimal yUm = yPosValid ? (decimal)(p.Y * calibManager.XYMovementPerPulse) : 0;
             decimal zUm = doAutoFocus ? capturePosZUm : zPosValid ? (decimal)(z * calibManager.ZMovementPerPulse) : 0;
-            string capturePath = Path.Combine(_strProjectFolderPath, captureFileNameCreator.CreateFileName(i + 1, p.GroupNo + 1, xUm, yUm, zUm));
+            string capturePath = Path.Combine(_strProjectFolderPath,
+                captureFileNameCreator.CreateFileName(i + 1, p.GroupNo + 1, xUm, yUm, zUm));
             string thumbPath = Path.Combine(_strTempCaptureFolderPath, TempThumbImageFilePrefix + i.ToString("D4") + ".bmp");
             string matchingPath = Path.Combine(_strTempMatchingImageFolderPath, "Match" + i.ToString("D4") + ".bmp");
             if (zSlices)
@@ -1108,11 +1295,15 @@ namespace eTiling.Stage
             {
                 SaveImage(_oneShotImage, capturePath);
                 if (commonProps.TilingProperty.MatchAfterScan)
+                {
                     JaldanixCommon.JaldanixSaveImageDataToBmp(_oneShotImage.DisplayImage, matchingPath);
+                }
                 SaveThumbnail(_oneShotImage, thumbPath);
             }
             if (commonProps.TilingProperty.MatchAfterScan)
+            {
                 matchingImageFiles.Add(matchingPath);
+            }
             thumbFileList.Add(thumbPath);
 
             autoScanResultPositionList.AddPosition(xUm, yUm, zUm);
@@ -1120,7 +1311,9 @@ namespace eTiling.Stage
             {
                 AutoScanResultPositionList group;
                 if (!groupAutoScanResultPositionList.TryGetValue(p.GroupNo, out group))
+                {
                     groupAutoScanResultPositionList.Add(p.GroupNo, group = new AutoScanResultPositionList(yPosValid, zPosValid));
+                }
                 group.AddPosition(xUm, yUm, zUm);
             }
 
@@ -1140,9 +1333,13 @@ namespace eTiling.Stage
                 image.VisibleFixedFrame = false;
             }
             if (mapViewPanel.VisibleHighlightGridOnly)
+            {
                 mapViewPanel.HighlightGrid = mapViewPanel.GetMapImage(i);
+            }
             else
+            {
                 image.VisibleFloatingFrame = true;
+            }
             FonMapViewUpdate(previous, mapViewPanel.ImagePosToScreenPos(image.Offset, image.Size));
             bgw.ReportProgress((i + 1) * 100 / Math.Max(mapViewPanel.Count, 1));
         }
@@ -1160,13 +1357,17 @@ namespace eTiling.Stage
             InitializeFocusComposition();
             int[] zPositions = p.ZPositions;
             for (int i = 0; i < imageFiles.Count; i++)
+            {
                 focusComposition.AddImage(imageFiles[i], -zPositions[i] * calibManager.ZMovementPerPulse * sign);
+            }
             focusComposition.MakeResultImage();
 
             int width, height;
             JaldanixPixelFormat format;
             if (!focusComposition.GetResultImageInfo(out width, out height, out format))
+            {
                 return false;
+            }
             ThumbDibImage image = mapImage.Image;
             string capturePath = image.ImageFileData.SrcFilePath;
             using (var result = new ETImageData(width, height, format) { DisplayRange = CommonProperties.DisplayRange })
@@ -1175,20 +1376,28 @@ namespace eTiling.Stage
                 result.UpdateImage();
                 SaveImage(result, capturePath);
                 if (matchingImageFile != null)
+                {
                     JaldanixCommon.JaldanixSaveImageDataToBmp(result.DisplayImage, matchingImageFile);
-                string thumbPath = Path.Combine(_strTempCaptureFolderPath, TempThumbImageFilePrefix + Array.IndexOf(mapViewPanel.MapImages, mapImage).ToString("D4") + ".bmp");
+                }
+                string thumbPath = Path.Combine(_strTempCaptureFolderPath,
+                    TempThumbImageFilePrefix + Array.IndexOf(mapViewPanel.MapImages, mapImage).ToString("D4") + ".bmp");
                 SaveThumbnail(result, thumbPath);
                 image.ReplaceFMDib(new FileMapDIB(thumbPath));
             }
             if (bExport3DData)
-                focusComposition.SaveTDV(Path.ChangeExtension(capturePath, ".tdv"), calibManager.CurrentCalibration, calibManager.CurrentCalibrationUnit, "um");
+            {
+                focusComposition.SaveTDV(Path.ChangeExtension(capturePath, ".tdv"), calibManager.CurrentCalibration,
+                    calibManager.CurrentCalibrationUnit, "um");
+            }
 
             focusCompImageSize = new Rectangle(imageBounds.Location, new Size(width, height));
             image.ReplaceImageFileData(new ImageFileData(capturePath, focusCompImageSize.Size));
             image.VisibleImage = true;
             image.VisibleFixedFrame = false;
             if (scanningPreview)
+            {
                 FonMapViewUpdate(Rectangle.Empty, mapViewPanel.ImagePosToScreenPos(image.Offset, image.Size));
+            }
             return true;
         }
 
@@ -1200,7 +1409,9 @@ namespace eTiling.Stage
         private void DeleteMatchingImageFiles()
         {
             foreach (string file in Directory.GetFiles(_strTempMatchingImageFolderPath))
+            {
                 File.Delete(file);
+            }
         }
 
         /// <summary>
@@ -1215,15 +1426,19 @@ namespace eTiling.Stage
         private void ExportGroupTilingProjectFile(StagePositionList[] positions, Rectangle[] imageBounds)
         {
             foreach (var group in Enumerable.Range(0, positions.Length).GroupBy(i => positions[i].GroupNo))
+            {
                 WriteProjectFile(string.Format("{0}_Group{1}", captureFileNameCreator.Prefix, group.Key + 1), group.ToArray(), imageBounds);
+            }
         }
 
         private void WriteProjectFile(string name, int[] indexes, Rectangle[] imageBounds)
         {
             var images = new ImageCollection();
             foreach (int i in indexes)
+            {
                 images.Add(new ThumbDibImage(new FileMapDIBDummy(imageBounds[i].Width, imageBounds[i].Height), imageBounds[i].Location, i,
                     new ImageFileData(mapViewPanel[i].ImageFileData.SrcFilePath, imageBounds[i].Size)));
+            }
             var info = new ProjectFile.ProjectInformation
             {
                 ProjectName = name,
@@ -1235,7 +1450,9 @@ namespace eTiling.Stage
             };
             new ProjectFile.ProjectFileWriter(images, info, false, new ScaleAppearance(100), FileTypes.Undefine).WriteProjectFile(true);
             foreach (ThumbDibImage image in images)
+            {
                 image.Dispose();
+            }
         }
 
         /// <summary>
@@ -1296,7 +1513,9 @@ namespace eTiling.Stage
                 using (var form = new DummyStageSettingForm(settings))
                 {
                     if (form.ShowDialog(this) == DialogResult.OK)
+                    {
                         DummyStageSettingsPersister.Save(settings);
+                    }
                 }
             }
             else
@@ -1309,7 +1528,9 @@ namespace eTiling.Stage
         {
             StageSpeed speed = EditSpeed(commonProps.StageProp.XYSpeed);
             if (speed == null)
+            {
                 return;
+            }
             commonProps.StageProp.XYSpeed = speed;
             commonProps.StageProp.SaveParameter();
             ApplySpeed(_stageCtrler, speed, commonProps.StageProp.YAxisDisabled ? 1 : 2);
@@ -1319,13 +1540,19 @@ namespace eTiling.Stage
         {
             StageSpeed speed = EditSpeed(commonProps.StageProp.ZSpeed);
             if (speed == null)
+            {
                 return;
+            }
             commonProps.StageProp.ZSpeed = speed;
             commonProps.StageProp.SaveParameter();
             if (_stageCtrlerZ != null)
+            {
                 ApplySpeed(_stageCtrlerZ, speed, 1);
+            }
             else if (useXYZStage)
+            {
                 _stageCtrler.SendSetMoveSpeeds(2, speed.SelectedSpeed.Low, speed.SelectedSpeed.High, speed.SelectedSpeed.Accel);
+            }
         }
 
         private StageSpeed EditSpeed(StageSpeed speed)
@@ -1361,7 +1588,9 @@ namespace eTiling.Stage
         private void ShowCameraProperty(string name)
         {
             if (_vcamHelper == null)
+            {
                 return;
+            }
             StopLive();
             try
             {
@@ -1379,13 +1608,16 @@ namespace eTiling.Stage
         private void cmenuCameraBrightness_Click(object sender, EventArgs e)
         {
             if (_vcamHelper == null)
+            {
                 return;
+            }
             StopLive();
             try
             {
                 using (var form = new FormAdjustBrightness())
                 {
-                    form.Initialize(_vcamHelper, _liveImage.SrcImage, new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini")));
+                    form.Initialize(_vcamHelper, _liveImage.SrcImage,
+                        new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini")));
                     form.ShowDialog(this);
                 }
             }
@@ -1404,12 +1636,16 @@ namespace eTiling.Stage
         private void cmenuOperationDeviceSetting_Click(object sender, EventArgs e)
         {
             if (stageOperationDevice == null)
+            {
                 return;
+            }
             var parameter = (StageOperationDeviceParameter)stageOperationDevice.Parameter.Clone();
             using (var form = new FormStageOperationDeviceParameter(parameter, IsUseZStage))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
+                {
                     stageOperationDevice.Initialize(parameter);
+                }
             }
         }
 
