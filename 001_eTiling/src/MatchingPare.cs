@@ -33,21 +33,29 @@ namespace eTiling
 
 		public MatchingPare()
 		{
-			DoubleBuffered = true;
+			this.DoubleBuffered = true;
 		}
 
 		public TilingProperty TilingProp { get; set; } = new TilingProperty();
 
 		public FlexibleResizeImageData PreviousImage
 		{
-			get { return previousImage; }
-			set { previousImage = value; Invalidate(); }
+			get { return this.previousImage; }
+			set
+			{
+				this.previousImage = value;
+				this.Invalidate();
+			}
 		}
 
 		public FlexibleResizeImageData RecentImage
 		{
-			get { return recentImage; }
-			set { recentImage = value; Invalidate(); }
+			get { return this.recentImage; }
+			set
+			{
+				this.recentImage = value;
+				this.Invalidate();
+			}
 		}
 
 		public Rectangle PreviousOverlap { get; set; }
@@ -59,36 +67,36 @@ namespace eTiling
 
 		public bool VisibleOverlay { get; set; }
 
-		public int Quality { get { return TilingProp.MatchingQuality; } }
+		public int Quality { get { return this.TilingProp.MatchingQuality; } }
 
-		public int SearchWidth { get { return TilingProp.SearchSize; } }
+		public int SearchWidth { get { return this.TilingProp.SearchSize; } }
 
-		public int TemplateSize { get { return TilingProp.TemplateSize; } }
+		public int TemplateSize { get { return this.TilingProp.TemplateSize; } }
 
 		public GrayScaleElement GrayScaleElement
 		{
-			get { return (GrayScaleElement)(int)TilingProp.GrayScaleComponent; }
+			get { return (GrayScaleElement)(int)this.TilingProp.GrayScaleComponent; }
 		}
 
 		public JaldanixGrayScaleComponent JaldanixGrayScaleElement
 		{
-			get { return TilingProperty.ConvertGrayScaleComponent(TilingProp.GrayScaleComponent); }
+			get { return TilingProperty.ConvertGrayScaleComponent(this.TilingProp.GrayScaleComponent); }
 		}
 
 		public void BeginAutoScale()
 		{
-			autoScaleCount++;
+			this.autoScaleCount++;
 		}
 
 		public void EndAutoScale()
 		{
-			autoScaleCount--;
-			Invalidate();
+			this.autoScaleCount--;
+			this.Invalidate();
 		}
 
 		public void SearchTemplateArea(BackgroundWorkerET bgw)
 		{
-			SearchTemplateArea();
+			this.SearchTemplateArea();
 		}
 
 		/// <summary>
@@ -96,12 +104,12 @@ namespace eTiling
 		/// </summary>
 		public void SearchTemplateArea()
 		{
-			IntPtr sobel = CreateSobel(recentImage, RecentOverlap);
+			IntPtr sobel = this.CreateSobel(this.recentImage, this.RecentOverlap);
 			try
 			{
 				Point p;
-				ImageMatchingTemplateAreaDecider.Decide(sobel, RecentOverlap, TemplateSize, Quality, out p);
-				recentTemplate = new Rectangle(p, new Size(TemplateSize, TemplateSize));
+				ImageMatchingTemplateAreaDecider.Decide(sobel, this.RecentOverlap, this.TemplateSize, this.Quality, out p);
+				this.recentTemplate = new Rectangle(p, new Size(this.TemplateSize, this.TemplateSize));
 			}
 			finally
 			{
@@ -115,17 +123,19 @@ namespace eTiling
 		/// </summary>
 		public int DetailMatching()
 		{
-			Rectangle previousTemplate = recentTemplate;
-			previousTemplate.Offset(PreviousOverlap.X - RecentOverlap.X, PreviousOverlap.Y - RecentOverlap.Y);
+			Rectangle previousTemplate = this.recentTemplate;
+			previousTemplate.Offset(this.PreviousOverlap.X - this.RecentOverlap.X, this.PreviousOverlap.Y - this.RecentOverlap.Y);
 			Point offset;
 			double correlation;
 			double[,] map;
-			if (!Match(previousImage, recentImage, previousTemplate, recentTemplate, SearchWidth, out offset, out correlation, out map))
+			if (!this.Match(this.previousImage, this.recentImage, previousTemplate, this.recentTemplate, this.SearchWidth,
+				out offset, out correlation, out map))
 			{
 				return -1;
 			}
-			DetailMatchingPoint = new Point(previousTemplate.X + offset.X - recentTemplate.X, previousTemplate.Y + offset.Y - recentTemplate.Y);
-			Invalidate();
+			this.DetailMatchingPoint = new Point(previousTemplate.X + offset.X - this.recentTemplate.X,
+				previousTemplate.Y + offset.Y - this.recentTemplate.Y);
+			this.Invalidate();
 			return 1;
 		}
 
@@ -135,17 +145,21 @@ namespace eTiling
 		/// </summary>
 		public ImageMapMatchingResult DetailMatching(Point basePoint, int searchWidth)
 		{
-			Rectangle template = Rectangle.Intersect(new Rectangle(basePoint, new Size(TemplateSize, TemplateSize)), PreviousOverlap);
+			Rectangle template = Rectangle.Intersect(new Rectangle(basePoint, new Size(this.TemplateSize, this.TemplateSize)),
+				this.PreviousOverlap);
 			Rectangle expected = template;
-			expected.Offset(RecentOverlap.X - PreviousOverlap.X, RecentOverlap.Y - PreviousOverlap.Y);
+			expected.Offset(this.RecentOverlap.X - this.PreviousOverlap.X, this.RecentOverlap.Y - this.PreviousOverlap.Y);
 			Point offset;
 			double correlation;
 			double[,] map;
-			if (!Match(recentImage, previousImage, expected, template, searchWidth, out offset, out correlation, out map))
+			if (!this.Match(this.recentImage, this.previousImage, expected, template, searchWidth, out offset, out correlation, out map))
 			{
 				return null;
 			}
-			return new ImageMapMatchingResult(0, 0) { Correlation = correlation, Offset = new Point(-offset.X, -offset.Y), CorrelationMap = map };
+			return new ImageMapMatchingResult(0, 0)
+			{
+				Correlation = correlation, Offset = new Point(-offset.X, -offset.Y), CorrelationMap = map
+			};
 		}
 
 		/// <summary>
@@ -154,31 +168,39 @@ namespace eTiling
 		/// </summary>
 		public int RoughMatching(BackgroundWorkerET bgw, Point initialOffset)
 		{
-			if (previousImage == null || recentImage == null)
+			if (this.previousImage == null || this.recentImage == null)
 			{
 				return -1;
 			}
-			Size size = new Size(Math.Min(previousImage.Size.Width, recentImage.Size.Width), Math.Min(previousImage.Size.Height, recentImage.Size.Height));
-			bool edge = TilingProp.ImageType == 0;
-			IntPtr previous = edge ? CreateSobel(previousImage, new Rectangle(Point.Empty, previousImage.Size)) : previousImage.SrcImagePtr;
-			IntPtr recent = edge ? CreateSobel(recentImage, new Rectangle(Point.Empty, recentImage.Size)) : recentImage.SrcImagePtr;
+			Size size = new Size(Math.Min(this.previousImage.Size.Width, this.recentImage.Size.Width),
+				Math.Min(this.previousImage.Size.Height, this.recentImage.Size.Height));
+			bool edge = this.TilingProp.ImageType == 0;
+			IntPtr previous = edge
+				? this.CreateSobel(this.previousImage, new Rectangle(Point.Empty, this.previousImage.Size))
+				: this.previousImage.SrcImagePtr;
+			IntPtr recent = edge
+				? this.CreateSobel(this.recentImage, new Rectangle(Point.Empty, this.recentImage.Size))
+				: this.recentImage.SrcImagePtr;
 			IntPtr map = IntPtr.Zero;
 			try
 			{
 				Point offset;
 				int ret = JaldanixProcessing.JaldanixAutoOverlapDetectNCM(previous, recent, initialOffset,
 					size.Width, size.Height,
-					TilingProp.HorizontalVerticalOnly ? 0.7 : 0.1, TilingProp.EdgeThreshold, out offset, out map);
+					this.TilingProp.HorizontalVerticalOnly ? 0.7 : 0.1, this.TilingProp.EdgeThreshold, out offset, out map);
 				if (ret == 0)
 				{
 					return -1;
 				}
-				DetailMatchingPoint = offset;
+				this.DetailMatchingPoint = offset;
 				return 1;
 			}
 			finally
 			{
-				if (map != IntPtr.Zero) Marshal.FreeHGlobal(map);
+				if (map != IntPtr.Zero)
+				{
+					Marshal.FreeHGlobal(map);
+				}
 				if (edge)
 				{
 					JaldanixCommon.JaldanixFreeImageData(previous);
@@ -191,7 +213,8 @@ namespace eTiling
 		/// Normalised cross-correlation of template (in b) searched around expected (in a).
 		/// offset is the template's shift from expected; map is indexed [y, x].
 		/// </summary>
-		private bool Match(FlexibleResizeImageData a, FlexibleResizeImageData b, Rectangle expected, Rectangle template, int searchWidth, out Point offset, out double correlation, out double[,] map)
+		private bool Match(FlexibleResizeImageData a, FlexibleResizeImageData b, Rectangle expected, Rectangle template, int searchWidth,
+			out Point offset, out double correlation, out double[,] map)
 		{
 			offset = Point.Empty;
 			correlation = double.NaN;
@@ -201,9 +224,11 @@ namespace eTiling
 				return false;
 			}
 			IntPtr pMap;
-			int ret = (GrayScaleElement == GrayScaleElement.Max)
-				? JaldanixProcessing.JaldanixPatternMatchingNCM(a.SrcImagePtr, b.SrcImagePtr, expected, template, searchWidth, 1, out offset, out pMap, out correlation)
-				: JaldanixProcessing.JaldanixPatternMatchingNCMEx(a.SrcImagePtr, b.SrcImagePtr, expected, template, searchWidth, 1, out offset, out pMap, out correlation, JaldanixGrayScaleElement);
+			int ret = (this.GrayScaleElement == GrayScaleElement.Max)
+				? JaldanixProcessing.JaldanixPatternMatchingNCM(a.SrcImagePtr, b.SrcImagePtr, expected, template, searchWidth, 1,
+					out offset, out pMap, out correlation)
+				: JaldanixProcessing.JaldanixPatternMatchingNCMEx(a.SrcImagePtr, b.SrcImagePtr, expected, template, searchWidth, 1,
+					out offset, out pMap, out correlation, this.JaldanixGrayScaleElement);
 			if (pMap != IntPtr.Zero)
 			{
 				int n = searchWidth * 2 + 1;
@@ -224,13 +249,13 @@ namespace eTiling
 			JaldanixPixelFormat format = (image.PixelFormat == JaldanixPixelFormat.Gray16 || image.PixelFormat == JaldanixPixelFormat.Bgr48)
 				? JaldanixPixelFormat.Gray16 : JaldanixPixelFormat.Gray8;
 			IntPtr sobel = JaldanixCommon.JaldanixAllocImageData(image.Size.Width, image.Size.Height, format);
-			if (GrayScaleElement == GrayScaleElement.Max)
+			if (this.GrayScaleElement == GrayScaleElement.Max)
 			{
 				JaldanixProcessing.JaldanixFilteringSobel(image.SrcImagePtr, sobel, rect);
 			}
 			else
 			{
-				JaldanixProcessing.JaldanixFilteringSobelEx(image.SrcImagePtr, sobel, rect, JaldanixGrayScaleElement);
+				JaldanixProcessing.JaldanixFilteringSobelEx(image.SrcImagePtr, sobel, rect, this.JaldanixGrayScaleElement);
 			}
 			return sobel;
 		}
@@ -238,15 +263,18 @@ namespace eTiling
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			if (autoScaleCount > 0)
+			if (this.autoScaleCount > 0)
 			{
 				return;
 			}
-			int half = ClientSize.Width / 2;
-			DrawOverlap(e.Graphics, previousImage, PreviousOverlap, new Rectangle(0, 0, half, ClientSize.Height), Rectangle.Empty);
-			Rectangle template = recentTemplate;
-			template.Offset(-RecentOverlap.X, -RecentOverlap.Y);
-			DrawOverlap(e.Graphics, recentImage, RecentOverlap, new Rectangle(half, 0, ClientSize.Width - half, ClientSize.Height), VisibleOverlay ? template : Rectangle.Empty);
+			int half = this.ClientSize.Width / 2;
+			DrawOverlap(e.Graphics, this.previousImage, this.PreviousOverlap, new Rectangle(0, 0, half, this.ClientSize.Height),
+				Rectangle.Empty);
+			Rectangle template = this.recentTemplate;
+			template.Offset(-this.RecentOverlap.X, -this.RecentOverlap.Y);
+			DrawOverlap(e.Graphics, this.recentImage, this.RecentOverlap,
+				new Rectangle(half, 0, this.ClientSize.Width - half, this.ClientSize.Height),
+				this.VisibleOverlay ? template : Rectangle.Empty);
 		}
 
 		private static void DrawOverlap(Graphics g, FlexibleResizeImageData image, Rectangle overlap, Rectangle area, Rectangle template)
@@ -263,7 +291,8 @@ namespace eTiling
 			}
 			if (!template.IsEmpty)
 			{
-				g.DrawRectangle(Pens.Red, dest.X + template.X * scale, dest.Y + template.Y * scale, template.Width * scale, template.Height * scale);
+				g.DrawRectangle(Pens.Red, dest.X + template.X * scale, dest.Y + template.Y * scale,
+					template.Width * scale, template.Height * scale);
 			}
 		}
 	}
