@@ -49,41 +49,41 @@ namespace eTiling.Stage
 
         public FormStartMenu StartMenu
         {
-            get { return _formStartMenu; }
-            set { _formStartMenu = value; }
+            get { return this._formStartMenu; }
+            set { this._formStartMenu = value; }
         }
 
         public WinROOFBridge WinROOFBridge
         {
-            get { return wrBridge; }
-            set { wrBridge = value; }
+            get { return this.wrBridge; }
+            set { this.wrBridge = value; }
         }
 
         public StagePanel DisplayPanel
         {
-            get { return stagePanel; }
+            get { return this.stagePanel; }
         }
 
         public bool AddCoordinatesMode
         {
-            get { return _bAddCoordinatesMode; }
-            set { _bAddCoordinatesMode = value; }
+            get { return this._bAddCoordinatesMode; }
+            set { this._bAddCoordinatesMode = value; }
         }
 
         public System.Windows.Forms.Timer TimerStagePos
         {
-            get { return _timerStagePos; }
+            get { return this._timerStagePos; }
         }
 
         /// <summary>Z is driven: by its own controller or by the XY stage as its third axis.</summary>
         private bool IsUseZStage
         {
-            get { return _stageCtrlerZ != null || useXYZStage; }
+            get { return this._stageCtrlerZ != null || this.useXYZStage; }
         }
 
         private bool IsUseZStageController
         {
-            get { return _stageCtrlerZ != null; }
+            get { return this._stageCtrlerZ != null; }
         }
 
         /// <summary>Scale of the map thumbnails to the captured images.</summary>
@@ -113,50 +113,50 @@ namespace eTiling.Stage
         /// </summary>
         public void Initialize(CommonProperties props)
         {
-            commonProps = props;
-            _profileMain = new Ini(TilingConfig.Instance.ProfileMainIniFilePath);
-            Location = LoadLocation(_profileMain);
-            FormClosed += FormStageMain_SaveOnClosed;
+            this.commonProps = props;
+            this._profileMain = new Ini(TilingConfig.Instance.ProfileMainIniFilePath);
+            this.Location = LoadLocation(this._profileMain);
+            this.FormClosed += this.FormStageMain_SaveOnClosed;
 
-            _strTempCaptureFolderPath = Path.Combine(TemporaryFolder.Path, "StageCapture");
-            _strTempMatchingImageFolderPath = Path.Combine(TemporaryFolder.Path, "StageMatching");
-            Directory.CreateDirectory(_strTempCaptureFolderPath);
-            Directory.CreateDirectory(_strTempMatchingImageFolderPath);
+            this._strTempCaptureFolderPath = Path.Combine(TemporaryFolder.Path, "StageCapture");
+            this._strTempMatchingImageFolderPath = Path.Combine(TemporaryFolder.Path, "StageMatching");
+            Directory.CreateDirectory(this._strTempCaptureFolderPath);
+            Directory.CreateDirectory(this._strTempMatchingImageFolderPath);
 
-            calibManager.Load();
-            calibManager.CalibrationChanged += calibManager_CalibrationChanged;
-            LoadScanningManager(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
-            _pThumbImage = new FlexibleResizeImageData();
+            this.calibManager.Load();
+            this.calibManager.CalibrationChanged += this.calibManager_CalibrationChanged;
+            this.LoadScanningManager(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
+            this._pThumbImage = new FlexibleResizeImageData();
 
-            _timerStagePos = new System.Windows.Forms.Timer { Interval = commonProps.StageProp.WaitForWatchStage * 5 };
-            _timerStagePos.Tick += timerStagePos_Tick;
-            _timerLive = new System.Windows.Forms.Timer { Interval = 50 };
-            _timerLive.Tick += timerLive_Tick;
+            this._timerStagePos = new System.Windows.Forms.Timer { Interval = this.commonProps.StageProp.WaitForWatchStage * 5 };
+            this._timerStagePos.Tick += this.timerStagePos_Tick;
+            this._timerLive = new System.Windows.Forms.Timer { Interval = 50 };
+            this._timerLive.Tick += this.timerLive_Tick;
 
-            ConnectStage();
+            this.ConnectStage();
             // The calibration that converts the loaded coordinates (at the stage's pulse size).
-            if (calibManager.CurrentCoordinatesIndex >= 0)
+            if (this.calibManager.CurrentCoordinatesIndex >= 0)
             {
-                calibManager.SelectCalibrationByCoordinates();
+                this.calibManager.SelectCalibrationByCoordinates();
             }
 
-            checkDemoMode.Checked = commonProps.StageProp.DemoMode != DemoModes.None;
-            nudPitch.Value = Math.Min(Math.Max(commonProps.StageProp.PitchZ, nudPitch.Minimum), nudPitch.Maximum);
-            chkAutoFocus.Enabled = _autoFocusUnitOperator.IsConnecting;
-            nudAutoFocus.Enabled = false;
-            UpdateCoordinatesCombo();
-            UpdateCalibrationCombo();
-            SetPositionListColumnHeader();
-            UpdatePositionList();
-            SetLayoutDefault();
-            ShowRegisteredZ();
+            this.checkDemoMode.Checked = this.commonProps.StageProp.DemoMode != DemoModes.None;
+            this.nudPitch.Value = Math.Min(Math.Max(this.commonProps.StageProp.PitchZ, this.nudPitch.Minimum), this.nudPitch.Maximum);
+            this.chkAutoFocus.Enabled = this._autoFocusUnitOperator.IsConnecting;
+            this.nudAutoFocus.Enabled = false;
+            this.UpdateCoordinatesCombo();
+            this.UpdateCalibrationCombo();
+            this.SetPositionListColumnHeader();
+            this.UpdatePositionList();
+            this.SetLayoutDefault();
+            this.ShowRegisteredZ();
 
             StageOperationDeviceManager.Initialize(this);
-            stageOperationDevice = StageOperationDeviceManager.GetStageOperationDevice(_activeStageCtrler,
-                IsUseZStage ? 3 : 2, commonProps.StageProp.XYStageModel, commonProps.StageProp.ZStageModel,
-                commonProps.StageProp.YAxisDisabled, commonProps.StageProp.XYSpeed, commonProps.StageProp.ZSpeed);
+            this.stageOperationDevice = StageOperationDeviceManager.GetStageOperationDevice(this._activeStageCtrler,
+                this.IsUseZStage ? 3 : 2, this.commonProps.StageProp.XYStageModel, this.commonProps.StageProp.ZStageModel,
+                this.commonProps.StageProp.YAxisDisabled, this.commonProps.StageProp.XYSpeed, this.commonProps.StageProp.ZSpeed);
 
-            _timerStagePos.Start();
+            this._timerStagePos.Start();
         }
 
         /// <summary>
@@ -165,20 +165,20 @@ namespace eTiling.Stage
         /// </summary>
         private void FormStageMain_SaveOnClosed(object sender, FormClosedEventArgs e)
         {
-            _profileMain.SetValue(SectionStageMain, "Left", Location.X);
-            _profileMain.SetValue(SectionStageMain, "Top", Location.Y);
-            scanManager.Save(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
-            CameraQuit();
+            this._profileMain.SetValue(SectionStageMain, "Left", this.Location.X);
+            this._profileMain.SetValue(SectionStageMain, "Top", this.Location.Y);
+            this.scanManager.Save(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
+            this.CameraQuit();
         }
 
         private void calibManager_CalibrationChanged(object sender, EventArgs e)
         {
-            UpdateCalibrationCombo();
+            this.UpdateCalibrationCombo();
         }
 
         private void timerStagePos_Tick(object sender, EventArgs e)
         {
-            ShowStagePosition();
+            this.ShowStagePosition();
         }
 
         /// <summary>
@@ -186,10 +186,10 @@ namespace eTiling.Stage
         /// </summary>
         private void timerLive_Tick(object sender, EventArgs e)
         {
-            if (_vcamHelper.CamCapture(_liveImage.SrcImage) != 0)
+            if (this._vcamHelper.CamCapture(this._liveImage.SrcImage) != 0)
             {
-                _liveImage.UpdateImage();
-                stagePanel.UpdateImage();
+                this._liveImage.UpdateImage();
+                this.stagePanel.UpdateImage();
             }
         }
 
@@ -199,37 +199,37 @@ namespace eTiling.Stage
         /// </summary>
         private void ConnectStage()
         {
-            StageProperties sp = commonProps.StageProp;
+            StageProperties sp = this.commonProps.StageProp;
             ModelOfStage xyModel = sp.XYStageModel == ModelOfStage.None ? ModelOfStage.Dummy : sp.XYStageModel;
             StageAxisSettings xyAxes = sp.ZStageModel == ModelOfStage.None
                 ? StageAxisSettings.GetUseAsXYZStage(xyModel, sp.YAxisDisabled) : null;
-            useXYZStage = xyAxes != null;
-            _stageCtrler = CreateStageController(xyModel, xyAxes ?? StageAxisSettings.GetUseAsXYStage(xyModel, sp.YAxisDisabled),
+            this.useXYZStage = xyAxes != null;
+            this._stageCtrler = this.CreateStageController(xyModel, xyAxes ?? StageAxisSettings.GetUseAsXYStage(xyModel, sp.YAxisDisabled),
                 "XY", sp.XYCommunication, sp.XYSpeed);
-            calibManager.XYMovementPerPulse = ModelInfoTable.GetInfo(xyModel)?.DefaultResolution ?? 1.0;
+            this.calibManager.XYMovementPerPulse = ModelInfoTable.GetInfo(xyModel)?.DefaultResolution ?? 1.0;
             if (sp.ZStageModel != ModelOfStage.None)
             {
-                _stageCtrlerZ = CreateStageController(sp.ZStageModel, StageAxisSettings.GetUseAsZStage(sp.ZStageModel),
+                this._stageCtrlerZ = this.CreateStageController(sp.ZStageModel, StageAxisSettings.GetUseAsZStage(sp.ZStageModel),
                     "Z", sp.ZCommunication, sp.ZSpeed);
-                calibManager.ZMovementPerPulse = ModelInfoTable.GetInfo(sp.ZStageModel)?.DefaultResolution ?? 1.0;
-                _compStageCtrler = new ComplexedStageController(_stageCtrler, _stageCtrlerZ);
-                _activeStageCtrler = _compStageCtrler;
+                this.calibManager.ZMovementPerPulse = ModelInfoTable.GetInfo(sp.ZStageModel)?.DefaultResolution ?? 1.0;
+                this._compStageCtrler = new ComplexedStageController(this._stageCtrler, this._stageCtrlerZ);
+                this._activeStageCtrler = this._compStageCtrler;
             }
             else
             {
-                if (useXYZStage)
+                if (this.useXYZStage)
                 {
-                    calibManager.ZMovementPerPulse = calibManager.XYMovementPerPulse;
+                    this.calibManager.ZMovementPerPulse = this.calibManager.XYMovementPerPulse;
                 }
-                _activeStageCtrler = _stageCtrler;
+                this._activeStageCtrler = this._stageCtrler;
             }
-            stageConnected = true;
+            this.stageConnected = true;
 
-            bool bx61 = _stageCtrlerZ is BX61Stage;
-            btnZStageUp.Enabled = btnZStageDown.Enabled = cmbOnepushLength.Enabled = chkRemote.Enabled = bx61;
+            bool bx61 = this._stageCtrlerZ is BX61Stage;
+            this.btnZStageUp.Enabled = this.btnZStageDown.Enabled = this.cmbOnepushLength.Enabled = this.chkRemote.Enabled = bx61;
             if (bx61)
             {
-                ApplyOnepushLength();
+                this.ApplyOnepushLength();
             }
         }
 
@@ -283,57 +283,57 @@ namespace eTiling.Stage
         /// </summary>
         public void CameraInit(bool noCamera)
         {
-            if (!noCamera && wrBridge != null && wrBridge.HasCamera)
+            if (!noCamera && this.wrBridge != null && this.wrBridge.HasCamera)
             {
-                strVcamFileNameForBackup = _profileMain.GetValue("Camera", "VcamFile", "");
-                _strVcamFileName = wrBridge.CameraFilePath;
+                this.strVcamFileNameForBackup = this._profileMain.GetValue("Camera", "VcamFile", "");
+                this._strVcamFileName = this.wrBridge.CameraFilePath;
             }
             else
             {
-                _strVcamFileName = _profileMain.GetValue("Camera", "VcamFile", "");
-                if (string.IsNullOrEmpty(_strVcamFileName) && CameraList.Items.Length > 0)
+                this._strVcamFileName = this._profileMain.GetValue("Camera", "VcamFile", "");
+                if (string.IsNullOrEmpty(this._strVcamFileName) && CameraList.Items.Length > 0)
                 {
-                    _strVcamFileName = CameraList.Items[0].FilePath;
+                    this._strVcamFileName = CameraList.Items[0].FilePath;
                 }
             }
-            InitCamera();
+            this.InitCamera();
         }
 
         private bool InitCamera()
         {
-            CameraQuit();
-            if (string.IsNullOrEmpty(_strVcamFileName))
+            this.CameraQuit();
+            if (string.IsNullOrEmpty(this._strVcamFileName))
             {
                 return false;
             }
-            _vcamHelper = new VcamHelperEx(_strVcamFileName);
-            if (_vcamHelper.CamInit() != 1)
+            this._vcamHelper = new VcamHelperEx(this._strVcamFileName);
+            if (this._vcamHelper.CamInit() != 1)
             {
-                _vcamHelper.Dispose();
-                _vcamHelper = null;
+                this._vcamHelper.Dispose();
+                this._vcamHelper = null;
                 ETMessageBox.Show(this, MessageResource.StringCamInitFailed, MessageResource.Error,
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
-            _bInitCamera = true;
-            AllocImageData();
-            ApplyGridRanges();
-            ShowMapGrid();
-            StartLive();
+            this._bInitCamera = true;
+            this.AllocImageData();
+            this.ApplyGridRanges();
+            this.ShowMapGrid();
+            this.StartLive();
             return true;
         }
 
         private void CameraQuit()
         {
-            StopLive();
-            if (_vcamHelper != null)
+            this.StopLive();
+            if (this._vcamHelper != null)
             {
-                _vcamHelper.CamQuit();
-                _vcamHelper.Dispose();
-                _vcamHelper = null;
+                this._vcamHelper.CamQuit();
+                this._vcamHelper.Dispose();
+                this._vcamHelper = null;
                 Thread.Sleep(VCAM_QUIT_WAIT);
             }
-            _bInitCamera = false;
+            this._bInitCamera = false;
         }
 
         /// <summary>
@@ -344,44 +344,44 @@ namespace eTiling.Stage
         {
             int width, height, stride, oneShotWidth, oneShotHeight;
             JaldanixPixelFormat format, oneShotFormat;
-            _vcamHelper.GetFrameSize(out width, out height, out stride, out format);
-            _vcamHelper.CamGetOneShotSize(out oneShotWidth, out oneShotHeight, out stride, out oneShotFormat);
-            _liveImage = new ETImageData(width, height, format) { DisplayRange = CommonProperties.DisplayRange };
-            _bOneShotImageAllocated = oneShotWidth != width || oneShotHeight != height || oneShotFormat != format;
-            _oneShotImage = _bOneShotImageAllocated
+            this._vcamHelper.GetFrameSize(out width, out height, out stride, out format);
+            this._vcamHelper.CamGetOneShotSize(out oneShotWidth, out oneShotHeight, out stride, out oneShotFormat);
+            this._liveImage = new ETImageData(width, height, format) { DisplayRange = CommonProperties.DisplayRange };
+            this._bOneShotImageAllocated = oneShotWidth != width || oneShotHeight != height || oneShotFormat != format;
+            this._oneShotImage = this._bOneShotImageAllocated
                 ? new ETImageData(oneShotWidth, oneShotHeight, oneShotFormat) { DisplayRange = CommonProperties.DisplayRange }
-                : _liveImage;
-            ResizeScale = CalcThumbnailResizeScale(_oneShotImage.ImageWidth);
-            stagePanel.pImageData = _liveImage.DisplayImage;
-            stagePanel.UpdateImage();
+                : this._liveImage;
+            this.ResizeScale = CalcThumbnailResizeScale(this._oneShotImage.ImageWidth);
+            this.stagePanel.pImageData = this._liveImage.DisplayImage;
+            this.stagePanel.UpdateImage();
         }
 
         private void FreeImageData()
         {
-            stagePanel.pImageData = IntPtr.Zero;
-            if (_bOneShotImageAllocated)
+            this.stagePanel.pImageData = IntPtr.Zero;
+            if (this._bOneShotImageAllocated)
             {
-                _oneShotImage.Dispose();
+                this._oneShotImage.Dispose();
             }
-            _liveImage?.Dispose();
-            _liveImage = _oneShotImage = null;
-            _bOneShotImageAllocated = false;
+            this._liveImage?.Dispose();
+            this._liveImage = this._oneShotImage = null;
+            this._bOneShotImageAllocated = false;
         }
 
         public void StartLive()
         {
-            if (_vcamHelper == null || liveOff)
+            if (this._vcamHelper == null || this.liveOff)
             {
                 return;
             }
-            _vcamHelper.StartLive();
-            _timerLive.Start();
+            this._vcamHelper.StartLive();
+            this._timerLive.Start();
         }
 
         public void StopLive()
         {
-            _timerLive?.Stop();
-            _vcamHelper?.StopLive();
+            this._timerLive?.Stop();
+            this._vcamHelper?.StopLive();
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace eTiling.Stage
         {
             try
             {
-                MicroscopeManager.StartControl(calibManager, this);
+                MicroscopeManager.StartControl(this.calibManager, this);
             }
             catch (Exception ex)
             {
@@ -399,7 +399,7 @@ namespace eTiling.Stage
                 ETMessageBox.Show(this, MessageResource.InitMicroscopeFailed, MessageResource.Error,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
-            chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
+            this.chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
         }
 
         #endregion
@@ -408,22 +408,22 @@ namespace eTiling.Stage
 
         protected override void WndProc(ref Message m)
         {
-            WindowMessage?.Invoke(ref m);
+            this.WindowMessage?.Invoke(ref m);
             base.WndProc(ref m);
         }
 
         public void Deconnected()
         {
-            depthOfFocus = double.NaN;
-            chkZPitchMicroscope.Checked = false;
+            this.depthOfFocus = double.NaN;
+            this.chkZPitchMicroscope.Checked = false;
         }
 
         public void DepthOfFocusChanged(double _depthOfFocus)
         {
-            depthOfFocus = _depthOfFocus;
-            if (chkZPitchMicroscope.Checked)
+            this.depthOfFocus = _depthOfFocus;
+            if (this.chkZPitchMicroscope.Checked)
             {
-                ApplyMicroscopePitch();
+                this.ApplyMicroscopePitch();
             }
         }
 
@@ -432,15 +432,15 @@ namespace eTiling.Stage
         /// </summary>
         private void ApplyMicroscopePitch()
         {
-            if (double.IsNaN(depthOfFocus) || depthOfFocus <= 0)
+            if (double.IsNaN(this.depthOfFocus) || this.depthOfFocus <= 0)
             {
                 ETMessageBox.Show(this, MessageResource.InvalidLensDepthOfFocus, MessageResource.Error,
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                chkZPitchMicroscope.Checked = false;
+                this.chkZPitchMicroscope.Checked = false;
                 return;
             }
-            decimal pulses = (decimal)Math.Ceiling(depthOfFocus / calibManager.ZMovementPerPulse);
-            nudPitch.Value = Math.Min(Math.Max(pulses, minPitch), maxPitch);
+            decimal pulses = (decimal)Math.Ceiling(this.depthOfFocus / this.calibManager.ZMovementPerPulse);
+            this.nudPitch.Value = Math.Min(Math.Max(pulses, this.minPitch), this.maxPitch);
         }
 
         #endregion
@@ -451,7 +451,7 @@ namespace eTiling.Stage
         {
             try
             {
-                return _activeStageCtrler != null && _activeStageCtrler.SendGetStagePosition(ref x, ref y, ref z) > 0;
+                return this._activeStageCtrler != null && this._activeStageCtrler.SendGetStagePosition(ref x, ref y, ref z) > 0;
             }
             catch (Exception ex)
             {
@@ -463,18 +463,18 @@ namespace eTiling.Stage
         private void ShowStagePosition()
         {
             int x = 0, y = 0, z = 0;
-            if (!GetStagePos(ref x, ref y, ref z))
+            if (!this.GetStagePos(ref x, ref y, ref z))
             {
                 return;
             }
-            textPosX.Text = (x * calibManager.XYMovementPerPulse).ToString("0.000");
-            textPosY.Text = (y * calibManager.XYMovementPerPulse).ToString("0.000");
-            decimal zUm = (decimal)(z * calibManager.ZMovementPerPulse);
-            textPosZ.Text = IsUseZStage ? zUm.ToString("0.000")
-                : _autoFocusUnitOperator.IsConnecting ? capturePosZUm.ToString("0.000") : "";
-            picZUp.Image = zUm > oldZ ? stageUpImage : stageUpStopImage;
-            picZDown.Image = zUm < oldZ ? stageDownImage : stageDownStopImage;
-            oldZ = zUm;
+            this.textPosX.Text = (x * this.calibManager.XYMovementPerPulse).ToString("0.000");
+            this.textPosY.Text = (y * this.calibManager.XYMovementPerPulse).ToString("0.000");
+            decimal zUm = (decimal)(z * this.calibManager.ZMovementPerPulse);
+            this.textPosZ.Text = this.IsUseZStage ? zUm.ToString("0.000")
+                : this._autoFocusUnitOperator.IsConnecting ? this.capturePosZUm.ToString("0.000") : "";
+            this.picZUp.Image = zUm > this.oldZ ? this.stageUpImage : this.stageUpStopImage;
+            this.picZDown.Image = zUm < this.oldZ ? this.stageDownImage : this.stageDownStopImage;
+            this.oldZ = zUm;
         }
 
         /// <summary>
@@ -483,22 +483,22 @@ namespace eTiling.Stage
         private void MoveStageTo(Point position)
         {
             int x = 0, y = 0, z = 0;
-            if (!GetStagePos(ref x, ref y, ref z))
+            if (!this.GetStagePos(ref x, ref y, ref z))
             {
                 return;
             }
-            MoveStageAndWait(position.X, position.Y, z);
+            this.MoveStageAndWait(position.X, position.Y, z);
         }
 
         private void MoveStageAndWait(int x, int y, int z)
         {
-            _timerStagePos.Stop();
+            this._timerStagePos.Stop();
             try
             {
-                _activeStageCtrler.SendMoveABS(x, y, z);
-                while (_activeStageCtrler.SendIsStageRunning() != 0)
+                this._activeStageCtrler.SendMoveABS(x, y, z);
+                while (this._activeStageCtrler.SendIsStageRunning() != 0)
                 {
-                    Thread.Sleep(commonProps.StageProp.WaitForWatchStage);
+                    Thread.Sleep(this.commonProps.StageProp.WaitForWatchStage);
                 }
             }
             catch (StageException)
@@ -507,7 +507,7 @@ namespace eTiling.Stage
             }
             finally
             {
-                _timerStagePos.Start();
+                this._timerStagePos.Start();
             }
         }
 
@@ -515,9 +515,9 @@ namespace eTiling.Stage
         private void MoveStageZ(int z)
         {
             int x = 0, y = 0, current = 0;
-            if (GetStagePos(ref x, ref y, ref current))
+            if (this.GetStagePos(ref x, ref y, ref current))
             {
-                MoveStageAndWait(x, y, z);
+                this.MoveStageAndWait(x, y, z);
             }
         }
 
@@ -528,150 +528,150 @@ namespace eTiling.Stage
         public void GetMarkerPos()
         {
             int x = 0, y = 0, z = 0;
-            GetStagePos(ref x, ref y, ref z);
-            _markerStagePos = new Point(x, y);
-            _markerImagePos = stagePanel.MarkerPoint;
+            this.GetStagePos(ref x, ref y, ref z);
+            this._markerStagePos = new Point(x, y);
+            this._markerImagePos = this.stagePanel.MarkerPoint;
         }
 
         public bool ContainsCoordinates(string name)
         {
-            return calibManager.ContainsCoordinates(name);
+            return this.calibManager.ContainsCoordinates(name);
         }
 
         public bool ContainsCalibration(string name)
         {
-            return calibManager.ContainsCalibration(name);
+            return this.calibManager.ContainsCalibration(name);
         }
 
         public void AddCoordinates(string name, double pixelXPerPulseX, double pixelYPerPulseX,
             double pixelXPerPulseY, double pixelYPerPulseY)
         {
-            calibManager.AddCoordinates(name, pixelXPerPulseX, pixelYPerPulseX, pixelXPerPulseY, pixelYPerPulseY);
-            calibManager.SelectCoordinates(name);
-            calibManager.SelectCalibrationByCoordinates();
-            calibManager.Save();
-            UpdateCoordinatesCombo();
-            UpdateCalibrationCombo();
+            this.calibManager.AddCoordinates(name, pixelXPerPulseX, pixelYPerPulseX, pixelXPerPulseY, pixelYPerPulseY);
+            this.calibManager.SelectCoordinates(name);
+            this.calibManager.SelectCalibrationByCoordinates();
+            this.calibManager.Save();
+            this.UpdateCoordinatesCombo();
+            this.UpdateCalibrationCombo();
         }
 
         /// <summary>Ends the registration of a coordinate system, whether it was added or not.</summary>
         public void FinallyAddCoordinate()
         {
-            _bAddCoordinatesMode = false;
-            _formAdd = null;
-            stagePanel.MarkerPoint = Point.Empty;
-            stagePanel.Invalidate();
-            ultraButtonAddCoordinates.Enabled = true;
-            _timerStagePos.Start();
+            this._bAddCoordinatesMode = false;
+            this._formAdd = null;
+            this.stagePanel.MarkerPoint = Point.Empty;
+            this.stagePanel.Invalidate();
+            this.ultraButtonAddCoordinates.Enabled = true;
+            this._timerStagePos.Start();
         }
 
         /// <summary>Shows a new one-shot image while live view is off.</summary>
         public void DisplayOneShotCaptureImage()
         {
-            if (_vcamHelper == null || _vcamHelper.CamCaptureOneShot(_oneShotImage.SrcImage) == 0)
+            if (this._vcamHelper == null || this._vcamHelper.CamCaptureOneShot(this._oneShotImage.SrcImage) == 0)
             {
                 return;
             }
-            _oneShotImage.UpdateImage();
-            stagePanel.pImageData = _oneShotImage.DisplayImage;
-            stagePanel.UpdateImage();
+            this._oneShotImage.UpdateImage();
+            this.stagePanel.pImageData = this._oneShotImage.DisplayImage;
+            this.stagePanel.UpdateImage();
         }
 
         private void UpdateCoordinatesCombo()
         {
-            comboCoordinates.Items.Clear();
-            comboCoordinates.Items.AddRange(calibManager.CoordinatesNames);
+            this.comboCoordinates.Items.Clear();
+            this.comboCoordinates.Items.AddRange(this.calibManager.CoordinatesNames);
             // Set first, so that the selection below is not taken for a choice of the user.
-            _coordinatesSelectedIndex = calibManager.CurrentCoordinatesIndex;
-            comboCoordinates.SelectedIndex = _coordinatesSelectedIndex;
+            this._coordinatesSelectedIndex = this.calibManager.CurrentCoordinatesIndex;
+            this.comboCoordinates.SelectedIndex = this._coordinatesSelectedIndex;
         }
 
         private void UpdateCalibrationCombo()
         {
-            cmbCalibration.SelectedIndexChanged -= cmbCalibration_SelectedIndexChanged;
+            this.cmbCalibration.SelectedIndexChanged -= this.cmbCalibration_SelectedIndexChanged;
             try
             {
-                cmbCalibration.Items.Clear();
-                cmbCalibration.Items.AddRange(calibManager.Calibrations.Select(c => (object)c.CalibrationName).ToArray());
-                cmbCalibration.SelectedIndex = calibManager.CurrentCalibrationIndex;
-                _calibrationSelectedIndex = cmbCalibration.SelectedIndex;
+                this.cmbCalibration.Items.Clear();
+                this.cmbCalibration.Items.AddRange(this.calibManager.Calibrations.Select(c => (object)c.CalibrationName).ToArray());
+                this.cmbCalibration.SelectedIndex = this.calibManager.CurrentCalibrationIndex;
+                this._calibrationSelectedIndex = this.cmbCalibration.SelectedIndex;
             }
             finally
             {
-                cmbCalibration.SelectedIndexChanged += cmbCalibration_SelectedIndexChanged;
+                this.cmbCalibration.SelectedIndexChanged += this.cmbCalibration_SelectedIndexChanged;
             }
         }
 
         private void comboCoordinates_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (comboCoordinates.SelectedIndex < 0 || comboCoordinates.SelectedIndex == _coordinatesSelectedIndex)
+            if (this.comboCoordinates.SelectedIndex < 0 || this.comboCoordinates.SelectedIndex == this._coordinatesSelectedIndex)
             {
                 return;
             }
-            _coordinatesSelectedIndex = comboCoordinates.SelectedIndex;
-            calibManager.SelectCoordinates(_coordinatesSelectedIndex);
-            calibManager.SelectCalibrationByCoordinates();
-            calibManager.Save();
-            UpdateCalibrationCombo();
-            ApplyCalibration();
+            this._coordinatesSelectedIndex = this.comboCoordinates.SelectedIndex;
+            this.calibManager.SelectCoordinates(this._coordinatesSelectedIndex);
+            this.calibManager.SelectCalibrationByCoordinates();
+            this.calibManager.Save();
+            this.UpdateCalibrationCombo();
+            this.ApplyCalibration();
         }
 
         private void cmbCalibration_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (cmbCalibration.SelectedIndex < 0 || cmbCalibration.SelectedIndex == _calibrationSelectedIndex)
+            if (this.cmbCalibration.SelectedIndex < 0 || this.cmbCalibration.SelectedIndex == this._calibrationSelectedIndex)
             {
                 return;
             }
-            _calibrationSelectedIndex = cmbCalibration.SelectedIndex;
-            calibManager.SelectCalibration((string)cmbCalibration.SelectedItem);
-            ApplyCalibration();
+            this._calibrationSelectedIndex = this.cmbCalibration.SelectedIndex;
+            this.calibManager.SelectCalibration((string)this.cmbCalibration.SelectedItem);
+            this.ApplyCalibration();
         }
 
         /// <summary>Re-lays the positions out in the coordinates now selected.</summary>
         private void ApplyCalibration()
         {
-            if (_oneShotImage != null && scanManager.HasStagePositionList)
+            if (this._oneShotImage != null && this.scanManager.HasStagePositionList)
             {
-                scanManager.RemakePositions(radioOverlapFix.Checked, (int)nudOverlap.Value, _oneShotImage.ImageSize);
+                this.scanManager.RemakePositions(this.radioOverlapFix.Checked, (int)this.nudOverlap.Value, this._oneShotImage.ImageSize);
             }
-            UpdatePositionList();
-            ShowMapGrid();
+            this.UpdatePositionList();
+            this.ShowMapGrid();
         }
 
         private void ultraButtonAddCoordinates_Click(object sender, EventArgs e)
         {
-            _formAdd = new FormAddCoordinates(calibManager.GetDefaultCoordinateName(), _timerLive.Enabled,
-                commonProps.StageProp.YAxisDisabled);
-            _formAdd.MainWindow = this;
-            _bAddCoordinatesMode = true;
-            ultraButtonAddCoordinates.Enabled = false;
-            _formAdd.Show(this);
+            this._formAdd = new FormAddCoordinates(this.calibManager.GetDefaultCoordinateName(), this._timerLive.Enabled,
+                this.commonProps.StageProp.YAxisDisabled);
+            this._formAdd.MainWindow = this;
+            this._bAddCoordinatesMode = true;
+            this.ultraButtonAddCoordinates.Enabled = false;
+            this._formAdd.Show(this);
         }
 
         private void coordinatesManagerButton_Click(object sender, EventArgs e)
         {
             using (var form = new CoordinatesForm())
             {
-                form.Initialize(calibManager, scanManager);
+                form.Initialize(this.calibManager, this.scanManager);
                 form.ShowDialog(this);
             }
-            UpdateCoordinatesCombo();
+            this.UpdateCoordinatesCombo();
         }
 
         private void btnCalibrationManager_Click(object sender, EventArgs e)
         {
-            calibManager.RunCalibrationManager(this);
+            this.calibManager.RunCalibrationManager(this);
         }
 
         private void cmenuCalibration_Click(object sender, EventArgs e)
         {
-            if (sender == cmenuCalibrationSetting)
+            if (sender == this.cmenuCalibrationSetting)
             {
-                calibManager.RunCalibrationSetting(this);
+                this.calibManager.RunCalibrationSetting(this);
             }
             else
             {
-                calibManager.RunCalibrationManager(this);
+                this.calibManager.RunCalibrationManager(this);
             }
         }
 
@@ -681,55 +681,55 @@ namespace eTiling.Stage
 
         private void SetPositionListColumnHeader()
         {
-            listViewPosition.Columns.Clear();
-            listViewPosition.Columns.Add(columnNo);
-            if (scanManager.IsGroupRegist)
+            this.listViewPosition.Columns.Clear();
+            this.listViewPosition.Columns.Add(this.columnNo);
+            if (this.scanManager.IsGroupRegist)
             {
-                listViewPosition.Columns.Add(columnGroup);
+                this.listViewPosition.Columns.Add(this.columnGroup);
             }
-            listViewPosition.Columns.Add(columnX);
-            listViewPosition.Columns.Add(columnY);
-            listViewPosition.Columns.Add(columnZ);
+            this.listViewPosition.Columns.Add(this.columnX);
+            this.listViewPosition.Columns.Add(this.columnY);
+            this.listViewPosition.Columns.Add(this.columnZ);
         }
 
         /// <summary>Lists the positions to scan in the current unit; Z shows "up,low,pitch".</summary>
         private void UpdatePositionList()
         {
-            listViewPosition.BeginUpdate();
+            this.listViewPosition.BeginUpdate();
             try
             {
-                listViewPosition.Items.Clear();
+                this.listViewPosition.Items.Clear();
                 int no = 1;
-                foreach (StagePositionList spl in scanManager.Positions)
+                foreach (StagePositionList spl in this.scanManager.Positions)
                 {
                     var lvi = new ListViewItem((no++).ToString()) { Tag = spl };
-                    if (scanManager.IsGroupRegist)
+                    if (this.scanManager.IsGroupRegist)
                     {
                         lvi.SubItems.Add((spl.GroupNo + 1).ToString());
                     }
-                    lvi.SubItems.Add((spl.X * calibManager.XYMovementPerPulse).ToString("000.000"));
-                    lvi.SubItems.Add((spl.Y * calibManager.XYMovementPerPulse).ToString("000.000"));
-                    double[] zRange = new[] { spl.Up * calibManager.ZMovementPerPulse, spl.Low * calibManager.ZMovementPerPulse,
-                        Math.Ceiling(spl.Pitch * calibManager.ZMovementPerPulse) };
+                    lvi.SubItems.Add((spl.X * this.calibManager.XYMovementPerPulse).ToString("000.000"));
+                    lvi.SubItems.Add((spl.Y * this.calibManager.XYMovementPerPulse).ToString("000.000"));
+                    double[] zRange = new[] { spl.Up * this.calibManager.ZMovementPerPulse, spl.Low * this.calibManager.ZMovementPerPulse,
+                        Math.Ceiling(spl.Pitch * this.calibManager.ZMovementPerPulse) };
                     lvi.SubItems.Add(string.Join(",", zRange.Select(v => v.ToString("000.000"))));
-                    listViewPosition.Items.Add(lvi);
+                    this.listViewPosition.Items.Add(lvi);
                 }
             }
             finally
             {
-                listViewPosition.EndUpdate();
+                this.listViewPosition.EndUpdate();
             }
-            AutoAdjustListColumnWidth(listViewPosition);
+            this.AutoAdjustListColumnWidth(this.listViewPosition);
         }
 
         private void listViewPosition_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (listViewPosition.SelectedItems.Count != 1)
+            if (this.listViewPosition.SelectedItems.Count != 1)
             {
                 return;
             }
-            var spl = (StagePositionList)listViewPosition.SelectedItems[0].Tag;
-            MoveStageTo(spl.XYPosition);
+            var spl = (StagePositionList)this.listViewPosition.SelectedItems[0].Tag;
+            this.MoveStageTo(spl.XYPosition);
         }
 
         /// <summary>
@@ -737,49 +737,50 @@ namespace eTiling.Stage
         /// </summary>
         private void ShowMapGrid()
         {
-            mapViewPanel.ClearGrids();
-            if (_oneShotImage != null && comboCoordinates.SelectedIndex >= 0)
+            this.mapViewPanel.ClearGrids();
+            if (this._oneShotImage != null && this.comboCoordinates.SelectedIndex >= 0)
             {
-                foreach (StagePositionList spl in scanManager.GetPositionsToScan(_oneShotImage.ImageSize))
+                foreach (StagePositionList spl in this.scanManager.GetPositionsToScan(this._oneShotImage.ImageSize))
                 {
-                    Point topLeft = CalculateImageTopLeft(calibManager.StagePosToImagePos(spl.XYPosition), _oneShotImage.ImageSize);
-                    var grid = new MapGrid(CalculateThumbImageBounds(new Rectangle(topLeft, _oneShotImage.ImageSize)), spl);
-                    grid.InRange = scanManager.IsInRange(spl, _oneShotImage.ImageSize);
-                    mapViewPanel.AddGrid(grid);
+                    Point topLeft = CalculateImageTopLeft(this.calibManager.StagePosToImagePos(spl.XYPosition),
+                        this._oneShotImage.ImageSize);
+                    var grid = new MapGrid(this.CalculateThumbImageBounds(new Rectangle(topLeft, this._oneShotImage.ImageSize)), spl);
+                    grid.InRange = this.scanManager.IsInRange(spl, this._oneShotImage.ImageSize);
+                    this.mapViewPanel.AddGrid(grid);
                 }
             }
-            mapViewPanel.VisibleImageGrid = true;
-            mapViewPanel.ScaleZoom = ResizeScale;
-            mapViewPanel.UpdateFrame();
-            mapViewPanel.Invalidate();
+            this.mapViewPanel.VisibleImageGrid = true;
+            this.mapViewPanel.ScaleZoom = this.ResizeScale;
+            this.mapViewPanel.UpdateFrame();
+            this.mapViewPanel.Invalidate();
         }
 
         /// <summary>The normal layout: the operation panel, no list being edited.</summary>
         private void SetLayoutDefault()
         {
-            panelOperation.Visible = true;
-            panelAddPosXY.Visible = false;
-            panelAddPosZ.Visible = false;
-            bool hasPositions = scanManager.HasStagePositionList;
-            ultraButtonAddPositionZ.Enabled = hasPositions && IsUseZStage;
-            ultraButtonSavePositionList.Enabled = hasPositions;
-            ultraButtonStartScan.Enabled = hasPositions;
+            this.panelOperation.Visible = true;
+            this.panelAddPosXY.Visible = false;
+            this.panelAddPosZ.Visible = false;
+            bool hasPositions = this.scanManager.HasStagePositionList;
+            this.ultraButtonAddPositionZ.Enabled = hasPositions && this.IsUseZStage;
+            this.ultraButtonSavePositionList.Enabled = hasPositions;
+            this.ultraButtonStartScan.Enabled = hasPositions;
         }
 
         private void ultraButtonNewPositionList_Click(object sender, EventArgs e)
         {
-            if (scanManager.HasStagePositionList &&
+            if (this.scanManager.HasStagePositionList &&
                 ETMessageBox.Show(this, MessageResource.ClearAllPositionList, MessageResource.ClearAll,
                     MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
             {
                 return;
             }
-            scanManager.Clear();
-            _stageProject = null;
-            zPositionsByUser.Clear();
-            UpdatePositionList();
-            ShowMapGrid();
-            SetLayoutDefault();
+            this.scanManager.Clear();
+            this._stageProject = null;
+            this.zPositionsByUser.Clear();
+            this.UpdatePositionList();
+            this.ShowMapGrid();
+            this.SetLayoutDefault();
         }
 
         private void ultraButtonSavePositionList_Click(object sender, EventArgs e)
@@ -788,7 +789,7 @@ namespace eTiling.Stage
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    scanManager.Save(dialog.FileName);
+                    this.scanManager.Save(dialog.FileName);
                 }
             }
         }
@@ -801,38 +802,38 @@ namespace eTiling.Stage
                 {
                     return;
                 }
-                LoadScanningManager(dialog.FileName);
+                this.LoadScanningManager(dialog.FileName);
             }
-            UpdateCoordinatesCombo();
-            SetPositionListColumnHeader();
-            UpdatePositionList();
-            ShowMapGrid();
-            SetLayoutDefault();
+            this.UpdateCoordinatesCombo();
+            this.SetPositionListColumnHeader();
+            this.UpdatePositionList();
+            this.ShowMapGrid();
+            this.SetLayoutDefault();
         }
 
         /// <summary>Loads a saved position list; false when the file does not exist.</summary>
         private bool LoadScanningManager(string fileName)
         {
-            scanManager = ScanningManager.Load(fileName, calibManager);
+            this.scanManager = ScanningManager.Load(fileName, this.calibManager);
             return File.Exists(fileName);
         }
 
         private void ultraButtonSetRange_Click(object sender, EventArgs e)
         {
-            mapViewPanel.SetSelectImageInRoi();
-            mapViewPanel.Invalidate();
+            this.mapViewPanel.SetSelectImageInRoi();
+            this.mapViewPanel.Invalidate();
         }
 
         private void ultraButtonCancelRange_Click(object sender, EventArgs e)
         {
-            mapViewPanel.Roi = Rectangle.Empty;
-            mapViewPanel.UnselectAllMapImage();
-            mapViewPanel.Invalidate();
+            this.mapViewPanel.Roi = Rectangle.Empty;
+            this.mapViewPanel.UnselectAllMapImage();
+            this.mapViewPanel.Invalidate();
         }
 
         private void SetMapViewPanelMouseMoveEnabled()
         {
-            mapViewPanel.EnableMouseMove = !chkLockScanDataPosition.Checked;
+            this.mapViewPanel.EnableMouseMove = !this.chkLockScanDataPosition.Checked;
         }
 
         #endregion
@@ -841,59 +842,59 @@ namespace eTiling.Stage
 
         private void ultraButtonAddPositionZ_Click(object sender, EventArgs e)
         {
-            panelOperation.Visible = false;
-            panelAddPosXY.Visible = false;
-            panelAddPosZ.Visible = true;
-            chdZPositionGroup.Width = scanManager.IsGroupRegist ? chdZPositionX.Width : 0;
-            if (IsUseZStageController)
+            this.panelOperation.Visible = false;
+            this.panelAddPosXY.Visible = false;
+            this.panelAddPosZ.Visible = true;
+            this.chdZPositionGroup.Width = this.scanManager.IsGroupRegist ? this.chdZPositionX.Width : 0;
+            if (this.IsUseZStageController)
             {
-                ShowPnlControlStage();
+                this.ShowPnlControlStage();
             }
             else
             {
-                HidePnlControlStage();
+                this.HidePnlControlStage();
             }
 
-            lvwZPosition.BeginUpdate();
+            this.lvwZPosition.BeginUpdate();
             try
             {
-                lvwZPosition.Items.Clear();
+                this.lvwZPosition.Items.Clear();
                 // Positions already given a Z range are listed; else the points registered before.
-                var positions = scanManager.Positions;
+                var positions = this.scanManager.Positions;
                 bool specified = positions.Length > 0 && positions.All(p => p.Up != 0 || p.Low != 0);
-                foreach (var spl in specified ? positions : zPositionsByUser.ToArray())
+                foreach (var spl in specified ? positions : this.zPositionsByUser.ToArray())
                 {
-                    AddZPositionList((StagePositionList)spl.Clone());
+                    this.AddZPositionList((StagePositionList)spl.Clone());
                 }
-                AutoAdjustListColumnWidth(lvwZPosition);
+                this.AutoAdjustListColumnWidth(this.lvwZPosition);
             }
             finally
             {
-                lvwZPosition.EndUpdate();
+                this.lvwZPosition.EndUpdate();
             }
-            UpdateZPositionGrid();
-            UpdateZPositionConvertButtons();
+            this.UpdateZPositionGrid();
+            this.UpdateZPositionConvertButtons();
         }
 
         private void AddZPositionList(StagePositionList spl)
         {
-            var lvi = new ListViewItem((spl.X * calibManager.XYMovementPerPulse).ToString("000.000")) { Tag = spl };
-            lvi.SubItems.Add((spl.Y * calibManager.XYMovementPerPulse).ToString("000.000"));
-            lvi.SubItems.Add((spl.Up * calibManager.ZMovementPerPulse).ToString("000.000"));
-            lvi.SubItems.Add((spl.Low * calibManager.ZMovementPerPulse).ToString("000.000"));
+            var lvi = new ListViewItem((spl.X * this.calibManager.XYMovementPerPulse).ToString("000.000")) { Tag = spl };
+            lvi.SubItems.Add((spl.Y * this.calibManager.XYMovementPerPulse).ToString("000.000"));
+            lvi.SubItems.Add((spl.Up * this.calibManager.ZMovementPerPulse).ToString("000.000"));
+            lvi.SubItems.Add((spl.Low * this.calibManager.ZMovementPerPulse).ToString("000.000"));
             lvi.SubItems.Add((spl.GroupNo + 1).ToString());
-            lvwZPosition.Items.Add(lvi);
+            this.lvwZPosition.Items.Add(lvi);
         }
 
         /// <summary>Marks on the map the positions that have a row in the Z list.</summary>
         private void UpdateZPositionGrid()
         {
-            var rows = lvwZPosition.Items.Cast<ListViewItem>().Select(i => (StagePositionList)i.Tag).ToArray();
-            foreach (MapGrid grid in mapViewPanel.Grids)
+            var rows = this.lvwZPosition.Items.Cast<ListViewItem>().Select(i => (StagePositionList)i.Tag).ToArray();
+            foreach (MapGrid grid in this.mapViewPanel.Grids)
             {
                 grid.ZPositionExists = rows.Any(r => r.X == grid.StagePosition.X && r.Y == grid.StagePosition.Y);
             }
-            mapViewPanel.Invalidate();
+            this.mapViewPanel.Invalidate();
         }
 
         /// <summary>
@@ -902,14 +903,15 @@ namespace eTiling.Stage
         /// </summary>
         private void UpdateZPositionConvertButtons()
         {
-            int count = zPositionsByUser.Count;
-            bool inline = StagePositionList.IsInline(zPositionsByUser.ToArray()) != StagePositionList.Inline.None;
-            btnZPositionPlane.Enabled = count >= (inline ? 2 : 3);
-            btnZPositionSphere.Enabled = count >= (inline ? 3 : 6);
-            btnZPositionTopBottom.Enabled = count > 0;
-            btnZPositionApplyAll.Enabled = scanManager.HasStagePositionList;
-            btnUndoZConvert.Enabled = zPositionConverted;
-            btnRemoveZPosition.Enabled = btnRemoveAllZPosition.Enabled = lvwZPosition.Items.Count > 0 && !zPositionConverted;
+            int count = this.zPositionsByUser.Count;
+            bool inline = StagePositionList.IsInline(this.zPositionsByUser.ToArray()) != StagePositionList.Inline.None;
+            this.btnZPositionPlane.Enabled = count >= (inline ? 2 : 3);
+            this.btnZPositionSphere.Enabled = count >= (inline ? 3 : 6);
+            this.btnZPositionTopBottom.Enabled = count > 0;
+            this.btnZPositionApplyAll.Enabled = this.scanManager.HasStagePositionList;
+            this.btnUndoZConvert.Enabled = this.zPositionConverted;
+            this.btnRemoveZPosition.Enabled = this.btnRemoveAllZPosition.Enabled =
+                this.lvwZPosition.Items.Count > 0 && !this.zPositionConverted;
         }
 
         /// <summary>
@@ -918,84 +920,85 @@ namespace eTiling.Stage
         /// </summary>
         private int GetZPitch(int up, int low)
         {
-            if (radioZPitch.Checked)
+            if (this.radioZPitch.Checked)
             {
-                return (int)nudPitch.Value;
+                return (int)this.nudPitch.Value;
             }
-            int slices = (int)numericZNumber.Value;
+            int slices = (int)this.numericZNumber.Value;
             return slices <= 1 ? 0 : (int)Math.Ceiling(Math.Abs(up - low) / (double)(slices - 1));
         }
 
         private void ShowRegisteredZ()
         {
-            textUp.Text = (commonProps.StageProp.PositionUp * calibManager.ZMovementPerPulse).ToString("000.000");
-            textLow.Text = (commonProps.StageProp.PositionLow * calibManager.ZMovementPerPulse).ToString("000.000");
-            commonProps.StageProp.PitchZ = GetZPitch(commonProps.StageProp.PositionUp, commonProps.StageProp.PositionLow);
+            this.textUp.Text = (this.commonProps.StageProp.PositionUp * this.calibManager.ZMovementPerPulse).ToString("000.000");
+            this.textLow.Text = (this.commonProps.StageProp.PositionLow * this.calibManager.ZMovementPerPulse).ToString("000.000");
+            this.commonProps.StageProp.PitchZ =
+                this.GetZPitch(this.commonProps.StageProp.PositionUp, this.commonProps.StageProp.PositionLow);
         }
 
         private int CurrentZ()
         {
             int x = 0, y = 0, z = 0;
-            GetStagePos(ref x, ref y, ref z);
+            this.GetStagePos(ref x, ref y, ref z);
             return z;
         }
 
         private void ultraButtonRegistUp_Click(object sender, EventArgs e)
         {
-            commonProps.StageProp.PositionUp = CurrentZ();
-            ShowRegisteredZ();
+            this.commonProps.StageProp.PositionUp = this.CurrentZ();
+            this.ShowRegisteredZ();
         }
 
         private void ultraButtonRegistLow_Click(object sender, EventArgs e)
         {
-            commonProps.StageProp.PositionLow = CurrentZ();
-            ShowRegisteredZ();
+            this.commonProps.StageProp.PositionLow = this.CurrentZ();
+            this.ShowRegisteredZ();
         }
 
         private void radMoveZUp_Click(object sender, EventArgs e)
         {
-            MoveStageZ(commonProps.StageProp.PositionUp);
+            this.MoveStageZ(this.commonProps.StageProp.PositionUp);
         }
 
         private void radMoveZRef_Click(object sender, EventArgs e)
         {
-            MoveStageZ((commonProps.StageProp.PositionUp + commonProps.StageProp.PositionLow) / 2);
+            this.MoveStageZ((this.commonProps.StageProp.PositionUp + this.commonProps.StageProp.PositionLow) / 2);
         }
 
         private void radMoveZLow_Click(object sender, EventArgs e)
         {
-            MoveStageZ(commonProps.StageProp.PositionLow);
+            this.MoveStageZ(this.commonProps.StageProp.PositionLow);
         }
 
         private void nudPitch_ValueChanged(object sender, EventArgs e)
         {
-            ShowRegisteredZ();
+            this.ShowRegisteredZ();
         }
 
         private void numericZNumber_ValueChanged(object sender, EventArgs e)
         {
-            ShowRegisteredZ();
+            this.ShowRegisteredZ();
         }
 
         private void radioZNumber_CheckedChanged(object sender, EventArgs e)
         {
-            numericZNumber.Enabled = radioZNumber.Checked;
-            ShowRegisteredZ();
+            this.numericZNumber.Enabled = this.radioZNumber.Checked;
+            this.ShowRegisteredZ();
         }
 
         private void radioZPitch_CheckedChanged(object sender, EventArgs e)
         {
-            nudPitch.Enabled = radioZPitch.Checked && !chkZPitchMicroscope.Checked;
-            chkZPitchMicroscope.Enabled = radioZPitch.Checked;
-            ShowRegisteredZ();
+            this.nudPitch.Enabled = this.radioZPitch.Checked && !this.chkZPitchMicroscope.Checked;
+            this.chkZPitchMicroscope.Enabled = this.radioZPitch.Checked;
+            this.ShowRegisteredZ();
         }
 
         private void chkZPitchMicroscope_CheckedChanged(object sender, EventArgs e)
         {
-            nudPitch.Enabled = radioZPitch.Checked && !chkZPitchMicroscope.Checked;
-            if (chkZPitchMicroscope.Checked)
+            this.nudPitch.Enabled = this.radioZPitch.Checked && !this.chkZPitchMicroscope.Checked;
+            if (this.chkZPitchMicroscope.Checked)
             {
-                ApplyMicroscopePitch();
+                this.ApplyMicroscopePitch();
             }
         }
 
@@ -1003,102 +1006,102 @@ namespace eTiling.Stage
         private void btnAddZPosition_Click(object sender, EventArgs e)
         {
             int x = 0, y = 0, z = 0;
-            if (!GetStagePos(ref x, ref y, ref z))
+            if (!this.GetStagePos(ref x, ref y, ref z))
             {
                 ETMessageBox.Show(this, MessageResource.GetStageFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            var sp = commonProps.StageProp;
+            var sp = this.commonProps.StageProp;
             var spl = new StagePositionList
             {
-                X = x, Y = y, Up = sp.PositionUp, Low = sp.PositionLow, Pitch = GetZPitch(sp.PositionUp, sp.PositionLow)
+                X = x, Y = y, Up = sp.PositionUp, Low = sp.PositionLow, Pitch = this.GetZPitch(sp.PositionUp, sp.PositionLow)
             };
-            zPositionsByUser.Add(spl);
-            AddZPositionList(spl);
-            AutoAdjustListColumnWidth(lvwZPosition);
-            UpdateZPositionGrid();
-            UpdateZPositionConvertButtons();
+            this.zPositionsByUser.Add(spl);
+            this.AddZPositionList(spl);
+            this.AutoAdjustListColumnWidth(this.lvwZPosition);
+            this.UpdateZPositionGrid();
+            this.UpdateZPositionConvertButtons();
         }
 
         private void btnRemoveZPosition_Click(object sender, EventArgs e)
         {
-            if (lvwZPosition.SelectedItems.Count == 0)
+            if (this.lvwZPosition.SelectedItems.Count == 0)
             {
                 return;
             }
-            ListViewItem item = lvwZPosition.SelectedItems[0];
-            zPositionsByUser.Remove((StagePositionList)item.Tag);
-            lvwZPosition.Items.Remove(item);
-            UpdateZPositionGrid();
-            UpdateZPositionConvertButtons();
+            ListViewItem item = this.lvwZPosition.SelectedItems[0];
+            this.zPositionsByUser.Remove((StagePositionList)item.Tag);
+            this.lvwZPosition.Items.Remove(item);
+            this.UpdateZPositionGrid();
+            this.UpdateZPositionConvertButtons();
         }
 
         private void btnRemoveAllZPosition_Click(object sender, EventArgs e)
         {
-            zPositionsByUser.Clear();
-            lvwZPosition.Items.Clear();
-            UpdateZPositionGrid();
-            UpdateZPositionConvertButtons();
+            this.zPositionsByUser.Clear();
+            this.lvwZPosition.Items.Clear();
+            this.UpdateZPositionGrid();
+            this.UpdateZPositionConvertButtons();
         }
 
         /// <summary>Gives every position the registered Up/Low range.</summary>
         private void btnZPositionApplyAll_Click(object sender, EventArgs e)
         {
-            var sp = commonProps.StageProp;
-            ApplyZRange(sp.PositionUp, sp.PositionLow);
+            var sp = this.commonProps.StageProp;
+            this.ApplyZRange(sp.PositionUp, sp.PositionLow);
         }
 
         /// <summary>Gives every position the range from the highest to the lowest registered height.</summary>
         private void btnZPositionTopBottom_Click(object sender, EventArgs e)
         {
-            ApplyZRange(FindZPosTop(), FindZPosBottom());
+            this.ApplyZRange(this.FindZPosTop(), this.FindZPosBottom());
         }
 
         private void ApplyZRange(int up, int low)
         {
-            lvwZPosition.BeginUpdate();
+            this.lvwZPosition.BeginUpdate();
             try
             {
-                lvwZPosition.Items.Clear();
-                foreach (var sp in scanManager.Positions)
+                this.lvwZPosition.Items.Clear();
+                foreach (var sp in this.scanManager.Positions)
                 {
-                    AddZPositionList(new StagePositionList
+                    this.AddZPositionList(new StagePositionList
                     {
-                        X = sp.X, Y = sp.Y, Up = up, Low = low, Pitch = GetZPitch(up, low), GroupNo = sp.GroupNo
+                        X = sp.X, Y = sp.Y, Up = up, Low = low, Pitch = this.GetZPitch(up, low), GroupNo = sp.GroupNo
                     });
                 }
-                AutoAdjustListColumnWidth(lvwZPosition);
+                this.AutoAdjustListColumnWidth(this.lvwZPosition);
             }
             finally
             {
-                lvwZPosition.EndUpdate();
+                this.lvwZPosition.EndUpdate();
             }
-            zPositionConverted = true;
-            UpdateZPositionGrid();
-            UpdateZPositionConvertButtons();
+            this.zPositionConverted = true;
+            this.UpdateZPositionGrid();
+            this.UpdateZPositionConvertButtons();
         }
 
         private void btnZPositionPlane_Click(object sender, EventArgs e)
         {
-            var positions = zPositionsByUser.ToArray();
+            var positions = this.zPositionsByUser.ToArray();
             var inline = StagePositionList.IsInline(positions);
             if (inline == StagePositionList.Inline.None)
             {
-                ApplyZPositionPlaneFunction(positions);
+                this.ApplyZPositionPlaneFunction(positions);
             }
             else
             {
-                ApplyZPositionInlinePlaneFunction(positions, inline);
+                this.ApplyZPositionInlinePlaneFunction(positions, inline);
             }
         }
 
         private void lvwZPosition_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (lvwZPosition.SelectedItems.Count != 1)
+            if (this.lvwZPosition.SelectedItems.Count != 1)
             {
                 return;
             }
-            MoveStageTo(((StagePositionList)lvwZPosition.SelectedItems[0].Tag).XYPosition);
+            this.MoveStageTo(((StagePositionList)this.lvwZPosition.SelectedItems[0].Tag).XYPosition);
         }
 
         #endregion
@@ -1107,14 +1110,14 @@ namespace eTiling.Stage
 
         private void chkAutoFocus_CheckedChanged(object sender, EventArgs e)
         {
-            nudAutoFocus.Enabled = chkAutoFocus.Checked;
+            this.nudAutoFocus.Enabled = this.chkAutoFocus.Checked;
         }
 
         private void ultraButtonAF_Click(object sender, EventArgs e)
         {
             decimal? zPosUm;
             Cursor.Current = Cursors.WaitCursor;
-            bool focused = _autoFocusUnitOperator.DoAutoFocus(out zPosUm);
+            bool focused = this._autoFocusUnitOperator.DoAutoFocus(out zPosUm);
             Cursor.Current = Cursors.Default;
             if (!focused)
             {
@@ -1125,39 +1128,39 @@ namespace eTiling.Stage
             // there, without one it is shown as Z.
             if (zPosUm.HasValue)
             {
-                capturePosZUm = zPosUm.Value;
-                if (IsUseZStage)
+                this.capturePosZUm = zPosUm.Value;
+                if (this.IsUseZStage)
                 {
-                    MoveStageZ((int)Math.Round(capturePosZUm / (decimal)calibManager.ZMovementPerPulse));
+                    this.MoveStageZ((int)Math.Round(this.capturePosZUm / (decimal)this.calibManager.ZMovementPerPulse));
                 }
-                ShowStagePosition();
+                this.ShowStagePosition();
             }
         }
 
         /// <summary>Captures one image and saves it where the user chooses.</summary>
         private void ultraButtonCapture_Click(object sender, EventArgs e)
         {
-            if (_vcamHelper == null)
+            if (this._vcamHelper == null)
             {
                 return;
             }
-            StopLive();
+            this.StopLive();
             try
             {
-                if (_vcamHelper.CamCaptureOneShot(_oneShotImage.SrcImage) == 0)
+                if (this._vcamHelper.CamCaptureOneShot(this._oneShotImage.SrcImage) == 0)
                 {
                     ETMessageBox.Show(this, "Failed Capture .", MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
-                _oneShotImage.UpdateImage();
-                if (dlgSaveCaptureImage.ShowDialog(this) == DialogResult.OK)
+                this._oneShotImage.UpdateImage();
+                if (this.dlgSaveCaptureImage.ShowDialog(this) == DialogResult.OK)
                 {
-                    SaveImage(_oneShotImage, dlgSaveCaptureImage.FileName);
+                    this.SaveImage(this._oneShotImage, this.dlgSaveCaptureImage.FileName);
                 }
             }
             finally
             {
-                StartLive();
+                this.StartLive();
             }
         }
 
@@ -1174,7 +1177,7 @@ namespace eTiling.Stage
                     JaldanixCommon.JaldanixSaveImageDataToBmp(image.DisplayImage, path);
                     break;
                 default:
-                    JaldanixCommon.JaldanixSaveImageDataToJpeg(image.DisplayImage, path, _jpegQuality);
+                    JaldanixCommon.JaldanixSaveImageDataToJpeg(image.DisplayImage, path, this._jpegQuality);
                     break;
             }
         }
@@ -1183,12 +1186,12 @@ namespace eTiling.Stage
         private void SaveThumbnail(ETImageData image, string thumbPath)
         {
             ImageData src = MiraTo.Imaging.Utility.MarshalPtrToImageData(image.DisplayImage);
-            Size size = CalculateThumbImageSize(image.ImageSize);
-            _pThumbImage.AllocMemory(size.Width, size.Height, src.PixelFormat, null);
-            ImageData dst = _pThumbImage.SrcImageData;
+            Size size = this.CalculateThumbImageSize(image.ImageSize);
+            this._pThumbImage.AllocMemory(size.Width, size.Height, src.PixelFormat, null);
+            ImageData dst = this._pThumbImage.SrcImageData;
             ResizeFilter.JaldanixResizeDib(src.Scan0, src.Width, src.Height, (uint)src.Stride,
                 dst.Scan0, dst.Width, dst.Height, (uint)dst.Stride, (uint)dst.BytesPerPixel, ResizeFilter.ResizeFilterMethod.Hermite);
-            JaldanixCommon.JaldanixSaveImageDataToBmp(_pThumbImage.SrcImagePtr, thumbPath);
+            JaldanixCommon.JaldanixSaveImageDataToBmp(this._pThumbImage.SrcImagePtr, thumbPath);
         }
 
         private static Point CalculateImageTopLeft(Point imageCenter, Size imageSize)
@@ -1203,8 +1206,8 @@ namespace eTiling.Stage
 
         private Rectangle CalculateThumbImageBounds(Rectangle imageBounds)
         {
-            return new Rectangle((int)Math.Round(imageBounds.X * ResizeScale), (int)Math.Round(imageBounds.Y * ResizeScale),
-                (int)Math.Ceiling(imageBounds.Width * ResizeScale), (int)Math.Ceiling(imageBounds.Height * ResizeScale));
+            return new Rectangle((int)Math.Round(imageBounds.X * this.ResizeScale), (int)Math.Round(imageBounds.Y * this.ResizeScale),
+                (int)Math.Ceiling(imageBounds.Width * this.ResizeScale), (int)Math.Ceiling(imageBounds.Height * this.ResizeScale));
         }
 
         // The dummy stage refuses calls from background threads, so the scan worker drives the
@@ -1231,16 +1234,16 @@ namespace eTiling.Stage
             this.bgw = bgw;
             this.captureCount = captureCount;
             this.autoFocusFailed = autoFocusFailed;
-            doAutoFocus = _autoFocusUnitOperator.IsConnecting && chkAutoFocus.Checked;
-            capturePosX = p.X;
-            capturePosY = p.Y;
-            bool useZ = IsUseZStage && !checkUseXYOnly.Checked;
-            bool zSlices = useZ && !doAutoFocus && p.ZPositions.Length > 1;
+            this.doAutoFocus = this._autoFocusUnitOperator.IsConnecting && this.chkAutoFocus.Checked;
+            this.capturePosX = p.X;
+            this.capturePosY = p.Y;
+            bool useZ = this.IsUseZStage && !this.checkUseXYOnly.Checked;
+            bool zSlices = useZ && !this.doAutoFocus && p.ZPositions.Length > 1;
             int z = 0;
             RunOnForegroundThread(delegate()
             {
                 int x = 0, y = 0;
-                GetStagePos(ref x, ref y, ref z);
+                this.GetStagePos(ref x, ref y, ref z);
             });
             if (useZ)
             {
@@ -1250,57 +1253,57 @@ namespace eTiling.Stage
             var slices = new List<string>();
             foreach (int sliceZ in zSlices ? p.ZPositions : new[] { z })
             {
-                MoveZ(sliceZ, false);
+                this.MoveZ(sliceZ, false);
                 do
                 {
-                    Thread.Sleep(commonProps.StageProp.WaitForStageRunning);
-                } while (IsStageRunning() && !bgw.Canceled);
-                OneShotImageCapture();
+                    Thread.Sleep(this.commonProps.StageProp.WaitForStageRunning);
+                } while (this.IsStageRunning() && !bgw.Canceled);
+                this.OneShotImageCapture();
                 if (bgw.Canceled || bgw.Result == BackgroundWorkerResults.Failuer)
                 {
                     return;
                 }
-                IntPtr shaded = DoShading(commonProps, _oneShotImage.SrcImage);
+                IntPtr shaded = DoShading(this.commonProps, this._oneShotImage.SrcImage);
                 if (shaded != IntPtr.Zero)
                 {
-                    JaldanixCommon.JaldanixCopyImageData(shaded, _oneShotImage.SrcImage);
+                    JaldanixCommon.JaldanixCopyImageData(shaded, this._oneShotImage.SrcImage);
                     JaldanixCommon.JaldanixFreeImageData(shaded);
                 }
-                _oneShotImage.UpdateImage();
+                this._oneShotImage.UpdateImage();
                 if (zSlices)
                 {
-                    string slice = Path.Combine(_strTempCaptureFolderPath,
+                    string slice = Path.Combine(this._strTempCaptureFolderPath,
                         Z_TEMPORARY_IMAGE + i.ToString("D4") + "_" + slices.Count.ToString("D3") + ".tif");
-                    JaldanixCommon.JaldanixSaveImageDataToTiff(_oneShotImage.SrcImage, slice);
+                    JaldanixCommon.JaldanixSaveImageDataToTiff(this._oneShotImage.SrcImage, slice);
                     slices.Add(slice);
                 }
             }
             captureCount = ++this.captureCount;
             autoFocusFailed = this.autoFocusFailed;
 
-            decimal xUm = (decimal)(p.X * calibManager.XYMovementPerPulse);
-            decimal yUm = yPosValid ? (decimal)(p.Y * calibManager.XYMovementPerPulse) : 0;
-            decimal zUm = doAutoFocus ? capturePosZUm : zPosValid ? (decimal)(z * calibManager.ZMovementPerPulse) : 0;
-            string capturePath = Path.Combine(_strProjectFolderPath,
-                captureFileNameCreator.CreateFileName(i + 1, p.GroupNo + 1, xUm, yUm, zUm));
-            string thumbPath = Path.Combine(_strTempCaptureFolderPath, TempThumbImageFilePrefix + i.ToString("D4") + ".bmp");
-            string matchingPath = Path.Combine(_strTempMatchingImageFolderPath, "Match" + i.ToString("D4") + ".bmp");
+            decimal xUm = (decimal)(p.X * this.calibManager.XYMovementPerPulse);
+            decimal yUm = yPosValid ? (decimal)(p.Y * this.calibManager.XYMovementPerPulse) : 0;
+            decimal zUm = this.doAutoFocus ? this.capturePosZUm : zPosValid ? (decimal)(z * this.calibManager.ZMovementPerPulse) : 0;
+            string capturePath = Path.Combine(this._strProjectFolderPath,
+                this.captureFileNameCreator.CreateFileName(i + 1, p.GroupNo + 1, xUm, yUm, zUm));
+            string thumbPath = Path.Combine(this._strTempCaptureFolderPath, TempThumbImageFilePrefix + i.ToString("D4") + ".bmp");
+            string matchingPath = Path.Combine(this._strTempMatchingImageFolderPath, "Match" + i.ToString("D4") + ".bmp");
             if (zSlices)
             {
                 // The image and its thumbnail are made by the focus composition after the scan.
                 focusImageFiles.Add(slices);
-                focusImagePixelFormat = _oneShotImage.SrcImagePixelFormat;
+                focusImagePixelFormat = this._oneShotImage.SrcImagePixelFormat;
             }
             else
             {
-                SaveImage(_oneShotImage, capturePath);
-                if (commonProps.TilingProperty.MatchAfterScan)
+                this.SaveImage(this._oneShotImage, capturePath);
+                if (this.commonProps.TilingProperty.MatchAfterScan)
                 {
-                    JaldanixCommon.JaldanixSaveImageDataToBmp(_oneShotImage.DisplayImage, matchingPath);
+                    JaldanixCommon.JaldanixSaveImageDataToBmp(this._oneShotImage.DisplayImage, matchingPath);
                 }
-                SaveThumbnail(_oneShotImage, thumbPath);
+                this.SaveThumbnail(this._oneShotImage, thumbPath);
             }
-            if (commonProps.TilingProperty.MatchAfterScan)
+            if (this.commonProps.TilingProperty.MatchAfterScan)
             {
                 matchingImageFiles.Add(matchingPath);
             }
@@ -1318,12 +1321,12 @@ namespace eTiling.Stage
             }
 
             // The tile just taken is marked: by the highlight grid without preview, else by its frame.
-            ThumbDibImage image = mapViewPanel[i];
+            ThumbDibImage image = this.mapViewPanel[i];
             Rectangle previous = Rectangle.Empty;
             if (i > 0)
             {
-                mapViewPanel[i - 1].VisibleFloatingFrame = false;
-                previous = mapViewPanel.ImagePosToScreenPos(mapViewPanel[i - 1].Offset, mapViewPanel[i - 1].Size);
+                this.mapViewPanel[i - 1].VisibleFloatingFrame = false;
+                previous = this.mapViewPanel.ImagePosToScreenPos(this.mapViewPanel[i - 1].Offset, this.mapViewPanel[i - 1].Size);
             }
             image.ReplaceImageFileData(new ImageFileData(capturePath, oneImageSize));
             if (!zSlices)
@@ -1332,16 +1335,16 @@ namespace eTiling.Stage
                 image.VisibleImage = true;
                 image.VisibleFixedFrame = false;
             }
-            if (mapViewPanel.VisibleHighlightGridOnly)
+            if (this.mapViewPanel.VisibleHighlightGridOnly)
             {
-                mapViewPanel.HighlightGrid = mapViewPanel.GetMapImage(i);
+                this.mapViewPanel.HighlightGrid = this.mapViewPanel.GetMapImage(i);
             }
             else
             {
                 image.VisibleFloatingFrame = true;
             }
-            FonMapViewUpdate(previous, mapViewPanel.ImagePosToScreenPos(image.Offset, image.Size));
-            bgw.ReportProgress((i + 1) * 100 / Math.Max(mapViewPanel.Count, 1));
+            this.FonMapViewUpdate(previous, this.mapViewPanel.ImagePosToScreenPos(image.Offset, image.Size));
+            bgw.ReportProgress((i + 1) * 100 / Math.Max(this.mapViewPanel.Count, 1));
         }
 
         /// <summary>
@@ -1353,18 +1356,18 @@ namespace eTiling.Stage
             bool scanningPreview, BackgroundWorkerET bgw, out Rectangle focusCompImageSize)
         {
             focusCompImageSize = imageBounds;
-            int sign = commonProps.D3ShapeInvert ? -1 : 1;
-            InitializeFocusComposition();
+            int sign = this.commonProps.D3ShapeInvert ? -1 : 1;
+            this.InitializeFocusComposition();
             int[] zPositions = p.ZPositions;
             for (int i = 0; i < imageFiles.Count; i++)
             {
-                focusComposition.AddImage(imageFiles[i], -zPositions[i] * calibManager.ZMovementPerPulse * sign);
+                this.focusComposition.AddImage(imageFiles[i], -zPositions[i] * this.calibManager.ZMovementPerPulse * sign);
             }
-            focusComposition.MakeResultImage();
+            this.focusComposition.MakeResultImage();
 
             int width, height;
             JaldanixPixelFormat format;
-            if (!focusComposition.GetResultImageInfo(out width, out height, out format))
+            if (!this.focusComposition.GetResultImageInfo(out width, out height, out format))
             {
                 return false;
             }
@@ -1372,22 +1375,22 @@ namespace eTiling.Stage
             string capturePath = image.ImageFileData.SrcFilePath;
             using (var result = new ETImageData(width, height, format) { DisplayRange = CommonProperties.DisplayRange })
             {
-                focusComposition.GetResultImage(result.SrcImage);
+                this.focusComposition.GetResultImage(result.SrcImage);
                 result.UpdateImage();
-                SaveImage(result, capturePath);
+                this.SaveImage(result, capturePath);
                 if (matchingImageFile != null)
                 {
                     JaldanixCommon.JaldanixSaveImageDataToBmp(result.DisplayImage, matchingImageFile);
                 }
-                string thumbPath = Path.Combine(_strTempCaptureFolderPath,
-                    TempThumbImageFilePrefix + Array.IndexOf(mapViewPanel.MapImages, mapImage).ToString("D4") + ".bmp");
-                SaveThumbnail(result, thumbPath);
+                string thumbPath = Path.Combine(this._strTempCaptureFolderPath,
+                    TempThumbImageFilePrefix + Array.IndexOf(this.mapViewPanel.MapImages, mapImage).ToString("D4") + ".bmp");
+                this.SaveThumbnail(result, thumbPath);
                 image.ReplaceFMDib(new FileMapDIB(thumbPath));
             }
-            if (bExport3DData)
+            if (this.bExport3DData)
             {
-                focusComposition.SaveTDV(Path.ChangeExtension(capturePath, ".tdv"), calibManager.CurrentCalibration,
-                    calibManager.CurrentCalibrationUnit, "um");
+                this.focusComposition.SaveTDV(Path.ChangeExtension(capturePath, ".tdv"), this.calibManager.CurrentCalibration,
+                    this.calibManager.CurrentCalibrationUnit, "um");
             }
 
             focusCompImageSize = new Rectangle(imageBounds.Location, new Size(width, height));
@@ -1396,19 +1399,19 @@ namespace eTiling.Stage
             image.VisibleFixedFrame = false;
             if (scanningPreview)
             {
-                FonMapViewUpdate(Rectangle.Empty, mapViewPanel.ImagePosToScreenPos(image.Offset, image.Size));
+                this.FonMapViewUpdate(Rectangle.Empty, this.mapViewPanel.ImagePosToScreenPos(image.Offset, image.Size));
             }
             return true;
         }
 
         private void InitializeFocusComposition()
         {
-            focusComposition = new FocusComposite.VsfFocusComposition();
+            this.focusComposition = new FocusComposite.VsfFocusComposition();
         }
 
         private void DeleteMatchingImageFiles()
         {
-            foreach (string file in Directory.GetFiles(_strTempMatchingImageFolderPath))
+            foreach (string file in Directory.GetFiles(this._strTempMatchingImageFolderPath))
             {
                 File.Delete(file);
             }
@@ -1419,7 +1422,7 @@ namespace eTiling.Stage
         /// </summary>
         private void ExportTilingProjectFile(Rectangle[] imageBounds)
         {
-            WriteProjectFile(captureFileNameCreator.Prefix, Enumerable.Range(0, imageBounds.Length).ToArray(), imageBounds);
+            this.WriteProjectFile(this.captureFileNameCreator.Prefix, Enumerable.Range(0, imageBounds.Length).ToArray(), imageBounds);
         }
 
         /// <summary>Writes one project file for each group of the scan.</summary>
@@ -1427,7 +1430,8 @@ namespace eTiling.Stage
         {
             foreach (var group in Enumerable.Range(0, positions.Length).GroupBy(i => positions[i].GroupNo))
             {
-                WriteProjectFile(string.Format("{0}_Group{1}", captureFileNameCreator.Prefix, group.Key + 1), group.ToArray(), imageBounds);
+                this.WriteProjectFile(string.Format("{0}_Group{1}", this.captureFileNameCreator.Prefix, group.Key + 1),
+                    group.ToArray(), imageBounds);
             }
         }
 
@@ -1437,15 +1441,15 @@ namespace eTiling.Stage
             foreach (int i in indexes)
             {
                 images.Add(new ThumbDibImage(new FileMapDIBDummy(imageBounds[i].Width, imageBounds[i].Height), imageBounds[i].Location, i,
-                    new ImageFileData(mapViewPanel[i].ImageFileData.SrcFilePath, imageBounds[i].Size)));
+                    new ImageFileData(this.mapViewPanel[i].ImageFileData.SrcFilePath, imageBounds[i].Size)));
             }
             var info = new ProjectFile.ProjectInformation
             {
                 ProjectName = name,
-                ProjectPath = _strProjectFolderPath + "\\" + name + ".eproj",
+                ProjectPath = this._strProjectFolderPath + "\\" + name + ".eproj",
                 ImageNum = indexes.Length,
-                CalibrationX = calibManager.CurrentCalibration,
-                CalibrationY = calibManager.CurrentCalibration,
+                CalibrationX = this.calibManager.CurrentCalibration,
+                CalibrationY = this.calibManager.CurrentCalibration,
                 Version = "1.1.0",
             };
             new ProjectFile.ProjectFileWriter(images, info, false, new ScaleAppearance(100), FileTypes.Undefine).WriteProjectFile(true);
@@ -1461,26 +1465,26 @@ namespace eTiling.Stage
         /// </summary>
         private void ScanDataCompleted()
         {
-            scanDataCompleted = true;
-            ultraButtonExport.Enabled = true;
-            mapViewPanel.VisibleImageGrid = false;
-            scanManager.Save(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
+            this.scanDataCompleted = true;
+            this.ultraButtonExport.Enabled = true;
+            this.mapViewPanel.VisibleImageGrid = false;
+            this.scanManager.Save(ApplicationSetting.CombineAppDataFolder(OLD_POSITION_LIST_FILENAME));
         }
 
         /// <summary>The images on the map no longer belong to a finished scan.</summary>
         private void ScanDataCanceled()
         {
-            scanDataCompleted = false;
-            ultraButtonExport.Enabled = false;
+            this.scanDataCompleted = false;
+            this.ultraButtonExport.Enabled = false;
         }
 
         /// <summary>Ends a demonstration scan: its images are discarded.</summary>
         private void DisposeCrawler()
         {
-            mapViewPanel.RemoveMapImageAll();
-            _iCaptureCount = 0;
-            ScanDataCanceled();
-            ShowMapGrid();
+            this.mapViewPanel.RemoveMapImageAll();
+            this._iCaptureCount = 0;
+            this.ScanDataCanceled();
+            this.ShowMapGrid();
         }
 
         /// <summary>
@@ -1489,9 +1493,10 @@ namespace eTiling.Stage
         /// </summary>
         private void ultraButtonExport_Click(object sender, EventArgs e)
         {
-            if (scanDataCompleted && !string.IsNullOrEmpty(_strProjectFolderPath))
+            if (this.scanDataCompleted && !string.IsNullOrEmpty(this._strProjectFolderPath))
             {
-                _formStartMenu.ShowFileMode(Path.Combine(_strProjectFolderPath, captureFileNameCreator.Prefix + ".eproj"), needsAutoTiling);
+                this._formStartMenu.ShowFileMode(Path.Combine(this._strProjectFolderPath, this.captureFileNameCreator.Prefix + ".eproj"),
+                    this.needsAutoTiling);
             }
         }
 
@@ -1501,15 +1506,15 @@ namespace eTiling.Stage
 
         private void ultraButtonSetting_Click(object sender, EventArgs e)
         {
-            contextMenuSetting.Show(ultraButtonSetting, new Point(0, ultraButtonSetting.Height));
+            this.contextMenuSetting.Show(this.ultraButtonSetting, new Point(0, this.ultraButtonSetting.Height));
         }
 
         private void cmenuStageSetting_Click(object sender, EventArgs e)
         {
-            if (_stageCtrler is DummyStageController)
+            if (this._stageCtrler is DummyStageController)
             {
                 // The running stage's own limits, so that they apply at once.
-                DummyStageSettings settings = ((DummyStageController)_stageCtrler).Settings;
+                DummyStageSettings settings = ((DummyStageController)this._stageCtrler).Settings;
                 using (var form = new DummyStageSettingForm(settings))
                 {
                     if (form.ShowDialog(this) == DialogResult.OK)
@@ -1520,38 +1525,38 @@ namespace eTiling.Stage
             }
             else
             {
-                commonProps.Configure(null, calibManager.CurrentCalibration, calibManager.CurrentCalibrationUnit);
+                this.commonProps.Configure(null, this.calibManager.CurrentCalibration, this.calibManager.CurrentCalibrationUnit);
             }
         }
 
         private void cmenuXYSpeed_Click(object sender, EventArgs e)
         {
-            StageSpeed speed = EditSpeed(commonProps.StageProp.XYSpeed);
+            StageSpeed speed = this.EditSpeed(this.commonProps.StageProp.XYSpeed);
             if (speed == null)
             {
                 return;
             }
-            commonProps.StageProp.XYSpeed = speed;
-            commonProps.StageProp.SaveParameter();
-            ApplySpeed(_stageCtrler, speed, commonProps.StageProp.YAxisDisabled ? 1 : 2);
+            this.commonProps.StageProp.XYSpeed = speed;
+            this.commonProps.StageProp.SaveParameter();
+            ApplySpeed(this._stageCtrler, speed, this.commonProps.StageProp.YAxisDisabled ? 1 : 2);
         }
 
         private void cmenuZSpeed_Click(object sender, EventArgs e)
         {
-            StageSpeed speed = EditSpeed(commonProps.StageProp.ZSpeed);
+            StageSpeed speed = this.EditSpeed(this.commonProps.StageProp.ZSpeed);
             if (speed == null)
             {
                 return;
             }
-            commonProps.StageProp.ZSpeed = speed;
-            commonProps.StageProp.SaveParameter();
-            if (_stageCtrlerZ != null)
+            this.commonProps.StageProp.ZSpeed = speed;
+            this.commonProps.StageProp.SaveParameter();
+            if (this._stageCtrlerZ != null)
             {
-                ApplySpeed(_stageCtrlerZ, speed, 1);
+                ApplySpeed(this._stageCtrlerZ, speed, 1);
             }
-            else if (useXYZStage)
+            else if (this.useXYZStage)
             {
-                _stageCtrler.SendSetMoveSpeeds(2, speed.SelectedSpeed.Low, speed.SelectedSpeed.High, speed.SelectedSpeed.Accel);
+                this._stageCtrler.SendSetMoveSpeeds(2, speed.SelectedSpeed.Low, speed.SelectedSpeed.High, speed.SelectedSpeed.Accel);
             }
         }
 
@@ -1565,86 +1570,86 @@ namespace eTiling.Stage
 
         private void cmenuCameraSelection_Click(object sender, EventArgs e)
         {
-            CameraList.ShowSelectionMenu(_strVcamFileName, file =>
+            CameraList.ShowSelectionMenu(this._strVcamFileName, file =>
             {
-                _strVcamFileName = file;
-                _profileMain.SetValue("Camera", "VcamFile", file);
-                InitCamera();
+                this._strVcamFileName = file;
+                this._profileMain.SetValue("Camera", "VcamFile", file);
+                this.InitCamera();
             });
         }
 
         private void cmenuCameraResolution_Click(object sender, EventArgs e)
         {
-            ShowCameraProperty("Resolution");
+            this.ShowCameraProperty("Resolution");
             ETMessageBox.Show(this, MessageResource.LiveImageResolutionChanged, TilingConfig.ApplicationTitle);
         }
 
         private void cmenuCameraSetting_Click(object sender, EventArgs e)
         {
-            ShowCameraProperty("Setting");
+            this.ShowCameraProperty("Setting");
         }
 
         /// <summary>Shows the camera's dialog and takes the image sizes it may have changed.</summary>
         private void ShowCameraProperty(string name)
         {
-            if (_vcamHelper == null)
+            if (this._vcamHelper == null)
             {
                 return;
             }
-            StopLive();
+            this.StopLive();
             try
             {
-                _vcamHelper.CamShowControlProperty(Handle, name);
-                FreeImageData();
-                AllocImageData();
-                ShowMapGrid();
+                this._vcamHelper.CamShowControlProperty(this.Handle, name);
+                this.FreeImageData();
+                this.AllocImageData();
+                this.ShowMapGrid();
             }
             finally
             {
-                StartLive();
+                this.StartLive();
             }
         }
 
         private void cmenuCameraBrightness_Click(object sender, EventArgs e)
         {
-            if (_vcamHelper == null)
+            if (this._vcamHelper == null)
             {
                 return;
             }
-            StopLive();
+            this.StopLive();
             try
             {
                 using (var form = new FormAdjustBrightness())
                 {
-                    form.Initialize(_vcamHelper, _liveImage.SrcImage,
+                    form.Initialize(this._vcamHelper, this._liveImage.SrcImage,
                         new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini")));
                     form.ShowDialog(this);
                 }
             }
             finally
             {
-                StartLive();
+                this.StartLive();
             }
         }
 
         private void cmenuTilingSetting_Click(object sender, EventArgs e)
         {
-            commonProps.Configure(null, calibManager.CurrentCalibration, calibManager.CurrentCalibrationUnit);
-            mapViewPanel.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;
+            this.commonProps.Configure(null, this.calibManager.CurrentCalibration, this.calibManager.CurrentCalibrationUnit);
+            this.mapViewPanel.TransparentOverlap = this.commonProps.TilingProperty.PreviewTransparent;
         }
 
         private void cmenuOperationDeviceSetting_Click(object sender, EventArgs e)
         {
-            if (stageOperationDevice == null)
+            if (this.stageOperationDevice == null)
             {
                 return;
             }
-            var parameter = (StageOperationDeviceParameter)stageOperationDevice.Parameter.Clone();
-            using (var form = new FormStageOperationDeviceParameter(parameter, IsUseZStage))
+            var parameter = (StageOperationDeviceParameter)this.stageOperationDevice.Parameter.Clone();
+            using (var form = new FormStageOperationDeviceParameter(parameter, this.IsUseZStage))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
-                    stageOperationDevice.Initialize(parameter);
+                    this.stageOperationDevice.Initialize(parameter);
                 }
             }
         }
