@@ -74,14 +74,24 @@ namespace eTiling.Camera
 		public static void ShowSelectionMenu(string currentFile, Action<string> select)
 		{
 			var menu = new ContextMenuStrip();
+			menu.Tag = select;
 			foreach (VsCameraInfo info in items)
 			{
 				var item = (ToolStripMenuItem)menu.Items.Add(info.DeviceName);
 				item.Checked = info.FilePath == currentFile;
-				string file = info.FilePath;
-				item.Click += (s, e) => select(file);
+				item.Tag = info.FilePath;
+				item.Click += new EventHandler(selectionMenuItem_Click);
 			}
 			menu.Show(Cursor.Position);
+		}
+
+		/// <summary>
+		/// Hands the camera file of the clicked item to the select of its menu.
+		/// </summary>
+		private static void selectionMenuItem_Click(object sender, EventArgs e)
+		{
+			ToolStripMenuItem item = (ToolStripMenuItem)sender;
+			((Action<string>)item.Owner.Tag)((string)item.Tag);
 		}
 		#endregion
 

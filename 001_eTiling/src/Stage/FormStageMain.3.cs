@@ -1208,14 +1208,15 @@ namespace eTiling.Stage
         /// </summary>
         private void mapViewPanel_OnImageMouseUpAfter(object sender, EventArgs e)
         {
-            StageCalibration coordinates = mapViewPanel.ImageCoordinates ?? calibManager.SynthesizedCoordinates;
-            if (this.chkEditPositionsRange.Checked || isThumbnailMove || coordinates == null || (e as MouseEventArgs).Button != MouseButtons.Left)
+            StageCalibration coordinates = this.mapViewPanel.ImageCoordinates ?? this.calibManager.SynthesizedCoordinates;
+            if (this.chkEditPositionsRange.Checked || this.isThumbnailMove || coordinates == null
+                || (e as MouseEventArgs).Button != MouseButtons.Left)
             {
                 return;
             }
-            Point imagePos = mapViewPanel.ScreenPosToImagePos(moveStart);
+            Point imagePos = this.mapViewPanel.ScreenPosToImagePos(this.moveStart);
             Point imagePosFull = new Point((int)(imagePos.X / this.ResizeScale), (int)(imagePos.Y / this.ResizeScale));
-            MoveStageTo(coordinates.ImagePosToStagePos(imagePosFull, this.calibManager.YDirection));
+            this.MoveStageTo(coordinates.ImagePosToStagePos(imagePosFull, this.calibManager.YDirection));
         }
     }
 }
