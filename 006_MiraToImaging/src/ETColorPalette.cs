@@ -24,7 +24,10 @@ namespace MiraTo.Imaging
 			uint count = *(uint*)pPalette;
 			RGBQUAD* p = *(RGBQUAD**)((byte*)pPalette + 4);
 			RGBQUAD[] colors = new RGBQUAD[count];
-			for (int i = 0; i < count; i++) colors[i] = p[i];
+			for (int i = 0; i < count; i++)
+			{
+				colors[i] = p[i];
+			}
 			return new ETColorPalette(colors);
 		}
 
@@ -42,7 +45,10 @@ namespace MiraTo.Imaging
 		{
 			uint count = *(uint*)pPalette;
 			RGBQUAD* p = *(RGBQUAD**)((byte*)pPalette + 4);
-			for (int i = 0; i < count && i < colors.Length; i++) p[i] = colors[i];
+			for (int i = 0; i < count && i < colors.Length; i++)
+			{
+				p[i] = colors[i];
+			}
 		}
 
 		/// <summary>
@@ -51,7 +57,10 @@ namespace MiraTo.Imaging
 		public void CopyToImageData(IntPtr pImageData)
 		{
 			IntPtr p = ImageDataUtil.PtrToStruct(pImageData).Palette;
-			if (p != IntPtr.Zero) CopyToJaldanixColorPalette(p);
+			if (p != IntPtr.Zero)
+			{
+				CopyToJaldanixColorPalette(p);
+			}
 		}
 
 		/// <summary>
@@ -60,7 +69,10 @@ namespace MiraTo.Imaging
 		public unsafe void CopyToBlockImageData(IntPtr pBlockImageData)
 		{
 			IntPtr p = *(IntPtr*)((byte*)pBlockImageData + 36);
-			if (p != IntPtr.Zero) CopyToJaldanixColorPalette(p);
+			if (p != IntPtr.Zero)
+			{
+				CopyToJaldanixColorPalette(p);
+			}
 		}
 
 		/// <summary>
@@ -71,15 +83,24 @@ namespace MiraTo.Imaging
 			BitmapInfoHeader* h = (BitmapInfoHeader*)pDib;
 			uint count = h->ClrUsed != 0 ? h->ClrUsed : (h->BitCount <= 8 ? 1u << h->BitCount : 0);
 			RGBQUAD* p = (RGBQUAD*)((byte*)pDib + h->Size);
-			for (int i = 0; i < count && i < colors.Length; i++) p[i] = colors[i];
+			for (int i = 0; i < count && i < colors.Length; i++)
+			{
+				p[i] = colors[i];
+			}
 		}
 
 		public bool Equals(ETColorPalette palette)
 		{
-			if (palette == null || palette.colors.Length != colors.Length) return false;
+			if (palette == null || palette.colors.Length != colors.Length)
+			{
+				return false;
+			}
 			for (int i = 0; i < colors.Length; i++) {
 				RGBQUAD a = colors[i], b = palette.colors[i];
-				if (a.Blue != b.Blue || a.Green != b.Green || a.Red != b.Red) return false;
+				if (a.Blue != b.Blue || a.Green != b.Green || a.Red != b.Red)
+				{
+					return false;
+				}
 			}
 			return true;
 		}

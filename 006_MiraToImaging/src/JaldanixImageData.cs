@@ -173,7 +173,10 @@ namespace MiraTo.Imaging
 				foreach (JaldanixChannel ch in channels) {
 					VSImaginDLL.JaldanixGetLinePixel(pImageData, 0, y, ch, v, (uint)w);
 					for (int x = 0; x < w; x++) {
-						if (mask == null || m[x] != 0) v[x] = color;
+						if (mask == null || m[x] != 0)
+						{
+							v[x] = color;
+						}
 					}
 					VSImaginDLL.JaldanixSetLinePixel(pImageData, 0, y, ch, v, (uint)w);
 				}

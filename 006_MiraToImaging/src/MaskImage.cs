@@ -15,7 +15,10 @@ namespace MiraTo.Imaging
 			: base(w, h, JaldanixPixelFormat.Gray8)
 		{
 			byte* p = (byte*)Scan0;
-			for (int i = 0; i < Stride * h; i++) p[i] = color.B;
+			for (int i = 0; i < Stride * h; i++)
+			{
+				p[i] = color.B;
+			}
 		}
 	}
 }

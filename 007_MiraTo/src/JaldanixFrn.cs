@@ -44,7 +44,10 @@ namespace MiraTo
 			/// <summary>FontName が未確保なら確保します。</summary>
 			public void AllocFontName()
 			{
-				if (FontName == null) FontName = new byte[64];
+				if (FontName == null)
+				{
+					FontName = new byte[64];
+				}
 			}
 		}
 	}

@@ -12,7 +12,10 @@ namespace MiraTo
 		public static bool VsmCalc2LinesIntersection(ref VsLine a, ref VsLine b, ref VsPointD p)
 		{
 			double det = a.A * b.B - b.A * a.B;
-			if (Math.Abs(det) < Eps) return false;
+			if (Math.Abs(det) < Eps)
+			{
+				return false;
+			}
 			p.X = (a.B * b.C - b.B * a.C) / det;
 			p.Y = (b.A * a.C - a.A * b.C) / det;
 			return true;
@@ -42,12 +45,18 @@ namespace MiraTo
 				double[] r = { x, y, 1 };
 				for (int j = 0; j < 3; j++)
 				{
-					for (int k = 0; k < 3; k++) m[j, k] += r[j] * r[k];
+					for (int k = 0; k < 3; k++)
+					{
+						m[j, k] += r[j] * r[k];
+					}
 					m[j, 3] += r[j] * z;
 				}
 			}
 			double[] s = Solve3(m);
-			if (s == null) return false;
+			if (s == null)
+			{
+				return false;
+			}
 			c.Center.X = -s[0] / 2;
 			c.Center.Y = -s[1] / 2;
 			c.Radius = Math.Sqrt(Math.Max(0, c.Center.X * c.Center.X + c.Center.Y * c.Center.Y - s[2]));
@@ -57,7 +66,10 @@ namespace MiraTo
 		/// <summary>最小二乗法 (点から直線への距離) による近似直線。</summary>
 		public static bool VsmCalcApproxLine(VsPointD[] pts, int n, ref VsLine l)
 		{
-			if (n < 2) return false;
+			if (n < 2)
+			{
+				return false;
+			}
 			double mx = 0, my = 0, sxx = 0, syy = 0, sxy = 0;
 			for (int i = 0; i < n; i++) { mx += pts[i].X; my += pts[i].Y; }
 			mx /= n; my /= n;
@@ -86,12 +98,18 @@ namespace MiraTo
 		public static int VsmCalcCircleLineIntersection(ref VsCircle c, ref VsLine l, ref VsPointD p1, ref VsPointD p2)
 		{
 			double norm = Distance(0, 0, l.A, l.B);
-			if (norm < Eps) return 0;
+			if (norm < Eps)
+			{
+				return 0;
+			}
 			double nx = l.A / norm, ny = l.B / norm;
 			double d = (l.A * c.Center.X + l.B * c.Center.Y + l.C) / norm;
 			double fx = c.Center.X - d * nx, fy = c.Center.Y - d * ny;
 			double h2 = c.Radius * c.Radius - d * d;
-			if (h2 < -Eps) return 0;
+			if (h2 < -Eps)
+			{
+				return 0;
+			}
 			if (h2 <= Eps)
 			{
 				p1.X = fx; p1.Y = fy;
@@ -124,7 +142,10 @@ namespace MiraTo
 		public static bool VsmCalcLinePointPerpendicularIntersection(ref VsPointD p, ref VsLine l, ref VsPointD foot)
 		{
 			double n2 = l.A * l.A + l.B * l.B;
-			if (n2 < Eps) return false;
+			if (n2 < Eps)
+			{
+				return false;
+			}
 			double t = (l.A * p.X + l.B * p.Y + l.C) / n2;
 			foot.X = p.X - t * l.A;
 			foot.Y = p.Y - t * l.B;
@@ -135,7 +156,10 @@ namespace MiraTo
 		public static bool VsmCalcParallelSegment(ref VsPointD through, ref VsSegmentD s, ref VsSegmentD result)
 		{
 			VsPointD foot = new VsPointD();
-			if (!VsmCalcPointPerpendicularIntersection(ref through, ref s, ref foot)) return false;
+			if (!VsmCalcPointPerpendicularIntersection(ref through, ref s, ref foot))
+			{
+				return false;
+			}
 			double dx = through.X - foot.X, dy = through.Y - foot.Y;
 			result.Point1.X = s.Point1.X + dx; result.Point1.Y = s.Point1.Y + dy;
 			result.Point2.X = s.Point2.X + dx; result.Point2.Y = s.Point2.Y + dy;
@@ -153,9 +177,15 @@ namespace MiraTo
 		public static bool VsmCalcPointToSegmentDistance(ref VsPointD p, ref VsSegmentD s, ref double d)
 		{
 			double ux = s.Point2.X - s.Point1.X, uy = s.Point2.Y - s.Point1.Y, len2 = ux * ux + uy * uy;
-			if (len2 < Eps) return false;
+			if (len2 < Eps)
+			{
+				return false;
+			}
 			double t = ((p.X - s.Point1.X) * ux + (p.Y - s.Point1.Y) * uy) / len2;
-			if (t < 0 || t > 1) return false;
+			if (t < 0 || t > 1)
+			{
+				return false;
+			}
 			d = Distance(p.X, p.Y, s.Point1.X + t * ux, s.Point1.Y + t * uy);
 			return true;
 		}
@@ -170,7 +200,10 @@ namespace MiraTo
 		public static unsafe bool VsmCalcPolygonGravity(ref VsPolygonD p, ref VsPointD centroid)
 		{
 			double a = SignedArea(p.Points, p.Count), cx = 0, cy = 0;
-			if (Math.Abs(a) < Eps) return false;
+			if (Math.Abs(a) < Eps)
+			{
+				return false;
+			}
 			for (int i = 0; i < p.Count; i++)
 			{
 				VsPointD q = p.Points[i], r = p.Points[(i + 1) % p.Count];
@@ -200,7 +233,9 @@ namespace MiraTo
 		{
 			double sum = 0;
 			for (int i = 1; i < p.Count; i++)
+			{
 				sum += Distance(p.Points[i - 1].X, p.Points[i - 1].Y, p.Points[i].X, p.Points[i].Y);
+			}
 			return sum;
 		}
 
@@ -241,14 +276,29 @@ namespace MiraTo
 			for (int c = 0; c < 3; c++)
 			{
 				int piv = c;
-				for (int r = c + 1; r < 3; r++) if (Math.Abs(m[r, c]) > Math.Abs(m[piv, c])) piv = r;
-				if (Math.Abs(m[piv, c]) < Eps) return null;
+				for (int r = c + 1; r < 3; r++)
+				{
+					if (Math.Abs(m[r, c]) > Math.Abs(m[piv, c]))
+					{
+						piv = r;
+					}
+				}
+				if (Math.Abs(m[piv, c]) < Eps)
+				{
+					return null;
+				}
 				for (int k = 0; k < 4; k++) { double t = m[c, k]; m[c, k] = m[piv, k]; m[piv, k] = t; }
 				for (int r = 0; r < 3; r++)
 				{
-					if (r == c) continue;
+					if (r == c)
+					{
+						continue;
+					}
 					double f = m[r, c] / m[c, c];
-					for (int k = c; k < 4; k++) m[r, k] -= f * m[c, k];
+					for (int k = c; k < 4; k++)
+					{
+						m[r, k] -= f * m[c, k];
+					}
 				}
 			}
 			return new[] { m[0, 3] / m[0, 0], m[1, 3] / m[1, 1], m[2, 3] / m[2, 2] };

@@ -17,8 +17,15 @@ namespace MiraTo
 	public struct VsRect
 	{
 		public int X, Y, Width, Height;
-		public int Right => X + Width;
-		public int Bottom => Y + Height;
+		public int Right
+		{
+			get { return X + Width; }
+		}
+
+		public int Bottom
+		{
+			get { return Y + Height; }
+		}
 	}
 
 	/// <summary>実数矩形。</summary>
@@ -30,7 +37,11 @@ namespace MiraTo
 	public struct VsRange
 	{
 		public int Lo, Hi;
-		public VsRange(int lo, int hi) { Lo = lo; Hi = hi; }
+		public VsRange(int lo, int hi)
+		{
+			Lo = lo;
+			Hi = hi;
+		}
 	}
 
 	/// <summary>符号なし整数範囲。</summary>

@@ -19,6 +19,9 @@ namespace MiraTo.Imaging.Particle
 		{
 		}
 
-		internal ParticleFeaturesValue(JaldanixParticleFeaturesValue v) { value = v; }
+		internal ParticleFeaturesValue(JaldanixParticleFeaturesValue v)
+		{
+			value = v;
+		}
 	}
 }

@@ -12,7 +12,10 @@ namespace MiraTo.Win32
 		public static unsafe void ZeroMemory(void* destination, uint length)
 		{
 			byte* p = (byte*)destination;
-			for (uint i = 0; i < length; i++) p[i] = 0;
+			for (uint i = 0; i < length; i++)
+			{
+				p[i] = 0;
+			}
 		}
 
 		/// <summary>メモリをゼロで埋めます (RtlZeroMemory)。</summary>
