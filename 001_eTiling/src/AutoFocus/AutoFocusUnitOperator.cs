@@ -26,12 +26,18 @@ namespace eTiling.AutoFocus
             unit?.Connect(props.Communication);
         }
 
-        public bool IsConnecting => unit != null && unit.IsConnecting;
+        public bool IsConnecting
+        {
+            get { return unit != null && unit.IsConnecting; }
+        }
 
         /// <summary>
         /// Whether the unit can focus again after a failure from the height it reports.
         /// </summary>
-        public bool IsAFRecoveryZPos => unit != null && unit.IsAFRecoveryZPos;
+        public bool IsAFRecoveryZPos
+        {
+            get { return unit != null && unit.IsAFRecoveryZPos; }
+        }
 
         /// <summary>
         /// Focuses and returns the height reached (null when it cannot be read).

@@ -13,19 +13,37 @@ namespace eTiling.AutoFocus
 
         public bool IsConnecting { get; private set; }
 
-        public bool IsAFRecoveryZPos => true;
+        public bool IsAFRecoveryZPos
+        {
+            get { return true; }
+        }
 
-        public void Connect(AFCommunicationSetting setting) => IsConnecting = true;
+        public void Connect(AFCommunicationSetting setting)
+        {
+            IsConnecting = true;
+        }
 
-        public void Disconnect() => IsConnecting = false;
+        public void Disconnect()
+        {
+            IsConnecting = false;
+        }
 
-        public void Dispose() => Disconnect();
+        public void Dispose()
+        {
+            Disconnect();
+        }
 
-        public bool DoAutoFocus() => MoveAbs(FocusPosition);
+        public bool DoAutoFocus()
+        {
+            return MoveAbs(FocusPosition);
+        }
 
         public bool MoveAbs(decimal pos)
         {
-            if (IsConnecting) position = pos;
+            if (IsConnecting)
+            {
+                position = pos;
+            }
             return IsConnecting;
         }
 
