@@ -13,8 +13,9 @@ namespace eTiling
             return Show(null, text, caption, buttons, icon, defaultButton);
         }
 
-        public static DialogResult Show(IWin32Window owner, string text, string caption = null, MessageBoxButtons buttons = MessageBoxButtons.OK,
-            MessageBoxIcon icon = MessageBoxIcon.None, MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1)
+        public static DialogResult Show(IWin32Window owner, string text, string caption = null,
+            MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None,
+            MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1)
         {
             using (ETMessageBoxForm form = new ETMessageBoxForm(text, caption, buttons, defaultButton, icon))
             {

@@ -50,7 +50,7 @@ namespace eTiling
             this.InitializeComponent();
             if (TilingConfig.ApplicationIcon != null)
             {
-                Icon = TilingConfig.ApplicationIcon;
+                this.Icon = TilingConfig.ApplicationIcon;
             }
             // The stage page lists the models by their names.
             this.comboXYStageModel.Items.AddRange(Enum.GetNames(typeof(ModelOfStage)));
@@ -60,13 +60,13 @@ namespace eTiling
             {
                 foreach (PropertyGroup group in disabledGroups)
                 {
-                    tabs.TabPages[(int)group].Enabled = false;
+                    this.tabs.TabPages[(int)group].Enabled = false;
                 }
             }
-            LoadParameter();
+            this.LoadParameter();
         }
 
-        public PropertyMatching PropMatching { get { return propMatching; } }
+        public PropertyMatching PropMatching { get { return this.propMatching; } }
 
         /// <summary>The stage settings the stage page shows and, on OK, edits.</summary>
         public StageProperties StageProp
@@ -79,14 +79,14 @@ namespace eTiling
             }
         }
 
-        public CaptureProperties CaptureProp { get { return captureProperties; } }
+        public CaptureProperties CaptureProp { get { return this.captureProperties; } }
 
-        public ParamBackRemove ParameterBackRemove { get { return paramBackRemove; } }
+        public ParamBackRemove ParameterBackRemove { get { return this.paramBackRemove; } }
 
         /// <summary>0: filter the background away; 1: subtract the background image.</summary>
-        public int UseBackGroundImage { get { return radioBackGroundImage.Checked ? 1 : 0; } }
+        public int UseBackGroundImage { get { return this.radioBackGroundImage.Checked ? 1 : 0; } }
 
-        public string BackGroundFilePath { get { return textBackGround.Text; } }
+        public string BackGroundFilePath { get { return this.textBackGround.Text; } }
 
         /// <summary>The image the background settings are tried on.</summary>
         public string BackRemoveSrcFile { get; set; }
@@ -95,46 +95,46 @@ namespace eTiling
 
         public string BackRemoveImageCalibrationUnit { get; set; }
 
-        public bool D3ShapeInvert { get { return chkD3ShapeInvert.Checked; } }
+        public bool D3ShapeInvert { get { return this.chkD3ShapeInvert.Checked; } }
 
         private int Get(string key, int defaultValue, int max)
         {
-            return Math.Min(max, Math.Max(0, profile.GetValue("Matching", key, defaultValue)));
+            return Math.Min(max, Math.Max(0, this.profile.GetValue("Matching", key, defaultValue)));
         }
 
         private void LoadParameter()
         {
-            comboTemplateSize.SelectedIndex = Get("TemplateSizeIndex", 2, 4);
-            comboSearchSize.SelectedIndex = Get("SearchSizeIndex", 3, 5);
-            comboQuality.SelectedIndex = Get("QualityIndex", 0, 1);
-            chkSize.Checked = Get("SizeOption", 0, 1) != 0;
-            comboSize.SelectedIndex = Get("SizeIndex", 0, 2);
-            chkEdge.Checked = Get("EdgeTypeOption", 0, 1) != 0;
-            comboEdgeType.SelectedIndex = Get("EdgeTypeIndex", 0, 1);
-            numericEdgeThreshold.Value = Get("EdgeThreshold", 3, 255);
-            chkRange.Checked = Get("RangeOption", 0, 1) != 0;
-            numericRange.Value = Math.Max(1, Get("RangeValue", 10, 100));
-            chkGrayScale.Checked = profile.GetValue("Matching", "GrayScaleComponentOption", false);
-            comboGrayScale.SelectedIndex = Get("GrayScaleComponentIndex", 0, 3);
-            chkHorizontalVerticalOnly.Checked = Get("HorizontalVerticalOnly", 0, 1) != 0;
-            chkShading.Checked = Get("ShadingOption", 0, 1) != 0;
-            chkPreviewTransparent.Checked = profile.GetValue("Matching", "PreviewTransparent", true);
-            chkMatchAfterGrid.Checked = profile.GetValue("Matching", "MatchAfterGrid", false);
-            chkMatchAfterOpenProject.Checked = profile.GetValue("Matching", "MatchAfterOpenProject", false);
-            chkMatchAfterScan.Checked = profile.GetValue("Matching", "MatchAfterScan", false);
-            chkTilingAfterScan.Checked = profile.GetValue("Matching", "TilingAfterScan", false);
-            ReadMatching();
+            this.comboTemplateSize.SelectedIndex = this.Get("TemplateSizeIndex", 2, 4);
+            this.comboSearchSize.SelectedIndex = this.Get("SearchSizeIndex", 3, 5);
+            this.comboQuality.SelectedIndex = this.Get("QualityIndex", 0, 1);
+            this.chkSize.Checked = this.Get("SizeOption", 0, 1) != 0;
+            this.comboSize.SelectedIndex = this.Get("SizeIndex", 0, 2);
+            this.chkEdge.Checked = this.Get("EdgeTypeOption", 0, 1) != 0;
+            this.comboEdgeType.SelectedIndex = this.Get("EdgeTypeIndex", 0, 1);
+            this.numericEdgeThreshold.Value = this.Get("EdgeThreshold", 3, 255);
+            this.chkRange.Checked = this.Get("RangeOption", 0, 1) != 0;
+            this.numericRange.Value = Math.Max(1, this.Get("RangeValue", 10, 100));
+            this.chkGrayScale.Checked = this.profile.GetValue("Matching", "GrayScaleComponentOption", false);
+            this.comboGrayScale.SelectedIndex = this.Get("GrayScaleComponentIndex", 0, 3);
+            this.chkHorizontalVerticalOnly.Checked = this.Get("HorizontalVerticalOnly", 0, 1) != 0;
+            this.chkShading.Checked = this.Get("ShadingOption", 0, 1) != 0;
+            this.chkPreviewTransparent.Checked = this.profile.GetValue("Matching", "PreviewTransparent", true);
+            this.chkMatchAfterGrid.Checked = this.profile.GetValue("Matching", "MatchAfterGrid", false);
+            this.chkMatchAfterOpenProject.Checked = this.profile.GetValue("Matching", "MatchAfterOpenProject", false);
+            this.chkMatchAfterScan.Checked = this.profile.GetValue("Matching", "MatchAfterScan", false);
+            this.chkTilingAfterScan.Checked = this.profile.GetValue("Matching", "TilingAfterScan", false);
+            this.ReadMatching();
 
-            captureProperties.LoadParameter();
-            captureControl.Properties = captureProperties;
+            this.captureProperties.LoadParameter();
+            this.captureControl.Properties = this.captureProperties;
 
-            radioBackGroundImage.Checked = profile.GetValue(SectionBackRemove, KeyUseBackGroundImage, 0) == 1;
-            radioBackRemove.Checked = !radioBackGroundImage.Checked;
-            textBackGround.Text = profile.GetValue(SectionBackRemove, KeyBackGroundFilePath, "");
-            paramBackRemove.ObjectSize = profile.GetValue(SectionBackRemove, "ObjectSize", 50);
-            paramBackRemove.ColorType = profile.GetValue(SectionBackRemove, "ColorType", 0);
+            this.radioBackGroundImage.Checked = this.profile.GetValue(SectionBackRemove, KeyUseBackGroundImage, 0) == 1;
+            this.radioBackRemove.Checked = !this.radioBackGroundImage.Checked;
+            this.textBackGround.Text = this.profile.GetValue(SectionBackRemove, KeyBackGroundFilePath, "");
+            this.paramBackRemove.ObjectSize = this.profile.GetValue(SectionBackRemove, "ObjectSize", 50);
+            this.paramBackRemove.ColorType = this.profile.GetValue(SectionBackRemove, "ColorType", 0);
 
-            chkD3ShapeInvert.Checked = profile.GetValue("D3", "ShapeInvert", false);
+            this.chkD3ShapeInvert.Checked = this.profile.GetValue("D3", "ShapeInvert", false);
 
             this.comboAutoFocusModel.SelectedItem = this.autoFocusProperties.Model.ToString();
             this.numericAutoFocusComPort.Value = Math.Min(Math.Max(this.autoFocusProperties.Communication.ComPortNum, 1), 256);
@@ -160,8 +160,10 @@ namespace eTiling
         {
             if (this.stageProperties != null)
             {
-                this.stageProperties.XYStageModel = (ModelOfStage)Enum.Parse(typeof(ModelOfStage), (string)this.comboXYStageModel.SelectedItem);
-                this.stageProperties.ZStageModel = (ModelOfStage)Enum.Parse(typeof(ModelOfStage), (string)this.comboZStageModel.SelectedItem);
+                this.stageProperties.XYStageModel = (ModelOfStage)Enum.Parse(typeof(ModelOfStage),
+                    (string)this.comboXYStageModel.SelectedItem);
+                this.stageProperties.ZStageModel = (ModelOfStage)Enum.Parse(typeof(ModelOfStage),
+                    (string)this.comboZStageModel.SelectedItem);
                 StageCommunicationParameter xy = this.stageProperties.XYCommunication;
                 xy.ComNo = (short)this.numericXYComPort.Value;
                 xy.BaudRate = (short)this.numericXYBaudRate.Value;
@@ -172,51 +174,52 @@ namespace eTiling
                 this.stageProperties.ZCommunication = z;
                 this.stageProperties.YAxisDisabled = this.chkYAxisDisabled.Checked;
             }
-            this.autoFocusProperties.Model = (ModelOfAutoFocus)Enum.Parse(typeof(ModelOfAutoFocus), (string)this.comboAutoFocusModel.SelectedItem);
+            this.autoFocusProperties.Model = (ModelOfAutoFocus)Enum.Parse(typeof(ModelOfAutoFocus),
+                (string)this.comboAutoFocusModel.SelectedItem);
             this.autoFocusProperties.Communication.ComPortNum = (int)this.numericAutoFocusComPort.Value;
             this.autoFocusProperties.SaveParameter();
         }
 
         private void ReadMatching()
         {
-            propMatching.TemplateSizeIndex = comboTemplateSize.SelectedIndex;
-            propMatching.SearchSizeIndex = comboSearchSize.SelectedIndex;
-            propMatching.QualityIndex = comboQuality.SelectedIndex;
-            propMatching.SizeOption = chkSize.Checked ? 1 : 0;
-            propMatching.SizeIndex = comboSize.SelectedIndex;
-            propMatching.EdgeTypeOption = chkEdge.Checked ? 1 : 0;
-            propMatching.EdgeTypeIndex = comboEdgeType.SelectedIndex;
-            propMatching.EdgeThreshold = (int)numericEdgeThreshold.Value;
-            propMatching.RangeOption = chkRange.Checked ? 1 : 0;
-            propMatching.RangeValue = (int)numericRange.Value;
-            propMatching.GrayScaleComponentOption = chkGrayScale.Checked;
-            propMatching.GrayScaleComponentIndex = comboGrayScale.SelectedIndex;
-            propMatching.HorizontalVerticalOnly = chkHorizontalVerticalOnly.Checked ? 1 : 0;
-            propMatching.ShadingOption = chkShading.Checked ? 1 : 0;
-            propMatching.PreviewTransparent = chkPreviewTransparent.Checked;
-            propMatching.MatchAfterGrid = chkMatchAfterGrid.Checked;
-            propMatching.MatchAfterOpenProject = chkMatchAfterOpenProject.Checked;
-            propMatching.MatchAfterScan = chkMatchAfterScan.Checked;
-            propMatching.TilingAfterScan = chkTilingAfterScan.Checked;
+            this.propMatching.TemplateSizeIndex = this.comboTemplateSize.SelectedIndex;
+            this.propMatching.SearchSizeIndex = this.comboSearchSize.SelectedIndex;
+            this.propMatching.QualityIndex = this.comboQuality.SelectedIndex;
+            this.propMatching.SizeOption = this.chkSize.Checked ? 1 : 0;
+            this.propMatching.SizeIndex = this.comboSize.SelectedIndex;
+            this.propMatching.EdgeTypeOption = this.chkEdge.Checked ? 1 : 0;
+            this.propMatching.EdgeTypeIndex = this.comboEdgeType.SelectedIndex;
+            this.propMatching.EdgeThreshold = (int)this.numericEdgeThreshold.Value;
+            this.propMatching.RangeOption = this.chkRange.Checked ? 1 : 0;
+            this.propMatching.RangeValue = (int)this.numericRange.Value;
+            this.propMatching.GrayScaleComponentOption = this.chkGrayScale.Checked;
+            this.propMatching.GrayScaleComponentIndex = this.comboGrayScale.SelectedIndex;
+            this.propMatching.HorizontalVerticalOnly = this.chkHorizontalVerticalOnly.Checked ? 1 : 0;
+            this.propMatching.ShadingOption = this.chkShading.Checked ? 1 : 0;
+            this.propMatching.PreviewTransparent = this.chkPreviewTransparent.Checked;
+            this.propMatching.MatchAfterGrid = this.chkMatchAfterGrid.Checked;
+            this.propMatching.MatchAfterOpenProject = this.chkMatchAfterOpenProject.Checked;
+            this.propMatching.MatchAfterScan = this.chkMatchAfterScan.Checked;
+            this.propMatching.TilingAfterScan = this.chkTilingAfterScan.Checked;
         }
 
         private void SaveParameter()
         {
-            ReadMatching();
+            this.ReadMatching();
             foreach (FieldInfo field in typeof(PropertyMatching).GetFields())
             {
-                profile.SetValue("Matching", field.Name, field.GetValue(propMatching));
+                this.profile.SetValue("Matching", field.Name, field.GetValue(this.propMatching));
             }
 
-            captureProperties = captureControl.Properties;
-            captureProperties.SaveParameter();
+            this.captureProperties = this.captureControl.Properties;
+            this.captureProperties.SaveParameter();
 
-            profile.SetValue(SectionBackRemove, KeyUseBackGroundImage, UseBackGroundImage);
-            profile.SetValue(SectionBackRemove, KeyBackGroundFilePath, BackGroundFilePath);
-            profile.SetValue(SectionBackRemove, "ObjectSize", paramBackRemove.ObjectSize);
-            profile.SetValue(SectionBackRemove, "ColorType", paramBackRemove.ColorType);
+            this.profile.SetValue(SectionBackRemove, KeyUseBackGroundImage, this.UseBackGroundImage);
+            this.profile.SetValue(SectionBackRemove, KeyBackGroundFilePath, this.BackGroundFilePath);
+            this.profile.SetValue(SectionBackRemove, "ObjectSize", this.paramBackRemove.ObjectSize);
+            this.profile.SetValue(SectionBackRemove, "ColorType", this.paramBackRemove.ColorType);
 
-            profile.SetValue("D3", "ShapeInvert", D3ShapeInvert);
+            this.profile.SetValue("D3", "ShapeInvert", this.D3ShapeInvert);
 
             this.SaveStageParameter();
         }
@@ -228,14 +231,16 @@ namespace eTiling
 
         private void buttonBackRemove_Click(object sender, EventArgs e)
         {
-            ETImageData image = File.Exists(BackRemoveSrcFile) ? ETImageData.CreateFromDIB(TilingUtility.LoadBitmapHandle(BackRemoveSrcFile)) : null;
+            ETImageData image = File.Exists(this.BackRemoveSrcFile)
+                ? ETImageData.CreateFromDIB(TilingUtility.LoadBitmapHandle(this.BackRemoveSrcFile)) : null;
             try
             {
-                using (FormBackRemove form = new FormBackRemove(image, paramBackRemove, BackRemoveImageCalibration, BackRemoveImageCalibrationUnit))
+                using (FormBackRemove form = new FormBackRemove(image, this.paramBackRemove, this.BackRemoveImageCalibration,
+                    this.BackRemoveImageCalibrationUnit))
                 {
                     if (form.ShowDialog(this) == DialogResult.OK)
                     {
-                        paramBackRemove = form.Property;
+                        this.paramBackRemove = form.Property;
                     }
                 }
             }
@@ -250,12 +255,12 @@ namespace eTiling
 
         private void buttonBackGround_Click(object sender, EventArgs e)
         {
-            using (FormBackSubtraction form = new FormBackSubtraction(BackRemoveSrcFile, BackGroundFilePath))
+            using (FormBackSubtraction form = new FormBackSubtraction(this.BackRemoveSrcFile, this.BackGroundFilePath))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
-                    textBackGround.Text = form.BackGroundImagePath;
-                    radioBackGroundImage.Checked = true;
+                    this.textBackGround.Text = form.BackGroundImagePath;
+                    this.radioBackGroundImage.Checked = true;
                 }
             }
         }

@@ -18,8 +18,8 @@ namespace eTiling
             string point = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             string key = e.KeyChar.ToString();
             bool ok = char.IsDigit(e.KeyChar) || char.IsControl(e.KeyChar)
-                || (AllowDecimal && key == point && !Text.Contains(point))
-                || (AllowNegativeSign && key == sign && SelectionStart == 0 && !Text.Contains(sign));
+                || (this.AllowDecimal && key == point && !this.Text.Contains(point))
+                || (this.AllowNegativeSign && key == sign && this.SelectionStart == 0 && !this.Text.Contains(sign));
             e.Handled = !ok;
             base.OnKeyPress(e);
         }

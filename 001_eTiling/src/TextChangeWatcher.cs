@@ -47,12 +47,12 @@ namespace eTiling
         public TextChangeWatcher(Control textBox)
         {
             this.textBox = textBox;
-            this.textBox.TextChanged += textBox_TextChanged;
-            this.textBox.Validated += textBox_Validated;
+            this.textBox.TextChanged += this.textBox_TextChanged;
+            this.textBox.Validated += this.textBox_Validated;
 
-            timer.Tick += timer_Tick;
-            timer.Interval = 100;
-            timer.Enabled = true;
+            this.timer.Tick += this.timer_Tick;
+            this.timer.Interval = 100;
+            this.timer.Enabled = true;
         }
 
 
@@ -63,10 +63,10 @@ namespace eTiling
         {
             // Stopping the timer and clearing the flag together ensure that no event is raised
             // after Dispose.
-            timer.Stop();
-            textChanged = false;
-            textBox.TextChanged -= textBox_TextChanged;
-            textBox.Validated -= textBox_Validated;
+            this.timer.Stop();
+            this.textChanged = false;
+            this.textBox.TextChanged -= this.textBox_TextChanged;
+            this.textBox.Validated -= this.textBox_Validated;
         }
 
 
@@ -75,16 +75,16 @@ namespace eTiling
         /// </summary>
         public bool Abort
         {
-            get { return abort; }
+            get { return this.abort; }
             set
             {
-                abort = value;
-                if (abort)
+                this.abort = value;
+                if (this.abort)
                 {
                     // Turning Abort on also drops any pending change, so a timer tick or
                     // Validated after Apply cannot raise the event again for text that has
                     // already been applied.
-                    textChanged = false;
+                    this.textChanged = false;
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace eTiling
         /// </summary>
         public Control TextBox
         {
-            get { return textBox; }
+            get { return this.textBox; }
         }
 
 
@@ -108,10 +108,10 @@ namespace eTiling
         {
             // While Abort is set, edits are not recorded, so text written by code during Apply
             // cannot schedule a later event.
-            if (!abort)
+            if (!this.abort)
             {
-                textChanged = true;
-                textChangedTick = Environment.TickCount;
+                this.textChanged = true;
+                this.textChangedTick = Environment.TickCount;
             }
         }
 
@@ -125,12 +125,12 @@ namespace eTiling
             // Leaving the box commits a pending change at once without waiting for the
             // timeout. Clearing the flag first means the timer will not raise the same change
             // a second time.
-            if (textChanged)
+            if (this.textChanged)
             {
-                textChanged = false;
-                if (TextChanged != null)
+                this.textChanged = false;
+                if (this.TextChanged != null)
                 {
-                    TextChanged(this, new ValuedEventArgs<Control>(textBox));
+                    this.TextChanged(this, new ValuedEventArgs<Control>(this.textBox));
                 }
             }
         }
@@ -144,12 +144,12 @@ namespace eTiling
             // ms, the event fires on the first tick after 800 ms, so somewhere between 801 and
             // 900 ms. The subtraction stays correct when Environment.TickCount wraps to
             // negative, because int arithmetic is unchecked by default.
-            if (textChanged && (Environment.TickCount - textChangedTick > Timeout))
+            if (this.textChanged && (Environment.TickCount - this.textChangedTick > this.Timeout))
             {
-                textChanged = false;
-                if (TextChanged != null)
+                this.textChanged = false;
+                if (this.TextChanged != null)
                 {
-                    TextChanged(this, new ValuedEventArgs<Control>(textBox));
+                    this.TextChanged(this, new ValuedEventArgs<Control>(this.textBox));
                 }
             }
         }

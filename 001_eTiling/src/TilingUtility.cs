@@ -179,15 +179,18 @@ namespace eTiling
         public static IntPtr ClipImageData(IntPtr pImageData, Rectangle rect)
         {
             ImageData data = pImageData.MarshalPtrToImageData();
-            IntPtr clipped = JaldanixCommon.JaldanixAllocImageDataEx(rect.Width, rect.Height, data.PixelFormat, (Origin)data.Origin, MemMode.PointerMultiple4Mode);
-            JaldanixCommon.JaldanixCopyImageDataRect(pImageData, clipped, new JaldanixRect { X = rect.X, Y = rect.Y, Width = (uint)rect.Width, Height = (uint)rect.Height });
+            IntPtr clipped = JaldanixCommon.JaldanixAllocImageDataEx(rect.Width, rect.Height, data.PixelFormat, (Origin)data.Origin,
+                MemMode.PointerMultiple4Mode);
+            JaldanixCommon.JaldanixCopyImageDataRect(pImageData, clipped,
+                new JaldanixRect { X = rect.X, Y = rect.Y, Width = (uint)rect.Width, Height = (uint)rect.Height });
             return clipped;
         }
 
         /// <summary>A new image converted to pixelFormat (16-bit values scaled to 8 bits, grey and colour by luminance).</summary>
         public static IntPtr ConvertPixelFormat(ImageData data, JaldanixPixelFormat pixelFormat)
         {
-            IntPtr converted = JaldanixCommon.JaldanixAllocImageDataEx(data.Width, data.Height, pixelFormat, (Origin)data.Origin, MemMode.PointerMultiple4Mode);
+            IntPtr converted = JaldanixCommon.JaldanixAllocImageDataEx(data.Width, data.Height, pixelFormat, (Origin)data.Origin,
+                MemMode.PointerMultiple4Mode);
             IntPtr source = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ImageData)));
             try
             {
@@ -245,7 +248,8 @@ namespace eTiling
         public static IntPtr ResizeImageData(IntPtr pImageData, Size size)
         {
             ImageData data = pImageData.MarshalPtrToImageData();
-            IntPtr resized = JaldanixCommon.JaldanixAllocImageDataEx(size.Width, size.Height, data.PixelFormat, (Origin)data.Origin, MemMode.PointerMultiple4Mode);
+            IntPtr resized = JaldanixCommon.JaldanixAllocImageDataEx(size.Width, size.Height, data.PixelFormat, (Origin)data.Origin,
+                MemMode.PointerMultiple4Mode);
             ResizeImageData(pImageData, resized);
             return resized;
         }
@@ -272,11 +276,13 @@ namespace eTiling
                 case JaldanixPixelFormat.Gray8:
                 case JaldanixPixelFormat.Bgr24:
                 case JaldanixPixelFormat.BGRColor32:
-                    JaldanixResizeDib(s.Scan0, s.Width, s.Height, (uint)s.Stride, d.Scan0, d.Width, d.Height, (uint)d.Stride, (uint)s.BytesPerPixel, ResizeFilterMethod.Lanzcos);
+                    JaldanixResizeDib(s.Scan0, s.Width, s.Height, (uint)s.Stride, d.Scan0, d.Width, d.Height, (uint)d.Stride,
+                        (uint)s.BytesPerPixel, ResizeFilterMethod.Lanzcos);
                     break;
                 case JaldanixPixelFormat.Gray16:
                 case JaldanixPixelFormat.Bgr48:
-                    JaldanixResizeImage16(s.Scan0, s.Width, s.Height, (uint)s.Stride / 2, d.Scan0, d.Width, d.Height, (uint)d.Stride / 2, (uint)s.BytesPerPixel / 2);
+                    JaldanixResizeImage16(s.Scan0, s.Width, s.Height, (uint)s.Stride / 2, d.Scan0, d.Width, d.Height, (uint)d.Stride / 2,
+                        (uint)s.BytesPerPixel / 2);
                     break;
                 default:
                     for (int y = 0; y < d.Height; y++)
@@ -285,7 +291,8 @@ namespace eTiling
                         byte* dst = (byte*)d.Scan0 + y * d.Stride;
                         for (int x = 0; x < d.Width; x++)
                         {
-                            Buffer.MemoryCopy(src + (x * s.Width / d.Width) * s.BytesPerPixel, dst + x * d.BytesPerPixel, d.BytesPerPixel, s.BytesPerPixel);
+                            Buffer.MemoryCopy(src + (x * s.Width / d.Width) * s.BytesPerPixel, dst + x * d.BytesPerPixel, d.BytesPerPixel,
+                                s.BytesPerPixel);
                         }
                     }
                     break;
@@ -305,7 +312,8 @@ namespace eTiling
         private static IntPtr ResizeDib(IntPtr pImageData, Size size, bool nearest)
         {
             ImageData data = pImageData.MarshalPtrToImageData();
-            IntPtr resized = JaldanixCommon.JaldanixAllocImageDataEx(size.Width, size.Height, data.PixelFormat, (Origin)data.Origin, MemMode.PointerMultiple4Mode);
+            IntPtr resized = JaldanixCommon.JaldanixAllocImageDataEx(size.Width, size.Height, data.PixelFormat, (Origin)data.Origin,
+                MemMode.PointerMultiple4Mode);
             ResizeImageData(pImageData, resized, nearest);
             try
             {

@@ -18,18 +18,19 @@ namespace eTiling.Core
             foreach (ThumbDibImage image in images)
             {
                 bounds = bounds.IsEmpty ? image.Bounds : Rectangle.Union(bounds, image.Bounds);
-                ImageMaxSize = new Size(Math.Max(ImageMaxSize.Width, image.Width), Math.Max(ImageMaxSize.Height, image.Height));
+                this.ImageMaxSize = new Size(Math.Max(this.ImageMaxSize.Width, image.Width),
+                    Math.Max(this.ImageMaxSize.Height, image.Height));
             }
-            TopLeft = bounds.Location;
-            Size = bounds.Size;
-            PixelFormat = (images.Length > 0) ? images[0].PixelFormat : JaldanixPixelFormat.Bgr24;
-            ColorPalette = (images.Length > 0) ? images[0].ColorPalette : null;
+            this.TopLeft = bounds.Location;
+            this.Size = bounds.Size;
+            this.PixelFormat = (images.Length > 0) ? images[0].PixelFormat : JaldanixPixelFormat.Bgr24;
+            this.ColorPalette = (images.Length > 0) ? images[0].ColorPalette : null;
             foreach (ThumbDibImage image in images)
             {
-                if (image.PixelFormat != PixelFormat || (ColorPalette != null && !ColorPalette.Equals(image.ColorPalette)))
+                if (image.PixelFormat != this.PixelFormat || (this.ColorPalette != null && !this.ColorPalette.Equals(image.ColorPalette)))
                 {
-                    PixelFormat = JaldanixPixelFormat.Bgr24;
-                    ColorPalette = null;
+                    this.PixelFormat = JaldanixPixelFormat.Bgr24;
+                    this.ColorPalette = null;
                 }
             }
         }

@@ -32,13 +32,13 @@ namespace eTiling.CustomControls
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
-            if (!SplitterRectangle.Contains(e.Location) || DefaultPanel == FixedPanel.None)
+            if (!this.SplitterRectangle.Contains(e.Location) || this.DefaultPanel == FixedPanel.None)
             {
                 return;
             }
-            int space = (Orientation == Orientation.Vertical ? ClientSize.Width : ClientSize.Height) - SplitterWidth;
-            int size = (DefaultPanelSize > 0) ? DefaultPanelSize : space * DefaultPanelSizeRatio / 100;
-            SplitterDistance = (DefaultPanel == FixedPanel.Panel1) ? size : space - size;
+            int space = (this.Orientation == Orientation.Vertical ? this.ClientSize.Width : this.ClientSize.Height) - this.SplitterWidth;
+            int size = (this.DefaultPanelSize > 0) ? this.DefaultPanelSize : space * this.DefaultPanelSizeRatio / 100;
+            this.SplitterDistance = (this.DefaultPanel == FixedPanel.Panel1) ? size : space - size;
         }
     }
 }

@@ -14,26 +14,32 @@ namespace eTiling.CustomControls
         {
             this.track = track;
             this.numeric = numeric;
-            track.ValueChanged += Track_ValueChanged;
-            numeric.ValueChanged += Numeric_ValueChanged;
+            track.ValueChanged += this.Track_ValueChanged;
+            numeric.ValueChanged += this.Numeric_ValueChanged;
         }
 
         public void Dispose()
         {
-            track.ValueChanged -= Track_ValueChanged;
-            numeric.ValueChanged -= Numeric_ValueChanged;
+            this.track.ValueChanged -= this.Track_ValueChanged;
+            this.numeric.ValueChanged -= this.Numeric_ValueChanged;
         }
 
         private void Track_ValueChanged(object sender, EventArgs e)
         {
-            decimal value = Math.Min(Math.Max(track.Value, numeric.Minimum), numeric.Maximum);
-            if (numeric.Value != value) numeric.Value = value;
+            decimal value = Math.Min(Math.Max(this.track.Value, this.numeric.Minimum), this.numeric.Maximum);
+            if (this.numeric.Value != value)
+            {
+                this.numeric.Value = value;
+            }
         }
 
         private void Numeric_ValueChanged(object sender, EventArgs e)
         {
-            int value = (int)Math.Min(Math.Max(numeric.Value, track.Minimum), track.Maximum);
-            if (track.Value != value) track.Value = value;
+            int value = (int)Math.Min(Math.Max(this.numeric.Value, this.track.Minimum), this.track.Maximum);
+            if (this.track.Value != value)
+            {
+                this.track.Value = value;
+            }
         }
     }
 }

@@ -82,26 +82,26 @@ namespace eTiling.FocusComposite
 
         public void StartFocusComposition(MicroscopeTypes type, bool kurutto)
         {
-            Clear();
+            this.Clear();
             MicroscopeType = type;
-            IsInitialized = true;
+            this.IsInitialized = true;
         }
 
         public void StartKuruttoFocusComposition(MicroscopeTypes type)
         {
-            StartFocusComposition(type, true);
+            this.StartFocusComposition(type, true);
         }
 
         public bool AddImage(IntPtr pImageData)
         {
-            return AddImage(pImageData, 0.0);
+            return this.AddImage(pImageData, 0.0);
         }
 
         public bool AddImage(string filePath, double height)
         {
             using (JaldanixImageData image = (JaldanixImageData)new MiraTo.Imaging.Persister.JaldanixImagePersister().LoadbyExt(filePath))
             {
-                return AddImage(image.ImageDataPointer, height);
+                return this.AddImage(image.ImageDataPointer, height);
             }
         }
 
@@ -112,21 +112,25 @@ namespace eTiling.FocusComposite
         public unsafe bool AddImage(IntPtr pImageData, double height)
         {
             ImageData s = pImageData.MarshalPtrToImageData();
-            if (result == IntPtr.Zero)
+            if (this.result == IntPtr.Zero)
             {
-                windowSize = FocusWindowSize;
-                result = JaldanixCommon.JaldanixAllocImageDataEx(s.Width, s.Height, s.PixelFormat, (Origin)s.Origin, MemMode.PointerMultiple4Mode);
-                JaldanixCommon.JaldanixCopyImageData(pImageData, result);
-                bestFocus = new float[s.Width * s.Height];
-                heights = new double[s.Width * s.Height];
-                for (int i = 0; i < bestFocus.Length; i++) bestFocus[i] = -1;
+                this.windowSize = FocusWindowSize;
+                this.result = JaldanixCommon.JaldanixAllocImageDataEx(s.Width, s.Height, s.PixelFormat, (Origin)s.Origin,
+                    MemMode.PointerMultiple4Mode);
+                JaldanixCommon.JaldanixCopyImageData(pImageData, this.result);
+                this.bestFocus = new float[s.Width * s.Height];
+                this.heights = new double[s.Width * s.Height];
+                for (int i = 0; i < this.bestFocus.Length; i++)
+                {
+                    this.bestFocus[i] = -1;
+                }
             }
-            ImageData d = result.MarshalPtrToImageData();
+            ImageData d = this.result.MarshalPtrToImageData();
             if (s.Width != d.Width || s.Height != d.Height || s.PixelFormat != d.PixelFormat)
             {
                 return false;
             }
-            float[] focus = FocusValues(s, windowSize);
+            float[] focus = FocusValues(s, this.windowSize);
             for (int y = 0; y < s.Height; y++)
             {
                 byte* src = (byte*)s.Scan0 + y * s.Stride;
@@ -134,10 +138,10 @@ namespace eTiling.FocusComposite
                 for (int x = 0; x < s.Width; x++)
                 {
                     int i = y * s.Width + x;
-                    if (focus[i] > bestFocus[i])
+                    if (focus[i] > this.bestFocus[i])
                     {
-                        bestFocus[i] = focus[i];
-                        heights[i] = height;
+                        this.bestFocus[i] = focus[i];
+                        this.heights[i] = height;
                         Buffer.MemoryCopy(src + x * s.BytesPerPixel, dst + x * d.BytesPerPixel, d.BytesPerPixel, s.BytesPerPixel);
                     }
                 }
@@ -148,22 +152,22 @@ namespace eTiling.FocusComposite
         /// <summary>The result is made as the images are added; false when there is none.</summary>
         public bool MakeResultImage()
         {
-            return result != IntPtr.Zero;
+            return this.result != IntPtr.Zero;
         }
 
         public bool GetResultImageInfo(out int width, out int height, out JaldanixPixelFormat pixelFormat)
         {
-            ImageData d = (result == IntPtr.Zero) ? new ImageData() : result.MarshalPtrToImageData();
+            ImageData d = (this.result == IntPtr.Zero) ? new ImageData() : this.result.MarshalPtrToImageData();
             width = d.Width;
             height = d.Height;
             pixelFormat = d.PixelFormat;
-            return result != IntPtr.Zero;
+            return this.result != IntPtr.Zero;
         }
 
         /// <summary>Copies the result into an image of the size and format GetResultImageInfo gives.</summary>
         public void GetResultImage(IntPtr pImageData)
         {
-            JaldanixCommon.JaldanixCopyImageData(result, pImageData);
+            JaldanixCommon.JaldanixCopyImageData(this.result, pImageData);
         }
 
         /// <summary>
@@ -171,19 +175,20 @@ namespace eTiling.FocusComposite
         /// </summary>
         public unsafe bool SaveTDV(string filePath, double calibration, string calibrationUnit, string heightUnit)
         {
-            if (result == IntPtr.Zero)
+            if (this.result == IntPtr.Zero)
             {
                 return false;
             }
-            ImageData d = result.MarshalPtrToImageData();
+            ImageData d = this.result.MarshalPtrToImageData();
             double min = double.MaxValue, max = double.MinValue;
-            foreach (double h in heights)
+            foreach (double h in this.heights)
             {
                 min = Math.Min(min, h);
                 max = Math.Max(max, h);
             }
             double step = (max > min) ? (max - min) / 65535 : 1;
-            IntPtr heightMap = JaldanixCommon.JaldanixAllocImageDataEx(d.Width, d.Height, JaldanixPixelFormat.Gray16, (Origin)d.Origin, MemMode.PointerMultiple4Mode);
+            IntPtr heightMap = JaldanixCommon.JaldanixAllocImageDataEx(d.Width, d.Height, JaldanixPixelFormat.Gray16, (Origin)d.Origin,
+                MemMode.PointerMultiple4Mode);
             try
             {
                 ImageData m = heightMap.MarshalPtrToImageData();
@@ -192,10 +197,11 @@ namespace eTiling.FocusComposite
                     ushort* p = (ushort*)((byte*)m.Scan0 + y * m.Stride);
                     for (int x = 0; x < d.Width; x++)
                     {
-                        p[x] = (ushort)Math.Round((heights[y * d.Width + x] - min) / step);
+                        p[x] = (ushort)Math.Round((this.heights[y * d.Width + x] - min) / step);
                     }
                 }
-                return JaldanixCommon.JaldanixSaveTDV(result, heightMap, calibrationUnit, heightUnit, calibration, step, min, filePath) != 0;
+                return JaldanixCommon.JaldanixSaveTDV(this.result, heightMap, calibrationUnit, heightUnit,
+                    calibration, step, min, filePath) != 0;
             }
             finally
             {
@@ -205,18 +211,18 @@ namespace eTiling.FocusComposite
 
         public void Dispose()
         {
-            Clear();
+            this.Clear();
         }
 
         private void Clear()
         {
-            if (result != IntPtr.Zero)
+            if (this.result != IntPtr.Zero)
             {
-                JaldanixCommon.JaldanixFreeImageData(result);
-                result = IntPtr.Zero;
+                JaldanixCommon.JaldanixFreeImageData(this.result);
+                this.result = IntPtr.Zero;
             }
-            bestFocus = null;
-            heights = null;
+            this.bestFocus = null;
+            this.heights = null;
         }
 
         /// <summary>

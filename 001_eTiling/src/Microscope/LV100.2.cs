@@ -35,7 +35,9 @@ namespace eTiling.Microscope
         static void Release<T>(ref T comObject) where T : class
         {
             if (comObject != null)
+            {
                 Marshal.ReleaseComObject(comObject);
+            }
             comObject = null;
         }
 
@@ -43,7 +45,10 @@ namespace eTiling.Microscope
         {
             epi = microscope.EpiLamp;
             epiEnabled = IsOn(epi.IsMounted);
-            if (!epiEnabled) return;
+            if (!epiEnabled)
+            {
+                return;
+            }
             paramEpiValue = Param(epi.Value);
             paramEpiIsOn = Param(epi.IsOn);
             MIP.IMipParameter lampType = Param(epi.LampType);
@@ -63,7 +68,10 @@ namespace eTiling.Microscope
         {
             dia = microscope.DiaLamp;
             diaEnabled = IsOn(dia.IsMounted);
-            if (!diaEnabled) return;
+            if (!diaEnabled)
+            {
+                return;
+            }
             paramDiaValue = Param(dia.Value);
             paramDiaIsOn = Param(dia.IsOn);
         }
@@ -84,7 +92,9 @@ namespace eTiling.Microscope
         {
             paramObservationMode = Param(microscope.ObservationMode);
             if (deviceType == NLV.EnumController.enumControllerAF6000)
+            {
                 paramAfObservationMode = Param(microscope.AfObservationMode);
+            }
             observationModeList = Enum.GetValues(typeof(NLV.EnumObservationMode)).Cast<NLV.EnumObservationMode>()
                 .Where(m => m > NLV.EnumObservationMode.ObservationModeNone)
                 .Select(m => new ObservationMode(m.ToString(), (int)m)).ToArray();
@@ -102,7 +112,10 @@ namespace eTiling.Microscope
         {
             nocepiece = microscope.Nosepiece;
             nosepieceEnabled = IsOn(nocepiece.IsMounted);
-            if (!nosepieceEnabled) return;
+            if (!nosepieceEnabled)
+            {
+                return;
+            }
             paramNosepieceValue = Param(nocepiece.Position);
             var list = new List<Lens>();
             foreach (NLV.IObjective objective in nocepiece.Objectives)
@@ -128,7 +141,10 @@ namespace eTiling.Microscope
         {
             fbCassette = microscope.FilterBlockCassette;
             fbCassetteEnabled = IsOn(fbCassette.IsMounted);
-            if (!fbCassetteEnabled) return;
+            if (!fbCassetteEnabled)
+            {
+                return;
+            }
             paramFBCassetteValue = Param(fbCassette.Position);
             var blocks = new List<FilterBlock>();
             foreach (NLV.IFilterBlock block in fbCassette.FilterBlocks)
@@ -167,7 +183,9 @@ namespace eTiling.Microscope
             epiShutter = microscope.EpiShutter;
             epiShutterEnabled = IsOn(epiShutter.IsMounted);
             if (epiShutterEnabled)
+            {
                 paramEpiShutterIsOpened = Param(epiShutter.IsOpened);
+            }
         }
 
         private void DisposeEpiShutter()

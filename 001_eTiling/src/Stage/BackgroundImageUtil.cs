@@ -22,12 +22,16 @@ namespace eTiling.Stage
             int width, height, stride;
             JaldanixPixelFormat format;
             if (camera == null || !camera.CamGetOneShotSize(out width, out height, out stride, out format))
+            {
                 return;
+            }
             IntPtr image = JaldanixCommon.JaldanixAllocImageData(width, height, format);
             try
             {
                 if (camera.CamCaptureOneShot(image) == 0)
+                {
                     return;
+                }
                 string path = ApplicationSetting.CombineAppDataFolder("StageBackGround.bmp");
                 JaldanixCommon.JaldanixSaveImageDataToBmp(image, path);
                 if (noConfirm || ETMessageBox.Show(owner, MessageResource.SetBackImage, MessageResource.SetBackImageCaption,

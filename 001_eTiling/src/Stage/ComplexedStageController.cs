@@ -18,7 +18,7 @@ namespace eTiling.Stage
 
         int Both(int xyResult, int zResult)
         {
-            return xy == null || zResult <= 0 ? zResult : xyResult;
+            return this.xy == null || zResult <= 0 ? zResult : xyResult;
         }
 
         // The controllers are set up and released by their owner; these calls are not repeated.
@@ -26,95 +26,113 @@ namespace eTiling.Stage
         public void SendStageCtrl() { }
         public void SendSetUseStageName(string strStageName) { }
         public void SendSetUseMakerType(short sMaker) { }
-        public int SendSetCommunicationParams(int nComPort, int nSpeed, int nParityBit, int nBitLen, int nStopBit, int nFlow, int nDelim) { return (int)StageCtrl.Error.SUCCESS; }
-        public int SendSetCommunicationParams(int nComPort, int nSpeed, int nParityBit, int nBitLen, int nStopBit, int nFlow, int nDelim, int nTimeout) { return (int)StageCtrl.Error.SUCCESS; }
-        public int SendOpenComPort() { return (int)StageCtrl.Error.SUCCESS; }
-        public int SendCloseComPort() { return (int)StageCtrl.Error.SUCCESS; }
+
+        public int SendSetCommunicationParams(int nComPort, int nSpeed, int nParityBit, int nBitLen, int nStopBit, int nFlow, int nDelim)
+        {
+            return (int)StageCtrl.Error.SUCCESS;
+        }
+
+        public int SendSetCommunicationParams(int nComPort, int nSpeed, int nParityBit, int nBitLen, int nStopBit, int nFlow, int nDelim,
+            int nTimeout)
+        {
+            return (int)StageCtrl.Error.SUCCESS;
+        }
+
+        public int SendOpenComPort()
+        {
+            return (int)StageCtrl.Error.SUCCESS;
+        }
+
+        public int SendCloseComPort()
+        {
+            return (int)StageCtrl.Error.SUCCESS;
+        }
 
         public int SendGetStagePosition(ref int iXpos, ref int iYpos, ref int iZpos)
         {
             int zPos = 0, unused = 0;
-            int ret = xy == null ? 0 : xy.SendGetStagePosition(ref iXpos, ref iYpos, ref unused);
-            ret = Both(ret, z.SendGetStagePosition(ref zPos, ref unused, ref unused));
+            int ret = this.xy == null ? 0 : this.xy.SendGetStagePosition(ref iXpos, ref iYpos, ref unused);
+            ret = this.Both(ret, this.z.SendGetStagePosition(ref zPos, ref unused, ref unused));
             iZpos = zPos;
             return ret;
         }
 
         public int SendMoveABS(int lXpos, int lYpos, int lZpos)
         {
-            int ret = xy == null ? 0 : xy.SendMoveABS(lXpos, lYpos, 0);
-            return Both(ret, z.SendMoveABS(lZpos, 0, 0));
+            int ret = this.xy == null ? 0 : this.xy.SendMoveABS(lXpos, lYpos, 0);
+            return this.Both(ret, this.z.SendMoveABS(lZpos, 0, 0));
         }
 
         public int SendMoveREL(int lXpos, int lYpos, int lZpos)
         {
-            int ret = xy == null ? 0 : xy.SendMoveREL(lXpos, lYpos, 0);
-            return Both(ret, z.SendMoveREL(lZpos, 0, 0));
+            int ret = this.xy == null ? 0 : this.xy.SendMoveREL(lXpos, lYpos, 0);
+            return this.Both(ret, this.z.SendMoveREL(lZpos, 0, 0));
         }
 
         public int SendMoveJOG(short iDirectionX, short iDirectionY, short iDirectionZ)
         {
-            int ret = xy == null ? 0 : xy.SendMoveJOG(iDirectionX, iDirectionY, 0);
-            return Both(ret, z.SendMoveJOG(iDirectionZ, 0, 0));
+            int ret = this.xy == null ? 0 : this.xy.SendMoveJOG(iDirectionX, iDirectionY, 0);
+            return this.Both(ret, this.z.SendMoveJOG(iDirectionZ, 0, 0));
         }
 
         public int SendMoveOriginPosition()
         {
-            int ret = xy == null ? 0 : xy.SendMoveOriginPosition();
-            return Both(ret, z.SendMoveOriginPosition());
+            int ret = this.xy == null ? 0 : this.xy.SendMoveOriginPosition();
+            return this.Both(ret, this.z.SendMoveOriginPosition());
         }
 
         public int SendIsStageRunning()
         {
-            return (xy == null ? 0 : xy.SendIsStageRunning()) | z.SendIsStageRunning();
+            return (this.xy == null ? 0 : this.xy.SendIsStageRunning()) | this.z.SendIsStageRunning();
         }
 
         public int SendIsStageRunningEx()
         {
-            return (xy == null ? 0 : xy.SendIsStageRunningEx()) | z.SendIsStageRunningEx();
+            return (this.xy == null ? 0 : this.xy.SendIsStageRunningEx()) | this.z.SendIsStageRunningEx();
         }
 
         public int SetStageDirection(int iAxis, int iDirection)
         {
-            return iAxis == 2 ? z.SetStageDirection(0, iDirection) : xy.SetStageDirection(iAxis, iDirection);
+            return iAxis == 2 ? this.z.SetStageDirection(0, iDirection) : this.xy.SetStageDirection(iAxis, iDirection);
         }
 
         public int SendSetMoveSpeeds(short sAxis, int lFirstSpeed, int lSpeed, int lUpDown)
         {
-            return sAxis == 2 ? z.SendSetMoveSpeeds(0, lFirstSpeed, lSpeed, lUpDown) : xy.SendSetMoveSpeeds(sAxis, lFirstSpeed, lSpeed, lUpDown);
+            return sAxis == 2 ? this.z.SendSetMoveSpeeds(0, lFirstSpeed, lSpeed, lUpDown)
+                : this.xy.SendSetMoveSpeeds(sAxis, lFirstSpeed, lSpeed, lUpDown);
         }
 
         public int SendRemoteStage(int bRemote)
         {
-            int ret = xy == null ? 0 : xy.SendRemoteStage(bRemote);
-            return Both(ret, z.SendRemoteStage(bRemote));
+            int ret = this.xy == null ? 0 : this.xy.SendRemoteStage(bRemote);
+            return this.Both(ret, this.z.SendRemoteStage(bRemote));
         }
 
         public int SendInitialize()
         {
-            int ret = xy == null ? 0 : xy.SendInitialize();
-            return Both(ret, z.SendInitialize());
+            int ret = this.xy == null ? 0 : this.xy.SendInitialize();
+            return this.Both(ret, this.z.SendInitialize());
         }
 
         public int SendGetStageFunctionProperty(StageFunctionPropertyId iId, ref int iValue)
         {
-            return (xy ?? z).SendGetStageFunctionProperty(iId, ref iValue);
+            return (this.xy ?? this.z).SendGetStageFunctionProperty(iId, ref iValue);
         }
 
         public int SendData(string strData)
         {
-            return (xy ?? z).SendData(strData);
+            return (this.xy ?? this.z).SendData(strData);
         }
 
         public int ReceiveData(ref string strData, ref int iStatus)
         {
-            return (xy ?? z).ReceiveData(ref strData, ref iStatus);
+            return (this.xy ?? this.z).ReceiveData(ref strData, ref iStatus);
         }
 
         public int SetStagePosition(int lXpos, int lYpos, int lZpos)
         {
-            int ret = xy == null ? 0 : xy.SetStagePosition(lXpos, lYpos, 0);
-            return Both(ret, z.SetStagePosition(lZpos, 0, 0));
+            int ret = this.xy == null ? 0 : this.xy.SetStagePosition(lXpos, lYpos, 0);
+            return this.Both(ret, this.z.SetStagePosition(lZpos, 0, 0));
         }
     }
 }

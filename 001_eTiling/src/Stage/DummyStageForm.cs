@@ -32,43 +32,59 @@ namespace eTiling.Stage
 
         public int X
         {
-            get { return x; }
-            set { x = Math.Min(Math.Max(value, settings.XAxisMin), settings.XAxisMax); ShowPosition(); }
+            get { return this.x; }
+            set
+            {
+                this.x = Math.Min(Math.Max(value, this.settings.XAxisMin), this.settings.XAxisMax);
+                this.ShowPosition();
+            }
         }
 
         public int Y
         {
-            get { return y; }
-            set { y = Math.Min(Math.Max(value, settings.YAxisMin), settings.YAxisMax); ShowPosition(); }
+            get { return this.y; }
+            set
+            {
+                this.y = Math.Min(Math.Max(value, this.settings.YAxisMin), this.settings.YAxisMax);
+                this.ShowPosition();
+            }
         }
 
         public int Z
         {
-            get { return z; }
-            set { z = Math.Min(Math.Max(value, settings.ZAxisMin), settings.ZAxisMax); ShowPosition(); }
+            get { return this.z; }
+            set
+            {
+                this.z = Math.Min(Math.Max(value, this.settings.ZAxisMin), this.settings.ZAxisMax);
+                this.ShowPosition();
+            }
         }
 
         public void OutputReceiveData(string data)
         {
-            textReceived.AppendText(data + Environment.NewLine);
+            this.textReceived.AppendText(data + Environment.NewLine);
         }
 
         private void textReply_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Enter)
             {
-                File.WriteAllText(this.sendDataFilePath, textReply.Text);
+                File.WriteAllText(this.sendDataFilePath, this.textReply.Text);
             }
         }
 
         // The controller also moves the stage from worker threads.
         void ShowPosition()
         {
-            string text = string.Format("X: {0}  Y: {1}  Z: {2}", x, y, z);
-            if (InvokeRequired)
-                BeginInvoke(new MethodInvoker(() => labelPosition.Text = text));
+            string text = string.Format("X: {0}  Y: {1}  Z: {2}", this.x, this.y, this.z);
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new MethodInvoker(() => this.labelPosition.Text = text));
+            }
             else
-                labelPosition.Text = text;
+            {
+                this.labelPosition.Text = text;
+            }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
@@ -77,7 +93,7 @@ namespace eTiling.Stage
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 e.Cancel = true;
-                Hide();
+                this.Hide();
             }
             base.OnFormClosing(e);
         }

@@ -14,9 +14,9 @@ namespace eTiling.Stage
             this.InitializeComponent();
             var properties = new CaptureProperties();
             properties.LoadParameter();
-            captureProperty.Properties = properties;
+            this.captureProperty.Properties = properties;
 
-            Text = TilingConfig.ApplicationTitle;
+            this.Text = TilingConfig.ApplicationTitle;
             ApplicationUIControlFont.SetApplicationFont(this);
             ApplicationScale.AutoFormScale(this);
         }
@@ -24,18 +24,18 @@ namespace eTiling.Stage
         /// <summary>Whether the names of the group tiling files can be set.</summary>
         public bool EnabledTilingFile
         {
-            get { return captureProperty.EnabledTilingFile; }
-            set { captureProperty.EnabledTilingFile = value; }
+            get { return this.captureProperty.EnabledTilingFile; }
+            set { this.captureProperty.EnabledTilingFile = value; }
         }
 
         public void SetSampleFileNameCreator(CaptureFileNameCreator creator)
         {
-            captureProperty.SetSampleFileNameCreator(creator);
+            this.captureProperty.SetSampleFileNameCreator(creator);
         }
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            captureProperty.Properties.SaveParameter();
+            this.captureProperty.Properties.SaveParameter();
         }
     }
 }

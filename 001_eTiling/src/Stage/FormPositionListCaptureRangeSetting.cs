@@ -34,7 +34,8 @@ namespace eTiling.Stage
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            this.setting.Mode = this.radioSize.Checked ? PositionListCaptureRangeSettingMode.Size : PositionListCaptureRangeSettingMode.Count;
+            this.setting.Mode = this.radioSize.Checked ? PositionListCaptureRangeSettingMode.Size
+                : PositionListCaptureRangeSettingMode.Count;
             this.setting.SizeX = this.numericSizeX.Value;
             this.setting.SizeY = this.numericSizeY.Value;
             this.setting.CountX = (int)this.numericCountX.Value;

@@ -27,7 +27,9 @@ namespace eTiling.Stage
             ImageData src = MiraTo.Imaging.Utility.MarshalPtrToImageData(image);
             IntPtr dst = JaldanixCommon.JaldanixAllocImageData(src.Width, src.Height, src.PixelFormat);
             if (correct(dst, new Rectangle(0, 0, src.Width, src.Height)) != 0)
+            {
                 return dst;
+            }
             JaldanixCommon.JaldanixFreeImageData(dst);
             return IntPtr.Zero;
         }

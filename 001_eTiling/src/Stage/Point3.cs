@@ -11,9 +11,9 @@ namespace eTiling
 
         public Point3(int x, int y, int z)
         {
-            X = x;
-            Y = y;
-            Z = z;
+            this.X = x;
+            this.Y = y;
+            this.Z = z;
         }
     }
 }

@@ -36,7 +36,11 @@ namespace Win32API
         public struct POINT
         {
             public int X, Y;
-            public POINT(int x, int y) { X = x; Y = y; }
+            public POINT(int x, int y)
+            {
+                this.X = x;
+                this.Y = y;
+            }
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -56,57 +60,61 @@ namespace Win32API
 
             public Dib(int width, int height, int bpp, int stride, bool bottomUp)
             {
-                Width = width; Height = height; Bpp = bpp; Stride = stride; BottomUp = bottomUp;
+                this.Width = width;
+                this.Height = height;
+                this.Bpp = bpp;
+                this.Stride = stride;
+                this.BottomUp = bottomUp;
             }
 
             /// <summary>Reads BITMAPINFOHEADER and its colour table.</summary>
             public Dib(IntPtr bmi, IntPtr bits)
             {
                 int height = Marshal.ReadInt32(bmi, 8);
-                Width = Marshal.ReadInt32(bmi, 4);
-                Height = Math.Abs(height);
-                BottomUp = height > 0;
-                Bpp = Marshal.ReadInt16(bmi, 14);
-                Stride = (Width * Bpp + 31) / 32 * 4;
+                this.Width = Marshal.ReadInt32(bmi, 4);
+                this.Height = Math.Abs(height);
+                this.BottomUp = height > 0;
+                this.Bpp = Marshal.ReadInt16(bmi, 14);
+                this.Stride = (this.Width * this.Bpp + 31) / 32 * 4;
                 int colors = Marshal.ReadInt32(bmi, 32);
-                Palette = new int[colors != 0 ? colors : Bpp <= 8 ? 1 << Bpp : 0];
-                Marshal.Copy(bmi + Marshal.ReadInt32(bmi), Palette, 0, Palette.Length);
-                Bits = bits;
+                this.Palette = new int[colors != 0 ? colors : this.Bpp <= 8 ? 1 << this.Bpp : 0];
+                Marshal.Copy(bmi + Marshal.ReadInt32(bmi), this.Palette, 0, this.Palette.Length);
+                this.Bits = bits;
             }
 
             /// <summary>Allocates zeroed bits.</summary>
             public Dib Allocate()
             {
-                Pin = GCHandle.Alloc(new byte[Stride * Height], GCHandleType.Pinned);
-                Bits = Pin.AddrOfPinnedObject();
+                this.Pin = GCHandle.Alloc(new byte[this.Stride * this.Height], GCHandleType.Pinned);
+                this.Bits = this.Pin.AddrOfPinnedObject();
                 return this;
             }
 
             /// <summary>Start of display row y (0 = top).</summary>
             public unsafe byte* Row(int y)
             {
-                return (byte*)Bits + (long)(BottomUp ? Height - 1 - y : y) * Stride;
+                return (byte*)this.Bits + (long)(this.BottomUp ? this.Height - 1 - y : y) * this.Stride;
             }
 
             /// <summary>Pixel x of a row as opaque ARGB.</summary>
             public unsafe int Get(byte* row, int x)
             {
-                switch (Bpp)
+                switch (this.Bpp)
                 {
                     case 32: return ((int*)row)[x] | unchecked((int)0xFF000000);
                     case 24: row += x * 3; return row[0] | row[1] << 8 | row[2] << 16 | unchecked((int)0xFF000000);
-                    case 8: return row[x] < Palette.Length ? Palette[row[x]] | unchecked((int)0xFF000000) : 0;
+                    case 8: return row[x] < this.Palette.Length ? this.Palette[row[x]] | unchecked((int)0xFF000000) : 0;
                     default: return 0;
                 }
             }
 
             public unsafe void Set(byte* row, int x, int argb, Dictionary<int, byte> nearest)
             {
-                switch (Bpp)
+                switch (this.Bpp)
                 {
                     case 32: ((int*)row)[x] = argb & 0xFFFFFF; break;
                     case 24: row += x * 3; row[0] = (byte)argb; row[1] = (byte)(argb >> 8); row[2] = (byte)(argb >> 16); break;
-                    case 8: row[x] = Nearest(argb & 0xFFFFFF, nearest); break;
+                    case 8: row[x] = this.Nearest(argb & 0xFFFFFF, nearest); break;
                 }
             }
 
@@ -116,9 +124,10 @@ namespace Win32API
                 if (!cache.TryGetValue(rgb, out index))
                 {
                     int best = int.MaxValue;
-                    for (int i = 0; i < Palette.Length; i++)
+                    for (int i = 0; i < this.Palette.Length; i++)
                     {
-                        int c = Palette[i], b = (c & 0xFF) - (rgb & 0xFF), g = (c >> 8 & 0xFF) - (rgb >> 8 & 0xFF), r = (c >> 16 & 0xFF) - (rgb >> 16 & 0xFF);
+                        int c = this.Palette[i], b = (c & 0xFF) - (rgb & 0xFF), g = (c >> 8 & 0xFF) - (rgb >> 8 & 0xFF),
+                            r = (c >> 16 & 0xFF) - (rgb >> 16 & 0xFF);
                         if (b * b + g * g + r * r < best)
                         {
                             best = b * b + g * g + r * r;
@@ -316,7 +325,10 @@ namespace Win32API
             Dib dib = Get(bitmap) as Dib;
             if (dib != null)
             {
-                dc.View = new Dib(Math.Min(dib.Width, CanvasSide), Math.Min(dib.Height, CanvasSide), 32, CanvasSide * 4, false) { Bits = dc.Buffer };
+                dc.View = new Dib(Math.Min(dib.Width, CanvasSide), Math.Min(dib.Height, CanvasSide), 32, CanvasSide * 4, false)
+                {
+                    Bits = dc.Buffer
+                };
                 Copy(dib, dc.View, 0, dc.View.Height);
             }
         }
@@ -434,7 +446,8 @@ namespace Win32API
             Graphics g = Graphics.FromHdc(hdc);
             // The DC of a window does not report its size here.
             bounds = dc != null && dc.View != null ? new Rectangle(0, 0, dc.View.Width, dc.View.Height)
-                : g.VisibleClipBounds.IsEmpty ? new Rectangle(0, 0, CanvasSide, CanvasSide) : System.Drawing.Rectangle.Round(g.VisibleClipBounds);
+                : g.VisibleClipBounds.IsEmpty ? new Rectangle(0, 0, CanvasSide, CanvasSide)
+                    : System.Drawing.Rectangle.Round(g.VisibleClipBounds);
             if (dc != null && dc.Clip != null)
             {
                 bounds.Intersect(dc.Clip.Value);
@@ -460,7 +473,8 @@ namespace Win32API
                 }
             }
             int margin = (int)pen.Width + 1;
-            Rectangle box = System.Drawing.Rectangle.FromLTRB(points.Min(p => p.X) - margin, points.Min(p => p.Y) - margin, points.Max(p => p.X) + margin, points.Max(p => p.Y) + margin);
+            Rectangle box = System.Drawing.Rectangle.FromLTRB(points.Min(p => p.X) - margin, points.Min(p => p.Y) - margin,
+                points.Max(p => p.X) + margin, points.Max(p => p.Y) + margin);
             box.Intersect(bounds);
             if (box.Width <= 0 || box.Height <= 0)
             {
@@ -541,7 +555,8 @@ namespace Win32API
         /// pixel is copied, or given alpha, and pixels of the colour key (0x00BBGGRR) are left
         /// out.
         /// </summary>
-        private static unsafe bool Blt(IntPtr hdc, int xDest, int yDest, int wDest, int hDest, Dib src, int xSrc, int top, int wSrc, int hSrc, int alpha, int key)
+        private static unsafe bool Blt(IntPtr hdc, int xDest, int yDest, int wDest, int hDest, Dib src, int xSrc, int top, int wSrc,
+            int hSrc, int alpha, int key)
         {
             if (src == null || wDest <= 0 || hDest <= 0 || wSrc <= 0 || hSrc <= 0)
             {
@@ -564,7 +579,8 @@ namespace Win32API
                 int keyArgb = key < 0 ? 0 : ToColor(key).ToArgb();
                 using (Bitmap image = new Bitmap(r.Width, r.Height, PixelFormat.Format32bppArgb))
                 {
-                    BitmapData data = image.LockBits(new Rectangle(Point.Empty, r.Size), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                    BitmapData data = image.LockBits(new Rectangle(Point.Empty, r.Size), ImageLockMode.WriteOnly,
+                        PixelFormat.Format32bppArgb);
                     for (int y = 0; y < r.Height; y++)
                     {
                         int sy = top + (int)((long)(r.Y + y - yDest) * hSrc / hDest);
@@ -595,7 +611,8 @@ namespace Win32API
         /// As in GDI, ySrc of a bottom-up DIB counts from its bottom row. Returns the number of
         /// rows drawn, 0 when there are no bits.
         /// </summary>
-        public static int StretchDIBits(IntPtr hdc, int xDest, int yDest, int wDest, int hDest, int xSrc, int ySrc, int wSrc, int hSrc, IntPtr bits, IntPtr bmi, int usage, uint rop)
+        public static int StretchDIBits(IntPtr hdc, int xDest, int yDest, int wDest, int hDest, int xSrc, int ySrc, int wSrc, int hSrc,
+            IntPtr bits, IntPtr bmi, int usage, uint rop)
         {
             if (bits == IntPtr.Zero)
             {
@@ -609,16 +626,20 @@ namespace Win32API
         /// <summary>Only SRCCOPY is done.</summary>
         public static bool BitBlt(IntPtr hdcDest, int xDest, int yDest, int width, int height, IntPtr hdcSrc, int xSrc, int ySrc, uint rop)
         {
-            return rop == RasterOperation.SRCCOPY && Blt(hdcDest, xDest, yDest, width, height, Source(hdcSrc), xSrc, ySrc, width, height, 255, -1);
+            return rop == RasterOperation.SRCCOPY
+                && Blt(hdcDest, xDest, yDest, width, height, Source(hdcSrc), xSrc, ySrc, width, height, 255, -1);
         }
 
         /// <summary>Blends with the constant alpha of the blend function.</summary>
-        public static bool AlphaBlend(int hdcDest, int xDest, int yDest, int wDest, int hDest, int hdcSrc, int xSrc, int ySrc, int wSrc, int hSrc, BLENDFUNCTION blend)
+        public static bool AlphaBlend(int hdcDest, int xDest, int yDest, int wDest, int hDest, int hdcSrc, int xSrc, int ySrc, int wSrc,
+            int hSrc, BLENDFUNCTION blend)
         {
-            return Blt(Find(hdcDest), xDest, yDest, wDest, hDest, Source(Find(hdcSrc)), xSrc, ySrc, wSrc, hSrc, blend.SourceConstantAlpha, -1);
+            return Blt(Find(hdcDest), xDest, yDest, wDest, hDest, Source(Find(hdcSrc)), xSrc, ySrc, wSrc, hSrc,
+                blend.SourceConstantAlpha, -1);
         }
 
-        public static bool TransparentBlt(IntPtr hdcDest, int xDest, int yDest, int wDest, int hDest, IntPtr hdcSrc, int xSrc, int ySrc, int wSrc, int hSrc, int transparent)
+        public static bool TransparentBlt(IntPtr hdcDest, int xDest, int yDest, int wDest, int hDest, IntPtr hdcSrc, int xSrc, int ySrc,
+            int wSrc, int hSrc, int transparent)
         {
             return Blt(hdcDest, xDest, yDest, wDest, hDest, Source(hdcSrc), xSrc, ySrc, wSrc, hSrc, 255, transparent);
         }

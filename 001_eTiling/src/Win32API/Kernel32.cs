@@ -40,7 +40,8 @@ namespace Win32API
             return IntPtr.Zero;
         }
 
-        public static bool GetDiskFreeSpaceEx(string directoryName, out ulong freeBytesAvailable, out ulong totalNumberOfBytes, out ulong totalNumberOfFreeBytes)
+        public static bool GetDiskFreeSpaceEx(string directoryName, out ulong freeBytesAvailable, out ulong totalNumberOfBytes,
+            out ulong totalNumberOfFreeBytes)
         {
             DriveInfo drive = new DriveInfo(Path.GetFullPath(directoryName));
             freeBytesAvailable = (ulong)drive.AvailableFreeSpace;

@@ -96,12 +96,14 @@ namespace Win32API
         public static IntPtr BeginPaint(IntPtr hWnd, ref PAINTSTRUCT ps)
         {
             object[] args = { Message.Create(hWnd, WM_PAINT, IntPtr.Zero, IntPtr.Zero), hWnd, true };
-            PaintEventArgs e = (PaintEventArgs)xplatUI.GetMethod("PaintEventStart", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+            PaintEventArgs e = (PaintEventArgs)xplatUI.GetMethod("PaintEventStart",
+                BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
             Size size = Control.FromHandle(hWnd).ClientSize;
             Bitmap buffer = new Bitmap(Math.Max(size.Width, 1), Math.Max(size.Height, 1));
             Graphics g = Graphics.FromImage(buffer);
             ps.hdc = g.GetHdc();
-            ps.rcPaint = new RECT { left = e.ClipRectangle.Left, top = e.ClipRectangle.Top, right = e.ClipRectangle.Right, bottom = e.ClipRectangle.Bottom };
+            ps.rcPaint = new RECT { left = e.ClipRectangle.Left, top = e.ClipRectangle.Top, right = e.ClipRectangle.Right,
+                bottom = e.ClipRectangle.Bottom };
             lock (paints)
             {
                 paints[ps.hdc] = new object[] { args[0], e, g, buffer };
@@ -125,7 +127,8 @@ namespace Win32API
             GDI32.Forget(ps.hdc);
             e.Graphics.DrawImageUnscaled(buffer, 0, 0);
             buffer.Dispose();
-            xplatUI.GetMethod("PaintEventEnd", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { paint[0], hWnd, true, e });
+            xplatUI.GetMethod("PaintEventEnd", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null,
+                new object[] { paint[0], hWnd, true, e });
             return true;
         }
 
@@ -186,7 +189,8 @@ namespace Win32API
                 return TrackBarMessage(bar, msg, wParam, lParam);
             }
             Type msgType = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
-            MethodInfo send = xplatUI.GetMethod("SendMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null);
+            MethodInfo send = xplatUI.GetMethod("SendMessage", BindingFlags.Static | BindingFlags.NonPublic, null,
+                new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null);
             return (IntPtr)send.Invoke(null, new object[] { hWnd, Enum.ToObject(msgType, (int)msg), wParam, lParam });
         }
 
@@ -238,7 +242,8 @@ namespace Win32API
                     return value;
                 }
             }
-            CreateParams cp = (CreateParams)typeof(Control).GetProperty("CreateParams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Control.FromHandle(hWnd), null);
+            CreateParams cp = (CreateParams)typeof(Control).GetProperty("CreateParams",
+                BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Control.FromHandle(hWnd), null);
             return index == GWL_STYLE ? cp.Style : index == -20 ? cp.ExStyle : 0;
         }
 

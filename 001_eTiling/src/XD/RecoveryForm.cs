@@ -46,9 +46,9 @@ namespace eTiling.XD
             {
                 this.mouseOperation.Dispose();
             }
-            if (disposing && (components != null))
+            if (disposing && (this.components != null))
             {
-                components.Dispose();
+                this.components.Dispose();
             }
             base.Dispose(disposing);
         }

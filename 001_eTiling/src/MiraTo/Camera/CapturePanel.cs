@@ -19,7 +19,11 @@ namespace MiraTo.Camera
         public new ZoomMode AutoZoom
         {
             get { return (ZoomMode)base.AutoZoom; }
-            set { base.AutoZoom = (int)value; Invalidate(); }
+            set
+            {
+                base.AutoZoom = (int)value;
+                Invalidate();
+            }
         }
 
         public Point OverlayOffset { get; set; }

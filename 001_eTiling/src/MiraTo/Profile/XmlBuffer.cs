@@ -46,7 +46,8 @@ namespace MiraTo.Profile
             }
             if (m_needsFlushing)
             {
-                using (StreamWriter writer = m_file != null ? new StreamWriter(m_file, m_profile.Encoding) : new StreamWriter(m_profile.Name, false, m_profile.Encoding))
+                using (StreamWriter writer = m_file != null ? new StreamWriter(m_file, m_profile.Encoding)
+                    : new StreamWriter(m_profile.Name, false, m_profile.Encoding))
                 {
                     if (m_file != null)
                     {
