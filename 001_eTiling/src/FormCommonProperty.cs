@@ -34,6 +34,8 @@ namespace eTiling
             public bool PreviewTransparent, MatchAfterGrid, MatchAfterOpenProject, MatchAfterScan, TilingAfterScan;
         }
 
+        #region フィールド
+
         private const string SectionBackRemove = "BackRemove";
         private const string KeyUseBackGroundImage = "UseBackGroundImage";
         private const string KeyBackGroundFilePath = "BackGroundFilePath";
@@ -44,6 +46,10 @@ namespace eTiling
         private ParamBackRemove paramBackRemove;
         private CaptureProperties captureProperties = new CaptureProperties();
         private StageProperties stageProperties;
+
+        #endregion
+
+        #region 生成
 
         public FormCommonProperty(PropertyGroup[] disabledGroups)
         {
@@ -65,6 +71,10 @@ namespace eTiling
             }
             this.LoadParameter();
         }
+
+        #endregion
+
+        #region プロパティ
 
         public PropertyMatching PropMatching { get { return this.propMatching; } }
 
@@ -96,6 +106,10 @@ namespace eTiling
         public string BackRemoveImageCalibrationUnit { get; set; }
 
         public bool D3ShapeInvert { get { return this.chkD3ShapeInvert.Checked; } }
+
+        #endregion
+
+        #region 設定の読み書き
 
         private int Get(string key, int defaultValue, int max)
         {
@@ -224,6 +238,10 @@ namespace eTiling
             this.SaveStageParameter();
         }
 
+        #endregion
+
+        #region 制御項目のイベント呼出
+
         private void buttonOK_Click(object sender, EventArgs e)
         {
             this.SaveParameter();
@@ -264,5 +282,7 @@ namespace eTiling
                 }
             }
         }
+
+        #endregion
     }
 }
