@@ -224,7 +224,8 @@ namespace MiraTo.Imaging
 				ColorPalette palette = bitmap.Palette;
 				ETColorPalette p = Palette;
 				for (int i = 0; i < palette.Entries.Length; i++) {
-					MiraTo.Win32.Gdi32.RGBQUAD q = (p != null && i < p.Count) ? p.GetColor(i) : new MiraTo.Win32.Gdi32.RGBQUAD { Blue = (byte)i, Green = (byte)i, Red = (byte)i };
+					MiraTo.Win32.Gdi32.RGBQUAD q = (p != null && i < p.Count) ? p.GetColor(i)
+						: new MiraTo.Win32.Gdi32.RGBQUAD { Blue = (byte)i, Green = (byte)i, Red = (byte)i };
 					palette.Entries[i] = Color.FromArgb(q.Red, q.Green, q.Blue);
 				}
 				bitmap.Palette = palette;
