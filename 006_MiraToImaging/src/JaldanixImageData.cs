@@ -173,7 +173,10 @@ namespace MiraTo.Imaging
 				foreach (JaldanixChannel ch in channels) {
 					VSImaginDLL.JaldanixGetLinePixel(pImageData, 0, y, ch, v, (uint)w);
 					for (int x = 0; x < w; x++) {
-						if (mask == null || m[x] != 0) v[x] = color;
+						if (mask == null || m[x] != 0)
+						{
+							v[x] = color;
+						}
 					}
 					VSImaginDLL.JaldanixSetLinePixel(pImageData, 0, y, ch, v, (uint)w);
 				}
@@ -221,7 +224,8 @@ namespace MiraTo.Imaging
 				ColorPalette palette = bitmap.Palette;
 				ETColorPalette p = Palette;
 				for (int i = 0; i < palette.Entries.Length; i++) {
-					MiraTo.Win32.Gdi32.RGBQUAD q = (p != null && i < p.Count) ? p.GetColor(i) : new MiraTo.Win32.Gdi32.RGBQUAD { Blue = (byte)i, Green = (byte)i, Red = (byte)i };
+					MiraTo.Win32.Gdi32.RGBQUAD q = (p != null && i < p.Count) ? p.GetColor(i)
+						: new MiraTo.Win32.Gdi32.RGBQUAD { Blue = (byte)i, Green = (byte)i, Red = (byte)i };
 					palette.Entries[i] = Color.FromArgb(q.Red, q.Green, q.Blue);
 				}
 				bitmap.Palette = palette;
