@@ -24,7 +24,7 @@ namespace eTiling.Test
 	[TestFixture]
 	public class AutoStageTests
 	{
-		static readonly string ScanFolder = Path.Combine(Path.GetTempPath(), "AutoStageTests");
+		static readonly string ScanFolder = AppData("AutoStageTests");
 
 		static string AppData(string name)
 		{

@@ -24,7 +24,7 @@ namespace eTiling.Test
 			Camera.CameraList.Load(new[] { TestContext.CurrentContext.TestDirectory });
 			var props = new CommonProperties();
 			props.Load();
-			props.CaptureProp.FolderPath = Path.Combine(Path.GetTempPath(), "eTilingCameraModeTests");
+			props.CaptureProp.FolderPath = ApplicationSetting.CombineAppDataFolder("CameraModeTests");
 			FormMain form = TilingFactory.Instance.CreateFormMain();
 			form.Initialize(props);
 			Assert.IsTrue(changeMode(form));
