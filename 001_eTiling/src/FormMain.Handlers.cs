@@ -31,12 +31,12 @@ namespace eTiling
         #region Form
         private void FormMain_Load(object sender, EventArgs e)
         {
-            cmbCalibrationList.SelectedIndexChanged += (s, args) => SelectCalibration(cmbCalibrationList.Text);
+            this.cmbCalibrationList.SelectedIndexChanged += (s, args) => this.SelectCalibration(this.cmbCalibrationList.Text);
             bool product = !ApplicationProductLevel.IsNonProduct;
-            cameraModeMenuItem.Enabled = product && (ProtectCheck.ProtectChecker.HasWinROOFLicense || ProtectCheck.ProtectChecker.HasLiveOption);
-            liveWideVisionModeMenuItem.Enabled = product;
-            autoStageModeMenuItem.Enabled = product && ProtectCheck.ProtectChecker.HasAutoOption;
-            UpdateControls();
+            this.cameraModeMenuItem.Enabled = product && (ProtectCheck.ProtectChecker.HasWinROOFLicense || ProtectCheck.ProtectChecker.HasLiveOption);
+            this.liveWideVisionModeMenuItem.Enabled = product;
+            this.autoStageModeMenuItem.Enabled = product && ProtectCheck.ProtectChecker.HasAutoOption;
+            this.UpdateControls();
         }
 
         /// <summary>
@@ -45,70 +45,83 @@ namespace eTiling
         /// </summary>
         private void FormMain_Shown(object sender, EventArgs e)
         {
-            if (!string.IsNullOrEmpty(startupProjectFile))
+            if (!string.IsNullOrEmpty(this.startupProjectFile))
             {
-                string path = startupProjectFile;
-                startupProjectFile = null;
-                OpenProject(path, false);
+                string path = this.startupProjectFile;
+                this.startupProjectFile = null;
+                this.OpenProject(path, false);
             }
-            else if (wrBridge != null && wrBridge.CommandMode == WinROOFBridge.CommandModes.File && wrBridge.ImageFiles.Count > 0)
+            else if (this.wrBridge != null && this.wrBridge.CommandMode == WinROOFBridge.CommandModes.File && this.wrBridge.ImageFiles.Count > 0)
             {
-                LoadFileList(new List<string>(wrBridge.ImageFiles));
+                this.LoadFileList(new List<string>(this.wrBridge.ImageFiles));
             }
             else if (CircuitAnalysisSystemBridge.Instance != null)
             {
                 CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
                 if (cas.ResultExists)
                 {
-                    OpenProject(cas.ProjectFileName, false);
+                    this.OpenProject(cas.ProjectFileName, false);
                 }
-                else if (LoadFileList(new List<string>(cas.Files)))
+                else if (this.LoadFileList(new List<string>(cas.Files)))
                 {
-                    GridAlignTrayImages(false);
+                    this.GridAlignTrayImages(false);
                 }
             }
         }
 
         private void FormMain_VisibleChanged(object sender, EventArgs e)
         {
-            if (!Visible)
+            if (!this.Visible)
             {
-                StopLive();
+                this.StopLive();
             }
         }
 
         private void FormMain_Closed(object sender, EventArgs e)
         {
-            if (_profile != null)
+            if (this._profile != null)
             {
                 var bounds = new FormBoundsSetting();
                 bounds.SetValueBy(this);
-                bounds.WriteProfile(_profile);
+                bounds.WriteProfile(this._profile);
             }
-            if (currentViewingMode == ViewingMode.LiveWideVision)
+            if (this.currentViewingMode == ViewingMode.LiveWideVision)
             {
-                EndLiveWideVisionMode();
+                this.EndLiveWideVisionMode();
             }
-            QuitCamera();
+            this.QuitCamera();
             // The start menu is the program's main form: closing it ends the program.
-            startMenu?.Close();
+            this.startMenu?.Close();
         }
 
         private void btnExit_Click(object sender, EventArgs e)
         {
-            if (ExitRequest != null)
-                ExitRequest(this, EventArgs.Empty);
+            if (this.ExitRequest != null)
+            {
+                this.ExitRequest(this, EventArgs.Empty);
+            }
             else
-                Close();
+            {
+                this.Close();
+            }
         }
 
-        private void quitMenuItem_Click(object sender, EventArgs e) => btnExit_Click(sender, e);
+        private void quitMenuItem_Click(object sender, EventArgs e)
+        {
+            this.btnExit_Click(sender, e);
+        }
         #endregion
 
         #region File menu
-        private void openFileMenuItem_Click(object sender, EventArgs e) => OpenFile();
+        private void openFileMenuItem_Click(object sender, EventArgs e)
+        {
+            this.OpenFile();
+        }
 
-        private void ultraButtonFile_Click(object sender, EventArgs e) => OpenFile();
+        private void ultraButtonFile_Click(object sender, EventArgs e)
+        {
+            this.OpenFile();
+        }
 
         /// <summary>
         /// Opens files onto the image tray and asks how to tile them: free (all matched one after
@@ -116,8 +129,8 @@ namespace eTiling
         /// </summary>
         public void OpenFile()
         {
-            List<string> files = SelectFiles();
-            if (files == null || !LoadFileList(files))
+            List<string> files = this.SelectFiles();
+            if (files == null || !this.LoadFileList(files))
             {
                 return;
             }
@@ -131,20 +144,20 @@ namespace eTiling
                 }
                 if (mode == 5)
                 {
-                    ConfigureProperties();
+                    this.ConfigureProperties();
                 }
             } while (mode == 5);
-            if (wrBridge != null && mode >= 1 && mode <= 3)
+            if (this.wrBridge != null && mode >= 1 && mode <= 3)
             {
-                wrBridge.TilingMode = (WinROOFBridge.TilingModes)mode;
+                this.wrBridge.TilingMode = (WinROOFBridge.TilingModes)mode;
             }
             if (mode == 1)
             {
-                ultraButtonDoAll_Click(this, EventArgs.Empty);
+                this.ultraButtonDoAll_Click(this, EventArgs.Empty);
             }
             else if (mode == 2)
             {
-                GridAlignTrayImages(false);
+                this.GridAlignTrayImages(false);
             }
         }
 
@@ -157,7 +170,7 @@ namespace eTiling
         {
             var settings = new AutoGridTilingSettings();
             int count = settings.Output2DFile ? Math.Max(settings.TilingFileCount, 1) : 1;
-            List<string> files = SelectFiles();
+            List<string> files = this.SelectFiles();
             if (files == null || files.Count < count)
             {
                 return;
@@ -166,12 +179,12 @@ namespace eTiling
             if (settings.Output2DFile)
             {
                 string ext = settings.Output2DFileExtension;
-                saveAutoGridTilingFileDialog.Filter = string.Format("*{0}|*{0}", ext);
-                if (saveAutoGridTilingFileDialog.ShowDialog(this) != DialogResult.OK)
+                this.saveAutoGridTilingFileDialog.Filter = string.Format("*{0}|*{0}", ext);
+                if (this.saveAutoGridTilingFileDialog.ShowDialog(this) != DialogResult.OK)
                 {
                     return;
                 }
-                string path = Path.ChangeExtension(saveAutoGridTilingFileDialog.FileName, ext);
+                string path = Path.ChangeExtension(this.saveAutoGridTilingFileDialog.FileName, ext);
                 format = count == 1 ? path : Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_{0}" + ext);
                 if (!new AutoGridTilingSaveAsChecker().Check(count, format))
                 {
@@ -182,17 +195,17 @@ namespace eTiling
             {
                 if (i > 0)
                 {
-                    CloseProject();
+                    this.CloseProject();
                 }
-                if (!LoadFileList(files.Skip(i * files.Count / count).Take((i + 1) * files.Count / count - i * files.Count / count).ToList()))
+                if (!this.LoadFileList(files.Skip(i * files.Count / count).Take((i + 1) * files.Count / count - i * files.Count / count).ToList()))
                 {
                     return;
                 }
-                GridAlignTrayImages(true);
-                if (format != null && multiImageStandard.Count > 0)
+                this.GridAlignTrayImages(true);
+                if (format != null && this.multiImageStandard.Count > 0)
                 {
-                    using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(multiImageStandard.Images.ToArray()), additionalProviders,
-                        multiImageStandard.ScaleAppear, currentCalibration.CalibrationName, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
+                    using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
+                        this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
                     {
                         form.Export2DFile(string.Format(format, i + 1));
                     }
@@ -207,12 +220,12 @@ namespace eTiling
         private void GridAlignTrayImages(bool auto)
         {
             var imageFiles = new List<ImageFileData>();
-            for (int i = 0; i < imageTray.ThumbImageCount; i++)
+            for (int i = 0; i < this.imageTray.ThumbImageCount; i++)
             {
-                ImageFileData imageFile = imageTray[i].SrcImageFileData;
+                ImageFileData imageFile = this.imageTray[i].SrcImageFileData;
                 var info = imageFile.Tag as FileModeImageLoadingInfo ?? new FileModeImageLoadingInfo(Rectangle.Empty);
                 IFileMapDIB standard, thumbnail;
-                CreateFileMapDibs(imageFile, out standard, out thumbnail);
+                this.CreateFileMapDibs(imageFile, out standard, out thumbnail);
                 info.StandardMultiImagePanelDIB = standard;
                 info.ThumbMultiImagePanelDIB = thumbnail;
                 imageFile.Tag = info;
@@ -220,8 +233,8 @@ namespace eTiling
             }
             string projectPath;
             CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
-            using (var form = cas == null ? new FormGridAlignment(imageFiles, _resizeScale, 0, 0, auto)
-                : new FormGridAlignment(imageFiles, _resizeScale, cas.GridRow, cas.GridCol, cas.OverlapX, cas.OverlapY, -1, false, auto))
+            using (var form = cas == null ? new FormGridAlignment(imageFiles, this._resizeScale, 0, 0, auto)
+                : new FormGridAlignment(imageFiles, this._resizeScale, cas.GridRow, cas.GridCol, cas.OverlapX, cas.OverlapY, -1, false, auto))
             {
                 if (form.ShowDialog(this) != DialogResult.OK || form.ProjectPath == null)
                 {
@@ -229,14 +242,20 @@ namespace eTiling
                 }
                 projectPath = form.ProjectPath;
             }
-            CloseProject();
-            OpenProject(projectPath, commonProps.TilingProperty.MatchAfterGrid);
+            this.CloseProject();
+            this.OpenProject(projectPath, this.commonProps.TilingProperty.MatchAfterGrid);
         }
 
-        private void openProjectMenuItem_Click(object sender, EventArgs e) => OpenProjectFromDialog(false);
+        private void openProjectMenuItem_Click(object sender, EventArgs e)
+        {
+            this.OpenProjectFromDialog(false);
+        }
 
         /// <summary>Opens a project and matches its images again.</summary>
-        private void openProjectAutoMenuItem_Click(object sender, EventArgs e) => OpenProjectFromDialog(true);
+        private void openProjectAutoMenuItem_Click(object sender, EventArgs e)
+        {
+            this.OpenProjectFromDialog(true);
+        }
 
         private void OpenProjectFromDialog(bool match)
         {
@@ -249,65 +268,80 @@ namespace eTiling
                 }
                 path = dialog.FileName;
             }
-            OpenProject(path, match);
+            this.OpenProject(path, match);
         }
 
         /// <summary>Opens the project a capture folder holds and matches its images.</summary>
         private void openProjectCaptomatorMenuItem_Click(object sender, EventArgs e)
         {
-            if (captomatorFolderBrowserDialog.ShowDialog(this) != DialogResult.OK)
+            if (this.captomatorFolderBrowserDialog.ShowDialog(this) != DialogResult.OK)
             {
                 return;
             }
-            string project = Directory.GetFiles(captomatorFolderBrowserDialog.SelectedPath, "*.eproj").OrderBy(f => f).FirstOrDefault();
+            string project = Directory.GetFiles(this.captomatorFolderBrowserDialog.SelectedPath, "*.eproj").OrderBy(f => f).FirstOrDefault();
             if (project == null)
             {
                 ETMessageBox.Show(this, MessageResource.DataNotExists, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
-            OpenProject(project, true);
+            this.OpenProject(project, true);
         }
 
-        private void saveProjectMenuItem_Click(object sender, EventArgs e) => SaveProject(false);
+        private void saveProjectMenuItem_Click(object sender, EventArgs e)
+        {
+            this.SaveProject(false);
+        }
 
-        private void saveProjectAsMenuItem_Click(object sender, EventArgs e) => SaveProject(true);
+        private void saveProjectAsMenuItem_Click(object sender, EventArgs e)
+        {
+            this.SaveProject(true);
+        }
 
-        private void saveFileMenuItem_Click(object sender, EventArgs e) => ExportImages();
+        private void saveFileMenuItem_Click(object sender, EventArgs e)
+        {
+            this.ExportImages();
+        }
 
-        private void ultraButtonExport_Click(object sender, EventArgs e) => ExportImages();
+        private void ultraButtonExport_Click(object sender, EventArgs e)
+        {
+            this.ExportImages();
+        }
 
         /// <summary>Back to the start menu; the images are discarded and the camera closed.</summary>
         private void startMenuMenuItem_Click(object sender, EventArgs e)
         {
-            if (multiImageStandard.Count > 0 &&
+            if (this.multiImageStandard.Count > 0 &&
                 ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
             {
                 return;
             }
-            if (currentViewingMode == ViewingMode.LiveWideVision)
+            if (this.currentViewingMode == ViewingMode.LiveWideVision)
             {
-                EndLiveWideVisionMode();
+                this.EndLiveWideVisionMode();
             }
-            QuitCamera();
-            CloseProject();
+            this.QuitCamera();
+            this.CloseProject();
             MicroscopeManager.TerminateControl();
-            startMenu?.ShowForm();
-            Hide();
+            this.startMenu?.ShowForm();
+            this.Hide();
         }
 
         private void closeProjectMenuItem_Click(object sender, EventArgs e)
         {
-            if ((multiImageStandard.Count > 0 || imageTray.ThumbImageCount > 0) &&
+            if ((this.multiImageStandard.Count > 0 || this.imageTray.ThumbImageCount > 0) &&
                 ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
             {
                 return;
             }
-            CloseProject();
+            this.CloseProject();
         }
         #endregion
 
         #region Edit and view menus
-        private void deleteMenuItem_Click(object sender, EventArgs e) => DeleteSelectedImage();
+        private void deleteMenuItem_Click(object sender, EventArgs e)
+        {
+            this.DeleteSelectedImage();
+        }
 
         /// <summary>Chooses the 3D viewer the export sends 3D results to.</summary>
         private void transferSettingMenuItem_Click(object sender, EventArgs e)
@@ -321,99 +355,108 @@ namespace eTiling
             }
         }
 
-        private void fileModeMenuItem_Click(object sender, EventArgs e) => ChangeModeFile();
+        private void fileModeMenuItem_Click(object sender, EventArgs e)
+        {
+            this.ChangeModeFile();
+        }
 
         private void liveWideVisionModeMenuItem_Click(object sender, EventArgs e)
         {
-            if (currentViewingMode != ViewingMode.LiveWideVision && ChangeModeLiveWideVision())
+            if (this.currentViewingMode != ViewingMode.LiveWideVision && this.ChangeModeLiveWideVision())
             {
-                Refresh();
-                BeginLiveWideVisionMode();
+                this.Refresh();
+                this.BeginLiveWideVisionMode();
             }
         }
 
         private void cameraModeMenuItem_Click(object sender, EventArgs e)
         {
-            if (currentViewingMode != ViewingMode.Camera && ChangeModeInputCamera())
+            if (this.currentViewingMode != ViewingMode.Camera && this.ChangeModeInputCamera())
             {
-                InitMicroscope();
-                Refresh();
-                BeginCameraMode(true);
+                this.InitMicroscope();
+                this.Refresh();
+                this.BeginCameraMode(true);
             }
         }
 
         /// <summary>Hands over to the stage window; this window leaves camera use and hides.</summary>
         private void autoStageModeMenuItem_Click(object sender, EventArgs e)
         {
-            if (startMenu != null && ChangeModeFile())
+            if (this.startMenu != null && this.ChangeModeFile())
             {
-                startMenu.ShowAutoStageMode();
-                Hide();
+                this.startMenu.ShowAutoStageMode();
+                this.Hide();
             }
         }
 
         private void calibrationToolBarMenuItem_Click(object sender, EventArgs e)
         {
-            bool visible = calibrationToolBarMenuItem.Checked = !calibrationToolBarMenuItem.Checked;
-            cmbCalibrationList.Visible = setCalibrationTool.Visible = calibrationManagerTool.Visible = visible;
+            bool visible = this.calibrationToolBarMenuItem.Checked = !this.calibrationToolBarMenuItem.Checked;
+            this.cmbCalibrationList.Visible = this.setCalibrationTool.Visible = this.calibrationManagerTool.Visible = visible;
         }
 
         private void imageOperateToolBarMenuItem_Click(object sender, EventArgs e)
         {
-            bool visible = imageOperateToolBarMenuItem.Checked = !imageOperateToolBarMenuItem.Checked;
-            scaleStatusTool.Visible = scaleSettingTool.Visible = backImageToImageTrayTool.Visible = visible;
-            backAllImagesToImageTrayTool.Visible = setToBaseImageTool.Visible = deleteTool.Visible = visible;
+            bool visible = this.imageOperateToolBarMenuItem.Checked = !this.imageOperateToolBarMenuItem.Checked;
+            this.scaleStatusTool.Visible = this.scaleSettingTool.Visible = this.backImageToImageTrayTool.Visible = visible;
+            this.backAllImagesToImageTrayTool.Visible = this.setToBaseImageTool.Visible = this.deleteTool.Visible = visible;
         }
 
         private void imageTrayMenuItem_Click(object sender, EventArgs e)
         {
-            imageTrayMenuItem.Checked = !imageTrayMenuItem.Checked;
-            pnlFileMode.Panel1Collapsed = !imageTrayMenuItem.Checked;
+            this.imageTrayMenuItem.Checked = !this.imageTrayMenuItem.Checked;
+            this.pnlFileMode.Panel1Collapsed = !this.imageTrayMenuItem.Checked;
         }
 
         /// <summary>Shows or hides the view of the matched pair above the preview.</summary>
         private void matchingMenuItem_Click(object sender, EventArgs e)
         {
-            matchingMenuItem.Checked = !matchingMenuItem.Checked;
-            if (currentViewingMode == ViewingMode.File)
+            this.matchingMenuItem.Checked = !this.matchingMenuItem.Checked;
+            if (this.currentViewingMode == ViewingMode.File)
             {
-                pnlView.Panel1Collapsed = !matchingMenuItem.Checked;
+                this.pnlView.Panel1Collapsed = !this.matchingMenuItem.Checked;
             }
         }
 
         private void scaleStatusMenuItem_Click(object sender, EventArgs e)
         {
-            bool visible = scaleStatusMenuItem.Checked = !scaleStatusMenuItem.Checked;
-            scaleStatusTool.Checked = visible;
-            multiImageStandard.VisibleScale = multiImageThumbnail.VisibleScale = capturePanel.VisibleScale = visible;
-            multiImageStandard.Invalidate();
-            multiImageThumbnail.Invalidate();
+            bool visible = this.scaleStatusMenuItem.Checked = !this.scaleStatusMenuItem.Checked;
+            this.scaleStatusTool.Checked = visible;
+            this.multiImageStandard.VisibleScale = this.multiImageThumbnail.VisibleScale = this.capturePanel.VisibleScale = visible;
+            this.multiImageStandard.Invalidate();
+            this.multiImageThumbnail.Invalidate();
         }
 
         private void scaleSettingMenuItem_Click(object sender, EventArgs e)
         {
-            using (var form = new FormScaleSetting(multiImageStandard, multiImageThumbnail))
+            using (var form = new FormScaleSetting(this.multiImageStandard, this.multiImageThumbnail))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
-                    multiImageStandard.ScaleAppear = multiImageThumbnail.ScaleAppear = capturePanel.ScaleAppear = form.ScaleAppear;
-                    multiImageStandard.Invalidate();
-                    multiImageThumbnail.Invalidate();
+                    this.multiImageStandard.ScaleAppear = this.multiImageThumbnail.ScaleAppear = this.capturePanel.ScaleAppear = form.ScaleAppear;
+                    this.multiImageStandard.Invalidate();
+                    this.multiImageThumbnail.Invalidate();
                 }
             }
         }
 
-        private void englishMenuItem_Click(object sender, EventArgs e) => ChangeLanguage(LanguageTypes.English);
+        private void englishMenuItem_Click(object sender, EventArgs e)
+        {
+            this.ChangeLanguage(LanguageTypes.English);
+        }
 
-        private void japaneseMenuItem_Click(object sender, EventArgs e) => ChangeLanguage(LanguageTypes.Japanese);
+        private void japaneseMenuItem_Click(object sender, EventArgs e)
+        {
+            this.ChangeLanguage(LanguageTypes.Japanese);
+        }
 
         /// <summary>The start menu restarts the program in the language once this window closes.</summary>
         private void ChangeLanguage(LanguageTypes language)
         {
             if (language != LanguageSwitcher.CurrentLanguage)
             {
-                changeLanguageType = language;
-                Close();
+                this.changeLanguageType = language;
+                this.Close();
             }
         }
 
@@ -434,12 +477,14 @@ namespace eTiling
                         {
                             changed.Reload();
                             if (changed.ApplicationScale == scale)
+                            {
                                 return;
+                            }
                             changed.ApplicationScale = scale;
                             changed.Save();
                         }
-                        isChangeScale = true;
-                        Close();
+                        this.isChangeScale = true;
+                        this.Close();
                     };
                 }
             }
@@ -471,15 +516,15 @@ namespace eTiling
         /// </summary>
         private void setCalibrationMenuItem_Click(object sender, EventArgs e)
         {
-            ThumbDibImage image = SelectedImage;
-            IntPtr data = image != null ? image.GetImageData() : _pLiveImage != null ? _pLiveImage.SrcImagePtr : IntPtr.Zero;
+            ThumbDibImage image = this.SelectedImage;
+            IntPtr data = image != null ? image.GetImageData() : this._pLiveImage != null ? this._pLiveImage.SrcImagePtr : IntPtr.Zero;
             if (data == IntPtr.Zero)
             {
                 return;
             }
             try
             {
-                using (var form = new FormCalibration(data, currentCalibration.CalibrationName, calibrations.Select(c => c.CalibrationName).ToArray()))
+                using (var form = new FormCalibration(data, this.currentCalibration.CalibrationName, this.calibrations.Select(c => c.CalibrationName).ToArray()))
                 {
                     if (form.ShowDialog(this) != DialogResult.OK)
                     {
@@ -490,7 +535,7 @@ namespace eTiling
                         manager.AddCalibrationValue(form.CalibrationName, form.CalibrationValue, form.CalibrationValue, form.CalibrationUnitIndex);
                         if (manager.ShowDialog(this) == DialogResult.OK)
                         {
-                            LoadCalibrations();
+                            this.LoadCalibrations();
                         }
                     }
                 }
@@ -507,42 +552,63 @@ namespace eTiling
             {
                 if (manager.ShowDialog(this) == DialogResult.OK)
                 {
-                    LoadCalibrations();
+                    this.LoadCalibrations();
                 }
             }
         }
 
         /// <summary>Reads the list again, as the manager or the stage window may have changed it.</summary>
-        private void cmbCalibrationList_Click(object sender, EventArgs e) => LoadCalibrations();
+        private void cmbCalibrationList_Click(object sender, EventArgs e)
+        {
+            this.LoadCalibrations();
+        }
         #endregion
 
         #region Image operations
-        private void backImageToImageTrayTool_Click(object sender, EventArgs e) => DeleteSelectedImage(true);
+        private void backImageToImageTrayTool_Click(object sender, EventArgs e)
+        {
+            this.DeleteSelectedImage(true);
+        }
 
-        private void menuContextBack_Click(object sender, EventArgs e) => DeleteSelectedImage(true);
+        private void menuContextBack_Click(object sender, EventArgs e)
+        {
+            this.DeleteSelectedImage(true);
+        }
 
-        private void backAllImagesToImageTrayTool_Click(object sender, EventArgs e) => ClearAllCaptureImages(false);
+        private void backAllImagesToImageTrayTool_Click(object sender, EventArgs e)
+        {
+            this.ClearAllCaptureImages(false);
+        }
 
-        private void menuContextBackAll_Click(object sender, EventArgs e) => ClearAllCaptureImages(false);
+        private void menuContextBackAll_Click(object sender, EventArgs e)
+        {
+            this.ClearAllCaptureImages(false);
+        }
 
         private void setToBaseImageTool_Click(object sender, EventArgs e)
         {
-            int index = multiImageStandard.FloatingImageIndex;
-            if (index >= 0 && index < multiImageStandard.Count)
+            int index = this.multiImageStandard.FloatingImageIndex;
+            if (index >= 0 && index < this.multiImageStandard.Count)
             {
-                multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = index;
-                UpdateMultiImageFrame();
+                this.multiImageStandard.BaseImageIndex = this.multiImageThumbnail.BaseImageIndex = index;
+                this.UpdateMultiImageFrame();
             }
         }
 
-        private void menuContextBase_Click(object sender, EventArgs e) => setToBaseImageTool_Click(sender, e);
+        private void menuContextBase_Click(object sender, EventArgs e)
+        {
+            this.setToBaseImageTool_Click(sender, e);
+        }
 
-        private void menuContextDelete_Click(object sender, EventArgs e) => DeleteSelectedImage();
+        private void menuContextDelete_Click(object sender, EventArgs e)
+        {
+            this.DeleteSelectedImage();
+        }
 
         /// <summary>Shows the selected image's source file in a window of its own.</summary>
         private void menuContextPreview_Click(object sender, EventArgs e)
         {
-            ThumbDibImage image = SelectedImage;
+            ThumbDibImage image = this.SelectedImage;
             if (image == null)
             {
                 return;
@@ -558,86 +624,89 @@ namespace eTiling
         /// <summary>Puts the selected (or first) tray image next to the last one and matches it.</summary>
         private void ultraButtonDoStep_Click(object sender, EventArgs e)
         {
-            if (imageTray.ThumbImageCount == 0)
+            if (this.imageTray.ThumbImageCount == 0)
             {
                 return;
             }
-            PlaceTrayImage(Math.Max(imageTray.SelectedIndex, 0), null);
-            int last = multiImageStandard.Count - 1;
+            this.PlaceTrayImage(Math.Max(this.imageTray.SelectedIndex, 0), null);
+            int last = this.multiImageStandard.Count - 1;
             if (last > 0)
             {
-                MatchImages(last - 1, last);
+                this.MatchImages(last - 1, last);
             }
-            if (imageTray.ThumbImageCount > 0)
+            if (this.imageTray.ThumbImageCount > 0)
             {
-                imageTray.SelectImage(0);
+                this.imageTray.SelectImage(0);
             }
-            UpdateControls();
+            this.UpdateControls();
         }
 
         /// <summary>Puts all tray images one after another and matches each to the one before.</summary>
         private void ultraButtonDoAll_Click(object sender, EventArgs e)
         {
-            int first = Math.Max(multiImageStandard.Count - 1, 0);
-            while (imageTray.ThumbImageCount > 0)
+            int first = Math.Max(this.multiImageStandard.Count - 1, 0);
+            while (this.imageTray.ThumbImageCount > 0)
             {
-                PlaceTrayImage(0, null);
+                this.PlaceTrayImage(0, null);
             }
-            int count = multiImageStandard.Count - first;
+            int count = this.multiImageStandard.Count - first;
             if (count > 1)
             {
-                var images = multiImageStandard.Images.ToArray().Skip(first).ToArray();
-                var thumbs = multiImageThumbnail.Images.ToArray().Skip(first).ToArray();
-                RunMatching(bgw => new ImageMapMatcher(images, thumbs, _pPreviousImage, _pRecentImage, _resizeScale, matchingPare, multiImageStandard, multiImageThumbnail).FreeMatch(bgw));
-                SetMatchedImages(multiImageStandard.Count - 2, multiImageStandard.Count - 1);
+                var images = this.multiImageStandard.Images.ToArray().Skip(first).ToArray();
+                var thumbs = this.multiImageThumbnail.Images.ToArray().Skip(first).ToArray();
+                this.RunMatching(bgw => new ImageMapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage, this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail).FreeMatch(bgw));
+                this.SetMatchedImages(this.multiImageStandard.Count - 2, this.multiImageStandard.Count - 1);
             }
-            UpdateMagnification();
-            UpdateControls();
+            this.UpdateMagnification();
+            this.UpdateControls();
         }
 
         /// <summary>The selected tray image is placed next (double-click places it at once).</summary>
         private void imageTray_OnSelectImage(object sender, MouseEventArgs e)
         {
-            if (e != null && e.Clicks >= 2 && e.Button == MouseButtons.Left && imageTray.SelectedIndex >= 0)
+            if (e != null && e.Clicks >= 2 && e.Button == MouseButtons.Left && this.imageTray.SelectedIndex >= 0)
             {
-                ultraButtonDoStep_Click(sender, e);
+                this.ultraButtonDoStep_Click(sender, e);
             }
         }
 
-        private void trackImageTraySize_Scroll(object sender, EventArgs e) => imageTray.ThumbnailSize = trackImageTraySize.Value;
+        private void trackImageTraySize_Scroll(object sender, EventArgs e)
+        {
+            this.imageTray.ThumbnailSize = this.trackImageTraySize.Value;
+        }
 
         /// <summary>
         /// Matches the floating image to the base image by templates from their overlap.
         /// </summary>
         private void ultraButtonPointMatching_Click(object sender, EventArgs e)
         {
-            int baseIndex = multiImageStandard.BaseImageIndex, floating = multiImageStandard.FloatingImageIndex;
-            if (baseIndex < 0 || floating < 0 || baseIndex == floating || floating >= multiImageStandard.Count)
+            int baseIndex = this.multiImageStandard.BaseImageIndex, floating = this.multiImageStandard.FloatingImageIndex;
+            if (baseIndex < 0 || floating < 0 || baseIndex == floating || floating >= this.multiImageStandard.Count)
             {
                 return;
             }
-            ThumbDibImage baseImage = multiImageStandard[baseIndex], floatImage = multiImageStandard[floating];
-            CopyImageData(baseImage, _pPreviousImage);
-            CopyImageData(floatImage, _pRecentImage);
+            ThumbDibImage baseImage = this.multiImageStandard[baseIndex], floatImage = this.multiImageStandard[floating];
+            CopyImageData(baseImage, this._pPreviousImage);
+            CopyImageData(floatImage, this._pRecentImage);
             Rectangle overlap;
             JaldanixProcessing.JaldanixGetOverlapRect(baseImage.Bounds, floatImage.Bounds, out overlap);
             if (overlap.Width <= 0 || overlap.Height <= 0)
             {
                 return;
             }
-            matchingPare.PreviousImage = _pPreviousImage;
-            matchingPare.RecentImage = _pRecentImage;
-            matchingPare.PreviousOverlap = new Rectangle(overlap.X - baseImage.Offset.X, overlap.Y - baseImage.Offset.Y, overlap.Width, overlap.Height);
-            matchingPare.RecentOverlap = new Rectangle(overlap.X - floatImage.Offset.X, overlap.Y - floatImage.Offset.Y, overlap.Width, overlap.Height);
-            matchingPare.SearchTemplateArea();
-            if (matchingPare.DetailMatching() != -1)
+            this.matchingPare.PreviousImage = this._pPreviousImage;
+            this.matchingPare.RecentImage = this._pRecentImage;
+            this.matchingPare.PreviousOverlap = new Rectangle(overlap.X - baseImage.Offset.X, overlap.Y - baseImage.Offset.Y, overlap.Width, overlap.Height);
+            this.matchingPare.RecentOverlap = new Rectangle(overlap.X - floatImage.Offset.X, overlap.Y - floatImage.Offset.Y, overlap.Width, overlap.Height);
+            this.matchingPare.SearchTemplateArea();
+            if (this.matchingPare.DetailMatching() != -1)
             {
-                floatImage.Offset = new Point(baseImage.Offset.X + matchingPare.DetailMatchingPoint.X, baseImage.Offset.Y + matchingPare.DetailMatchingPoint.Y);
-                SyncThumbnailOffsets();
+                floatImage.Offset = new Point(baseImage.Offset.X + this.matchingPare.DetailMatchingPoint.X, baseImage.Offset.Y + this.matchingPare.DetailMatchingPoint.Y);
+                this.SyncThumbnailOffsets();
             }
-            matchingPare.VisibleOverlay = true;
-            matchingPare.Invalidate(true);
-            UpdateMultiImageFrame();
+            this.matchingPare.VisibleOverlay = true;
+            this.matchingPare.Invalidate(true);
+            this.UpdateMultiImageFrame();
         }
 
         private static void CopyImageData(ThumbDibImage image, FlexibleResizeImageData destination)
@@ -654,24 +723,36 @@ namespace eTiling
         }
 
         /// <summary>Images can be moved by hand (mouse and cursor keys) while checked.</summary>
-        private void checkEnableAjust_CheckedChanged(object sender, EventArgs e) => multiImageStandard.EnableMouseMove = multiImageThumbnail.EnableMouseMove = checkEnableAjust.Checked;
+        private void checkEnableAjust_CheckedChanged(object sender, EventArgs e)
+        {
+            this.multiImageStandard.EnableMouseMove = this.multiImageThumbnail.EnableMouseMove = this.checkEnableAjust.Checked;
+        }
 
-        private void ultraButtonReConstract_Click(object sender, EventArgs e) => MatchAllImages();
+        private void ultraButtonReConstract_Click(object sender, EventArgs e)
+        {
+            this.MatchAllImages();
+        }
 
-        private void ultraButtonMatchingProperty_Click(object sender, EventArgs e) => ConfigureProperties();
+        private void ultraButtonMatchingProperty_Click(object sender, EventArgs e)
+        {
+            this.ConfigureProperties();
+        }
 
-        private void menuItemMainProperty_Click(object sender, EventArgs e) => ConfigureProperties();
+        private void menuItemMainProperty_Click(object sender, EventArgs e)
+        {
+            this.ConfigureProperties();
+        }
 
         /// <summary>The common settings dialog; the matching takes the new tiling settings.</summary>
         private void ConfigureProperties()
         {
-            ThumbDibImage image = SelectedImage;
-            commonProps.Configure(image?.SourceFilePath, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit);
-            matchingPare.TilingProp = commonProps.TilingProperty;
-            multiImageStandard.TransparentOverlap = multiImageThumbnail.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;
-            checkBackRemove.Checked = commonProps.TilingProperty.ShadingOption;
-            SetLiveWideVisionTilingProperty();
-            UpdateMultiImageFrame();
+            ThumbDibImage image = this.SelectedImage;
+            this.commonProps.Configure(image?.SourceFilePath, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit);
+            this.matchingPare.TilingProp = this.commonProps.TilingProperty;
+            this.multiImageStandard.TransparentOverlap = this.multiImageThumbnail.TransparentOverlap = this.commonProps.TilingProperty.PreviewTransparent;
+            this.checkBackRemove.Checked = this.commonProps.TilingProperty.ShadingOption;
+            this.SetLiveWideVisionTilingProperty();
+            this.UpdateMultiImageFrame();
         }
 
         /// <summary>
@@ -680,21 +761,21 @@ namespace eTiling
         /// </summary>
         private void checkBackRemove_CheckedChanged(object sender, EventArgs e)
         {
-            commonProps.TilingProperty.ShadingOption = checkBackRemove.Checked;
+            this.commonProps.TilingProperty.ShadingOption = this.checkBackRemove.Checked;
         }
 
         /// <summary>The shading (background removal) settings, tried on the selected image.</summary>
         private void ultraButtonShedingProperty_Click(object sender, EventArgs e)
         {
-            ThumbDibImage image = SelectedImage;
+            ThumbDibImage image = this.SelectedImage;
             IntPtr data = image?.GetImageData() ?? IntPtr.Zero;
             try
             {
-                using (var form = new FormBackRemove(data == IntPtr.Zero ? null : new ETImageData(data, false), commonProps.ParamBackRemove, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
+                using (var form = new FormBackRemove(data == IntPtr.Zero ? null : new ETImageData(data, false), this.commonProps.ParamBackRemove, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
                 {
                     if (form.ShowDialog(this) == DialogResult.OK)
                     {
-                        commonProps.ParamBackRemove = form.Property;
+                        this.commonProps.ParamBackRemove = form.Property;
                     }
                 }
             }
@@ -707,12 +788,12 @@ namespace eTiling
         /// <summary>The display range of 16-bit images (of the live image in camera modes).</summary>
         private void btnDisplayRange_Click(object sender, EventArgs e)
         {
-            if (currentViewingMode != ViewingMode.File && _vcamHelper != null)
+            if (this.currentViewingMode != ViewingMode.File && this._vcamHelper != null)
             {
-                btnDisplayRange_ClickOnCameraMode();
+                this.btnDisplayRange_ClickOnCameraMode();
                 return;
             }
-            ThumbDibImage image = SelectedImage;
+            ThumbDibImage image = this.SelectedImage;
             if (image == null)
             {
                 return;
@@ -738,59 +819,68 @@ namespace eTiling
         #region Level correction
         private void chkLevelCorrection_CheckedChanged(object sender, EventArgs e)
         {
-            if (!chkLevelCorrection.Checked)
+            if (!this.chkLevelCorrection.Checked)
             {
-                btnLevelCorrectionClear_Click(sender, e);
+                this.btnLevelCorrectionClear_Click(sender, e);
             }
-            UpdateControls();
+            this.UpdateControls();
         }
 
         /// <summary>The next four clicks on the images give the reference points.</summary>
         private void btnLevelCorrectionSpecify_Click(object sender, EventArgs e)
         {
-            btnLevelCorrectionClear_Click(sender, e);
-            levelCorrectionSpecifying = true;
+            this.btnLevelCorrectionClear_Click(sender, e);
+            this.levelCorrectionSpecifying = true;
         }
 
-        private void btnLevelCorrectionCancel_Click(object sender, EventArgs e) => levelCorrectionSpecifying = false;
+        private void btnLevelCorrectionCancel_Click(object sender, EventArgs e)
+        {
+            this.levelCorrectionSpecifying = false;
+        }
 
         private void btnLevelCorrectionClear_Click(object sender, EventArgs e)
         {
-            levelCorrectionSpecifying = false;
-            levelCorrectionPoints.Clear();
-            multiImageStandard.D2Figures.Clear();
-            multiImageThumbnail.D2Figures.Clear();
-            UpdateMultiImageFrame();
+            this.levelCorrectionSpecifying = false;
+            this.levelCorrectionPoints.Clear();
+            this.multiImageStandard.D2Figures.Clear();
+            this.multiImageThumbnail.D2Figures.Clear();
+            this.UpdateMultiImageFrame();
         }
 
         /// <summary>Adds a reference point (full-size coordinates) and checks the four.</summary>
         private void AddLevelCorrectionPoint(Point point)
         {
-            levelCorrectionPoints.Add(point);
-            multiImageStandard.D2Figures.Add(new D2DrawPlus { Location = point, Color = Color.Red });
-            multiImageThumbnail.D2Figures.Add(new D2DrawPlus { Location = ToThumbnail(point), Color = Color.Red });
-            UpdateMultiImageFrame();
-            if (levelCorrectionPoints.Count < 4)
+            this.levelCorrectionPoints.Add(point);
+            this.multiImageStandard.D2Figures.Add(new D2DrawPlus { Location = point, Color = Color.Red });
+            this.multiImageThumbnail.D2Figures.Add(new D2DrawPlus { Location = this.ToThumbnail(point), Color = Color.Red });
+            this.UpdateMultiImageFrame();
+            if (this.levelCorrectionPoints.Count < 4)
             {
                 return;
             }
-            levelCorrectionSpecifying = false;
+            this.levelCorrectionSpecifying = false;
             try
             {
-                Core.LevelCorrectionPointsChecker.Check(multiImageStandard.Images.ToArray(), levelCorrectionPoints.ToArray());
+                Core.LevelCorrectionPointsChecker.Check(this.multiImageStandard.Images.ToArray(), this.levelCorrectionPoints.ToArray());
             }
             catch (Core.LevelCorrectionException ex)
             {
                 ETMessageBox.Show(this, ex.Message, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                btnLevelCorrectionClear_Click(this, EventArgs.Empty);
+                this.btnLevelCorrectionClear_Click(this, EventArgs.Empty);
             }
         }
         #endregion
 
         #region Preview panels
-        private void multiImageStandard_OnImageMouseDown(object sender, EventArgs e) => ImageMouseDown(multiImageStandard, multiImageThumbnail, (int)sender, e as MouseEventArgs, 1.0);
+        private void multiImageStandard_OnImageMouseDown(object sender, EventArgs e)
+        {
+            this.ImageMouseDown(this.multiImageStandard, this.multiImageThumbnail, (int)sender, e as MouseEventArgs, 1.0);
+        }
 
-        private void thumbImage_OnImageMouseDown(object sender, EventArgs e) => ImageMouseDown(multiImageThumbnail, multiImageStandard, (int)sender, e as MouseEventArgs, _resizeScale);
+        private void thumbImage_OnImageMouseDown(object sender, EventArgs e)
+        {
+            this.ImageMouseDown(this.multiImageThumbnail, this.multiImageStandard, (int)sender, e as MouseEventArgs, this._resizeScale);
+        }
 
         /// <summary>
         /// A click selects the image in both panels, gives a level-correction point while those
@@ -802,10 +892,10 @@ namespace eTiling
             {
                 return;
             }
-            if (levelCorrectionSpecifying && e.Button == MouseButtons.Left)
+            if (this.levelCorrectionSpecifying && e.Button == MouseButtons.Left)
             {
                 Point p = panel.ScreenPosToImagePos(e.Location);
-                AddLevelCorrectionPoint(new Point((int)(p.X / scale), (int)(p.Y / scale)));
+                this.AddLevelCorrectionPoint(new Point((int)(p.X / scale), (int)(p.Y / scale)));
                 return;
             }
             if (index >= 0 && index < other.Count)
@@ -813,15 +903,21 @@ namespace eTiling
                 other.SelectOneImage(index);
                 panel.FloatingImageIndex = other.FloatingImageIndex = index;
             }
-            if (e.Button == MouseButtons.Right && currentViewingMode != ViewingMode.LiveWideVision)
+            if (e.Button == MouseButtons.Right && this.currentViewingMode != ViewingMode.LiveWideVision)
             {
-                (index >= 0 ? contextImage : contextBG).Show(panel, e.Location);
+                (index >= 0 ? this.contextImage : this.contextBG).Show(panel, e.Location);
             }
         }
 
-        private void multiImageStandard_OnImageMouseUp(object sender, EventArgs e) => ImageMouseUp(multiImageStandard, (MultiImagePanel.MultiImageSender)sender);
+        private void multiImageStandard_OnImageMouseUp(object sender, EventArgs e)
+        {
+            this.ImageMouseUp(this.multiImageStandard, (MultiImagePanel.MultiImageSender)sender);
+        }
 
-        private void multiImageThumbnail_OnImageMouseUp(object sender, EventArgs e) => ImageMouseUp(multiImageThumbnail, (MultiImagePanel.MultiImageSender)sender);
+        private void multiImageThumbnail_OnImageMouseUp(object sender, EventArgs e)
+        {
+            this.ImageMouseUp(this.multiImageThumbnail, (MultiImagePanel.MultiImageSender)sender);
+        }
 
         /// <summary>
         /// After images were dragged the other panel follows; with snap the moved image is
@@ -834,39 +930,45 @@ namespace eTiling
                 return;
             }
             panel.IsDragged = false;
-            if (panel == multiImageThumbnail)
+            if (panel == this.multiImageThumbnail)
             {
-                for (int i = 0; i < multiImageStandard.Count && i < multiImageThumbnail.Count; i++)
+                for (int i = 0; i < this.multiImageStandard.Count && i < this.multiImageThumbnail.Count; i++)
                 {
-                    Point p = multiImageThumbnail[i].Offset;
-                    multiImageStandard[i].Offset = new Point((int)(p.X / _resizeScale), (int)(p.Y / _resizeScale));
+                    Point p = this.multiImageThumbnail[i].Offset;
+                    this.multiImageStandard[i].Offset = new Point((int)(p.X / this._resizeScale), (int)(p.Y / this._resizeScale));
                 }
             }
-            SyncThumbnailOffsets();
-            if (checkSnap.Checked && s.selectedIndex >= 0)
+            this.SyncThumbnailOffsets();
+            if (this.checkSnap.Checked && s.selectedIndex >= 0)
             {
-                MatchImages(multiImageStandard.BaseImageIndex, s.selectedIndex);
+                this.MatchImages(this.multiImageStandard.BaseImageIndex, s.selectedIndex);
             }
-            if (_projectInfomation != null)
+            if (this._projectInfomation != null)
             {
-                _projectInfomation.ModifiedLocation = true;
+                this._projectInfomation.ModifiedLocation = true;
             }
-            UpdateMultiImageFrame();
+            this.UpdateMultiImageFrame();
         }
 
-        private void multiImageStandard_OnImageCursorKeyPress(object sender, EventArgs e) => MoveFloatingImage((Keys)sender, 1);
+        private void multiImageStandard_OnImageCursorKeyPress(object sender, EventArgs e)
+        {
+            this.MoveFloatingImage((Keys)sender, 1);
+        }
 
-        private void multiImageThumbnail_OnImageCursorKeyPress(object sender, EventArgs e) => MoveFloatingImage((Keys)sender, Math.Max((int)(1 / _resizeScale), 1));
+        private void multiImageThumbnail_OnImageCursorKeyPress(object sender, EventArgs e)
+        {
+            this.MoveFloatingImage((Keys)sender, Math.Max((int)(1 / this._resizeScale), 1));
+        }
 
         /// <summary>Moves the floating image by step pixels while hand adjustment is on.</summary>
         private void MoveFloatingImage(Keys key, int step)
         {
-            int index = multiImageStandard.FloatingImageIndex;
-            if (!checkEnableAjust.Checked || index < 0 || index >= multiImageStandard.Count)
+            int index = this.multiImageStandard.FloatingImageIndex;
+            if (!this.checkEnableAjust.Checked || index < 0 || index >= this.multiImageStandard.Count)
             {
                 return;
             }
-            Point p = multiImageStandard[index].Offset;
+            Point p = this.multiImageStandard[index].Offset;
             switch (key & Keys.KeyCode)
             {
                 case Keys.Left: p.X -= step; break;
@@ -874,14 +976,20 @@ namespace eTiling
                 case Keys.Up: p.Y -= step; break;
                 case Keys.Down: p.Y += step; break;
             }
-            multiImageStandard[index].Offset = p;
-            SyncThumbnailOffsets();
-            UpdateMultiImageFrame();
+            this.multiImageStandard[index].Offset = p;
+            this.SyncThumbnailOffsets();
+            this.UpdateMultiImageFrame();
         }
 
-        private void multiImage_DragEnter(object sender, DragEventArgs e) => e.Effect = currentViewingMode == ViewingMode.File && e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+        private void multiImage_DragEnter(object sender, DragEventArgs e)
+        {
+            e.Effect = this.currentViewingMode == ViewingMode.File && e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+        }
 
-        private void multiImage_DragOver(object sender, DragEventArgs e) => multiImage_DragEnter(sender, e);
+        private void multiImage_DragOver(object sender, DragEventArgs e)
+        {
+            this.multiImage_DragEnter(sender, e);
+        }
 
         private void multiImage_DragLeave(object sender, EventArgs e)
         {
@@ -891,9 +999,9 @@ namespace eTiling
         private void multiImage_DragDrop(object sender, DragEventArgs e)
         {
             var files = e.Data.GetData(DataFormats.FileDrop) as string[];
-            if (currentViewingMode == ViewingMode.File && files != null)
+            if (this.currentViewingMode == ViewingMode.File && files != null)
             {
-                LoadFileList(files.ToList());
+                this.LoadFileList(files.ToList());
             }
         }
         #endregion
@@ -901,120 +1009,157 @@ namespace eTiling
         #region Camera mode
         private void checkInputModeLive_CheckedChanged(object sender, EventArgs e)
         {
-            if (checkInputModeLive.Checked)
-                StartLive();
+            if (this.checkInputModeLive.Checked)
+            {
+                this.StartLive();
+            }
             else
-                StopLive();
+            {
+                this.StopLive();
+            }
         }
 
-        private void ultraButtonInputLive_Click(object sender, EventArgs e) => checkInputModeLive.Checked = true;
+        private void ultraButtonInputLive_Click(object sender, EventArgs e)
+        {
+            this.checkInputModeLive.Checked = true;
+        }
 
-        private void ultraButtonInputFreeze_Click(object sender, EventArgs e) => checkInputModeLive.Checked = false;
+        private void ultraButtonInputFreeze_Click(object sender, EventArgs e)
+        {
+            this.checkInputModeLive.Checked = false;
+        }
 
         private void timerLive_Tick(object sender, EventArgs e)
         {
-            if (_vcamHelper != null && _pLiveImage != null && _vcamHelper.CamCapture(_pLiveImage.SrcImagePtr) == 1)
+            if (this._vcamHelper != null && this._pLiveImage != null && this._vcamHelper.CamCapture(this._pLiveImage.SrcImagePtr) == 1)
             {
-                _pLiveImage.UpdateImage();
-                capturePanel.UpdateImage();
+                this._pLiveImage.UpdateImage();
+                this.capturePanel.UpdateImage();
             }
         }
 
         private void ultraButtonInputCameraCapture_Click(object sender, EventArgs e)
         {
-            if (CaptureOneShot())
+            if (this.CaptureOneShot())
             {
-                AddCameraImage(_pCameraCaptureImage, null);
+                this.AddCameraImage(this._pCameraCaptureImage, null);
             }
         }
 
         /// <summary>Reverses the direction the next image is taken in (the turn at a row's end).</summary>
         private void ultraButtonInputTurn_Click(object sender, EventArgs e)
         {
-            if (radioOverlapRight.Checked) radioOverlapLeft.Checked = true;
-            else if (radioOverlapLeft.Checked) radioOverlapRight.Checked = true;
-            else if (radioOverlapBottom.Checked) radioOverlapTop.Checked = true;
-            else radioOverlapBottom.Checked = true;
-            UpdateOverlapDirection();
+            if (this.radioOverlapRight.Checked)
+            {
+                this.radioOverlapLeft.Checked = true;
+            }
+            else if (this.radioOverlapLeft.Checked)
+            {
+                this.radioOverlapRight.Checked = true;
+            }
+            else if (this.radioOverlapBottom.Checked)
+            {
+                this.radioOverlapTop.Checked = true;
+            }
+            else
+            {
+                this.radioOverlapBottom.Checked = true;
+            }
+            this.UpdateOverlapDirection();
         }
 
         private void radioOverlapRight_MouseDown(object sender, MouseEventArgs e)
         {
-            radioOverlapRight.Checked = true;
-            UpdateOverlapDirection();
+            this.radioOverlapRight.Checked = true;
+            this.UpdateOverlapDirection();
         }
 
         private void radioOverlapLeft_MouseDown(object sender, MouseEventArgs e)
         {
-            radioOverlapLeft.Checked = true;
-            UpdateOverlapDirection();
+            this.radioOverlapLeft.Checked = true;
+            this.UpdateOverlapDirection();
         }
 
         private void radioOverlapBottom_MouseDown(object sender, MouseEventArgs e)
         {
-            radioOverlapBottom.Checked = true;
-            UpdateOverlapDirection();
+            this.radioOverlapBottom.Checked = true;
+            this.UpdateOverlapDirection();
         }
 
         private void radioOverlapTop_MouseDown(object sender, MouseEventArgs e)
         {
-            radioOverlapTop.Checked = true;
-            UpdateOverlapDirection();
+            this.radioOverlapTop.Checked = true;
+            this.UpdateOverlapDirection();
         }
 
-        private void checkOverlap_CheckedChanged(object sender, EventArgs e) => UpdateOverlapDirection();
+        private void checkOverlap_CheckedChanged(object sender, EventArgs e)
+        {
+            this.UpdateOverlapDirection();
+        }
 
-        private void trackOverlap_ValueChanged(object sender, EventArgs e) => UpdateOverlapDirection();
+        private void trackOverlap_ValueChanged(object sender, EventArgs e)
+        {
+            this.UpdateOverlapDirection();
+        }
 
-        private void numericOverlap_ValueChanged(object sender, EventArgs e) => UpdateOverlapDirection();
+        private void numericOverlap_ValueChanged(object sender, EventArgs e)
+        {
+            this.UpdateOverlapDirection();
+        }
 
         private void buttonLiveZoomPixel_Click(object sender, EventArgs e)
         {
-            capturePanel.AutoZoom = ZoomMode.None;
-            capturePanel.SetZoom(1.0, true);
+            this.capturePanel.AutoZoom = ZoomMode.None;
+            this.capturePanel.SetZoom(1.0, true);
         }
 
-        private void buttonLiveZoomFit_Click(object sender, EventArgs e) => capturePanel.AutoZoom = ZoomMode.Fit;
+        private void buttonLiveZoomFit_Click(object sender, EventArgs e)
+        {
+            this.capturePanel.AutoZoom = ZoomMode.Fit;
+        }
 
         private void buttonLiveZoomIn_Click(object sender, EventArgs e)
         {
-            capturePanel.AutoZoom = ZoomMode.None;
-            capturePanel.SetZoom(capturePanel.Zoom * 1.25, true);
+            this.capturePanel.AutoZoom = ZoomMode.None;
+            this.capturePanel.SetZoom(this.capturePanel.Zoom * 1.25, true);
         }
 
         private void buttonLiveZoomOut_Click(object sender, EventArgs e)
         {
-            capturePanel.AutoZoom = ZoomMode.None;
-            capturePanel.SetZoom(capturePanel.Zoom / 1.25, true);
+            this.capturePanel.AutoZoom = ZoomMode.None;
+            this.capturePanel.SetZoom(this.capturePanel.Zoom / 1.25, true);
         }
 
         private void ultraButtonCaptureClearOne_Click(object sender, EventArgs e)
         {
-            multiImageStandard.FloatingImageIndex = multiImageThumbnail.FloatingImageIndex = multiImageStandard.Count - 1;
-            DeleteSelectedImage();
+            this.multiImageStandard.FloatingImageIndex = this.multiImageThumbnail.FloatingImageIndex = this.multiImageStandard.Count - 1;
+            this.DeleteSelectedImage();
         }
 
-        private void ultraButtonCaptureClearAll_Click(object sender, EventArgs e) => ClearAllCaptureImages(false);
+        private void ultraButtonCaptureClearAll_Click(object sender, EventArgs e)
+        {
+            this.ClearAllCaptureImages(false);
+        }
 
         /// <summary>Saves a background image for the shading correction from the camera.</summary>
         private void ultraButtonSaveBackImage_Click(object sender, EventArgs e)
         {
-            if (_vcamHelper != null && _pLiveImage != null)
+            if (this._vcamHelper != null && this._pLiveImage != null)
             {
-                RunWithLivePaused(() => BackgroundImageUtil.Setup(_pLiveImage.SrcImagePtr, _vcamHelper, commonProps, this, false));
+                this.RunWithLivePaused(() => BackgroundImageUtil.Setup(this._pLiveImage.SrcImagePtr, this._vcamHelper, this.commonProps, this, false));
             }
         }
 
         /// <summary>Takes a focus-composed image with the camera and adds it like a capture.</summary>
         private void ultraButtonFocus_Click(object sender, EventArgs e)
         {
-            if (_vcamHelper == null)
+            if (this._vcamHelper == null)
             {
                 return;
             }
-            RunWithLivePaused(() =>
+            this.RunWithLivePaused(() =>
             {
-                using (var form = TilingFactory.Instance.CreateFormFocusComposite(_vcamHelper))
+                using (var form = TilingFactory.Instance.CreateFormFocusComposite(this._vcamHelper))
                 {
                     form.DisplayRange = CommonProperties.DisplayRange;
                     if (form.ShowDialog(this) != DialogResult.OK)
@@ -1023,14 +1168,14 @@ namespace eTiling
                     }
                     int width, height, stride;
                     JaldanixPixelFormat format;
-                    _vcamHelper.CamGetOneShotSize(out width, out height, out stride, out format);
+                    this._vcamHelper.CamGetOneShotSize(out width, out height, out stride, out format);
                     using (var image = new FlexibleResizeImageData())
                     {
                         image.AllocMemory(form.FocusImageSize.Width, form.FocusImageSize.Height, format, null);
                         form.GetFocusImage(image.SrcImagePtr);
                         image.DisplayRange = CommonProperties.DisplayRange;
                         image.UpdateImage();
-                        AddCameraImage(image, null);
+                        this.AddCameraImage(image, null);
                     }
                 }
             });
@@ -1038,16 +1183,20 @@ namespace eTiling
 
         private void chkMicroscopeControl_CheckedChanged(object sender, EventArgs e)
         {
-            if (chkMicroscopeControl.Checked)
+            if (this.chkMicroscopeControl.Checked)
+            {
                 MicroscopeManager.ShowControlForm();
+            }
             else
+            {
                 MicroscopeManager.HideControlForm();
+            }
         }
 
         private void ultraButtonCameraSetting_Click(object sender, EventArgs e)
         {
             var button = (Control)sender;
-            contextCamera.Show(button, new Point(0, button.Height));
+            this.contextCamera.Show(button, new Point(0, button.Height));
         }
 
         /// <summary>Chooses the microscope the microscope control drives.</summary>
@@ -1062,7 +1211,7 @@ namespace eTiling
                 item.Click += (s, args) =>
                 {
                     MicroscopeManager.StartControl(chosen, this, null);
-                    chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
+                    this.chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
                 };
             }
             menu.Show(Cursor.Position);
@@ -1070,41 +1219,47 @@ namespace eTiling
 
         private void menuItemCameraSelect_Click(object sender, EventArgs e)
         {
-            CameraList.ShowSelectionMenu(_strVcamFileName, SelectCamera);
+            CameraList.ShowSelectionMenu(this._strVcamFileName, this.SelectCamera);
         }
 
         /// <summary>Opens the chosen camera; Live Wide Vision keeps its tiles while the frame fits.</summary>
         private void SelectCamera(string file)
         {
-            _strVcamFileName = file;
-            _profile.SetValue("Camera", "VcamFile", file);
-            if (currentViewingMode == ViewingMode.LiveWideVision)
+            this._strVcamFileName = file;
+            this._profile.SetValue("Camera", "VcamFile", file);
+            if (this.currentViewingMode == ViewingMode.LiveWideVision)
             {
-                EndLiveWideVisionMode();
-                BeginLiveWideVisionMode();
+                this.EndLiveWideVisionMode();
+                this.BeginLiveWideVisionMode();
             }
             else
             {
-                BeginCameraMode(true);
+                this.BeginCameraMode(true);
             }
         }
 
-        private void menuItemCameraControl_Click(object sender, EventArgs e) => ShowCameraProperty("Setting");
+        private void menuItemCameraControl_Click(object sender, EventArgs e)
+        {
+            this.ShowCameraProperty("Setting");
+        }
 
-        private void menuItemCameraResolution_Click(object sender, EventArgs e) => ShowCameraProperty("Resolution");
+        private void menuItemCameraResolution_Click(object sender, EventArgs e)
+        {
+            this.ShowCameraProperty("Resolution");
+        }
 
         private void menuItemCameraBrightness_Click(object sender, EventArgs e)
         {
-            IntPtr live = _pLiveImage != null ? _pLiveImage.SrcImagePtr : _liveWideVisionImage != null ? _liveWideVisionImage.SrcImageData : IntPtr.Zero;
-            if (_vcamHelper == null || live == IntPtr.Zero)
+            IntPtr live = this._pLiveImage != null ? this._pLiveImage.SrcImagePtr : this._liveWideVisionImage != null ? this._liveWideVisionImage.SrcImageData : IntPtr.Zero;
+            if (this._vcamHelper == null || live == IntPtr.Zero)
             {
                 return;
             }
-            RunWithLivePaused(() =>
+            this.RunWithLivePaused(() =>
             {
                 using (var form = new FormAdjustBrightness())
                 {
-                    form.Initialize(_vcamHelper, live, new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini")));
+                    form.Initialize(this._vcamHelper, live, new Ini(ApplicationSetting.CombineAppDataFolder("ProfileCommon.ini")));
                     form.ShowDialog(this);
                 }
             });
@@ -1114,41 +1269,41 @@ namespace eTiling
         #region Live Wide Vision
         private void trackLiveOpacity_ValueChanged(object sender, EventArgs e)
         {
-            if (_liveWideVisionImage != null && _liveWideVisionImageThumb != null)
+            if (this._liveWideVisionImage != null && this._liveWideVisionImageThumb != null)
             {
-                SetLiveWideVisionOpacity();
-                InvalidateLiveWideVisionView();
+                this.SetLiveWideVisionOpacity();
+                this.InvalidateLiveWideVisionView();
             }
         }
 
         /// <summary>The next rectangle dragged on the live image becomes the indicator's area.</summary>
         private void ultraButtonSetIndicatorRect_Click(object sender, EventArgs e)
         {
-            if (_liveWideVisionImage != null)
+            if (this._liveWideVisionImage != null)
             {
-                indicatorAreaFigure = new D2DrawRectangle();
-                multiImageStandard.EnableMouseMove = multiImageThumbnail.EnableMouseMove = false;
-                multiImageStandard.Cursor = multiImageThumbnail.Cursor = Cursors.Cross;
+                this.indicatorAreaFigure = new D2DrawRectangle();
+                this.multiImageStandard.EnableMouseMove = this.multiImageThumbnail.EnableMouseMove = false;
+                this.multiImageStandard.Cursor = this.multiImageThumbnail.Cursor = Cursors.Cross;
             }
         }
 
         private void multiImage_MouseDown(object sender, MouseEventArgs e)
         {
             var panel = (MultiImagePanel)sender;
-            if (indicatorAreaFigure != null && _liveWideVisionImage != null)
+            if (this.indicatorAreaFigure != null && this._liveWideVisionImage != null)
             {
-                indicatorAreaStart = panel.ScreenPosToImagePos(e.Location);
-                panel.D2Figures.Add(indicatorAreaFigure);
+                this.indicatorAreaStart = panel.ScreenPosToImagePos(e.Location);
+                panel.D2Figures.Add(this.indicatorAreaFigure);
             }
         }
 
         private void multiImage_MouseMove(object sender, MouseEventArgs e)
         {
             var panel = (MultiImagePanel)sender;
-            if (indicatorAreaFigure != null && panel.D2Figures.Contains(indicatorAreaFigure))
+            if (this.indicatorAreaFigure != null && panel.D2Figures.Contains(this.indicatorAreaFigure))
             {
                 Point p = panel.ScreenPosToImagePos(e.Location);
-                indicatorAreaFigure.Figure.Figure = new D2Rectangle(indicatorAreaStart.X, indicatorAreaStart.Y, p.X, p.Y);
+                this.indicatorAreaFigure.Figure.Figure = new D2Rectangle(this.indicatorAreaStart.X, this.indicatorAreaStart.Y, p.X, p.Y);
                 panel.Invalidate();
             }
         }
@@ -1157,43 +1312,43 @@ namespace eTiling
         private void multiImage_MouseUp(object sender, MouseEventArgs e)
         {
             var panel = (MultiImagePanel)sender;
-            if (indicatorAreaFigure == null)
+            if (this.indicatorAreaFigure == null)
             {
                 return;
             }
-            if (panel.D2Figures.Remove(indicatorAreaFigure))
+            if (panel.D2Figures.Remove(this.indicatorAreaFigure))
             {
-                double scale = panel == multiImageStandard ? 1 : _resizeScale;
-                Rectangle r = indicatorAreaFigure.Figure.Figure?.Rectangle ?? Rectangle.Empty;
+                double scale = panel == this.multiImageStandard ? 1 : this._resizeScale;
+                Rectangle r = this.indicatorAreaFigure.Figure.Figure?.Rectangle ?? Rectangle.Empty;
                 r = new Rectangle((int)((r.X - panel.ForeDibImage.Offset.X) / scale), (int)((r.Y - panel.ForeDibImage.Offset.Y) / scale),
                                   (int)(r.Width / scale), (int)(r.Height / scale));
-                r.Intersect(new Rectangle(Point.Empty, _liveWideVisionImage.Size));
+                r.Intersect(new Rectangle(Point.Empty, this._liveWideVisionImage.Size));
                 if (!r.IsEmpty)
                 {
-                    liveWideVisionIndicatorArea = r;
-                    ultraButtonFocusReset_Click(sender, e);
+                    this.liveWideVisionIndicatorArea = r;
+                    this.ultraButtonFocusReset_Click(sender, e);
                 }
                 panel.Invalidate();
             }
-            indicatorAreaFigure = null;
-            multiImageStandard.EnableMouseMove = multiImageThumbnail.EnableMouseMove = true;
-            multiImageStandard.Cursor = multiImageThumbnail.Cursor = Cursors.Default;
+            this.indicatorAreaFigure = null;
+            this.multiImageStandard.EnableMouseMove = this.multiImageThumbnail.EnableMouseMove = true;
+            this.multiImageStandard.Cursor = this.multiImageThumbnail.Cursor = Cursors.Default;
         }
 
         private void radioPixelValue_CheckedChanged(object sender, EventArgs e)
         {
-            bool rgb = radioPixelValueRGB.Checked;
-            labelPixelValue1.Text = rgb ? "R" : "H";
-            labelPixelValue2.Text = rgb ? "G" : "L";
-            labelPixelValue3.Text = rgb ? "B" : "S";
-            textPixelValue1.Text = textPixelValue2.Text = textPixelValue3.Text = "";
+            bool rgb = this.radioPixelValueRGB.Checked;
+            this.labelPixelValue1.Text = rgb ? "R" : "H";
+            this.labelPixelValue2.Text = rgb ? "G" : "L";
+            this.labelPixelValue3.Text = rgb ? "B" : "S";
+            this.textPixelValue1.Text = this.textPixelValue2.Text = this.textPixelValue3.Text = "";
         }
 
         private void ultraButtonFocusReset_Click(object sender, EventArgs e)
         {
-            maxFocusValue = 0;
-            textMaxFocus.Text = "";
-            ultraProgressFocus.Value = 0;
+            this.maxFocusValue = 0;
+            this.textMaxFocus.Text = "";
+            this.ultraProgressFocus.Value = 0;
         }
         #endregion
     }

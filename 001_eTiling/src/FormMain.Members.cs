@@ -137,14 +137,14 @@ namespace eTiling
 
         public FormMain()
         {
-            InitializeComponent();
+            this.InitializeComponent();
             ApplicationUIControlFont.SetApplicationFont(this);
             ApplicationScale.AutoFormScale(this);
-            multiImageZoomController = new MultiImagePanelZoomController(multiImageStandard, multiImageThumbnail, imageZoomControl);
-            Text = TilingConfig.ApplicationTitle;
+            this.multiImageZoomController = new MultiImagePanelZoomController(this.multiImageStandard, this.multiImageThumbnail, this.imageZoomControl);
+            this.Text = TilingConfig.ApplicationTitle;
             if (TilingConfig.ApplicationIcon != null)
             {
-                Icon = TilingConfig.ApplicationIcon;
+                this.Icon = TilingConfig.ApplicationIcon;
             }
         }
 
@@ -152,13 +152,13 @@ namespace eTiling
         {
             if (disposing)
             {
-                QuitCamera();
-                DisposeLiveWideVisionImages();
-                foreach (var image in new[] { _pPreviousImage, _pRecentImage, _pLiveImage, _pLiveOverlapImage, _pCameraCaptureImage })
+                this.QuitCamera();
+                this.DisposeLiveWideVisionImages();
+                foreach (var image in new[] { this._pPreviousImage, this._pRecentImage, this._pLiveImage, this._pLiveOverlapImage, this._pCameraCaptureImage })
                 {
                     image?.Dispose();
                 }
-                components?.Dispose();
+                this.components?.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -166,37 +166,37 @@ namespace eTiling
         #region Called by the start menu
         public FormStartMenu StartMenu
         {
-            get { return startMenu; }
-            set { startMenu = value; }
+            get { return this.startMenu; }
+            set { this.startMenu = value; }
         }
 
         public WinROOFBridge WinROOFBridge
         {
-            get { return wrBridge; }
-            set { wrBridge = value; }
+            get { return this.wrBridge; }
+            set { this.wrBridge = value; }
         }
 
         /// <summary>Project opened when the window is first shown.</summary>
         public string StartupProjectFile
         {
-            set { startupProjectFile = value; }
+            set { this.startupProjectFile = value; }
         }
 
         public ViewingMode CurrentViewingMode
         {
-            get { return currentViewingMode; }
+            get { return this.currentViewingMode; }
         }
 
         /// <summary>Language chosen in the menu; the program restarts in it when closed.</summary>
         public LanguageTypes ChangeLanguageType
         {
-            get { return changeLanguageType; }
+            get { return this.changeLanguageType; }
         }
 
         /// <summary>The window scale was changed; the program restarts when closed.</summary>
         public bool IsChangeScale
         {
-            get { return isChangeScale; }
+            get { return this.isChangeScale; }
         }
 
         /// <summary>The screen holding the window bounds saved in the main profile.</summary>
@@ -219,40 +219,49 @@ namespace eTiling
         /// </summary>
         public void Initialize(CommonProperties props)
         {
-            commonProps = props;
-            _profile = new Ini(TilingConfig.Instance.ProfileMainIniFilePath);
-            FormBoundsSetting bounds = LoadBounds(_profile);
+            this.commonProps = props;
+            this._profile = new Ini(TilingConfig.Instance.ProfileMainIniFilePath);
+            FormBoundsSetting bounds = LoadBounds(this._profile);
             if (!bounds.IsDefault)
             {
-                StartPosition = FormStartPosition.Manual;
-                Bounds = new Rectangle(bounds.Location, bounds.Size);
-                WindowState = bounds.WindowState;
+                this.StartPosition = FormStartPosition.Manual;
+                this.Bounds = new Rectangle(bounds.Location, bounds.Size);
+                this.WindowState = bounds.WindowState;
             }
-            _strFileMapFolderPath = TemporaryFolder.Path;
-            Directory.CreateDirectory(_strFileMapFolderPath);
-            matchingPare.TilingProp = commonProps.TilingProperty;
-            multiImageStandard.TransparentOverlap = multiImageThumbnail.TransparentOverlap = commonProps.TilingProperty.PreviewTransparent;
-            checkBackRemove.Checked = commonProps.TilingProperty.ShadingOption;
-            _strVcamFileName = _profile.GetValue("Camera", "VcamFile", "");
-            if (string.IsNullOrEmpty(_strVcamFileName) && Camera.CameraList.Items.Length > 0)
+            this._strFileMapFolderPath = TemporaryFolder.Path;
+            Directory.CreateDirectory(this._strFileMapFolderPath);
+            this.matchingPare.TilingProp = this.commonProps.TilingProperty;
+            this.multiImageStandard.TransparentOverlap = this.multiImageThumbnail.TransparentOverlap = this.commonProps.TilingProperty.PreviewTransparent;
+            this.checkBackRemove.Checked = this.commonProps.TilingProperty.ShadingOption;
+            this._strVcamFileName = this._profile.GetValue("Camera", "VcamFile", "");
+            if (string.IsNullOrEmpty(this._strVcamFileName) && Camera.CameraList.Items.Length > 0)
             {
-                _strVcamFileName = Camera.CameraList.Items[0].FilePath;
+                this._strVcamFileName = Camera.CameraList.Items[0].FilePath;
             }
-            LoadCalibrations();
-            if (wrBridge != null && wrBridge.HasCalibration)
+            this.LoadCalibrations();
+            if (this.wrBridge != null && this.wrBridge.HasCalibration)
             {
-                SelectCalibrationValueAddNew(new CalibrationItem(wrBridge.CalibrationName,
-                    wrBridge.CalibrationValueX, wrBridge.CalibrationValueY, wrBridge.CalibrationUnit));
+                this.SelectCalibrationValueAddNew(new CalibrationItem(this.wrBridge.CalibrationName,
+                    this.wrBridge.CalibrationValueX, this.wrBridge.CalibrationValueY, this.wrBridge.CalibrationUnit));
             }
-            UpdateOverlapDirection();
-            UpdateControls();
+            this.UpdateOverlapDirection();
+            this.UpdateControls();
         }
 
-        public bool ChangeModeFile() => ChangeMode(ViewingMode.File);
+        public bool ChangeModeFile()
+        {
+            return this.ChangeMode(ViewingMode.File);
+        }
 
-        public bool ChangeModeInputCamera() => ChangeMode(ViewingMode.Camera);
+        public bool ChangeModeInputCamera()
+        {
+            return this.ChangeMode(ViewingMode.Camera);
+        }
 
-        public bool ChangeModeLiveWideVision() => ChangeMode(ViewingMode.LiveWideVision);
+        public bool ChangeModeLiveWideVision()
+        {
+            return this.ChangeMode(ViewingMode.LiveWideVision);
+        }
 
         /// <summary>
         /// Opens the camera given by WinROOF when it has one (noCameraMode false), otherwise the
@@ -260,20 +269,20 @@ namespace eTiling
         /// </summary>
         public void BeginCameraMode(bool noCameraMode)
         {
-            string vcam = (!noCameraMode && wrBridge != null && wrBridge.HasCamera) ? wrBridge.CameraFilePath : _strVcamFileName;
-            if (!InitCamera(vcam))
+            string vcam = (!noCameraMode && this.wrBridge != null && this.wrBridge.HasCamera) ? this.wrBridge.CameraFilePath : this._strVcamFileName;
+            if (!this.InitCamera(vcam))
             {
                 ETMessageBox.Show(this, MessageResource.StringCamInitFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            else if (checkInputModeLive.Checked)
+            else if (this.checkInputModeLive.Checked)
             {
-                StartLive();
+                this.StartLive();
             }
             else
             {
-                checkInputModeLive.Checked = true;
+                this.checkInputModeLive.Checked = true;
             }
-            UpdateControls();
+            this.UpdateControls();
         }
 
         /// <summary>Starts the microscope control when the edition and the licence allow it.</summary>
@@ -291,8 +300,8 @@ namespace eTiling
                     ETMessageBox.Show(this, MessageResource.InitMicroscopeFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
-            chkMicroscopeControl.Enabled = MicroscopeManager.Enabled;
-            chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
+            this.chkMicroscopeControl.Enabled = MicroscopeManager.Enabled;
+            this.chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
         }
 
         #endregion
@@ -304,92 +313,92 @@ namespace eTiling
         /// </summary>
         private bool ChangeMode(ViewingMode mode)
         {
-            if (mode != currentViewingMode)
+            if (mode != this.currentViewingMode)
             {
-                if (multiImageStandard.Count > 0)
+                if (this.multiImageStandard.Count > 0)
                 {
                     if (ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
                     {
                         return false;
                     }
-                    ClearAllCaptureImages(true);
+                    this.ClearAllCaptureImages(true);
                 }
-                if (currentViewingMode == ViewingMode.LiveWideVision)
+                if (this.currentViewingMode == ViewingMode.LiveWideVision)
                 {
-                    EndLiveWideVisionMode();
-                    DisposeLiveWideVisionImages();
+                    this.EndLiveWideVisionMode();
+                    this.DisposeLiveWideVisionImages();
                 }
                 else
                 {
-                    QuitCamera();
+                    this.QuitCamera();
                 }
             }
-            currentViewingMode = mode;
+            this.currentViewingMode = mode;
             bool file = mode == ViewingMode.File, camera = mode == ViewingMode.Camera, live = mode == ViewingMode.LiveWideVision;
-            pnlFileMode.Visible = pnlFileModeView.Visible = file;
-            pnlCameraMode.Visible = pnlCameraModeView.Visible = camera;
-            pnlLiveWideVisionMode.Visible = live;
-            pnlView.Panel1Collapsed = live || (file && !matchingMenuItem.Checked);
-            pnlLevelCorrection.Visible = file;
-            fileModeMenuItem.Checked = file;
-            cameraModeMenuItem.Checked = camera;
-            liveWideVisionModeMenuItem.Checked = live;
-            openMenuItem.Enabled = saveProjectMenuItem.Enabled = saveProjectAsMenuItem.Enabled = closeProjectMenuItem.Enabled = file;
-            imageTrayMenuItem.Enabled = matchingMenuItem.Enabled = file;
-            multiImageStandard.VisibleRoi = multiImageThumbnail.VisibleRoi = !live;
-            UpdateControls();
-            ViewingModeChanged?.Invoke(this, EventArgs.Empty);
+            this.pnlFileMode.Visible = this.pnlFileModeView.Visible = file;
+            this.pnlCameraMode.Visible = this.pnlCameraModeView.Visible = camera;
+            this.pnlLiveWideVisionMode.Visible = live;
+            this.pnlView.Panel1Collapsed = live || (file && !this.matchingMenuItem.Checked);
+            this.pnlLevelCorrection.Visible = file;
+            this.fileModeMenuItem.Checked = file;
+            this.cameraModeMenuItem.Checked = camera;
+            this.liveWideVisionModeMenuItem.Checked = live;
+            this.openMenuItem.Enabled = this.saveProjectMenuItem.Enabled = this.saveProjectAsMenuItem.Enabled = this.closeProjectMenuItem.Enabled = file;
+            this.imageTrayMenuItem.Enabled = this.matchingMenuItem.Enabled = file;
+            this.multiImageStandard.VisibleRoi = this.multiImageThumbnail.VisibleRoi = !live;
+            this.UpdateControls();
+            this.ViewingModeChanged?.Invoke(this, EventArgs.Empty);
             return true;
         }
 
         /// <summary>Enables the buttons that need images, a camera or 3D data.</summary>
         private void UpdateControls()
         {
-            bool images = multiImageStandard.Count > 0, tray = imageTray.ThumbImageCount > 0, camera = _vcamHelper != null;
-            ultraButtonExport.Enabled = ultraButtonCameraExport.Enabled = saveFileMenuItem.Enabled = images;
-            ultraButtonDoStep.Enabled = ultraButtonDoAll.Enabled = tray;
-            ultraButtonPointMatching.Enabled = ultraButtonReConstract.Enabled = multiImageStandard.Count > 1;
-            backAllImagesToImageTrayTool.Enabled = menuContextBackAll.Enabled = menuBGBackAll.Enabled = images && currentViewingMode == ViewingMode.File;
-            ultraButtonCaptureClearAll.Enabled = ultraButtonCaptureClearOne.Enabled = images;
-            ultraButtonInputCameraCapture.Enabled = ultraButtonFocus.Enabled = ultraButtonSaveBackImage.Enabled = camera;
-            ultraButtonInputLive.Enabled = ultraButtonInputFreeze.Enabled = checkInputModeLive.Enabled = camera;
-            menuItemCameraControl.Enabled = menuItemCameraResolution.Enabled = menuItemCameraBrightness.Enabled = camera;
-            menuItemDeviceSetting.Enabled = MicroscopeManager.Enabled;
-            chkLevelCorrection.Enabled = _bExist3DData && images;
-            btnLevelCorrectionSpecify.Enabled = btnLevelCorrectionClear.Enabled = btnLevelCorrectionCancel.Enabled = chkLevelCorrection.Checked;
-            englishMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.English;
-            japaneseMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.Japanese;
-            japaneseMenuItem.Enabled = LanguageSwitcher.AvailableLangages.Contains(LanguageTypes.Japanese);
+            bool images = this.multiImageStandard.Count > 0, tray = this.imageTray.ThumbImageCount > 0, camera = this._vcamHelper != null;
+            this.ultraButtonExport.Enabled = this.ultraButtonCameraExport.Enabled = this.saveFileMenuItem.Enabled = images;
+            this.ultraButtonDoStep.Enabled = this.ultraButtonDoAll.Enabled = tray;
+            this.ultraButtonPointMatching.Enabled = this.ultraButtonReConstract.Enabled = this.multiImageStandard.Count > 1;
+            this.backAllImagesToImageTrayTool.Enabled = this.menuContextBackAll.Enabled = this.menuBGBackAll.Enabled = images && this.currentViewingMode == ViewingMode.File;
+            this.ultraButtonCaptureClearAll.Enabled = this.ultraButtonCaptureClearOne.Enabled = images;
+            this.ultraButtonInputCameraCapture.Enabled = this.ultraButtonFocus.Enabled = this.ultraButtonSaveBackImage.Enabled = camera;
+            this.ultraButtonInputLive.Enabled = this.ultraButtonInputFreeze.Enabled = this.checkInputModeLive.Enabled = camera;
+            this.menuItemCameraControl.Enabled = this.menuItemCameraResolution.Enabled = this.menuItemCameraBrightness.Enabled = camera;
+            this.menuItemDeviceSetting.Enabled = MicroscopeManager.Enabled;
+            this.chkLevelCorrection.Enabled = this._bExist3DData && images;
+            this.btnLevelCorrectionSpecify.Enabled = this.btnLevelCorrectionClear.Enabled = this.btnLevelCorrectionCancel.Enabled = this.chkLevelCorrection.Checked;
+            this.englishMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.English;
+            this.japaneseMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.Japanese;
+            this.japaneseMenuItem.Enabled = LanguageSwitcher.AvailableLangages.Contains(LanguageTypes.Japanese);
         }
         #endregion
 
         #region Camera
         private bool InitCamera(string vcamFile)
         {
-            QuitCamera();
+            this.QuitCamera();
             if (string.IsNullOrEmpty(vcamFile))
             {
                 return false;
             }
-            _vcamHelper = new VcamHelperEx(vcamFile);
-            if (_vcamHelper.CamInit() != 1)
+            this._vcamHelper = new VcamHelperEx(vcamFile);
+            if (this._vcamHelper.CamInit() != 1)
             {
-                _vcamHelper.Dispose();
-                _vcamHelper = null;
+                this._vcamHelper.Dispose();
+                this._vcamHelper = null;
                 return false;
             }
-            _strVcamFileName = vcamFile;
+            this._strVcamFileName = vcamFile;
             return true;
         }
 
         private void QuitCamera()
         {
-            StopLive();
-            if (_vcamHelper != null)
+            this.StopLive();
+            if (this._vcamHelper != null)
             {
-                _vcamHelper.CamQuit();
-                _vcamHelper.Dispose();
-                _vcamHelper = null;
+                this._vcamHelper.CamQuit();
+                this._vcamHelper.Dispose();
+                this._vcamHelper = null;
                 System.Threading.Thread.Sleep(VcamQuitWait);
             }
         }
@@ -397,29 +406,29 @@ namespace eTiling
         /// <summary>Camera mode live view: frames of the camera's size into the capture panel.</summary>
         private void StartLive()
         {
-            if (_vcamHelper == null)
+            if (this._vcamHelper == null)
             {
                 return;
             }
             int width, height, stride;
             JaldanixPixelFormat format;
-            _vcamHelper.GetFrameSize(out width, out height, out stride, out format);
-            if (_pLiveImage == null)
+            this._vcamHelper.GetFrameSize(out width, out height, out stride, out format);
+            if (this._pLiveImage == null)
             {
-                _pLiveImage = new FlexibleResizeImageData();
+                this._pLiveImage = new FlexibleResizeImageData();
             }
-            _pLiveImage.AllocMemory(width, height, format, null);
-            _pLiveImage.DisplayRange = CommonProperties.DisplayRange;
-            capturePanel.pImageData = _pLiveImage.DisplayImagePtr;
-            capturePanel.UpdateImage();
-            _vcamHelper.StartLive();
-            timerCameraLive.Start();
+            this._pLiveImage.AllocMemory(width, height, format, null);
+            this._pLiveImage.DisplayRange = CommonProperties.DisplayRange;
+            this.capturePanel.pImageData = this._pLiveImage.DisplayImagePtr;
+            this.capturePanel.UpdateImage();
+            this._vcamHelper.StartLive();
+            this.timerCameraLive.Start();
         }
 
         private void StopLive()
         {
-            timerCameraLive.Stop();
-            _vcamHelper?.StopLive();
+            this.timerCameraLive.Stop();
+            this._vcamHelper?.StopLive();
         }
 
         /// <summary>
@@ -428,11 +437,15 @@ namespace eTiling
         /// </summary>
         private void RunWithLivePaused(Action action)
         {
-            bool live = timerCameraLive.Enabled, wide = timerLiveWideVisionLive.Enabled;
+            bool live = this.timerCameraLive.Enabled, wide = this.timerLiveWideVisionLive.Enabled;
             if (live)
-                StopLive();
+            {
+                this.StopLive();
+            }
             if (wide)
-                LiveWideVisionSuspendLive();
+            {
+                this.LiveWideVisionSuspendLive();
+            }
             try
             {
                 action();
@@ -440,18 +453,22 @@ namespace eTiling
             finally
             {
                 if (live)
-                    StartLive();
+                {
+                    this.StartLive();
+                }
                 if (wide)
-                    LiveWideVisionResumeLive();
+                {
+                    this.LiveWideVisionResumeLive();
+                }
             }
         }
 
         /// <summary>Shows one of the camera's dialogs.</summary>
         private void ShowCameraProperty(string name)
         {
-            if (_vcamHelper != null)
+            if (this._vcamHelper != null)
             {
-                RunWithLivePaused(() => _vcamHelper.CamShowControlProperty(Handle, name));
+                this.RunWithLivePaused(() => this._vcamHelper.CamShowControlProperty(this.Handle, name));
             }
         }
 
@@ -463,27 +480,27 @@ namespace eTiling
         {
             int width, height, stride;
             JaldanixPixelFormat format;
-            if (_vcamHelper == null || !_vcamHelper.CamGetOneShotSize(out width, out height, out stride, out format))
+            if (this._vcamHelper == null || !this._vcamHelper.CamGetOneShotSize(out width, out height, out stride, out format))
             {
                 return false;
             }
-            if (_pCameraCaptureImage == null)
+            if (this._pCameraCaptureImage == null)
             {
-                _pCameraCaptureImage = new FlexibleResizeImageData();
+                this._pCameraCaptureImage = new FlexibleResizeImageData();
             }
-            _pCameraCaptureImage.AllocMemory(width, height, format, null);
-            _pCameraCaptureImage.DisplayRange = CommonProperties.DisplayRange;
+            this._pCameraCaptureImage.AllocMemory(width, height, format, null);
+            this._pCameraCaptureImage.DisplayRange = CommonProperties.DisplayRange;
             bool captured = false;
-            RunWithLivePaused(() => captured = _vcamHelper.CamCaptureOneShot(_pCameraCaptureImage.SrcImagePtr) != 0);
+            this.RunWithLivePaused(() => captured = this._vcamHelper.CamCaptureOneShot(this._pCameraCaptureImage.SrcImagePtr) != 0);
             if (captured)
             {
-                IntPtr shaded = Stage.FormStageMain.DoShading(commonProps, _pCameraCaptureImage.SrcImagePtr);
+                IntPtr shaded = Stage.FormStageMain.DoShading(this.commonProps, this._pCameraCaptureImage.SrcImagePtr);
                 if (shaded != IntPtr.Zero)
                 {
-                    JaldanixCommon.JaldanixCopyImageData(shaded, _pCameraCaptureImage.SrcImagePtr);
+                    JaldanixCommon.JaldanixCopyImageData(shaded, this._pCameraCaptureImage.SrcImagePtr);
                     JaldanixCommon.JaldanixFreeImageData(shaded);
                 }
-                _pCameraCaptureImage.UpdateImage();
+                this._pCameraCaptureImage.UpdateImage();
             }
             return captured;
         }
@@ -494,39 +511,39 @@ namespace eTiling
         /// </summary>
         private bool AddCameraImage(FlexibleResizeImageData image, Point? offset)
         {
-            if (multiImageStandard.Count == 0)
+            if (this.multiImageStandard.Count == 0)
             {
-                _firstCaptureDate = DateTime.Now;
-                captureFileNameCreator.SetProperties(commonProps.CaptureProp.CaptureFileNameProperties);
-                captureJpegFileQuality = commonProps.CaptureProp.CaptureFileNameProperties.JpegQuality;
+                this._firstCaptureDate = DateTime.Now;
+                this.captureFileNameCreator.SetProperties(this.commonProps.CaptureProp.CaptureFileNameProperties);
+                this.captureJpegFileQuality = this.commonProps.CaptureProp.CaptureFileNameProperties.JpegQuality;
                 double scale = CalculateResizeScale(image.Size.Width, image.Size.Height);
-                SetImageSize(image.Size.Width, image.Size.Height, image.PixelFormat, scale, null);
+                this.SetImageSize(image.Size.Width, image.Size.Height, image.PixelFormat, scale, null);
             }
-            IntPtr thumb = TilingUtility.ResizeImageData(image.SrcImagePtr, _resizeScale);
+            IntPtr thumb = TilingUtility.ResizeImageData(image.SrcImagePtr, this._resizeScale);
             try
             {
-                bool first = multiImageStandard.Count == 0;
-                if (!AddCaptureImage(image.SrcImagePtr, thumb, offset ?? NextImageOffset()))
+                bool first = this.multiImageStandard.Count == 0;
+                if (!this.AddCaptureImage(image.SrcImagePtr, thumb, offset ?? this.NextImageOffset()))
                 {
                     return false;
                 }
                 if (!first)
                 {
-                    MatchImages(multiImageStandard.Count - 2, multiImageStandard.Count - 1);
+                    this.MatchImages(this.multiImageStandard.Count - 2, this.multiImageStandard.Count - 1);
                 }
             }
             finally
             {
                 JaldanixCommon.JaldanixFreeImageData(thumb);
             }
-            UpdateMagnification();
-            if (_pLiveOverlapImage == null)
+            this.UpdateMagnification();
+            if (this._pLiveOverlapImage == null)
             {
-                _pLiveOverlapImage = new FlexibleResizeImageData();
+                this._pLiveOverlapImage = new FlexibleResizeImageData();
             }
-            _pLiveOverlapImage.CopyImageData(image.SrcImagePtr);
-            _pLiveOverlapImage.DisplayRange = CommonProperties.DisplayRange;
-            UpdateOverlapDirection();
+            this._pLiveOverlapImage.CopyImageData(image.SrcImagePtr);
+            this._pLiveOverlapImage.DisplayRange = CommonProperties.DisplayRange;
+            this.UpdateOverlapDirection();
             return true;
         }
         #endregion
@@ -540,17 +557,17 @@ namespace eTiling
         {
             try
             {
-                string folder = commonProps.CaptureProp.CreateFolderPath(_firstCaptureDate);
+                string folder = this.commonProps.CaptureProp.CreateFolderPath(this._firstCaptureDate);
                 Directory.CreateDirectory(folder);
                 ImageData data = image.MarshalPtrToImageData();
                 Size size = new Size(data.Width, data.Height);
                 DiskFreeSpaceChecker.Check(folder, FileSize.GetD2ImageSize(data.PixelFormat, size.Width, size.Height));
-                string path = Path.Combine(folder, captureFileNameCreator.CreateFileName(++_saveImageNum));
-                SaveImageData(image, path);
-                string texture = SaveFileMapImage(image, Path.Combine(_strFileMapFolderPath, Path.GetFileNameWithoutExtension(path)));
-                string thumb = SaveFileMapImage(thumbImage, Path.Combine(_strFileMapFolderPath, Path.GetFileNameWithoutExtension(path) + "_s"));
-                AddImage(new ImageFileData(path, size, texture, size), OpenFileMapDib(texture), OpenFileMapDib(thumb), offset);
-                textCaptureFile.Text = path;
+                string path = Path.Combine(folder, this.captureFileNameCreator.CreateFileName(++this._saveImageNum));
+                this.SaveImageData(image, path);
+                string texture = SaveFileMapImage(image, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(path)));
+                string thumb = SaveFileMapImage(thumbImage, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(path) + "_s"));
+                this.AddImage(new ImageFileData(path, size, texture, size), OpenFileMapDib(texture), OpenFileMapDib(thumb), offset);
+                this.textCaptureFile.Text = path;
                 return true;
             }
             catch (Exception ex)
@@ -572,7 +589,7 @@ namespace eTiling
                     JaldanixCommon.JaldanixSaveImageDataToBmp(image, path);
                     break;
                 default:
-                    JaldanixCommon.JaldanixSaveImageDataToJpeg(image, path, captureJpegFileQuality);
+                    JaldanixCommon.JaldanixSaveImageDataToJpeg(image, path, this.captureJpegFileQuality);
                     break;
             }
         }
@@ -580,16 +597,16 @@ namespace eTiling
         /// <summary>Adds one image to both panels; offset is in full-size coordinates.</summary>
         private void AddImage(ImageFileData imageFile, IFileMapDIB standard, IFileMapDIB thumbnail, Point offset)
         {
-            int number = multiImageStandard.Count;
-            multiImageStandard.AddDibImage(new ThumbDibImage(standard, offset, number, imageFile), false);
-            multiImageThumbnail.AddDibImage(new ThumbDibImage(thumbnail, ToThumbnail(offset), number, imageFile), false);
-            multiImageStandard.FloatingImageIndex = multiImageThumbnail.FloatingImageIndex = number;
+            int number = this.multiImageStandard.Count;
+            this.multiImageStandard.AddDibImage(new ThumbDibImage(standard, offset, number, imageFile), false);
+            this.multiImageThumbnail.AddDibImage(new ThumbDibImage(thumbnail, this.ToThumbnail(offset), number, imageFile), false);
+            this.multiImageStandard.FloatingImageIndex = this.multiImageThumbnail.FloatingImageIndex = number;
             if (number == 0)
             {
-                multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = 0;
+                this.multiImageStandard.BaseImageIndex = this.multiImageThumbnail.BaseImageIndex = 0;
             }
-            UpdateMultiImageFrame();
-            UpdateControls();
+            this.UpdateMultiImageFrame();
+            this.UpdateControls();
         }
 
         /// <summary>
@@ -601,21 +618,21 @@ namespace eTiling
             string texture = imageFile.TextureFilePath;
             standard = OpenFileMapDib(texture);
             IntPtr data = standard.GetImageData();
-            IntPtr shaded = Stage.FormStageMain.DoShading(commonProps, data);
+            IntPtr shaded = Stage.FormStageMain.DoShading(this.commonProps, data);
             if (shaded != IntPtr.Zero)
             {
                 standard.ReleaseImageData(data);
                 standard.Dispose();
-                texture = SaveFileMapImage(shaded, Path.Combine(_strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_b"));
+                texture = SaveFileMapImage(shaded, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_b"));
                 JaldanixCommon.JaldanixFreeImageData(shaded);
                 standard = OpenFileMapDib(texture);
                 data = standard.GetImageData();
             }
-            IntPtr resized = TilingUtility.ResizeImageData(data, _resizeScale);
+            IntPtr resized = TilingUtility.ResizeImageData(data, this._resizeScale);
             standard.ReleaseImageData(data);
             try
             {
-                thumbnail = OpenFileMapDib(SaveFileMapImage(resized, Path.Combine(_strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_s")));
+                thumbnail = OpenFileMapDib(SaveFileMapImage(resized, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_s")));
             }
             finally
             {
@@ -636,9 +653,15 @@ namespace eTiling
             return pathWithoutExtension + ".bmp";
         }
 
-        private static IFileMapDIB OpenFileMapDib(string path) => Path.GetExtension(path).ToLowerInvariant().StartsWith(".tif") ? new FileMapDIBTiff(path) : new FileMapDIB(path);
+        private static IFileMapDIB OpenFileMapDib(string path)
+        {
+            return Path.GetExtension(path).ToLowerInvariant().StartsWith(".tif") ? new FileMapDIBTiff(path) : new FileMapDIB(path);
+        }
 
-        private Point ToThumbnail(Point offset) => new Point((int)(offset.X * _resizeScale), (int)(offset.Y * _resizeScale));
+        private Point ToThumbnail(Point offset)
+        {
+            return new Point((int)(offset.X * this._resizeScale), (int)(offset.Y * this._resizeScale));
+        }
 
         /// <summary>
         /// Where the next image lies from the previous one; the overlap direction names the side
@@ -648,8 +671,8 @@ namespace eTiling
         {
             get
             {
-                return radioOverlapLeft.Checked ? new Point(1, 0) : radioOverlapRight.Checked ? new Point(-1, 0)
-                     : radioOverlapTop.Checked ? new Point(0, 1) : new Point(0, -1);
+                return this.radioOverlapLeft.Checked ? new Point(1, 0) : this.radioOverlapRight.Checked ? new Point(-1, 0)
+                     : this.radioOverlapTop.Checked ? new Point(0, 1) : new Point(0, -1);
             }
         }
 
@@ -659,11 +682,11 @@ namespace eTiling
         /// </summary>
         private Point NextImageOffset()
         {
-            if (multiImageStandard.Count == 0)
+            if (this.multiImageStandard.Count == 0)
             {
                 return Point.Empty;
             }
-            return multiImageStandard[multiImageStandard.Count - 1].Offset;
+            return this.multiImageStandard[this.multiImageStandard.Count - 1].Offset;
         }
 
         /// <summary>
@@ -672,13 +695,13 @@ namespace eTiling
         /// </summary>
         private void UpdateOverlapDirection()
         {
-            Size size = _pLiveOverlapImage != null ? _pLiveOverlapImage.Size : Size.Empty;
-            double rate = (double)numericOverlap.Value / 100.0;
-            capturePanel.VisibleOverlap = checkOverlap.Checked;
-            capturePanel.Transparent = trackOverlap.Value;
-            capturePanel.OverlayOffset = new Point(-OverlapDirection.X * (size.Width - (int)(size.Width * rate)), -OverlapDirection.Y * (size.Height - (int)(size.Height * rate)));
-            capturePanel.OverlapRectangle = Rectangle.Intersect(new Rectangle(Point.Empty, size), new Rectangle(capturePanel.OverlayOffset, size));
-            capturePanel.Invalidate();
+            Size size = this._pLiveOverlapImage != null ? this._pLiveOverlapImage.Size : Size.Empty;
+            double rate = (double)this.numericOverlap.Value / 100.0;
+            this.capturePanel.VisibleOverlap = this.checkOverlap.Checked;
+            this.capturePanel.Transparent = this.trackOverlap.Value;
+            this.capturePanel.OverlayOffset = new Point(-this.OverlapDirection.X * (size.Width - (int)(size.Width * rate)), -this.OverlapDirection.Y * (size.Height - (int)(size.Height * rate)));
+            this.capturePanel.OverlapRectangle = Rectangle.Intersect(new Rectangle(Point.Empty, size), new Rectangle(this.capturePanel.OverlayOffset, size));
+            this.capturePanel.Invalidate();
         }
 
         /// <summary>
@@ -691,10 +714,10 @@ namespace eTiling
             {
                 return;
             }
-            var images = new[] { multiImageStandard[baseIndex], multiImageStandard[floating] };
-            var thumbs = new[] { multiImageThumbnail[baseIndex], multiImageThumbnail[floating] };
-            RunMatching(bgw => new ImageMapMatcher(images, thumbs, _pPreviousImage, _pRecentImage, _resizeScale, matchingPare, multiImageStandard, multiImageThumbnail).FreeMatch(bgw));
-            SetMatchedImages(baseIndex, floating);
+            var images = new[] { this.multiImageStandard[baseIndex], this.multiImageStandard[floating] };
+            var thumbs = new[] { this.multiImageThumbnail[baseIndex], this.multiImageThumbnail[floating] };
+            this.RunMatching(bgw => new ImageMapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage, this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail).FreeMatch(bgw));
+            this.SetMatchedImages(baseIndex, floating);
         }
 
         /// <summary>
@@ -703,9 +726,9 @@ namespace eTiling
         /// </summary>
         private void SetMatchedImages(int baseIndex, int floating)
         {
-            multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = baseIndex;
-            multiImageStandard.FloatingImageIndex = multiImageThumbnail.FloatingImageIndex = floating;
-            UpdateMultiImageFrame();
+            this.multiImageStandard.BaseImageIndex = this.multiImageThumbnail.BaseImageIndex = baseIndex;
+            this.multiImageStandard.FloatingImageIndex = this.multiImageThumbnail.FloatingImageIndex = floating;
+            this.UpdateMultiImageFrame();
         }
 
         /// <summary>Runs a matching job on a worker with the progress dialog.</summary>
@@ -727,27 +750,27 @@ namespace eTiling
                     ETMessageBox.Show(this, bgw.ErrorMessage, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
-            matchingPare.VisibleOverlay = true;
-            matchingPare.Invalidate(true);
-            if (_projectInfomation != null)
+            this.matchingPare.VisibleOverlay = true;
+            this.matchingPare.Invalidate(true);
+            if (this._projectInfomation != null)
             {
-                _projectInfomation.ModifiedLocation = true;
+                this._projectInfomation.ModifiedLocation = true;
             }
-            UpdateMultiImageFrame();
+            this.UpdateMultiImageFrame();
         }
 
         /// <summary>Matches all images again from their overlaps (grid or project layouts).</summary>
         private void MatchAllImages()
         {
-            if (multiImageStandard.Count < 2)
+            if (this.multiImageStandard.Count < 2)
             {
                 return;
             }
-            var images = multiImageStandard.Images.ToArray();
-            var thumbs = multiImageThumbnail.Images.ToArray();
-            RunMatching(bgw =>
+            var images = this.multiImageStandard.Images.ToArray();
+            var thumbs = this.multiImageThumbnail.Images.ToArray();
+            this.RunMatching(bgw =>
             {
-                using (var matcher = new ImageMapOverlapMatcher(images, thumbs, _pPreviousImage, _pRecentImage, _resizeScale, matchingPare, multiImageStandard, multiImageThumbnail))
+                using (var matcher = new ImageMapOverlapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage, this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail))
                 {
                     matcher.DoMatch(bgw);
                 }
@@ -757,55 +780,58 @@ namespace eTiling
         /// <summary>Gives every thumbnail the scaled place of its full-size image.</summary>
         private void SyncThumbnailOffsets()
         {
-            for (int i = 0; i < multiImageStandard.Count && i < multiImageThumbnail.Count; i++)
+            for (int i = 0; i < this.multiImageStandard.Count && i < this.multiImageThumbnail.Count; i++)
             {
-                multiImageThumbnail[i].Offset = ToThumbnail(multiImageStandard[i].Offset);
+                this.multiImageThumbnail[i].Offset = this.ToThumbnail(this.multiImageStandard[i].Offset);
             }
         }
 
         private void UpdateMultiImageFrame()
         {
-            multiImageStandard.UpdateFrame();
-            multiImageThumbnail.UpdateFrame();
-            multiImageStandard.Invalidate();
-            multiImageThumbnail.Invalidate();
+            this.multiImageStandard.UpdateFrame();
+            this.multiImageThumbnail.UpdateFrame();
+            this.multiImageStandard.Invalidate();
+            this.multiImageThumbnail.Invalidate();
         }
 
-        private void UpdateMagnification() => multiImageZoomController.UpdateMagnification(null, null, true);
+        private void UpdateMagnification()
+        {
+            this.multiImageZoomController.UpdateMagnification(null, null, true);
+        }
 
         /// <summary>
         /// Removes the floating image from both panels (back to the tray in file mode).
         /// </summary>
         private void DeleteSelectedImage(bool backToTray = false)
         {
-            int index = multiImageStandard.FloatingImageIndex;
-            if (index < 0 || index >= multiImageStandard.Count)
+            int index = this.multiImageStandard.FloatingImageIndex;
+            if (index < 0 || index >= this.multiImageStandard.Count)
             {
                 return;
             }
-            if (backToTray && currentViewingMode == ViewingMode.File)
+            if (backToTray && this.currentViewingMode == ViewingMode.File)
             {
-                imageTray.AddFileList(new[] { multiImageStandard[index].ImageFileData });
+                this.imageTray.AddFileList(new[] { this.multiImageStandard[index].ImageFileData });
             }
-            multiImageStandard.DeleteImage(index);
-            multiImageThumbnail.DeleteImage(index);
-            int last = multiImageStandard.Count - 1;
-            multiImageStandard.FloatingImageIndex = multiImageThumbnail.FloatingImageIndex = last;
-            if (multiImageStandard.BaseImageIndex > last || multiImageStandard.BaseImageIndex == index)
+            this.multiImageStandard.DeleteImage(index);
+            this.multiImageThumbnail.DeleteImage(index);
+            int last = this.multiImageStandard.Count - 1;
+            this.multiImageStandard.FloatingImageIndex = this.multiImageThumbnail.FloatingImageIndex = last;
+            if (this.multiImageStandard.BaseImageIndex > last || this.multiImageStandard.BaseImageIndex == index)
             {
-                multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = last >= 0 ? 0 : -1;
+                this.multiImageStandard.BaseImageIndex = this.multiImageThumbnail.BaseImageIndex = last >= 0 ? 0 : -1;
             }
-            matchingPare.PreviousImage = matchingPare.RecentImage = null;
-            UpdateMultiImageFrame();
-            if (imageZoomControl.ButtonZoomFit.Checked)
+            this.matchingPare.PreviousImage = this.matchingPare.RecentImage = null;
+            this.UpdateMultiImageFrame();
+            if (this.imageZoomControl.ButtonZoomFit.Checked)
             {
-                UpdateMagnification();
+                this.UpdateMagnification();
             }
-            if (currentViewingMode == ViewingMode.LiveWideVision)
+            if (this.currentViewingMode == ViewingMode.LiveWideVision)
             {
-                UpdateLiveWideVisionControls();
+                this.UpdateLiveWideVisionControls();
             }
-            UpdateControls();
+            this.UpdateControls();
         }
 
         /// <summary>
@@ -813,46 +839,52 @@ namespace eTiling
         /// </summary>
         private void ClearAllCaptureImages(bool discard)
         {
-            if (!discard && currentViewingMode != ViewingMode.File && multiImageStandard.Count > 0 &&
+            if (!discard && this.currentViewingMode != ViewingMode.File && this.multiImageStandard.Count > 0 &&
                 ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
             {
                 return;
             }
-            if (!discard && currentViewingMode == ViewingMode.File && multiImageStandard.Count > 0)
+            if (!discard && this.currentViewingMode == ViewingMode.File && this.multiImageStandard.Count > 0)
             {
-                imageTray.AddFileList(multiImageStandard.Images.ToArray().Select(i => i.ImageFileData).ToArray());
+                this.imageTray.AddFileList(this.multiImageStandard.Images.ToArray().Select(i => i.ImageFileData).ToArray());
             }
-            multiImageStandard.Clear();
-            multiImageThumbnail.Clear();
-            multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = -1;
-            multiImageStandard.FloatingImageIndex = multiImageThumbnail.FloatingImageIndex = -1;
-            _liveWideVisionPrevCaptureDib = null;
-            matchingPare.PreviousImage = matchingPare.RecentImage = null;
-            _saveImageNum = 0;
-            levelCorrectionPoints.Clear();
-            multiImageStandard.D2Figures.Clear();
-            multiImageThumbnail.D2Figures.Clear();
-            textCaptureFile.Text = "";
-            UpdateMultiImageFrame();
-            if (currentViewingMode == ViewingMode.LiveWideVision)
+            this.multiImageStandard.Clear();
+            this.multiImageThumbnail.Clear();
+            this.multiImageStandard.BaseImageIndex = this.multiImageThumbnail.BaseImageIndex = -1;
+            this.multiImageStandard.FloatingImageIndex = this.multiImageThumbnail.FloatingImageIndex = -1;
+            this._liveWideVisionPrevCaptureDib = null;
+            this.matchingPare.PreviousImage = this.matchingPare.RecentImage = null;
+            this._saveImageNum = 0;
+            this.levelCorrectionPoints.Clear();
+            this.multiImageStandard.D2Figures.Clear();
+            this.multiImageThumbnail.D2Figures.Clear();
+            this.textCaptureFile.Text = "";
+            this.UpdateMultiImageFrame();
+            if (this.currentViewingMode == ViewingMode.LiveWideVision)
             {
-                UpdateLiveWideVisionControls();
+                this.UpdateLiveWideVisionControls();
             }
-            UpdateControls();
+            this.UpdateControls();
         }
 
         /// <summary>Sets the size the images are shown at and the scale of the thumbnails.</summary>
         private void SetImageSize(int width, int height, JaldanixPixelFormat format, double resizeScale, ETColorPalette palette)
         {
-            _resizeScale = resizeScale;
-            multiImageZoomController.ResizeScale = (double)Math.Max((int)(width * resizeScale), 1) / Math.Max(width, 1);
-            multiImageThumbnail.ScaleZoom = resizeScale;
+            this._resizeScale = resizeScale;
+            this.multiImageZoomController.ResizeScale = (double)Math.Max((int)(width * resizeScale), 1) / Math.Max(width, 1);
+            this.multiImageThumbnail.ScaleZoom = resizeScale;
         }
 
         /// <summary>Thumbnail scale: 320 pixels on the longer side, 0.3125 up to 1024 pixels.</summary>
-        private static double CalculateResizeScale(int width, int height) => 320.0 / Math.Max(Math.Max(width, height), ResampledSizeMax);
+        private static double CalculateResizeScale(int width, int height)
+        {
+            return 320.0 / Math.Max(Math.Max(width, height), ResampledSizeMax);
+        }
 
-        private static Size CalculateResizeDibSize(Size size, double scale) => TilingUtility.CalculateResizeImageSize(size.Width, size.Height, scale);
+        private static Size CalculateResizeDibSize(Size size, double scale)
+        {
+            return TilingUtility.CalculateResizeImageSize(size.Width, size.Height, scale);
+        }
 
         private void SaveHeigtMap(ArrayList heightMaps, string path)
         {
@@ -868,7 +900,7 @@ namespace eTiling
         {
             get
             {
-                Size s = _liveWideVisionImage.Size;
+                Size s = this._liveWideVisionImage.Size;
                 return new Rectangle(s.Width / 4, s.Height / 4, s.Width / 2, s.Height / 2);
             }
         }
@@ -876,11 +908,11 @@ namespace eTiling
         /// <summary>Makes image index of the panels the base the live image is matched against.</summary>
         private void LiveWideVisionChangeBaseImage(int index)
         {
-            _liveWideVisionPrevCaptureDib = LiveWideVisionCaptureMatchingImagePanel[index];
-            ChangeBaseImage(LiveWideVisionLiveMatchingImagePanel[index], liveWideVisionLiveMatching.ChangeBaseImage);
-            ChangeBaseImage(_liveWideVisionPrevCaptureDib, liveWideVisionCaptureMathching.ChangeBaseImage);
-            multiImageStandard.BaseImageIndex = multiImageThumbnail.BaseImageIndex = index;
-            LiveWideVisionSetLastCaptureImageFrame();
+            this._liveWideVisionPrevCaptureDib = this.LiveWideVisionCaptureMatchingImagePanel[index];
+            ChangeBaseImage(this.LiveWideVisionLiveMatchingImagePanel[index], this.liveWideVisionLiveMatching.ChangeBaseImage);
+            ChangeBaseImage(this._liveWideVisionPrevCaptureDib, this.liveWideVisionCaptureMathching.ChangeBaseImage);
+            this.multiImageStandard.BaseImageIndex = this.multiImageThumbnail.BaseImageIndex = index;
+            this.LiveWideVisionSetLastCaptureImageFrame();
         }
 
         private static void ChangeBaseImage(ThumbDibImage image, Action<IntPtr> change)
@@ -899,13 +931,13 @@ namespace eTiling
         /// <summary>Frames the base image of the live matching in both panels.</summary>
         private void LiveWideVisionSetLastCaptureImageFrame()
         {
-            for (int i = 0; i < multiImageStandard.Count; i++)
+            for (int i = 0; i < this.multiImageStandard.Count; i++)
             {
-                bool isBase = i == multiImageStandard.BaseImageIndex;
-                multiImageStandard[i].VisibleFixedFrame = multiImageThumbnail[i].VisibleFixedFrame = isBase;
+                bool isBase = i == this.multiImageStandard.BaseImageIndex;
+                this.multiImageStandard[i].VisibleFixedFrame = this.multiImageThumbnail[i].VisibleFixedFrame = isBase;
             }
-            multiImageStandard.Invalidate();
-            multiImageThumbnail.Invalidate();
+            this.multiImageStandard.Invalidate();
+            this.multiImageThumbnail.Invalidate();
         }
 
         /// <summary>
@@ -913,25 +945,29 @@ namespace eTiling
         /// </summary>
         private void LiveWideVisionUpdateIndicator(IntPtr imageData)
         {
-            if (checkFocusIndicator.Checked)
+            if (this.checkFocusIndicator.Checked)
             {
                 double focus;
-                JaldanixProcessing.JaldanixGetFocusValue(imageData, liveWideVisionIndicatorArea, out focus);
-                maxFocusValue = Math.Max(maxFocusValue, focus);
-                textFocus.Text = focus.ToString("F1");
-                textMaxFocus.Text = maxFocusValue.ToString("F1");
-                ultraProgressFocus.Value = maxFocusValue > 0 ? (int)(focus * ultraProgressFocus.Maximum / maxFocusValue) : 0;
+                JaldanixProcessing.JaldanixGetFocusValue(imageData, this.liveWideVisionIndicatorArea, out focus);
+                this.maxFocusValue = Math.Max(this.maxFocusValue, focus);
+                this.textFocus.Text = focus.ToString("F1");
+                this.textMaxFocus.Text = this.maxFocusValue.ToString("F1");
+                this.ultraProgressFocus.Value = this.maxFocusValue > 0 ? (int)(focus * this.ultraProgressFocus.Maximum / this.maxFocusValue) : 0;
             }
-            if (checkPixelValue.Checked)
+            if (this.checkPixelValue.Checked)
             {
                 int a, b, c;
-                if (radioPixelValueRGB.Checked)
-                    JaldanixProcessing.JaldanixGetAverageValueRGB(imageData, liveWideVisionIndicatorArea, out a, out b, out c);
+                if (this.radioPixelValueRGB.Checked)
+                {
+                    JaldanixProcessing.JaldanixGetAverageValueRGB(imageData, this.liveWideVisionIndicatorArea, out a, out b, out c);
+                }
                 else
-                    JaldanixProcessing.JaldanixGetAverageValueHLS(imageData, liveWideVisionIndicatorArea, out a, out b, out c);
-                textPixelValue1.Text = a.ToString();
-                textPixelValue2.Text = b.ToString();
-                textPixelValue3.Text = c.ToString();
+                {
+                    JaldanixProcessing.JaldanixGetAverageValueHLS(imageData, this.liveWideVisionIndicatorArea, out a, out b, out c);
+                }
+                this.textPixelValue1.Text = a.ToString();
+                this.textPixelValue2.Text = b.ToString();
+                this.textPixelValue3.Text = c.ToString();
             }
         }
 
@@ -940,30 +976,30 @@ namespace eTiling
         /// </summary>
         private void LiveWideVisionMultiImagePanelImageRemoved(object sender, ImageCollectionChangedEventArgs e)
         {
-            if (e.Image != _liveWideVisionPrevCaptureDib || sender != LiveWideVisionCaptureMatchingImagePanel.Images)
+            if (e.Image != this._liveWideVisionPrevCaptureDib || sender != this.LiveWideVisionCaptureMatchingImagePanel.Images)
             {
                 return;
             }
-            _liveWideVisionPrevCaptureDib = null;
-            int last = LiveWideVisionCaptureMatchingImagePanel.Count - 1;
-            if (last >= 0 && LiveWideVisionLiveMatchingImagePanel.Count > last)
+            this._liveWideVisionPrevCaptureDib = null;
+            int last = this.LiveWideVisionCaptureMatchingImagePanel.Count - 1;
+            if (last >= 0 && this.LiveWideVisionLiveMatchingImagePanel.Count > last)
             {
-                BeginInvoke((MethodInvoker)(() => LiveWideVisionChangeBaseImage(last)));
+                this.BeginInvoke((MethodInvoker)(() => this.LiveWideVisionChangeBaseImage(last)));
             }
         }
 
         /// <summary>The live image was dragged in the full-size panel: the thumbnail follows.</summary>
         private void standardLiveImageDragged(object sender, EventArgs e)
         {
-            _liveWideVisionImageThumb.Offset = ToThumbnail(_liveWideVisionImage.Offset);
-            InvalidateLiveWideVisionView();
+            this._liveWideVisionImageThumb.Offset = this.ToThumbnail(this._liveWideVisionImage.Offset);
+            this.InvalidateLiveWideVisionView();
         }
 
         private void thumbnailLiveImageDragged(object sender, EventArgs e)
         {
-            Point p = _liveWideVisionImageThumb.Offset;
-            _liveWideVisionImage.Offset = new Point((int)(p.X / _resizeScale), (int)(p.Y / _resizeScale));
-            InvalidateLiveWideVisionView();
+            Point p = this._liveWideVisionImageThumb.Offset;
+            this._liveWideVisionImage.Offset = new Point((int)(p.X / this._resizeScale), (int)(p.Y / this._resizeScale));
+            this.InvalidateLiveWideVisionView();
         }
         #endregion
 
@@ -975,40 +1011,40 @@ namespace eTiling
 
         public CalibrationItem[] Calibrations
         {
-            get { return calibrations.ToArray(); }
+            get { return this.calibrations.ToArray(); }
         }
 
         public void SelectCalibration(string _name)
         {
-            CalibrationItem item = calibrations.Find(c => c.CalibrationName == _name);
-            if (item != null && item != currentCalibration)
+            CalibrationItem item = this.calibrations.Find(c => c.CalibrationName == _name);
+            if (item != null && item != this.currentCalibration)
             {
-                currentCalibration = item;
-                SaveCalibrations();
-                UpdateCalibrationCombo();
+                this.currentCalibration = item;
+                this.SaveCalibrations();
+                this.UpdateCalibrationCombo();
             }
         }
 
         /// <summary>The saved calibration list, "default" (1 pixel) first.</summary>
         private void LoadCalibrations()
         {
-            calibrations.Clear();
-            calibrations.Add(new CalibrationItem("default", 1.0, 1.0, "pixel"));
+            this.calibrations.Clear();
+            this.calibrations.Add(new CalibrationItem("default", 1.0, 1.0, "pixel"));
             CalibrationItem[] items;
             CalibrationItem selected = null;
             if (File.Exists(CalibrationFilePath) && CalibrationListPersister.Load(CalibrationFilePath, out items, out selected))
             {
-                calibrations.AddRange(items.Where(c => c.CalibrationName.Trim() != "default"));
+                this.calibrations.AddRange(items.Where(c => c.CalibrationName.Trim() != "default"));
             }
-            currentCalibration = calibrations.Find(c => c.Equals(selected)) ?? calibrations.Find(c => selected != null && c.CalibrationName == selected.CalibrationName) ?? calibrations[0];
-            UpdateCalibrationCombo();
+            this.currentCalibration = this.calibrations.Find(c => c.Equals(selected)) ?? this.calibrations.Find(c => selected != null && c.CalibrationName == selected.CalibrationName) ?? this.calibrations[0];
+            this.UpdateCalibrationCombo();
         }
 
         private void SaveCalibrations()
         {
             try
             {
-                CalibrationListPersister.Save(CalibrationFilePath, calibrations.ToArray(), currentCalibration);
+                CalibrationListPersister.Save(CalibrationFilePath, this.calibrations.ToArray(), this.currentCalibration);
             }
             catch (DiskFreeSpaceException ex)
             {
@@ -1022,33 +1058,33 @@ namespace eTiling
         /// </summary>
         private void SelectCalibrationValueAddNew(CalibrationItem item)
         {
-            CalibrationItem found = calibrations.Find(c => c.Equals(item));
+            CalibrationItem found = this.calibrations.Find(c => c.Equals(item));
             if (found == null)
             {
                 string name = item.CalibrationName;
-                for (int n = 2; calibrations.Exists(c => c.CalibrationName == item.CalibrationName); n++)
+                for (int n = 2; this.calibrations.Exists(c => c.CalibrationName == item.CalibrationName); n++)
                 {
                     item.CalibrationName = string.Format("{0}({1})", name, n);
                 }
-                calibrations.Add(found = item);
+                this.calibrations.Add(found = item);
             }
-            currentCalibration = found;
-            SaveCalibrations();
-            UpdateCalibrationCombo();
+            this.currentCalibration = found;
+            this.SaveCalibrations();
+            this.UpdateCalibrationCombo();
         }
 
         /// <summary>Fills the calibration box and gives the panels the current calibration.</summary>
         private void UpdateCalibrationCombo()
         {
-            cmbCalibrationList.Items.Clear();
-            cmbCalibrationList.Items.AddRange(calibrations.Select(c => (object)c.CalibrationName).ToArray());
-            cmbCalibrationList.SelectedIndex = calibrations.IndexOf(currentCalibration);
-            foreach (var panel in new[] { multiImageStandard, multiImageThumbnail })
+            this.cmbCalibrationList.Items.Clear();
+            this.cmbCalibrationList.Items.AddRange(this.calibrations.Select(c => (object)c.CalibrationName).ToArray());
+            this.cmbCalibrationList.SelectedIndex = this.calibrations.IndexOf(this.currentCalibration);
+            foreach (var panel in new[] { this.multiImageStandard, this.multiImageThumbnail })
             {
-                panel.SourceImageCalibration = currentCalibration.CalibrationValueX;
-                panel.SetScaleUnit(currentCalibration.CalibrationUnit);
+                panel.SourceImageCalibration = this.currentCalibration.CalibrationValueX;
+                panel.SetScaleUnit(this.currentCalibration.CalibrationUnit);
             }
-            capturePanel.SourceImageCalibration = currentCalibration.CalibrationValueX;
+            this.capturePanel.SourceImageCalibration = this.currentCalibration.CalibrationValueX;
         }
         #endregion
 
@@ -1077,14 +1113,14 @@ namespace eTiling
                 ETMessageBox.Show(this, ApplicationProductLevel.DisableSelectFileMessage, TilingConfig.ApplicationTitle);
                 return false;
             }
-            if (multiImageStandard.Count > 0 || imageTray.ThumbImageCount > 0)
+            if (this.multiImageStandard.Count > 0 || this.imageTray.ThumbImageCount > 0)
             {
                 if (ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
                 {
                     return false;
                 }
             }
-            CloseProject();
+            this.CloseProject();
             string extension = null;
             bool exist3D = false, useColor = false;
             using (var bgw = new BackgroundWorkerET())
@@ -1107,8 +1143,8 @@ namespace eTiling
                     return false;
                 }
             }
-            bool loaded = LoadFiles(files, extension, exist3D, useColor);
-            UpdateControls();
+            bool loaded = this.LoadFiles(files, extension, exist3D, useColor);
+            this.UpdateControls();
             return loaded;
         }
 
@@ -1130,27 +1166,27 @@ namespace eTiling
                 ETMessageBox.Show(this, string.Format("{0}\n{1}", MessageResource.LoadImageFileFailed, path), MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
-            if (list.Count == 0 || !LoadFileList(list.GetEnumerator().Select(i => i.File).ToList()))
+            if (list.Count == 0 || !this.LoadFileList(list.GetEnumerator().Select(i => i.File).ToList()))
             {
                 return false;
             }
             Point baseOffset = reader.ProjectInformation.BaseImageOffset;
-            for (int i = 0; i < list.Count && imageTray.ThumbImageCount > 0; i++)
+            for (int i = 0; i < list.Count && this.imageTray.ThumbImageCount > 0; i++)
             {
-                PlaceTrayImage(0, new Point(list[i].OffsetX + baseOffset.X, list[i].OffsetY + baseOffset.Y));
+                this.PlaceTrayImage(0, new Point(list[i].OffsetX + baseOffset.X, list[i].OffsetY + baseOffset.Y));
             }
-            _projectInfomation = reader.ProjectInformation;
+            this._projectInfomation = reader.ProjectInformation;
             if (reader.IsFoundScaleAppearance)
             {
-                multiImageStandard.ScaleAppear = multiImageThumbnail.ScaleAppear = reader.ScaleAppearance;
-                multiImageStandard.VisibleScale = multiImageThumbnail.VisibleScale = reader.IsVisibleScale;
+                this.multiImageStandard.ScaleAppear = this.multiImageThumbnail.ScaleAppear = reader.ScaleAppearance;
+                this.multiImageStandard.VisibleScale = this.multiImageThumbnail.VisibleScale = reader.IsVisibleScale;
             }
-            if (match || commonProps.TilingProperty.MatchAfterOpenProject)
+            if (match || this.commonProps.TilingProperty.MatchAfterOpenProject)
             {
-                MatchAllImages();
+                this.MatchAllImages();
             }
-            imageZoomControl.ButtonZoomFit.Checked = true;
-            UpdateMagnification();
+            this.imageZoomControl.ButtonZoomFit.Checked = true;
+            this.UpdateMagnification();
             return true;
         }
 
@@ -1159,12 +1195,12 @@ namespace eTiling
         /// </summary>
         private void PlaceTrayImage(int index, Point? offset)
         {
-            ImageFileData imageFile = imageTray[index].SrcImageFileData;
+            ImageFileData imageFile = this.imageTray[index].SrcImageFileData;
             IFileMapDIB standard, thumbnail;
-            CreateFileMapDibs(imageFile, out standard, out thumbnail);
-            imageTray.DeleteThumbImage(index);
-            AddImage(imageFile, standard, thumbnail, offset ?? NextImageOffset());
-            UpdateMagnification();
+            this.CreateFileMapDibs(imageFile, out standard, out thumbnail);
+            this.imageTray.DeleteThumbImage(index);
+            this.AddImage(imageFile, standard, thumbnail, offset ?? this.NextImageOffset());
+            this.UpdateMagnification();
         }
 
         /// <summary>
@@ -1174,34 +1210,34 @@ namespace eTiling
         /// </summary>
         private void SaveProject(bool saveAs)
         {
-            if (multiImageStandard.Count == 0)
+            if (this.multiImageStandard.Count == 0)
             {
                 return;
             }
-            bool visibleScale = multiImageStandard.VisibleScale;
-            ScaleAppearance scale = multiImageStandard.ScaleAppear;
+            bool visibleScale = this.multiImageStandard.VisibleScale;
+            ScaleAppearance scale = this.multiImageStandard.ScaleAppear;
             CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
             if (cas != null)
             {
-                _projectInfomation = _projectInfomation ?? new ProjectInformation();
-                _projectInfomation.ProjectName = Path.GetFileNameWithoutExtension(cas.ProjectFileName);
-                _projectInfomation.ProjectPath = cas.ProjectFileName;
-                cas.SaveProject(multiImageStandard.Images.ToArray());
+                this._projectInfomation = this._projectInfomation ?? new ProjectInformation();
+                this._projectInfomation.ProjectName = Path.GetFileNameWithoutExtension(cas.ProjectFileName);
+                this._projectInfomation.ProjectPath = cas.ProjectFileName;
+                cas.SaveProject(this.multiImageStandard.Images.ToArray());
             }
-            if (!saveAs && _projectInfomation != null && !string.IsNullOrEmpty(_projectInfomation.ProjectPath)
-                && (File.Exists(_projectInfomation.ProjectPath) || cas != null))
+            if (!saveAs && this._projectInfomation != null && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
+                && (File.Exists(this._projectInfomation.ProjectPath) || cas != null))
             {
-                _projectInfomation.CalibrationX = _projectInfomation.CalibrationY = currentCalibration.CalibrationValueX;
-                new ProjectFileWriter(multiImageStandard.Images, _projectInfomation, visibleScale, scale, fileType).WriteProjectFile(true);
+                this._projectInfomation.CalibrationX = this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueX;
+                new ProjectFileWriter(this.multiImageStandard.Images, this._projectInfomation, visibleScale, scale, this.fileType).WriteProjectFile(true);
                 return;
             }
-            string folder = _projectInfomation != null && !string.IsNullOrEmpty(_projectInfomation.ProjectPath)
-                ? Path.GetDirectoryName(_projectInfomation.ProjectPath) : commonProps.CaptureProp.FolderPath;
-            using (var form = new FormSaveProject(folder, multiImageStandard.Images, _projectInfomation, visibleScale, scale, fileType))
+            string folder = this._projectInfomation != null && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
+                ? Path.GetDirectoryName(this._projectInfomation.ProjectPath) : this.commonProps.CaptureProp.FolderPath;
+            using (var form = new FormSaveProject(folder, this.multiImageStandard.Images, this._projectInfomation, visibleScale, scale, this.fileType))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
-                    _projectInfomation = form.ProjectInfo;
+                    this._projectInfomation = form.ProjectInfo;
                 }
             }
         }
@@ -1209,29 +1245,29 @@ namespace eTiling
         /// <summary>Removes every image from the panels and the tray.</summary>
         private void CloseProject()
         {
-            ClearAllCaptureImages(true);
-            imageTray.Clear();
-            additionalProviders.Clear();
-            _projectInfomation = null;
-            _bExist3DData = false;
-            chkLevelCorrection.Checked = false;
-            UpdateControls();
+            this.ClearAllCaptureImages(true);
+            this.imageTray.Clear();
+            this.additionalProviders.Clear();
+            this._projectInfomation = null;
+            this._bExist3DData = false;
+            this.chkLevelCorrection.Checked = false;
+            this.UpdateControls();
         }
 
         /// <summary>The export dialog of the edition for the images shown.</summary>
         private void ExportImages()
         {
-            if (multiImageStandard.Count == 0)
+            if (this.multiImageStandard.Count == 0)
             {
                 return;
             }
-            RunWithLivePaused(() =>
+            this.RunWithLivePaused(() =>
             {
-                using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(multiImageStandard.Images.ToArray()), additionalProviders,
-                    multiImageStandard.ScaleAppear, currentCalibration.CalibrationName, currentCalibration.CalibrationValueX, currentCalibration.CalibrationUnit))
+                using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
+                    this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
                 {
-                    form.WinROOFBridge = wrBridge;
-                    form.LevelCorrectionPoints = levelCorrectionPoints.Count == 4 ? levelCorrectionPoints.ToArray() : null;
+                    form.WinROOFBridge = this.wrBridge;
+                    form.LevelCorrectionPoints = this.levelCorrectionPoints.Count == 4 ? this.levelCorrectionPoints.ToArray() : null;
                     form.ShowDialog(this);
                 }
             });
@@ -1242,8 +1278,8 @@ namespace eTiling
         {
             get
             {
-                int i = multiImageStandard.FloatingImageIndex;
-                return multiImageStandard.Count == 0 ? null : multiImageStandard[i >= 0 && i < multiImageStandard.Count ? i : 0];
+                int i = this.multiImageStandard.FloatingImageIndex;
+                return this.multiImageStandard.Count == 0 ? null : this.multiImageStandard[i >= 0 && i < this.multiImageStandard.Count ? i : 0];
             }
         }
         #endregion
