@@ -31,7 +31,7 @@ namespace eTiling
         #region Form
         private void FormMain_Load(object sender, EventArgs e)
         {
-            this.cmbCalibrationList.SelectedIndexChanged += (s, args) => this.SelectCalibration(this.cmbCalibrationList.Text);
+            this.cmbCalibrationList.SelectedIndexChanged += new System.EventHandler(this.cmbCalibrationList_SelectedIndexChanged);
             bool product = !ApplicationProductLevel.IsNonProduct;
             this.cameraModeMenuItem.Enabled = product && (ProtectCheck.ProtectChecker.HasWinROOFLicense || ProtectCheck.ProtectChecker.HasLiveOption);
             this.liveWideVisionModeMenuItem.Enabled = product;
@@ -471,24 +471,29 @@ namespace eTiling
                 {
                     var item = (ToolStripMenuItem)menu.Items.Add(scale + "%");
                     item.Checked = setting.ApplicationScale == scale;
-                    item.Click += (s, args) =>
-                    {
-                        using (var changed = new ApplicationScaleSetting())
-                        {
-                            changed.Reload();
-                            if (changed.ApplicationScale == scale)
-                            {
-                                return;
-                            }
-                            changed.ApplicationScale = scale;
-                            changed.Save();
-                        }
-                        this.isChangeScale = true;
-                        this.Close();
-                    };
+                    item.Tag = scale;
+                    item.Click += new System.EventHandler(this.windowScaleItem_Click);
                 }
             }
             menu.Show(Cursor.Position);
+        }
+
+        /// <summary>Saves the scale of the item chosen and closes the window, unless it is the present one.</summary>
+        private void windowScaleItem_Click(object sender, EventArgs e)
+        {
+            int scale = (int)((ToolStripItem)sender).Tag;
+            using (var changed = new ApplicationScaleSetting())
+            {
+                changed.Reload();
+                if (changed.ApplicationScale == scale)
+                {
+                    return;
+                }
+                changed.ApplicationScale = scale;
+                changed.Save();
+            }
+            this.isChangeScale = true;
+            this.Close();
         }
 
         private void showHelpMenuItem_Click(object sender, EventArgs e)
@@ -561,6 +566,11 @@ namespace eTiling
         private void cmbCalibrationList_Click(object sender, EventArgs e)
         {
             this.LoadCalibrations();
+        }
+
+        private void cmbCalibrationList_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            this.SelectCalibration(this.cmbCalibrationList.Text);
         }
         #endregion
 
@@ -1207,14 +1217,17 @@ namespace eTiling
             {
                 var item = (ToolStripMenuItem)menu.Items.Add(type.GetName() ?? type.ToString());
                 item.Checked = type == MicroscopeManager.MicroscopeType;
-                MicroscopeType chosen = type;
-                item.Click += (s, args) =>
-                {
-                    MicroscopeManager.StartControl(chosen, this, null);
-                    this.chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
-                };
+                item.Tag = type;
+                item.Click += new System.EventHandler(this.microscopeTypeItem_Click);
             }
             menu.Show(Cursor.Position);
+        }
+
+        /// <summary>Starts the microscope control on the microscope of the item chosen.</summary>
+        private void microscopeTypeItem_Click(object sender, EventArgs e)
+        {
+            MicroscopeManager.StartControl((MicroscopeType)((ToolStripItem)sender).Tag, this, null);
+            this.chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
         }
 
         private void menuItemCameraSelect_Click(object sender, EventArgs e)
