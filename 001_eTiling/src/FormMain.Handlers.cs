@@ -981,10 +981,18 @@ namespace eTiling
             Point p = this.multiImageStandard[index].Offset;
             switch (key & Keys.KeyCode)
             {
-                case Keys.Left: p.X -= step; break;
-                case Keys.Right: p.X += step; break;
-                case Keys.Up: p.Y -= step; break;
-                case Keys.Down: p.Y += step; break;
+                case Keys.Left:
+                    p.X -= step;
+                    break;
+                case Keys.Right:
+                    p.X += step;
+                    break;
+                case Keys.Up:
+                    p.Y -= step;
+                    break;
+                case Keys.Down:
+                    p.Y += step;
+                    break;
             }
             this.multiImageStandard[index].Offset = p;
             this.SyncThumbnailOffsets();

@@ -120,7 +120,7 @@ namespace eTiling
                 ultraCheckLiveWideVisionVisible.Checked = true;
             else
                 UpdateLiveWideVisionControls();
-            UpdateControls();
+            this.UpdateControls();
         }
 
 

@@ -34,6 +34,7 @@ namespace eTiling
     /// </summary>
     public partial class FormMain : Form, IMicroscopeCalibrationManager
     {
+        #region Viewing mode and constants
         public enum ViewingMode
         {
             File,
@@ -45,41 +46,199 @@ namespace eTiling
         private const int ResampledSizeMin = 64;
         private const int LiveWideVisionTimerInitInterval = 66;
         private const int VcamQuitWait = 500;
+        #endregion
 
         #region Designer controls
         private System.ComponentModel.Container components;
-        private Button btnDisplayRange, btnExit, btnLevelCorrectionCancel, btnLevelCorrectionClear, btnLevelCorrectionSpecify, buttonLiveWideVisionCapture, buttonLiveZoomFit, buttonLiveZoomIn, buttonLiveZoomOut, buttonLiveZoomPixel, buttonStartLiveWideVision, buttonStopLiveWideVision, ultraButtonCameraExport, ultraButtonCameraSetting, ultraButtonCaptureClearAll, ultraButtonCaptureClearOne, ultraButtonDoAll, ultraButtonDoStep, ultraButtonExport, ultraButtonFile, ultraButtonFocus, ultraButtonFocusReset, ultraButtonInputCameraCapture, ultraButtonInputFreeze, ultraButtonInputLive, ultraButtonInputTurn, ultraButtonLiveWideVisionClearAll, ultraButtonLiveWideVisionClearOne, ultraButtonLiveWideVisionExport, ultraButtonLiveWideVisionSetting, ultraButtonPointMatching, ultraButtonReConstract, ultraButtonSaveBackImage, ultraButtonSetIndicatorRect, ultraButtonShedingProperty, ultraButtonTilingProperty;
+        private Button btnDisplayRange;
+        private Button btnExit;
+        private Button btnLevelCorrectionCancel;
+        private Button btnLevelCorrectionClear;
+        private Button btnLevelCorrectionSpecify;
+        private Button buttonLiveWideVisionCapture;
+        private Button buttonLiveZoomFit;
+        private Button buttonLiveZoomIn;
+        private Button buttonLiveZoomOut;
+        private Button buttonLiveZoomPixel;
+        private Button buttonStartLiveWideVision;
+        private Button buttonStopLiveWideVision;
+        private Button ultraButtonCameraExport;
+        private Button ultraButtonCameraSetting;
+        private Button ultraButtonCaptureClearAll;
+        private Button ultraButtonCaptureClearOne;
+        private Button ultraButtonDoAll;
+        private Button ultraButtonDoStep;
+        private Button ultraButtonExport;
+        private Button ultraButtonFile;
+        private Button ultraButtonFocus;
+        private Button ultraButtonFocusReset;
+        private Button ultraButtonInputCameraCapture;
+        private Button ultraButtonInputFreeze;
+        private Button ultraButtonInputLive;
+        private Button ultraButtonInputTurn;
+        private Button ultraButtonLiveWideVisionClearAll;
+        private Button ultraButtonLiveWideVisionClearOne;
+        private Button ultraButtonLiveWideVisionExport;
+        private Button ultraButtonLiveWideVisionSetting;
+        private Button ultraButtonPointMatching;
+        private Button ultraButtonReConstract;
+        private Button ultraButtonSaveBackImage;
+        private Button ultraButtonSetIndicatorRect;
+        private Button ultraButtonShedingProperty;
+        private Button ultraButtonTilingProperty;
         private CheckBox ultraCheckLiveWideVisionVisible;
         private FolderBrowserDialog captomatorFolderBrowserDialog;
-        private GroupBox groupCamera, groupCaptureFolder, groupCorrection, groupManualAdjust;
-        private Label label1, labelFocus, labelLiveOpacity, labelLiveOpacity1, labelLiveOpacity2, labelMaxFocus, labelOpacity, labelOverlap, labelPixelValue1, labelPixelValue2, labelPixelValue3;
+        private GroupBox groupCamera;
+        private GroupBox groupCaptureFolder;
+        private GroupBox groupCorrection;
+        private GroupBox groupManualAdjust;
+        private Label label1;
+        private Label labelFocus;
+        private Label labelLiveOpacity;
+        private Label labelLiveOpacity1;
+        private Label labelLiveOpacity2;
+        private Label labelMaxFocus;
+        private Label labelOpacity;
+        private Label labelOverlap;
+        private Label labelPixelValue1;
+        private Label labelPixelValue2;
+        private Label labelPixelValue3;
         private MenuStrip mnuMain;
         private CapturePanel capturePanel;
-        private MultiImagePanel multiImageStandard, multiImageThumbnail;
-        private Panel panel1, pnlCameraModeInn, pnlCameraModeView, pnlFileModeView, pnlFocusIndicator, pnlImageTray, pnlLevelCorrection, pnlLiveWideVision, pnlMatching, pnlMultiImage, pnlOperationPanels, pnlPreview, pnlPreviewControl, pnlViewRange, pnlViewTop;
+        private MultiImagePanel multiImageStandard;
+        private MultiImagePanel multiImageThumbnail;
+        private Panel panel1;
+        private Panel pnlCameraModeInn;
+        private Panel pnlCameraModeView;
+        private Panel pnlFileModeView;
+        private Panel pnlFocusIndicator;
+        private Panel pnlImageTray;
+        private Panel pnlLevelCorrection;
+        private Panel pnlLiveWideVision;
+        private Panel pnlMatching;
+        private Panel pnlMultiImage;
+        private Panel pnlOperationPanels;
+        private Panel pnlPreview;
+        private Panel pnlPreviewControl;
+        private Panel pnlViewRange;
+        private Panel pnlViewTop;
         private SaveFileDialog saveAutoGridTilingFileDialog;
-        private TextBox textCaptureFile, textFocus, textMaxFocus, textPixelValue1, textPixelValue2, textPixelValue3;
-        private Timer timerCameraLive, timerLiveWideVisionLive;
+        private TextBox textCaptureFile;
+        private TextBox textFocus;
+        private TextBox textMaxFocus;
+        private TextBox textPixelValue1;
+        private TextBox textPixelValue2;
+        private TextBox textPixelValue3;
+        private Timer timerCameraLive;
+        private Timer timerLiveWideVisionLive;
         private ToolStripComboBox cmbCalibrationList;
-        private ToolStripMenuItem backAllImagesToImageTrayTool, backImageToImageTrayTool, calibrationManagerTool, deleteTool, fileMenuItem, menuBGBackAll, menuContextBack, menuContextBackAll, menuContextBase, menuContextDelete, menuContextPreview, menuItemCameraBrightness, menuItemCameraControl, menuItemCameraResolution, menuItemCameraSelect, menuItemDeviceSetting, menuItemMainProperty, scaleSettingTool, setCalibrationTool, setToBaseImageTool;
-        private ToolStripSeparator menuContextLine1, menuItem2, menuItem3, menuItemSplitDeviceSetting, toolStripSeparator2, toolStripSeparator3, toolStripSeparator4, toolStripSeparator6, toolStripSeparator7, toolStripSeparatorOpen, toolStripSeparatorViewMode;
-        private AutoScrollPanel autoScrollPnlFocusIndicator, autoScrollPnlImageTray, autoScrollPnlLiveWideVision, autoScrollPnlMatching, pnlCameraMode;
-        private CheckGroupBox checkEnableAjust, checkFocusIndicator, checkOverlap, checkPixelValue;
-        private CustomCheckBox checkBackRemove, checkInputModeLive, checkSnap, chkLevelCorrection, chkMicroscopeControl;
-        private CustomContextMenuStrip contextBG, contextCamera, contextImage;
-        private CustomHorizontalTrackBar trackImageTraySize, trackLiveOpacity, trackOverlap;
+        private ToolStripMenuItem backAllImagesToImageTrayTool;
+        private ToolStripMenuItem backImageToImageTrayTool;
+        private ToolStripMenuItem calibrationManagerTool;
+        private ToolStripMenuItem deleteTool;
+        private ToolStripMenuItem fileMenuItem;
+        private ToolStripMenuItem menuBGBackAll;
+        private ToolStripMenuItem menuContextBack;
+        private ToolStripMenuItem menuContextBackAll;
+        private ToolStripMenuItem menuContextBase;
+        private ToolStripMenuItem menuContextDelete;
+        private ToolStripMenuItem menuContextPreview;
+        private ToolStripMenuItem menuItemCameraBrightness;
+        private ToolStripMenuItem menuItemCameraControl;
+        private ToolStripMenuItem menuItemCameraResolution;
+        private ToolStripMenuItem menuItemCameraSelect;
+        private ToolStripMenuItem menuItemDeviceSetting;
+        private ToolStripMenuItem menuItemMainProperty;
+        private ToolStripMenuItem scaleSettingTool;
+        private ToolStripMenuItem setCalibrationTool;
+        private ToolStripMenuItem setToBaseImageTool;
+        private ToolStripSeparator menuContextLine1;
+        private ToolStripSeparator menuItem2;
+        private ToolStripSeparator menuItem3;
+        private ToolStripSeparator menuItemSplitDeviceSetting;
+        private ToolStripSeparator toolStripSeparator2;
+        private ToolStripSeparator toolStripSeparator3;
+        private ToolStripSeparator toolStripSeparator4;
+        private ToolStripSeparator toolStripSeparator6;
+        private ToolStripSeparator toolStripSeparator7;
+        private ToolStripSeparator toolStripSeparatorOpen;
+        private ToolStripSeparator toolStripSeparatorViewMode;
+        private AutoScrollPanel autoScrollPnlFocusIndicator;
+        private AutoScrollPanel autoScrollPnlImageTray;
+        private AutoScrollPanel autoScrollPnlLiveWideVision;
+        private AutoScrollPanel autoScrollPnlMatching;
+        private AutoScrollPanel pnlCameraMode;
+        private CheckGroupBox checkEnableAjust;
+        private CheckGroupBox checkFocusIndicator;
+        private CheckGroupBox checkOverlap;
+        private CheckGroupBox checkPixelValue;
+        private CustomCheckBox checkBackRemove;
+        private CustomCheckBox checkInputModeLive;
+        private CustomCheckBox checkSnap;
+        private CustomCheckBox chkLevelCorrection;
+        private CustomCheckBox chkMicroscopeControl;
+        private CustomContextMenuStrip contextBG;
+        private CustomContextMenuStrip contextCamera;
+        private CustomContextMenuStrip contextImage;
+        private CustomHorizontalTrackBar trackImageTraySize;
+        private CustomHorizontalTrackBar trackLiveOpacity;
+        private CustomHorizontalTrackBar trackOverlap;
         private CustomNumericUpDown numericOverlap;
         private CustomProgressBar ultraProgressFocus;
-        private CustomRadioButton radioOverlapBottom, radioOverlapLeft, radioOverlapRight, radioOverlapTop, radioPixelValueHLS, radioPixelValueRGB;
+        private CustomRadioButton radioOverlapBottom;
+        private CustomRadioButton radioOverlapLeft;
+        private CustomRadioButton radioOverlapRight;
+        private CustomRadioButton radioOverlapTop;
+        private CustomRadioButton radioPixelValueHLS;
+        private CustomRadioButton radioPixelValueRGB;
         private CustomToolBar mnuTool;
         private CustomToolStripImageMenuItem scaleStatusTool;
-        private CustomToolStripMenuItem aboutMenuItem, autoStageModeMenuItem, calibrationManagerMenuItem, calibrationMenuItem, calibrationToolBarMenuItem, cameraModeMenuItem, closeProjectMenuItem, deleteMenuItem, editMenuItem, englishMenuItem, fileModeMenuItem, helpMenuItem, imageOperateToolBarMenuItem, imageTrayMenuItem, japaneseMenuItem, languageMenuItem, liveWideVisionModeMenuItem, matchingMenuItem, openFileAutoGridTilingMenuItem, openFileMenuItem, openMenuItem, openProjectAutoMenuItem, openProjectCaptomatorMenuItem, openProjectMenuItem, quitMenuItem, saveFileMenuItem, saveProjectAsMenuItem, saveProjectMenuItem, scaleSettingMenuItem, scaleStatusMenuItem, setCalibrationMenuItem, showHelpMenuItem, startMenuMenuItem, transferSettingMenuItem, viewMenuItem, windowScaleMenuItem;
+        private CustomToolStripMenuItem aboutMenuItem;
+        private CustomToolStripMenuItem autoStageModeMenuItem;
+        private CustomToolStripMenuItem calibrationManagerMenuItem;
+        private CustomToolStripMenuItem calibrationMenuItem;
+        private CustomToolStripMenuItem calibrationToolBarMenuItem;
+        private CustomToolStripMenuItem cameraModeMenuItem;
+        private CustomToolStripMenuItem closeProjectMenuItem;
+        private CustomToolStripMenuItem deleteMenuItem;
+        private CustomToolStripMenuItem editMenuItem;
+        private CustomToolStripMenuItem englishMenuItem;
+        private CustomToolStripMenuItem fileModeMenuItem;
+        private CustomToolStripMenuItem helpMenuItem;
+        private CustomToolStripMenuItem imageOperateToolBarMenuItem;
+        private CustomToolStripMenuItem imageTrayMenuItem;
+        private CustomToolStripMenuItem japaneseMenuItem;
+        private CustomToolStripMenuItem languageMenuItem;
+        private CustomToolStripMenuItem liveWideVisionModeMenuItem;
+        private CustomToolStripMenuItem matchingMenuItem;
+        private CustomToolStripMenuItem openFileAutoGridTilingMenuItem;
+        private CustomToolStripMenuItem openFileMenuItem;
+        private CustomToolStripMenuItem openMenuItem;
+        private CustomToolStripMenuItem openProjectAutoMenuItem;
+        private CustomToolStripMenuItem openProjectCaptomatorMenuItem;
+        private CustomToolStripMenuItem openProjectMenuItem;
+        private CustomToolStripMenuItem quitMenuItem;
+        private CustomToolStripMenuItem saveFileMenuItem;
+        private CustomToolStripMenuItem saveProjectAsMenuItem;
+        private CustomToolStripMenuItem saveProjectMenuItem;
+        private CustomToolStripMenuItem scaleSettingMenuItem;
+        private CustomToolStripMenuItem scaleStatusMenuItem;
+        private CustomToolStripMenuItem setCalibrationMenuItem;
+        private CustomToolStripMenuItem showHelpMenuItem;
+        private CustomToolStripMenuItem startMenuMenuItem;
+        private CustomToolStripMenuItem transferSettingMenuItem;
+        private CustomToolStripMenuItem viewMenuItem;
+        private CustomToolStripMenuItem windowScaleMenuItem;
         private CustomToolTip toolTipButton;
-        private SplitContainerEx pnlFileMode, pnlLiveWideVisionMode, pnlView, splitContainerVert;
+        private SplitContainerEx pnlFileMode;
+        private SplitContainerEx pnlLiveWideVisionMode;
+        private SplitContainerEx pnlView;
+        private SplitContainerEx splitContainerVert;
         private ThumbnailPanel imageTray;
         private ImageZoomControl imageZoomControl;
         private MatchingPare matchingPare;
-        private ControlAlignment controlAlignCameraMovingHorz, controlAlignCameraMovingVert;
+        private ControlAlignment controlAlignCameraMovingHorz;
+        private ControlAlignment controlAlignCameraMovingVert;
         #endregion
 
         #region State
@@ -132,6 +291,7 @@ namespace eTiling
         private double maxFocusValue;
         #endregion
 
+        #region Construction
         public event EventHandler ExitRequest;
         public event EventHandler ViewingModeChanged;
 
@@ -162,6 +322,7 @@ namespace eTiling
             }
             base.Dispose(disposing);
         }
+        #endregion
 
         #region Called by the start menu
         public FormStartMenu StartMenu
