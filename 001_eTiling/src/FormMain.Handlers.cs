@@ -33,7 +33,8 @@ namespace eTiling
         {
             this.cmbCalibrationList.SelectedIndexChanged += new System.EventHandler(this.cmbCalibrationList_SelectedIndexChanged);
             bool product = !ApplicationProductLevel.IsNonProduct;
-            this.cameraModeMenuItem.Enabled = product && (ProtectCheck.ProtectChecker.HasWinROOFLicense || ProtectCheck.ProtectChecker.HasLiveOption);
+            this.cameraModeMenuItem.Enabled = product && (ProtectCheck.ProtectChecker.HasWinROOFLicense
+                || ProtectCheck.ProtectChecker.HasLiveOption);
             this.liveWideVisionModeMenuItem.Enabled = product;
             this.autoStageModeMenuItem.Enabled = product && ProtectCheck.ProtectChecker.HasAutoOption;
             this.UpdateControls();
@@ -51,7 +52,8 @@ namespace eTiling
                 this.startupProjectFile = null;
                 this.OpenProject(path, false);
             }
-            else if (this.wrBridge != null && this.wrBridge.CommandMode == WinROOFBridge.CommandModes.File && this.wrBridge.ImageFiles.Count > 0)
+            else if (this.wrBridge != null && this.wrBridge.CommandMode == WinROOFBridge.CommandModes.File
+                && this.wrBridge.ImageFiles.Count > 0)
             {
                 this.LoadFileList(new List<string>(this.wrBridge.ImageFiles));
             }
@@ -185,7 +187,8 @@ namespace eTiling
                     return;
                 }
                 string path = Path.ChangeExtension(this.saveAutoGridTilingFileDialog.FileName, ext);
-                format = count == 1 ? path : Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_{0}" + ext);
+                format = count == 1 ? path
+                    : Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path) + "_{0}" + ext);
                 if (!new AutoGridTilingSaveAsChecker().Check(count, format))
                 {
                     return;
@@ -197,15 +200,18 @@ namespace eTiling
                 {
                     this.CloseProject();
                 }
-                if (!this.LoadFileList(files.Skip(i * files.Count / count).Take((i + 1) * files.Count / count - i * files.Count / count).ToList()))
+                if (!this.LoadFileList(files.Skip(i * files.Count / count)
+                    .Take((i + 1) * files.Count / count - i * files.Count / count).ToList()))
                 {
                     return;
                 }
                 this.GridAlignTrayImages(true);
                 if (format != null && this.multiImageStandard.Count > 0)
                 {
-                    using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
-                        this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
+                    using (FormExport form = TilingFactory.Instance.CreateFormExport(
+                        new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
+                        this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName,
+                        this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
                     {
                         form.Export2DFile(string.Format(format, i + 1));
                     }
@@ -234,7 +240,8 @@ namespace eTiling
             string projectPath;
             CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
             using (var form = cas == null ? new FormGridAlignment(imageFiles, this._resizeScale, 0, 0, auto)
-                : new FormGridAlignment(imageFiles, this._resizeScale, cas.GridRow, cas.GridCol, cas.OverlapX, cas.OverlapY, -1, false, auto))
+                : new FormGridAlignment(imageFiles, this._resizeScale, cas.GridRow, cas.GridCol,
+                    cas.OverlapX, cas.OverlapY, -1, false, auto))
             {
                 if (form.ShowDialog(this) != DialogResult.OK || form.ProjectPath == null)
                 {
@@ -278,10 +285,12 @@ namespace eTiling
             {
                 return;
             }
-            string project = Directory.GetFiles(this.captomatorFolderBrowserDialog.SelectedPath, "*.eproj").OrderBy(f => f).FirstOrDefault();
+            string project = Directory.GetFiles(this.captomatorFolderBrowserDialog.SelectedPath, "*.eproj")
+                .OrderBy(f => f).FirstOrDefault();
             if (project == null)
             {
-                ETMessageBox.Show(this, MessageResource.DataNotExists, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                ETMessageBox.Show(this, MessageResource.DataNotExists, MessageResource.Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
             this.OpenProject(project, true);
@@ -311,7 +320,8 @@ namespace eTiling
         private void startMenuMenuItem_Click(object sender, EventArgs e)
         {
             if (this.multiImageStandard.Count > 0 &&
-                ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption,
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
             {
                 return;
             }
@@ -329,7 +339,8 @@ namespace eTiling
         private void closeProjectMenuItem_Click(object sender, EventArgs e)
         {
             if ((this.multiImageStandard.Count > 0 || this.imageTray.ThumbImageCount > 0) &&
-                ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption,
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
             {
                 return;
             }
@@ -433,7 +444,8 @@ namespace eTiling
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
-                    this.multiImageStandard.ScaleAppear = this.multiImageThumbnail.ScaleAppear = this.capturePanel.ScaleAppear = form.ScaleAppear;
+                    this.multiImageStandard.ScaleAppear = this.multiImageThumbnail.ScaleAppear =
+                        this.capturePanel.ScaleAppear = form.ScaleAppear;
                     this.multiImageStandard.Invalidate();
                     this.multiImageThumbnail.Invalidate();
                 }
@@ -529,7 +541,8 @@ namespace eTiling
             }
             try
             {
-                using (var form = new FormCalibration(data, this.currentCalibration.CalibrationName, this.calibrations.Select(c => c.CalibrationName).ToArray()))
+                using (var form = new FormCalibration(data, this.currentCalibration.CalibrationName,
+                    this.calibrations.Select(c => c.CalibrationName).ToArray()))
                 {
                     if (form.ShowDialog(this) != DialogResult.OK)
                     {
@@ -537,7 +550,8 @@ namespace eTiling
                     }
                     using (var manager = new FormCalibrationManager())
                     {
-                        manager.AddCalibrationValue(form.CalibrationName, form.CalibrationValue, form.CalibrationValue, form.CalibrationUnitIndex);
+                        manager.AddCalibrationValue(form.CalibrationName, form.CalibrationValue, form.CalibrationValue,
+                            form.CalibrationUnitIndex);
                         if (manager.ShowDialog(this) == DialogResult.OK)
                         {
                             this.LoadCalibrations();
@@ -624,7 +638,8 @@ namespace eTiling
                 return;
             }
             using (Bitmap bitmap = TilingUtility.LoadBitmap(image.ImageFileData.TextureFilePath ?? image.SourceFilePath))
-            using (var form = new Form { Text = Path.GetFileName(image.SourceFilePath), ClientSize = new Size(640, 480), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false })
+            using (var form = new Form { Text = Path.GetFileName(image.SourceFilePath), ClientSize = new Size(640, 480),
+                StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false })
             {
                 form.Controls.Add(new PictureBox { Dock = DockStyle.Fill, Image = bitmap, SizeMode = PictureBoxSizeMode.Zoom });
                 form.ShowDialog(this);
@@ -664,7 +679,8 @@ namespace eTiling
             {
                 var images = this.multiImageStandard.Images.ToArray().Skip(first).ToArray();
                 var thumbs = this.multiImageThumbnail.Images.ToArray().Skip(first).ToArray();
-                this.RunMatching(bgw => new ImageMapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage, this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail).FreeMatch(bgw));
+                this.RunMatching(bgw => new ImageMapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage,
+                    this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail).FreeMatch(bgw));
                 this.SetMatchedImages(this.multiImageStandard.Count - 2, this.multiImageStandard.Count - 1);
             }
             this.UpdateMagnification();
@@ -706,12 +722,15 @@ namespace eTiling
             }
             this.matchingPare.PreviousImage = this._pPreviousImage;
             this.matchingPare.RecentImage = this._pRecentImage;
-            this.matchingPare.PreviousOverlap = new Rectangle(overlap.X - baseImage.Offset.X, overlap.Y - baseImage.Offset.Y, overlap.Width, overlap.Height);
-            this.matchingPare.RecentOverlap = new Rectangle(overlap.X - floatImage.Offset.X, overlap.Y - floatImage.Offset.Y, overlap.Width, overlap.Height);
+            this.matchingPare.PreviousOverlap = new Rectangle(overlap.X - baseImage.Offset.X, overlap.Y - baseImage.Offset.Y,
+                overlap.Width, overlap.Height);
+            this.matchingPare.RecentOverlap = new Rectangle(overlap.X - floatImage.Offset.X, overlap.Y - floatImage.Offset.Y,
+                overlap.Width, overlap.Height);
             this.matchingPare.SearchTemplateArea();
             if (this.matchingPare.DetailMatching() != -1)
             {
-                floatImage.Offset = new Point(baseImage.Offset.X + this.matchingPare.DetailMatchingPoint.X, baseImage.Offset.Y + this.matchingPare.DetailMatchingPoint.Y);
+                floatImage.Offset = new Point(baseImage.Offset.X + this.matchingPare.DetailMatchingPoint.X,
+                    baseImage.Offset.Y + this.matchingPare.DetailMatchingPoint.Y);
                 this.SyncThumbnailOffsets();
             }
             this.matchingPare.VisibleOverlay = true;
@@ -757,9 +776,11 @@ namespace eTiling
         private void ConfigureProperties()
         {
             ThumbDibImage image = this.SelectedImage;
-            this.commonProps.Configure(image?.SourceFilePath, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit);
+            this.commonProps.Configure(image?.SourceFilePath,
+                this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit);
             this.matchingPare.TilingProp = this.commonProps.TilingProperty;
-            this.multiImageStandard.TransparentOverlap = this.multiImageThumbnail.TransparentOverlap = this.commonProps.TilingProperty.PreviewTransparent;
+            this.multiImageStandard.TransparentOverlap = this.multiImageThumbnail.TransparentOverlap =
+                this.commonProps.TilingProperty.PreviewTransparent;
             this.checkBackRemove.Checked = this.commonProps.TilingProperty.ShadingOption;
             this.SetLiveWideVisionTilingProperty();
             this.UpdateMultiImageFrame();
@@ -781,7 +802,8 @@ namespace eTiling
             IntPtr data = image?.GetImageData() ?? IntPtr.Zero;
             try
             {
-                using (var form = new FormBackRemove(data == IntPtr.Zero ? null : new ETImageData(data, false), this.commonProps.ParamBackRemove, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
+                using (var form = new FormBackRemove(data == IntPtr.Zero ? null : new ETImageData(data, false),
+                    this.commonProps.ParamBackRemove, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
                 {
                     if (form.ShowDialog(this) == DialogResult.OK)
                     {
@@ -1001,7 +1023,8 @@ namespace eTiling
 
         private void multiImage_DragEnter(object sender, DragEventArgs e)
         {
-            e.Effect = this.currentViewingMode == ViewingMode.File && e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+            e.Effect = this.currentViewingMode == ViewingMode.File && e.Data.GetDataPresent(DataFormats.FileDrop)
+                ? DragDropEffects.Copy : DragDropEffects.None;
         }
 
         private void multiImage_DragOver(object sender, DragEventArgs e)
@@ -1164,7 +1187,8 @@ namespace eTiling
         {
             if (this._vcamHelper != null && this._pLiveImage != null)
             {
-                this.RunWithLivePaused(() => BackgroundImageUtil.Setup(this._pLiveImage.SrcImagePtr, this._vcamHelper, this.commonProps, this, false));
+                this.RunWithLivePaused(() => BackgroundImageUtil.Setup(this._pLiveImage.SrcImagePtr,
+                    this._vcamHelper, this.commonProps, this, false));
             }
         }
 
@@ -1271,7 +1295,8 @@ namespace eTiling
 
         private void menuItemCameraBrightness_Click(object sender, EventArgs e)
         {
-            IntPtr live = this._pLiveImage != null ? this._pLiveImage.SrcImagePtr : this._liveWideVisionImage != null ? this._liveWideVisionImage.SrcImageData : IntPtr.Zero;
+            IntPtr live = this._pLiveImage != null ? this._pLiveImage.SrcImagePtr
+                : this._liveWideVisionImage != null ? this._liveWideVisionImage.SrcImageData : IntPtr.Zero;
             if (this._vcamHelper == null || live == IntPtr.Zero)
             {
                 return;

@@ -300,7 +300,8 @@ namespace eTiling
             this.InitializeComponent();
             ApplicationUIControlFont.SetApplicationFont(this);
             ApplicationScale.AutoFormScale(this);
-            this.multiImageZoomController = new MultiImagePanelZoomController(this.multiImageStandard, this.multiImageThumbnail, this.imageZoomControl);
+            this.multiImageZoomController = new MultiImagePanelZoomController(
+                this.multiImageStandard, this.multiImageThumbnail, this.imageZoomControl);
             this.Text = TilingConfig.ApplicationTitle;
             if (TilingConfig.ApplicationIcon != null)
             {
@@ -314,7 +315,8 @@ namespace eTiling
             {
                 this.QuitCamera();
                 this.DisposeLiveWideVisionImages();
-                foreach (var image in new[] { this._pPreviousImage, this._pRecentImage, this._pLiveImage, this._pLiveOverlapImage, this._pCameraCaptureImage })
+                foreach (var image in new[] { this._pPreviousImage, this._pRecentImage,
+                    this._pLiveImage, this._pLiveOverlapImage, this._pCameraCaptureImage })
                 {
                     image?.Dispose();
                 }
@@ -392,7 +394,8 @@ namespace eTiling
             this._strFileMapFolderPath = TemporaryFolder.Path;
             Directory.CreateDirectory(this._strFileMapFolderPath);
             this.matchingPare.TilingProp = this.commonProps.TilingProperty;
-            this.multiImageStandard.TransparentOverlap = this.multiImageThumbnail.TransparentOverlap = this.commonProps.TilingProperty.PreviewTransparent;
+            this.multiImageStandard.TransparentOverlap = this.multiImageThumbnail.TransparentOverlap =
+                this.commonProps.TilingProperty.PreviewTransparent;
             this.checkBackRemove.Checked = this.commonProps.TilingProperty.ShadingOption;
             this._strVcamFileName = this._profile.GetValue("Camera", "VcamFile", "");
             if (string.IsNullOrEmpty(this._strVcamFileName) && Camera.CameraList.Items.Length > 0)
@@ -430,10 +433,12 @@ namespace eTiling
         /// </summary>
         public void BeginCameraMode(bool noCameraMode)
         {
-            string vcam = (!noCameraMode && this.wrBridge != null && this.wrBridge.HasCamera) ? this.wrBridge.CameraFilePath : this._strVcamFileName;
+            string vcam = (!noCameraMode && this.wrBridge != null && this.wrBridge.HasCamera)
+                ? this.wrBridge.CameraFilePath : this._strVcamFileName;
             if (!this.InitCamera(vcam))
             {
-                ETMessageBox.Show(this, MessageResource.StringCamInitFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                ETMessageBox.Show(this, MessageResource.StringCamInitFailed, MessageResource.Error,
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             else if (this.checkInputModeLive.Checked)
             {
@@ -458,7 +463,8 @@ namespace eTiling
                 catch (Exception ex)
                 {
                     Logging.TraceLog.WriteExceptionInfo(ex);
-                    ETMessageBox.Show(this, MessageResource.InitMicroscopeFailed, MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    ETMessageBox.Show(this, MessageResource.InitMicroscopeFailed, MessageResource.Error,
+                        MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
             this.chkMicroscopeControl.Enabled = MicroscopeManager.Enabled;
@@ -478,7 +484,8 @@ namespace eTiling
             {
                 if (this.multiImageStandard.Count > 0)
                 {
-                    if (ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                    if (ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption,
+                        MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
                     {
                         return false;
                     }
@@ -504,7 +511,8 @@ namespace eTiling
             this.fileModeMenuItem.Checked = file;
             this.cameraModeMenuItem.Checked = camera;
             this.liveWideVisionModeMenuItem.Checked = live;
-            this.openMenuItem.Enabled = this.saveProjectMenuItem.Enabled = this.saveProjectAsMenuItem.Enabled = this.closeProjectMenuItem.Enabled = file;
+            this.openMenuItem.Enabled = this.saveProjectMenuItem.Enabled =
+                this.saveProjectAsMenuItem.Enabled = this.closeProjectMenuItem.Enabled = file;
             this.imageTrayMenuItem.Enabled = this.matchingMenuItem.Enabled = file;
             this.multiImageStandard.VisibleRoi = this.multiImageThumbnail.VisibleRoi = !live;
             this.UpdateControls();
@@ -519,14 +527,16 @@ namespace eTiling
             this.ultraButtonExport.Enabled = this.ultraButtonCameraExport.Enabled = this.saveFileMenuItem.Enabled = images;
             this.ultraButtonDoStep.Enabled = this.ultraButtonDoAll.Enabled = tray;
             this.ultraButtonPointMatching.Enabled = this.ultraButtonReConstract.Enabled = this.multiImageStandard.Count > 1;
-            this.backAllImagesToImageTrayTool.Enabled = this.menuContextBackAll.Enabled = this.menuBGBackAll.Enabled = images && this.currentViewingMode == ViewingMode.File;
+            this.backAllImagesToImageTrayTool.Enabled = this.menuContextBackAll.Enabled = this.menuBGBackAll.Enabled =
+                images && this.currentViewingMode == ViewingMode.File;
             this.ultraButtonCaptureClearAll.Enabled = this.ultraButtonCaptureClearOne.Enabled = images;
             this.ultraButtonInputCameraCapture.Enabled = this.ultraButtonFocus.Enabled = this.ultraButtonSaveBackImage.Enabled = camera;
             this.ultraButtonInputLive.Enabled = this.ultraButtonInputFreeze.Enabled = this.checkInputModeLive.Enabled = camera;
             this.menuItemCameraControl.Enabled = this.menuItemCameraResolution.Enabled = this.menuItemCameraBrightness.Enabled = camera;
             this.menuItemDeviceSetting.Enabled = MicroscopeManager.Enabled;
             this.chkLevelCorrection.Enabled = this._bExist3DData && images;
-            this.btnLevelCorrectionSpecify.Enabled = this.btnLevelCorrectionClear.Enabled = this.btnLevelCorrectionCancel.Enabled = this.chkLevelCorrection.Checked;
+            this.btnLevelCorrectionSpecify.Enabled = this.btnLevelCorrectionClear.Enabled =
+                this.btnLevelCorrectionCancel.Enabled = this.chkLevelCorrection.Checked;
             this.englishMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.English;
             this.japaneseMenuItem.Checked = LanguageSwitcher.CurrentLanguage == LanguageTypes.Japanese;
             this.japaneseMenuItem.Enabled = LanguageSwitcher.AvailableLangages.Contains(LanguageTypes.Japanese);
@@ -726,7 +736,8 @@ namespace eTiling
                 string path = Path.Combine(folder, this.captureFileNameCreator.CreateFileName(++this._saveImageNum));
                 this.SaveImageData(image, path);
                 string texture = SaveFileMapImage(image, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(path)));
-                string thumb = SaveFileMapImage(thumbImage, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(path) + "_s"));
+                string thumb = SaveFileMapImage(thumbImage,
+                    Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(path) + "_s"));
                 this.AddImage(new ImageFileData(path, size, texture, size), OpenFileMapDib(texture), OpenFileMapDib(thumb), offset);
                 this.textCaptureFile.Text = path;
                 return true;
@@ -784,7 +795,8 @@ namespace eTiling
             {
                 standard.ReleaseImageData(data);
                 standard.Dispose();
-                texture = SaveFileMapImage(shaded, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_b"));
+                texture = SaveFileMapImage(shaded,
+                    Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_b"));
                 JaldanixCommon.JaldanixFreeImageData(shaded);
                 standard = OpenFileMapDib(texture);
                 data = standard.GetImageData();
@@ -793,7 +805,8 @@ namespace eTiling
             standard.ReleaseImageData(data);
             try
             {
-                thumbnail = OpenFileMapDib(SaveFileMapImage(resized, Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_s")));
+                thumbnail = OpenFileMapDib(SaveFileMapImage(resized,
+                    Path.Combine(this._strFileMapFolderPath, Path.GetFileNameWithoutExtension(texture) + "_s")));
             }
             finally
             {
@@ -860,8 +873,10 @@ namespace eTiling
             double rate = (double)this.numericOverlap.Value / 100.0;
             this.capturePanel.VisibleOverlap = this.checkOverlap.Checked;
             this.capturePanel.Transparent = this.trackOverlap.Value;
-            this.capturePanel.OverlayOffset = new Point(-this.OverlapDirection.X * (size.Width - (int)(size.Width * rate)), -this.OverlapDirection.Y * (size.Height - (int)(size.Height * rate)));
-            this.capturePanel.OverlapRectangle = Rectangle.Intersect(new Rectangle(Point.Empty, size), new Rectangle(this.capturePanel.OverlayOffset, size));
+            this.capturePanel.OverlayOffset = new Point(-this.OverlapDirection.X * (size.Width - (int)(size.Width * rate)),
+                -this.OverlapDirection.Y * (size.Height - (int)(size.Height * rate)));
+            this.capturePanel.OverlapRectangle = Rectangle.Intersect(new Rectangle(Point.Empty, size),
+                new Rectangle(this.capturePanel.OverlayOffset, size));
             this.capturePanel.Invalidate();
         }
 
@@ -877,7 +892,8 @@ namespace eTiling
             }
             var images = new[] { this.multiImageStandard[baseIndex], this.multiImageStandard[floating] };
             var thumbs = new[] { this.multiImageThumbnail[baseIndex], this.multiImageThumbnail[floating] };
-            this.RunMatching(bgw => new ImageMapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage, this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail).FreeMatch(bgw));
+            this.RunMatching(bgw => new ImageMapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage,
+                this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail).FreeMatch(bgw));
             this.SetMatchedImages(baseIndex, floating);
         }
 
@@ -931,7 +947,8 @@ namespace eTiling
             var thumbs = this.multiImageThumbnail.Images.ToArray();
             this.RunMatching(bgw =>
             {
-                using (var matcher = new ImageMapOverlapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage, this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail))
+                using (var matcher = new ImageMapOverlapMatcher(images, thumbs, this._pPreviousImage, this._pRecentImage,
+                    this._resizeScale, this.matchingPare, this.multiImageStandard, this.multiImageThumbnail))
                 {
                     matcher.DoMatch(bgw);
                 }
@@ -1001,7 +1018,8 @@ namespace eTiling
         private void ClearAllCaptureImages(bool discard)
         {
             if (!discard && this.currentViewingMode != ViewingMode.File && this.multiImageStandard.Count > 0 &&
-                ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption,
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
             {
                 return;
             }
@@ -1113,7 +1131,8 @@ namespace eTiling
                 this.maxFocusValue = Math.Max(this.maxFocusValue, focus);
                 this.textFocus.Text = focus.ToString("F1");
                 this.textMaxFocus.Text = this.maxFocusValue.ToString("F1");
-                this.ultraProgressFocus.Value = this.maxFocusValue > 0 ? (int)(focus * this.ultraProgressFocus.Maximum / this.maxFocusValue) : 0;
+                this.ultraProgressFocus.Value = this.maxFocusValue > 0
+                    ? (int)(focus * this.ultraProgressFocus.Maximum / this.maxFocusValue) : 0;
             }
             if (this.checkPixelValue.Checked)
             {
@@ -1197,7 +1216,9 @@ namespace eTiling
             {
                 this.calibrations.AddRange(items.Where(c => c.CalibrationName.Trim() != "default"));
             }
-            this.currentCalibration = this.calibrations.Find(c => c.Equals(selected)) ?? this.calibrations.Find(c => selected != null && c.CalibrationName == selected.CalibrationName) ?? this.calibrations[0];
+            this.currentCalibration = this.calibrations.Find(c => c.Equals(selected))
+                ?? this.calibrations.Find(c => selected != null && c.CalibrationName == selected.CalibrationName)
+                ?? this.calibrations[0];
             this.UpdateCalibrationCombo();
         }
 
@@ -1276,7 +1297,8 @@ namespace eTiling
             }
             if (this.multiImageStandard.Count > 0 || this.imageTray.ThumbImageCount > 0)
             {
-                if (ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
+                if (ETMessageBox.Show(this, MessageResource.ClearAllImages, MessageResource.ClearCaption,
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) != DialogResult.OK)
                 {
                     return false;
                 }
@@ -1324,7 +1346,8 @@ namespace eTiling
             catch (Exception ex)
             {
                 Logging.TraceLog.WriteExceptionInfo(ex);
-                ETMessageBox.Show(this, string.Format("{0}\n{1}", MessageResource.LoadImageFileFailed, path), MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                ETMessageBox.Show(this, string.Format("{0}\n{1}", MessageResource.LoadImageFileFailed, path),
+                    MessageResource.Error, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
             if (list.Count == 0 || !this.LoadFileList(list.GetEnumerator().Select(i => i.File).ToList()))
@@ -1389,12 +1412,14 @@ namespace eTiling
                 && (File.Exists(this._projectInfomation.ProjectPath) || cas != null))
             {
                 this._projectInfomation.CalibrationX = this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueX;
-                new ProjectFileWriter(this.multiImageStandard.Images, this._projectInfomation, visibleScale, scale, this.fileType).WriteProjectFile(true);
+                new ProjectFileWriter(this.multiImageStandard.Images, this._projectInfomation,
+                    visibleScale, scale, this.fileType).WriteProjectFile(true);
                 return;
             }
             string folder = this._projectInfomation != null && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
                 ? Path.GetDirectoryName(this._projectInfomation.ProjectPath) : this.commonProps.CaptureProp.FolderPath;
-            using (var form = new FormSaveProject(folder, this.multiImageStandard.Images, this._projectInfomation, visibleScale, scale, this.fileType))
+            using (var form = new FormSaveProject(folder, this.multiImageStandard.Images, this._projectInfomation,
+                visibleScale, scale, this.fileType))
             {
                 if (form.ShowDialog(this) == DialogResult.OK)
                 {
@@ -1424,8 +1449,10 @@ namespace eTiling
             }
             this.RunWithLivePaused(() =>
             {
-                using (FormExport form = TilingFactory.Instance.CreateFormExport(new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
-                    this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName, this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
+                using (FormExport form = TilingFactory.Instance.CreateFormExport(
+                    new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
+                    this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName,
+                    this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
                 {
                     form.WinROOFBridge = this.wrBridge;
                     form.LevelCorrectionPoints = this.levelCorrectionPoints.Count == 4 ? this.levelCorrectionPoints.ToArray() : null;
@@ -1440,7 +1467,8 @@ namespace eTiling
             get
             {
                 int i = this.multiImageStandard.FloatingImageIndex;
-                return this.multiImageStandard.Count == 0 ? null : this.multiImageStandard[i >= 0 && i < this.multiImageStandard.Count ? i : 0];
+                return this.multiImageStandard.Count == 0 ? null
+                    : this.multiImageStandard[i >= 0 && i < this.multiImageStandard.Count ? i : 0];
             }
         }
         #endregion
