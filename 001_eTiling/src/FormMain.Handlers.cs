@@ -29,6 +29,9 @@ namespace eTiling
     public partial class FormMain
     {
         #region Form
+        /// <summary>
+        /// Wires the calibration box and enables the mode menus that the edition and the licence allow.
+        /// </summary>
         private void FormMain_Load(object sender, EventArgs e)
         {
             this.cmbCalibrationList.SelectedIndexChanged += new System.EventHandler(this.cmbCalibrationList_SelectedIndexChanged);
@@ -71,6 +74,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Stops the camera's live view while the window is hidden.
+        /// </summary>
         private void FormMain_VisibleChanged(object sender, EventArgs e)
         {
             if (!this.Visible)
@@ -79,6 +85,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Keeps the window bounds, leaves Live Wide Vision, closes the camera and then the start menu.
+        /// </summary>
         private void FormMain_Closed(object sender, EventArgs e)
         {
             if (this._profile != null)
@@ -96,6 +105,9 @@ namespace eTiling
             this.startMenu?.Close();
         }
 
+        /// <summary>
+        /// Asks the start menu to end the program, or closes the window when nothing listens.
+        /// </summary>
         private void btnExit_Click(object sender, EventArgs e)
         {
             if (this.ExitRequest != null)
@@ -108,6 +120,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// File menu Quit: as the exit button.
+        /// </summary>
         private void quitMenuItem_Click(object sender, EventArgs e)
         {
             this.btnExit_Click(sender, e);
@@ -115,11 +130,17 @@ namespace eTiling
         #endregion
 
         #region File menu
+        /// <summary>
+        /// File menu Open images.
+        /// </summary>
         private void openFileMenuItem_Click(object sender, EventArgs e)
         {
             this.OpenFile();
         }
 
+        /// <summary>
+        /// The Open images button of file mode.
+        /// </summary>
         private void ultraButtonFile_Click(object sender, EventArgs e)
         {
             this.OpenFile();
@@ -253,17 +274,25 @@ namespace eTiling
             this.OpenProject(projectPath, this.commonProps.TilingProperty.MatchAfterGrid);
         }
 
+        /// <summary>
+        /// Opens a project chosen in the project dialog.
+        /// </summary>
         private void openProjectMenuItem_Click(object sender, EventArgs e)
         {
             this.OpenProjectFromDialog(false);
         }
 
-        /// <summary>Opens a project and matches its images again.</summary>
+        /// <summary>
+        /// Opens a project and matches its images again.
+        /// </summary>
         private void openProjectAutoMenuItem_Click(object sender, EventArgs e)
         {
             this.OpenProjectFromDialog(true);
         }
 
+        /// <summary>
+        /// Opens the project chosen in the project dialog; match matches its images again.
+        /// </summary>
         private void OpenProjectFromDialog(bool match)
         {
             string path;
@@ -278,7 +307,9 @@ namespace eTiling
             this.OpenProject(path, match);
         }
 
-        /// <summary>Opens the project a capture folder holds and matches its images.</summary>
+        /// <summary>
+        /// Opens the project a capture folder holds and matches its images.
+        /// </summary>
         private void openProjectCaptomatorMenuItem_Click(object sender, EventArgs e)
         {
             if (this.captomatorFolderBrowserDialog.ShowDialog(this) != DialogResult.OK)
@@ -296,27 +327,41 @@ namespace eTiling
             this.OpenProject(project, true);
         }
 
+        /// <summary>
+        /// Saves the project to its own file (to one chosen in the save dialog the first time).
+        /// </summary>
         private void saveProjectMenuItem_Click(object sender, EventArgs e)
         {
             this.SaveProject(false);
         }
 
+        /// <summary>
+        /// Saves the project to a file chosen in the save dialog.
+        /// </summary>
         private void saveProjectAsMenuItem_Click(object sender, EventArgs e)
         {
             this.SaveProject(true);
         }
 
+        /// <summary>
+        /// File menu Export: the export dialog for the images shown.
+        /// </summary>
         private void saveFileMenuItem_Click(object sender, EventArgs e)
         {
             this.ExportImages();
         }
 
+        /// <summary>
+        /// The Export button: the export dialog for the images shown.
+        /// </summary>
         private void ultraButtonExport_Click(object sender, EventArgs e)
         {
             this.ExportImages();
         }
 
-        /// <summary>Back to the start menu; the images are discarded and the camera closed.</summary>
+        /// <summary>
+        /// Back to the start menu; the images are discarded and the camera closed.
+        /// </summary>
         private void startMenuMenuItem_Click(object sender, EventArgs e)
         {
             if (this.multiImageStandard.Count > 0 &&
@@ -336,6 +381,9 @@ namespace eTiling
             this.Hide();
         }
 
+        /// <summary>
+        /// Closes the project, after asking when images are shown or on the tray.
+        /// </summary>
         private void closeProjectMenuItem_Click(object sender, EventArgs e)
         {
             if ((this.multiImageStandard.Count > 0 || this.imageTray.ThumbImageCount > 0) &&
@@ -349,12 +397,17 @@ namespace eTiling
         #endregion
 
         #region Edit and view menus
+        /// <summary>
+        /// Edit menu Delete: removes the selected image.
+        /// </summary>
         private void deleteMenuItem_Click(object sender, EventArgs e)
         {
             this.DeleteSelectedImage();
         }
 
-        /// <summary>Chooses the 3D viewer the export sends 3D results to.</summary>
+        /// <summary>
+        /// Chooses the 3D viewer the export sends 3D results to.
+        /// </summary>
         private void transferSettingMenuItem_Click(object sender, EventArgs e)
         {
             using (var dialog = new OpenFileDialog { Filter = "*.exe|*.exe", FileName = new ExportProfile().M3DPath })
@@ -366,11 +419,17 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Switches to file mode.
+        /// </summary>
         private void fileModeMenuItem_Click(object sender, EventArgs e)
         {
             this.ChangeModeFile();
         }
 
+        /// <summary>
+        /// Switches to Live Wide Vision mode and starts it.
+        /// </summary>
         private void liveWideVisionModeMenuItem_Click(object sender, EventArgs e)
         {
             if (this.currentViewingMode != ViewingMode.LiveWideVision && this.ChangeModeLiveWideVision())
@@ -380,6 +439,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Switches to camera mode and starts the microscope control and the camera.
+        /// </summary>
         private void cameraModeMenuItem_Click(object sender, EventArgs e)
         {
             if (this.currentViewingMode != ViewingMode.Camera && this.ChangeModeInputCamera())
@@ -390,7 +452,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Hands over to the stage window; this window leaves camera use and hides.</summary>
+        /// <summary>
+        /// Hands over to the stage window; this window leaves camera use and hides.
+        /// </summary>
         private void autoStageModeMenuItem_Click(object sender, EventArgs e)
         {
             if (this.startMenu != null && this.ChangeModeFile())
@@ -400,12 +464,18 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Shows or hides the calibration tools of the tool bar.
+        /// </summary>
         private void calibrationToolBarMenuItem_Click(object sender, EventArgs e)
         {
             bool visible = this.calibrationToolBarMenuItem.Checked = !this.calibrationToolBarMenuItem.Checked;
             this.cmbCalibrationList.Visible = this.setCalibrationTool.Visible = this.calibrationManagerTool.Visible = visible;
         }
 
+        /// <summary>
+        /// Shows or hides the image tools of the tool bar.
+        /// </summary>
         private void imageOperateToolBarMenuItem_Click(object sender, EventArgs e)
         {
             bool visible = this.imageOperateToolBarMenuItem.Checked = !this.imageOperateToolBarMenuItem.Checked;
@@ -413,13 +483,18 @@ namespace eTiling
             this.backAllImagesToImageTrayTool.Visible = this.setToBaseImageTool.Visible = this.deleteTool.Visible = visible;
         }
 
+        /// <summary>
+        /// Shows or hides the image tray of file mode.
+        /// </summary>
         private void imageTrayMenuItem_Click(object sender, EventArgs e)
         {
             this.imageTrayMenuItem.Checked = !this.imageTrayMenuItem.Checked;
             this.pnlFileMode.Panel1Collapsed = !this.imageTrayMenuItem.Checked;
         }
 
-        /// <summary>Shows or hides the view of the matched pair above the preview.</summary>
+        /// <summary>
+        /// Shows or hides the view of the matched pair above the preview.
+        /// </summary>
         private void matchingMenuItem_Click(object sender, EventArgs e)
         {
             this.matchingMenuItem.Checked = !this.matchingMenuItem.Checked;
@@ -429,6 +504,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Shows or hides the scale bar on the panels and the live view.
+        /// </summary>
         private void scaleStatusMenuItem_Click(object sender, EventArgs e)
         {
             bool visible = this.scaleStatusMenuItem.Checked = !this.scaleStatusMenuItem.Checked;
@@ -438,6 +516,9 @@ namespace eTiling
             this.multiImageThumbnail.Invalidate();
         }
 
+        /// <summary>
+        /// The scale bar settings, for the panels and the live view.
+        /// </summary>
         private void scaleSettingMenuItem_Click(object sender, EventArgs e)
         {
             using (var form = new FormScaleSetting(this.multiImageStandard, this.multiImageThumbnail))
@@ -452,17 +533,25 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Language menu English.
+        /// </summary>
         private void englishMenuItem_Click(object sender, EventArgs e)
         {
             this.ChangeLanguage(LanguageTypes.English);
         }
 
+        /// <summary>
+        /// Language menu Japanese.
+        /// </summary>
         private void japaneseMenuItem_Click(object sender, EventArgs e)
         {
             this.ChangeLanguage(LanguageTypes.Japanese);
         }
 
-        /// <summary>The start menu restarts the program in the language once this window closes.</summary>
+        /// <summary>
+        /// The start menu restarts the program in the language once this window closes.
+        /// </summary>
         private void ChangeLanguage(LanguageTypes language)
         {
             if (language != LanguageSwitcher.CurrentLanguage)
@@ -472,7 +561,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Chooses the window scale; the program restarts with it.</summary>
+        /// <summary>
+        /// Chooses the window scale; the program restarts with it.
+        /// </summary>
         private void windowScaleMenuItem_Click(object sender, EventArgs e)
         {
             var menu = new ContextMenuStrip();
@@ -490,7 +581,9 @@ namespace eTiling
             menu.Show(Cursor.Position);
         }
 
-        /// <summary>Saves the scale of the item chosen and closes the window, unless it is the present one.</summary>
+        /// <summary>
+        /// Saves the scale of the item chosen and closes the window, unless it is the present one.
+        /// </summary>
         private void windowScaleItem_Click(object sender, EventArgs e)
         {
             int scale = (int)((ToolStripItem)sender).Tag;
@@ -508,6 +601,9 @@ namespace eTiling
             this.Close();
         }
 
+        /// <summary>
+        /// Opens the help PDF beside the program, when there is one.
+        /// </summary>
         private void showHelpMenuItem_Click(object sender, EventArgs e)
         {
             string help = Directory.GetFiles(Application.StartupPath, "*.pdf").FirstOrDefault();
@@ -517,6 +613,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// The version dialog.
+        /// </summary>
         private void aboutMenuItem_Click(object sender, EventArgs e)
         {
             using (var form = new FormVersion())
@@ -565,6 +664,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// The calibration manager; the list is read again when it is confirmed.
+        /// </summary>
         private void calibrationManagerMenuItem_Click(object sender, EventArgs e)
         {
             using (var manager = new FormCalibrationManager())
@@ -576,12 +678,17 @@ namespace eTiling
             }
         }
 
-        /// <summary>Reads the list again, as the manager or the stage window may have changed it.</summary>
+        /// <summary>
+        /// Reads the list again, as the manager or the stage window may have changed it.
+        /// </summary>
         private void cmbCalibrationList_Click(object sender, EventArgs e)
         {
             this.LoadCalibrations();
         }
 
+        /// <summary>
+        /// Selects the calibration chosen in the box.
+        /// </summary>
         private void cmbCalibrationList_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.SelectCalibration(this.cmbCalibrationList.Text);
@@ -589,26 +696,41 @@ namespace eTiling
         #endregion
 
         #region Image operations
+        /// <summary>
+        /// Puts the selected image back on the tray.
+        /// </summary>
         private void backImageToImageTrayTool_Click(object sender, EventArgs e)
         {
             this.DeleteSelectedImage(true);
         }
 
+        /// <summary>
+        /// Image menu: puts the image back on the tray.
+        /// </summary>
         private void menuContextBack_Click(object sender, EventArgs e)
         {
             this.DeleteSelectedImage(true);
         }
 
+        /// <summary>
+        /// Puts all images back on the tray.
+        /// </summary>
         private void backAllImagesToImageTrayTool_Click(object sender, EventArgs e)
         {
             this.ClearAllCaptureImages(false);
         }
 
+        /// <summary>
+        /// Image menu: puts all images back on the tray.
+        /// </summary>
         private void menuContextBackAll_Click(object sender, EventArgs e)
         {
             this.ClearAllCaptureImages(false);
         }
 
+        /// <summary>
+        /// Makes the selected image the base image.
+        /// </summary>
         private void setToBaseImageTool_Click(object sender, EventArgs e)
         {
             int index = this.multiImageStandard.FloatingImageIndex;
@@ -619,17 +741,25 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Image menu: makes the image the base image.
+        /// </summary>
         private void menuContextBase_Click(object sender, EventArgs e)
         {
             this.setToBaseImageTool_Click(sender, e);
         }
 
+        /// <summary>
+        /// Image menu: removes the image.
+        /// </summary>
         private void menuContextDelete_Click(object sender, EventArgs e)
         {
             this.DeleteSelectedImage();
         }
 
-        /// <summary>Shows the selected image's source file in a window of its own.</summary>
+        /// <summary>
+        /// Shows the selected image's source file in a window of its own.
+        /// </summary>
         private void menuContextPreview_Click(object sender, EventArgs e)
         {
             ThumbDibImage image = this.SelectedImage;
@@ -646,7 +776,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Puts the selected (or first) tray image next to the last one and matches it.</summary>
+        /// <summary>
+        /// Puts the selected (or first) tray image next to the last one and matches it.
+        /// </summary>
         private void ultraButtonDoStep_Click(object sender, EventArgs e)
         {
             if (this.imageTray.ThumbImageCount == 0)
@@ -666,7 +798,9 @@ namespace eTiling
             this.UpdateControls();
         }
 
-        /// <summary>Puts all tray images one after another and matches each to the one before.</summary>
+        /// <summary>
+        /// Puts all tray images one after another and matches each to the one before.
+        /// </summary>
         private void ultraButtonDoAll_Click(object sender, EventArgs e)
         {
             int first = Math.Max(this.multiImageStandard.Count - 1, 0);
@@ -687,7 +821,9 @@ namespace eTiling
             this.UpdateControls();
         }
 
-        /// <summary>The selected tray image is placed next (double-click places it at once).</summary>
+        /// <summary>
+        /// The selected tray image is placed next (double-click places it at once).
+        /// </summary>
         private void imageTray_OnSelectImage(object sender, MouseEventArgs e)
         {
             if (e != null && e.Clicks >= 2 && e.Button == MouseButtons.Left && this.imageTray.SelectedIndex >= 0)
@@ -696,6 +832,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Sets the size of the tray's thumbnails.
+        /// </summary>
         private void trackImageTraySize_Scroll(object sender, EventArgs e)
         {
             this.imageTray.ThumbnailSize = this.trackImageTraySize.Value;
@@ -738,6 +877,9 @@ namespace eTiling
             this.UpdateMultiImageFrame();
         }
 
+        /// <summary>
+        /// Copies the full-size pixels of image into destination.
+        /// </summary>
         private static void CopyImageData(ThumbDibImage image, FlexibleResizeImageData destination)
         {
             IntPtr data = image.GetImageData();
@@ -751,28 +893,41 @@ namespace eTiling
             }
         }
 
-        /// <summary>Images can be moved by hand (mouse and cursor keys) while checked.</summary>
+        /// <summary>
+        /// Images can be moved by hand (mouse and cursor keys) while checked.
+        /// </summary>
         private void checkEnableAjust_CheckedChanged(object sender, EventArgs e)
         {
             this.multiImageStandard.EnableMouseMove = this.multiImageThumbnail.EnableMouseMove = this.checkEnableAjust.Checked;
         }
 
+        /// <summary>
+        /// Rebuild: matches all images again from their overlaps.
+        /// </summary>
         private void ultraButtonReConstract_Click(object sender, EventArgs e)
         {
             this.MatchAllImages();
         }
 
+        /// <summary>
+        /// The Matching settings button: the common settings dialog.
+        /// </summary>
         private void ultraButtonMatchingProperty_Click(object sender, EventArgs e)
         {
             this.ConfigureProperties();
         }
 
+        /// <summary>
+        /// Camera menu Properties: the common settings dialog.
+        /// </summary>
         private void menuItemMainProperty_Click(object sender, EventArgs e)
         {
             this.ConfigureProperties();
         }
 
-        /// <summary>The common settings dialog; the matching takes the new tiling settings.</summary>
+        /// <summary>
+        /// The common settings dialog; the matching takes the new tiling settings.
+        /// </summary>
         private void ConfigureProperties()
         {
             ThumbDibImage image = this.SelectedImage;
@@ -795,7 +950,9 @@ namespace eTiling
             this.commonProps.TilingProperty.ShadingOption = this.checkBackRemove.Checked;
         }
 
-        /// <summary>The shading (background removal) settings, tried on the selected image.</summary>
+        /// <summary>
+        /// The shading (background removal) settings, tried on the selected image.
+        /// </summary>
         private void ultraButtonShedingProperty_Click(object sender, EventArgs e)
         {
             ThumbDibImage image = this.SelectedImage;
@@ -817,7 +974,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>The display range of 16-bit images (of the live image in camera modes).</summary>
+        /// <summary>
+        /// The display range of 16-bit images (of the live image in camera modes).
+        /// </summary>
         private void btnDisplayRange_Click(object sender, EventArgs e)
         {
             if (this.currentViewingMode != ViewingMode.File && this._vcamHelper != null)
@@ -849,6 +1008,9 @@ namespace eTiling
         #endregion
 
         #region Level correction
+        /// <summary>
+        /// Level correction on or off; off clears the reference points.
+        /// </summary>
         private void chkLevelCorrection_CheckedChanged(object sender, EventArgs e)
         {
             if (!this.chkLevelCorrection.Checked)
@@ -858,18 +1020,26 @@ namespace eTiling
             this.UpdateControls();
         }
 
-        /// <summary>The next four clicks on the images give the reference points.</summary>
+        /// <summary>
+        /// The next four clicks on the images give the reference points.
+        /// </summary>
         private void btnLevelCorrectionSpecify_Click(object sender, EventArgs e)
         {
             this.btnLevelCorrectionClear_Click(sender, e);
             this.levelCorrectionSpecifying = true;
         }
 
+        /// <summary>
+        /// Stops asking for reference points.
+        /// </summary>
         private void btnLevelCorrectionCancel_Click(object sender, EventArgs e)
         {
             this.levelCorrectionSpecifying = false;
         }
 
+        /// <summary>
+        /// Clears the reference points and their markers.
+        /// </summary>
         private void btnLevelCorrectionClear_Click(object sender, EventArgs e)
         {
             this.levelCorrectionSpecifying = false;
@@ -879,7 +1049,9 @@ namespace eTiling
             this.UpdateMultiImageFrame();
         }
 
-        /// <summary>Adds a reference point (full-size coordinates) and checks the four.</summary>
+        /// <summary>
+        /// Adds a reference point (full-size coordinates) and checks the four.
+        /// </summary>
         private void AddLevelCorrectionPoint(Point point)
         {
             this.levelCorrectionPoints.Add(point);
@@ -904,11 +1076,17 @@ namespace eTiling
         #endregion
 
         #region Preview panels
+        /// <summary>
+        /// A click on the full-size panel.
+        /// </summary>
         private void multiImageStandard_OnImageMouseDown(object sender, EventArgs e)
         {
             this.ImageMouseDown(this.multiImageStandard, this.multiImageThumbnail, (int)sender, e as MouseEventArgs, 1.0);
         }
 
+        /// <summary>
+        /// A click on the thumbnail panel.
+        /// </summary>
         private void thumbImage_OnImageMouseDown(object sender, EventArgs e)
         {
             this.ImageMouseDown(this.multiImageThumbnail, this.multiImageStandard, (int)sender, e as MouseEventArgs, this._resizeScale);
@@ -941,11 +1119,17 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// The mouse is released on the full-size panel.
+        /// </summary>
         private void multiImageStandard_OnImageMouseUp(object sender, EventArgs e)
         {
             this.ImageMouseUp(this.multiImageStandard, (MultiImagePanel.MultiImageSender)sender);
         }
 
+        /// <summary>
+        /// The mouse is released on the thumbnail panel.
+        /// </summary>
         private void multiImageThumbnail_OnImageMouseUp(object sender, EventArgs e)
         {
             this.ImageMouseUp(this.multiImageThumbnail, (MultiImagePanel.MultiImageSender)sender);
@@ -982,17 +1166,25 @@ namespace eTiling
             this.UpdateMultiImageFrame();
         }
 
+        /// <summary>
+        /// A cursor key on the full-size panel moves the floating image by one pixel.
+        /// </summary>
         private void multiImageStandard_OnImageCursorKeyPress(object sender, EventArgs e)
         {
             this.MoveFloatingImage((Keys)sender, 1);
         }
 
+        /// <summary>
+        /// A cursor key on the thumbnail panel moves the floating image by one thumbnail pixel.
+        /// </summary>
         private void multiImageThumbnail_OnImageCursorKeyPress(object sender, EventArgs e)
         {
             this.MoveFloatingImage((Keys)sender, Math.Max((int)(1 / this._resizeScale), 1));
         }
 
-        /// <summary>Moves the floating image by step pixels while hand adjustment is on.</summary>
+        /// <summary>
+        /// Moves the floating image by step pixels while hand adjustment is on.
+        /// </summary>
         private void MoveFloatingImage(Keys key, int step)
         {
             int index = this.multiImageStandard.FloatingImageIndex;
@@ -1021,22 +1213,33 @@ namespace eTiling
             this.UpdateMultiImageFrame();
         }
 
+        /// <summary>
+        /// Files dragged over the panels can be dropped in file mode.
+        /// </summary>
         private void multiImage_DragEnter(object sender, DragEventArgs e)
         {
             e.Effect = this.currentViewingMode == ViewingMode.File && e.Data.GetDataPresent(DataFormats.FileDrop)
                 ? DragDropEffects.Copy : DragDropEffects.None;
         }
 
+        /// <summary>
+        /// Files dragged over the panels, as when they enter.
+        /// </summary>
         private void multiImage_DragOver(object sender, DragEventArgs e)
         {
             this.multiImage_DragEnter(sender, e);
         }
 
+        /// <summary>
+        /// Files dragged out of the panels: nothing to do.
+        /// </summary>
         private void multiImage_DragLeave(object sender, EventArgs e)
         {
         }
 
-        /// <summary>Dropped files are opened like the files of the file dialog.</summary>
+        /// <summary>
+        /// Dropped files are opened like the files of the file dialog.
+        /// </summary>
         private void multiImage_DragDrop(object sender, DragEventArgs e)
         {
             var files = e.Data.GetData(DataFormats.FileDrop) as string[];
@@ -1048,6 +1251,9 @@ namespace eTiling
         #endregion
 
         #region Camera mode
+        /// <summary>
+        /// Live display on or off.
+        /// </summary>
         private void checkInputModeLive_CheckedChanged(object sender, EventArgs e)
         {
             if (this.checkInputModeLive.Checked)
@@ -1060,16 +1266,25 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// The Live button starts the live view.
+        /// </summary>
         private void ultraButtonInputLive_Click(object sender, EventArgs e)
         {
             this.checkInputModeLive.Checked = true;
         }
 
+        /// <summary>
+        /// The Freeze button stops the live view.
+        /// </summary>
         private void ultraButtonInputFreeze_Click(object sender, EventArgs e)
         {
             this.checkInputModeLive.Checked = false;
         }
 
+        /// <summary>
+        /// Shows the camera's next frame in the capture panel.
+        /// </summary>
         private void timerLive_Tick(object sender, EventArgs e)
         {
             if (this._vcamHelper != null && this._pLiveImage != null && this._vcamHelper.CamCapture(this._pLiveImage.SrcImagePtr) == 1)
@@ -1079,6 +1294,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Captures a frame and adds it, matched to the last image.
+        /// </summary>
         private void ultraButtonInputCameraCapture_Click(object sender, EventArgs e)
         {
             if (this.CaptureOneShot())
@@ -1087,7 +1305,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Reverses the direction the next image is taken in (the turn at a row's end).</summary>
+        /// <summary>
+        /// Reverses the direction the next image is taken in (the turn at a row's end).
+        /// </summary>
         private void ultraButtonInputTurn_Click(object sender, EventArgs e)
         {
             if (this.radioOverlapRight.Checked)
@@ -1109,80 +1329,121 @@ namespace eTiling
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// The next image overlaps with its right side.
+        /// </summary>
         private void radioOverlapRight_MouseDown(object sender, MouseEventArgs e)
         {
             this.radioOverlapRight.Checked = true;
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// The next image overlaps with its left side.
+        /// </summary>
         private void radioOverlapLeft_MouseDown(object sender, MouseEventArgs e)
         {
             this.radioOverlapLeft.Checked = true;
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// The next image overlaps with its bottom side.
+        /// </summary>
         private void radioOverlapBottom_MouseDown(object sender, MouseEventArgs e)
         {
             this.radioOverlapBottom.Checked = true;
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// The next image overlaps with its top side.
+        /// </summary>
         private void radioOverlapTop_MouseDown(object sender, MouseEventArgs e)
         {
             this.radioOverlapTop.Checked = true;
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// Shows or hides the overlap guide over the live view.
+        /// </summary>
         private void checkOverlap_CheckedChanged(object sender, EventArgs e)
         {
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// The opacity of the overlap guide.
+        /// </summary>
         private void trackOverlap_ValueChanged(object sender, EventArgs e)
         {
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// The overlap of the guide, in percent of the image.
+        /// </summary>
         private void numericOverlap_ValueChanged(object sender, EventArgs e)
         {
             this.UpdateOverlapDirection();
         }
 
+        /// <summary>
+        /// Shows the live view at one screen pixel a pixel.
+        /// </summary>
         private void buttonLiveZoomPixel_Click(object sender, EventArgs e)
         {
             this.capturePanel.AutoZoom = ZoomMode.None;
             this.capturePanel.SetZoom(1.0, true);
         }
 
+        /// <summary>
+        /// Fits the live view into its panel.
+        /// </summary>
         private void buttonLiveZoomFit_Click(object sender, EventArgs e)
         {
             this.capturePanel.AutoZoom = ZoomMode.Fit;
         }
 
+        /// <summary>
+        /// Zooms the live view in (1.25 times).
+        /// </summary>
         private void buttonLiveZoomIn_Click(object sender, EventArgs e)
         {
             this.capturePanel.AutoZoom = ZoomMode.None;
             this.capturePanel.SetZoom(this.capturePanel.Zoom * 1.25, true);
         }
 
+        /// <summary>
+        /// Zooms the live view out (1 / 1.25 times).
+        /// </summary>
         private void buttonLiveZoomOut_Click(object sender, EventArgs e)
         {
             this.capturePanel.AutoZoom = ZoomMode.None;
             this.capturePanel.SetZoom(this.capturePanel.Zoom / 1.25, true);
         }
 
+        /// <summary>
+        /// Removes the last captured image.
+        /// </summary>
         private void ultraButtonCaptureClearOne_Click(object sender, EventArgs e)
         {
             this.multiImageStandard.FloatingImageIndex = this.multiImageThumbnail.FloatingImageIndex = this.multiImageStandard.Count - 1;
             this.DeleteSelectedImage();
         }
 
+        /// <summary>
+        /// Removes all captured images, after asking.
+        /// </summary>
         private void ultraButtonCaptureClearAll_Click(object sender, EventArgs e)
         {
             this.ClearAllCaptureImages(false);
         }
 
-        /// <summary>Saves a background image for the shading correction from the camera.</summary>
+        /// <summary>
+        /// Saves a background image for the shading correction from the camera.
+        /// </summary>
         private void ultraButtonSaveBackImage_Click(object sender, EventArgs e)
         {
             if (this._vcamHelper != null && this._pLiveImage != null)
@@ -1192,7 +1453,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Takes a focus-composed image with the camera and adds it like a capture.</summary>
+        /// <summary>
+        /// Takes a focus-composed image with the camera and adds it like a capture.
+        /// </summary>
         private void ultraButtonFocus_Click(object sender, EventArgs e)
         {
             if (this._vcamHelper == null)
@@ -1223,6 +1486,9 @@ namespace eTiling
             });
         }
 
+        /// <summary>
+        /// Shows or hides the microscope control window.
+        /// </summary>
         private void chkMicroscopeControl_CheckedChanged(object sender, EventArgs e)
         {
             if (this.chkMicroscopeControl.Checked)
@@ -1235,13 +1501,18 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Opens the camera menu under the button.
+        /// </summary>
         private void ultraButtonCameraSetting_Click(object sender, EventArgs e)
         {
             var button = (Control)sender;
             this.contextCamera.Show(button, new Point(0, button.Height));
         }
 
-        /// <summary>Chooses the microscope the microscope control drives.</summary>
+        /// <summary>
+        /// Chooses the microscope the microscope control drives.
+        /// </summary>
         private void menuItemDeviceSetting_Click(object sender, EventArgs e)
         {
             var menu = new ContextMenuStrip();
@@ -1255,19 +1526,26 @@ namespace eTiling
             menu.Show(Cursor.Position);
         }
 
-        /// <summary>Starts the microscope control on the microscope of the item chosen.</summary>
+        /// <summary>
+        /// Starts the microscope control on the microscope of the item chosen.
+        /// </summary>
         private void microscopeTypeItem_Click(object sender, EventArgs e)
         {
             MicroscopeManager.StartControl((MicroscopeType)((ToolStripItem)sender).Tag, this, null);
             this.chkMicroscopeControl.Checked = MicroscopeManager.ControlFormVisible;
         }
 
+        /// <summary>
+        /// Lists the cameras to choose from.
+        /// </summary>
         private void menuItemCameraSelect_Click(object sender, EventArgs e)
         {
             CameraList.ShowSelectionMenu(this._strVcamFileName, this.SelectCamera);
         }
 
-        /// <summary>Opens the chosen camera; Live Wide Vision keeps its tiles while the frame fits.</summary>
+        /// <summary>
+        /// Opens the chosen camera; Live Wide Vision keeps its tiles while the frame fits.
+        /// </summary>
         private void SelectCamera(string file)
         {
             this._strVcamFileName = file;
@@ -1283,16 +1561,25 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// The camera's control dialog.
+        /// </summary>
         private void menuItemCameraControl_Click(object sender, EventArgs e)
         {
             this.ShowCameraProperty("Setting");
         }
 
+        /// <summary>
+        /// The camera's resolution dialog.
+        /// </summary>
         private void menuItemCameraResolution_Click(object sender, EventArgs e)
         {
             this.ShowCameraProperty("Resolution");
         }
 
+        /// <summary>
+        /// Brightness adjustment on the live image, with the live view paused.
+        /// </summary>
         private void menuItemCameraBrightness_Click(object sender, EventArgs e)
         {
             IntPtr live = this._pLiveImage != null ? this._pLiveImage.SrcImagePtr
@@ -1313,6 +1600,9 @@ namespace eTiling
         #endregion
 
         #region Live Wide Vision
+        /// <summary>
+        /// The opacity of the live image over the tiles.
+        /// </summary>
         private void trackLiveOpacity_ValueChanged(object sender, EventArgs e)
         {
             if (this._liveWideVisionImage != null && this._liveWideVisionImageThumb != null)
@@ -1322,7 +1612,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>The next rectangle dragged on the live image becomes the indicator's area.</summary>
+        /// <summary>
+        /// The next rectangle dragged on the live image becomes the indicator's area.
+        /// </summary>
         private void ultraButtonSetIndicatorRect_Click(object sender, EventArgs e)
         {
             if (this._liveWideVisionImage != null)
@@ -1333,6 +1625,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Starts the measuring-area rectangle where the mouse is pressed, while one is asked for.
+        /// </summary>
         private void multiImage_MouseDown(object sender, MouseEventArgs e)
         {
             var panel = (MultiImagePanel)sender;
@@ -1343,6 +1638,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Stretches the measuring-area rectangle to the mouse.
+        /// </summary>
         private void multiImage_MouseMove(object sender, MouseEventArgs e)
         {
             var panel = (MultiImagePanel)sender;
@@ -1354,7 +1652,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>The rectangle drawn, in pixels of the live image, is measured from now on.</summary>
+        /// <summary>
+        /// The rectangle drawn, in pixels of the live image, is measured from now on.
+        /// </summary>
         private void multiImage_MouseUp(object sender, MouseEventArgs e)
         {
             var panel = (MultiImagePanel)sender;
@@ -1381,6 +1681,9 @@ namespace eTiling
             this.multiImageStandard.Cursor = this.multiImageThumbnail.Cursor = Cursors.Default;
         }
 
+        /// <summary>
+        /// Names the pixel value boxes R, G, B or H, L, S and empties them.
+        /// </summary>
         private void radioPixelValue_CheckedChanged(object sender, EventArgs e)
         {
             bool rgb = this.radioPixelValueRGB.Checked;
@@ -1390,6 +1693,9 @@ namespace eTiling
             this.textPixelValue1.Text = this.textPixelValue2.Text = this.textPixelValue3.Text = "";
         }
 
+        /// <summary>
+        /// Resets the maximum focus value.
+        /// </summary>
         private void ultraButtonFocusReset_Click(object sender, EventArgs e)
         {
             this.maxFocusValue = 0;

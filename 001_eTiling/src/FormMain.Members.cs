@@ -295,6 +295,9 @@ namespace eTiling
         public event EventHandler ExitRequest;
         public event EventHandler ViewingModeChanged;
 
+        /// <summary>
+        /// Creates the window's controls in the application's font and scale.
+        /// </summary>
         public FormMain()
         {
             this.InitializeComponent();
@@ -309,6 +312,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Closes the camera and frees the images.
+        /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -339,7 +345,9 @@ namespace eTiling
             set { this.wrBridge = value; }
         }
 
-        /// <summary>Project opened when the window is first shown.</summary>
+        /// <summary>
+        /// Project opened when the window is first shown.
+        /// </summary>
         public string StartupProjectFile
         {
             set { this.startupProjectFile = value; }
@@ -350,25 +358,34 @@ namespace eTiling
             get { return this.currentViewingMode; }
         }
 
-        /// <summary>Language chosen in the menu; the program restarts in it when closed.</summary>
+        /// <summary>
+        /// Language chosen in the menu; the program restarts in it when closed.
+        /// </summary>
         public LanguageTypes ChangeLanguageType
         {
             get { return this.changeLanguageType; }
         }
 
-        /// <summary>The window scale was changed; the program restarts when closed.</summary>
+        /// <summary>
+        /// The window scale was changed; the program restarts when closed.
+        /// </summary>
         public bool IsChangeScale
         {
             get { return this.isChangeScale; }
         }
 
-        /// <summary>The screen holding the window bounds saved in the main profile.</summary>
+        /// <summary>
+        /// The screen holding the window bounds saved in the main profile.
+        /// </summary>
         public static Screen GetStartupScreen()
         {
             FormBoundsSetting bounds = LoadBounds(new Ini(TilingConfig.Instance.ProfileMainIniFilePath));
             return bounds.IsDefault ? Screen.PrimaryScreen : Screen.FromPoint(bounds.Center);
         }
 
+        /// <summary>
+        /// The window bounds saved in profile.
+        /// </summary>
         private static FormBoundsSetting LoadBounds(Profile profile)
         {
             var bounds = new FormBoundsSetting();
@@ -412,16 +429,25 @@ namespace eTiling
             this.UpdateControls();
         }
 
+        /// <summary>
+        /// Switches to file mode; false when refused.
+        /// </summary>
         public bool ChangeModeFile()
         {
             return this.ChangeMode(ViewingMode.File);
         }
 
+        /// <summary>
+        /// Switches to camera mode; false when refused.
+        /// </summary>
         public bool ChangeModeInputCamera()
         {
             return this.ChangeMode(ViewingMode.Camera);
         }
 
+        /// <summary>
+        /// Switches to Live Wide Vision mode; false when refused.
+        /// </summary>
         public bool ChangeModeLiveWideVision()
         {
             return this.ChangeMode(ViewingMode.LiveWideVision);
@@ -451,7 +477,9 @@ namespace eTiling
             this.UpdateControls();
         }
 
-        /// <summary>Starts the microscope control when the edition and the licence allow it.</summary>
+        /// <summary>
+        /// Starts the microscope control when the edition and the licence allow it.
+        /// </summary>
         public void InitMicroscope()
         {
             if (MicroscopeManager.Enabled)
@@ -520,7 +548,9 @@ namespace eTiling
             return true;
         }
 
-        /// <summary>Enables the buttons that need images, a camera or 3D data.</summary>
+        /// <summary>
+        /// Enables the buttons that need images, a camera or 3D data.
+        /// </summary>
         private void UpdateControls()
         {
             bool images = this.multiImageStandard.Count > 0, tray = this.imageTray.ThumbImageCount > 0, camera = this._vcamHelper != null;
@@ -544,6 +574,9 @@ namespace eTiling
         #endregion
 
         #region Camera
+        /// <summary>
+        /// Opens the camera of the vcam file; false when it can't be opened.
+        /// </summary>
         private bool InitCamera(string vcamFile)
         {
             this.QuitCamera();
@@ -562,6 +595,9 @@ namespace eTiling
             return true;
         }
 
+        /// <summary>
+        /// Stops the live view and closes the camera.
+        /// </summary>
         private void QuitCamera()
         {
             this.StopLive();
@@ -574,7 +610,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Camera mode live view: frames of the camera's size into the capture panel.</summary>
+        /// <summary>
+        /// Camera mode live view: frames of the camera's size into the capture panel.
+        /// </summary>
         private void StartLive()
         {
             if (this._vcamHelper == null)
@@ -596,6 +634,9 @@ namespace eTiling
             this.timerCameraLive.Start();
         }
 
+        /// <summary>
+        /// Stops the camera mode live view.
+        /// </summary>
         private void StopLive()
         {
             this.timerCameraLive.Stop();
@@ -634,7 +675,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Shows one of the camera's dialogs.</summary>
+        /// <summary>
+        /// Shows one of the camera's dialogs.
+        /// </summary>
         private void ShowCameraProperty(string name)
         {
             if (this._vcamHelper != null)
@@ -750,6 +793,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Writes a captured image in the format its extension names (JPEG at the chosen quality otherwise).
+        /// </summary>
         private void SaveImageData(IntPtr image, string path)
         {
             switch (Path.GetExtension(path).ToLowerInvariant())
@@ -766,7 +812,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Adds one image to both panels; offset is in full-size coordinates.</summary>
+        /// <summary>
+        /// Adds one image to both panels; offset is in full-size coordinates.
+        /// </summary>
         private void AddImage(ImageFileData imageFile, IFileMapDIB standard, IFileMapDIB thumbnail, Point offset)
         {
             int number = this.multiImageStandard.Count;
@@ -814,7 +862,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Writes an image of the file-map folder: TIFF for 16-bit images, else bitmap.</summary>
+        /// <summary>
+        /// Writes an image of the file-map folder: TIFF for 16-bit images, else bitmap.
+        /// </summary>
         private static string SaveFileMapImage(IntPtr image, string pathWithoutExtension)
         {
             JaldanixPixelFormat format = image.MarshalPtrToImageData().PixelFormat;
@@ -827,11 +877,17 @@ namespace eTiling
             return pathWithoutExtension + ".bmp";
         }
 
+        /// <summary>
+        /// A DIB over an image file of the file-map folder (TIFF or bitmap).
+        /// </summary>
         private static IFileMapDIB OpenFileMapDib(string path)
         {
             return Path.GetExtension(path).ToLowerInvariant().StartsWith(".tif") ? new FileMapDIBTiff(path) : new FileMapDIB(path);
         }
 
+        /// <summary>
+        /// A full-size position in thumbnail coordinates.
+        /// </summary>
         private Point ToThumbnail(Point offset)
         {
             return new Point((int)(offset.X * this._resizeScale), (int)(offset.Y * this._resizeScale));
@@ -908,7 +964,9 @@ namespace eTiling
             this.UpdateMultiImageFrame();
         }
 
-        /// <summary>Runs a matching job on a worker with the progress dialog.</summary>
+        /// <summary>
+        /// Runs a matching job on a worker with the progress dialog.
+        /// </summary>
         private void RunMatching(Action<BackgroundWorkerET> match)
         {
             using (var bgw = new BackgroundWorkerET())
@@ -936,7 +994,9 @@ namespace eTiling
             this.UpdateMultiImageFrame();
         }
 
-        /// <summary>Matches all images again from their overlaps (grid or project layouts).</summary>
+        /// <summary>
+        /// Matches all images again from their overlaps (grid or project layouts).
+        /// </summary>
         private void MatchAllImages()
         {
             if (this.multiImageStandard.Count < 2)
@@ -955,7 +1015,9 @@ namespace eTiling
             });
         }
 
-        /// <summary>Gives every thumbnail the scaled place of its full-size image.</summary>
+        /// <summary>
+        /// Gives every thumbnail the scaled place of its full-size image.
+        /// </summary>
         private void SyncThumbnailOffsets()
         {
             for (int i = 0; i < this.multiImageStandard.Count && i < this.multiImageThumbnail.Count; i++)
@@ -964,6 +1026,9 @@ namespace eTiling
             }
         }
 
+        /// <summary>
+        /// Redraws the frames and images of both panels.
+        /// </summary>
         private void UpdateMultiImageFrame()
         {
             this.multiImageStandard.UpdateFrame();
@@ -972,6 +1037,9 @@ namespace eTiling
             this.multiImageThumbnail.Invalidate();
         }
 
+        /// <summary>
+        /// Applies the present zoom again after the layout of the images changed.
+        /// </summary>
         private void UpdateMagnification()
         {
             this.multiImageZoomController.UpdateMagnification(null, null, true);
@@ -1046,7 +1114,9 @@ namespace eTiling
             this.UpdateControls();
         }
 
-        /// <summary>Sets the size the images are shown at and the scale of the thumbnails.</summary>
+        /// <summary>
+        /// Sets the size the images are shown at and the scale of the thumbnails.
+        /// </summary>
         private void SetImageSize(int width, int height, JaldanixPixelFormat format, double resizeScale, ETColorPalette palette)
         {
             this._resizeScale = resizeScale;
@@ -1054,17 +1124,25 @@ namespace eTiling
             this.multiImageThumbnail.ScaleZoom = resizeScale;
         }
 
-        /// <summary>Thumbnail scale: 320 pixels on the longer side, 0.3125 up to 1024 pixels.</summary>
+        /// <summary>
+        /// Thumbnail scale: 320 pixels on the longer side, 0.3125 up to 1024 pixels.
+        /// </summary>
         private static double CalculateResizeScale(int width, int height)
         {
             return 320.0 / Math.Max(Math.Max(width, height), ResampledSizeMax);
         }
 
+        /// <summary>
+        /// The size of an image of size at scale.
+        /// </summary>
         private static Size CalculateResizeDibSize(Size size, double scale)
         {
             return TilingUtility.CalculateResizeImageSize(size.Width, size.Height, scale);
         }
 
+        /// <summary>
+        /// Writes the height map list to path as XML.
+        /// </summary>
         private void SaveHeigtMap(ArrayList heightMaps, string path)
         {
             using (var fs = new FileStream(path, FileMode.Create))
@@ -1084,7 +1162,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Makes image index of the panels the base the live image is matched against.</summary>
+        /// <summary>
+        /// Makes image index of the panels the base the live image is matched against.
+        /// </summary>
         private void LiveWideVisionChangeBaseImage(int index)
         {
             this._liveWideVisionPrevCaptureDib = this.LiveWideVisionCaptureMatchingImagePanel[index];
@@ -1094,6 +1174,9 @@ namespace eTiling
             this.LiveWideVisionSetLastCaptureImageFrame();
         }
 
+        /// <summary>
+        /// Hands the pixels of image to change (a matching's base image setter).
+        /// </summary>
         private static void ChangeBaseImage(ThumbDibImage image, Action<IntPtr> change)
         {
             IntPtr data = image.GetImageData();
@@ -1107,7 +1190,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Frames the base image of the live matching in both panels.</summary>
+        /// <summary>
+        /// Frames the base image of the live matching in both panels.
+        /// </summary>
         private void LiveWideVisionSetLastCaptureImageFrame()
         {
             for (int i = 0; i < this.multiImageStandard.Count; i++)
@@ -1168,13 +1253,18 @@ namespace eTiling
             }
         }
 
-        /// <summary>The live image was dragged in the full-size panel: the thumbnail follows.</summary>
+        /// <summary>
+        /// The live image was dragged in the full-size panel: the thumbnail follows.
+        /// </summary>
         private void standardLiveImageDragged(object sender, EventArgs e)
         {
             this._liveWideVisionImageThumb.Offset = this.ToThumbnail(this._liveWideVisionImage.Offset);
             this.InvalidateLiveWideVisionView();
         }
 
+        /// <summary>
+        /// The live image was dragged in the thumbnail panel: the full-size one follows.
+        /// </summary>
         private void thumbnailLiveImageDragged(object sender, EventArgs e)
         {
             Point p = this._liveWideVisionImageThumb.Offset;
@@ -1194,6 +1284,9 @@ namespace eTiling
             get { return this.calibrations.ToArray(); }
         }
 
+        /// <summary>
+        /// Selects the calibration of the name, keeps it and shows it.
+        /// </summary>
         public void SelectCalibration(string _name)
         {
             CalibrationItem item = this.calibrations.Find(c => c.CalibrationName == _name);
@@ -1205,7 +1298,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>The saved calibration list, "default" (1 pixel) first.</summary>
+        /// <summary>
+        /// The saved calibration list, "default" (1 pixel) first.
+        /// </summary>
         private void LoadCalibrations()
         {
             this.calibrations.Clear();
@@ -1222,6 +1317,9 @@ namespace eTiling
             this.UpdateCalibrationCombo();
         }
 
+        /// <summary>
+        /// Writes the calibration list and the selected one.
+        /// </summary>
         private void SaveCalibrations()
         {
             try
@@ -1255,7 +1353,9 @@ namespace eTiling
             this.UpdateCalibrationCombo();
         }
 
-        /// <summary>Fills the calibration box and gives the panels the current calibration.</summary>
+        /// <summary>
+        /// Fills the calibration box and gives the panels the current calibration.
+        /// </summary>
         private void UpdateCalibrationCombo()
         {
             this.cmbCalibrationList.Items.Clear();
@@ -1271,7 +1371,9 @@ namespace eTiling
         #endregion
 
         #region Files and projects
-        /// <summary>The file selection dialog; null when cancelled.</summary>
+        /// <summary>
+        /// The file selection dialog; null when cancelled.
+        /// </summary>
         private List<string> SelectFiles()
         {
             using (var form = new FormFileSelecter())
@@ -1428,7 +1530,9 @@ namespace eTiling
             }
         }
 
-        /// <summary>Removes every image from the panels and the tray.</summary>
+        /// <summary>
+        /// Removes every image from the panels and the tray.
+        /// </summary>
         private void CloseProject()
         {
             this.ClearAllCaptureImages(true);
@@ -1440,7 +1544,9 @@ namespace eTiling
             this.UpdateControls();
         }
 
-        /// <summary>The export dialog of the edition for the images shown.</summary>
+        /// <summary>
+        /// The export dialog of the edition for the images shown.
+        /// </summary>
         private void ExportImages()
         {
             if (this.multiImageStandard.Count == 0)
@@ -1461,7 +1567,9 @@ namespace eTiling
             });
         }
 
-        /// <summary>The full-size pixels of the floating image (or the first one), for dialogs.</summary>
+        /// <summary>
+        /// The full-size pixels of the floating image (or the first one), for dialogs.
+        /// </summary>
         private ThumbDibImage SelectedImage
         {
             get
