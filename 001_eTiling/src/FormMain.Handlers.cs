@@ -229,10 +229,7 @@ namespace eTiling
                 this.GridAlignTrayImages(true);
                 if (format != null && this.multiImageStandard.Count > 0)
                 {
-                    using (FormExport form = TilingFactory.Instance.CreateFormExport(
-                        new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
-                        this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName,
-                        this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
+                    using (FormExport form = this.CreateFormExport())
                     {
                         form.Export2DFile(string.Format(format, i + 1));
                     }

@@ -1555,16 +1555,24 @@ namespace eTiling
             }
             this.RunWithLivePaused(() =>
             {
-                using (FormExport form = TilingFactory.Instance.CreateFormExport(
-                    new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
-                    this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName,
-                    this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit))
+                using (FormExport form = this.CreateFormExport())
                 {
                     form.WinROOFBridge = this.wrBridge;
                     form.LevelCorrectionPoints = this.levelCorrectionPoints.Count == 4 ? this.levelCorrectionPoints.ToArray() : null;
                     form.ShowDialog(this);
                 }
             });
+        }
+
+        /// <summary>
+        /// The export dialog for the images of the window, with the selected calibration.
+        /// </summary>
+        private FormExport CreateFormExport()
+        {
+            return TilingFactory.Instance.CreateFormExport(
+                new ArrayList(this.multiImageStandard.Images.ToArray()), this.additionalProviders,
+                this.multiImageStandard.ScaleAppear, this.currentCalibration.CalibrationName,
+                this.currentCalibration.CalibrationValueX, this.currentCalibration.CalibrationUnit);
         }
 
         /// <summary>
