@@ -74,7 +74,16 @@ namespace eTiling
             this.calibrationName = calibrationName;
             this.sourceImageCalibration = sourceImageCalibration;
             this.calibrationUnit = calibrationUnit;
+            this.ReadHeightMaps();
+            this.radOutput3D.Enabled = this.heightMaps != null;
+        }
 
+        /// <summary>
+        /// Reads the height data of the images back from HeightMapImageInfoList.xml in the
+        /// temporary folder; each export reads it again, as the height adjustment changes it.
+        /// </summary>
+        private void ReadHeightMaps()
+        {
             string list = Path.Combine(TemporaryFolder.Path, "HeightMapImageInfoList.xml");
             if (File.Exists(list))
             {
@@ -99,7 +108,6 @@ namespace eTiling
                     this.heightMaps = table;
                 }
             }
-            this.radOutput3D.Enabled = this.heightMaps != null;
         }
 
         #endregion
@@ -479,6 +487,15 @@ namespace eTiling
             int correct = this.chkCorrect.Checked ? 1 : 0;
             int lightThreshold = this.radExcludeBGEnabled.Checked ? this.profile.GetValue("Export", "LightThreshold", 16) : 0;
             bool isVk = ImageProviderUtil.CheckProvideType<Vk3ImageProvider>(this.additionalProviders);
+            this.ReadHeightMaps();
+            if (isVk)
+            {
+                // VK tiles take their heights from their providers, which the adjustment sets too.
+                foreach (ThumbDibImage image in this.images)
+                {
+                    ((Vk3ImageProvider)this.additionalProviders[image.SourceFilePath]).LoadHeightMapImageInfo(this.heightMaps[image]);
+                }
+            }
             bool done = this.Run("Export", bgw =>
             {
                 if (this.chkCorrect.Checked)

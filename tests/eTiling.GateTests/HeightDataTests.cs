@@ -93,8 +93,11 @@ namespace eTiling.GateTests
 			return (MultiImagePanel)form.Controls.Find("multiImageStandard", true).Single();
 		}
 
-		/// <summary>The Export button; in the dialog 3D data (Correct checked) is written to output.</summary>
-		private static void Export(FormMain form, string output)
+		/// <summary>
+		/// The Export button; in the one dialog 3D data is written to each output in turn, with
+		/// Correct checked for the first and cleared for the rest.
+		/// </summary>
+		private static void Export(FormMain form, params string[] outputs)
 		{
 			using (var opened = new Timer { Interval = 100 })
 			{
@@ -110,14 +113,18 @@ namespace eTiling.GateTests
 					if (output3D.Enabled)
 					{
 						output3D.Checked = true;
-						typeof(FormExport).GetMethod("Output3DFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(export, new object[] { output, Path.GetExtension(output) });
+						foreach (string output in outputs)
+						{
+							typeof(FormExport).GetMethod("Output3DFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(export, new object[] { output, Path.GetExtension(output) });
+							export.NotCorrect = true;
+						}
 					}
 					export.Close();
 				};
 				opened.Start();
 				typeof(FormMain).GetMethod("ultraButtonExport_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
 			}
-			Assert.IsTrue(File.Exists(output), "no 3D export");
+			Assert.IsTrue(outputs.All(File.Exists), "no 3D export");
 		}
 
 		/// <summary>The heights the window holds for its one loaded file (cache and HeightMapImageInfoList.xml).</summary>
@@ -146,8 +153,9 @@ namespace eTiling.GateTests
 
 		/// <summary>
 		/// Two tiles of the scene (the second 3 um too high) written as TDV, TDR or FRN height data
-		/// load, show at their places and are tiled with the height adjustment; the export opens
-		/// again with the scene's heights (TDR files carry no base: heights above the lowest).
+		/// load, show at their places and are tiled with the height adjustment, then from the same
+		/// dialog without it; the exports open again with the scene's heights (TDR files carry no
+		/// base: heights above the lowest).
 		/// </summary>
 		[TestCase(".tdv")]
 		[TestCase(".tdr")]
@@ -181,24 +189,35 @@ namespace eTiling.GateTests
 				}
 				return path;
 			}).ToArray();
-			string output = Path.Combine(dir, "tiled" + ext);
+			string[] outputs = { Path.Combine(dir, "tiled" + ext), Path.Combine(dir, "uncorrected" + ext) };
 			using (FormMain form = Open(places, tiles))
 			{
 				// The TDV texture shows in colour; TDR and FRN textures are 16-bit grey.
 				Assert.AreEqual(ext == ".tdv" ? JaldanixPixelFormat.Bgr24 : JaldanixPixelFormat.Gray16, Panel(form)[0].PixelFormat);
-				Export(form, output);
+				Export(form, outputs);
 				form.Close();
 			}
-			using (FormMain form = Open(new[] { Point.Empty }, output))
+			foreach (string output in outputs)
 			{
-				double[,] heights = LoadedHeights();
-				double offset = ext == ".tdr" ? Height(0, 0) : 0;
-				Assert.AreEqual(new[] { 380, 230 }, new[] { heights.GetLength(0), heights.GetLength(1) });
-				for (int y = 0; y < 230; y++)
-					for (int x = 0; x < 380; x++)
-						if (places.Any(p => new Rectangle(p, TileSize).Contains(x, y)))
-							Assert.AreEqual(Height(x, y), heights[x, y] + offset, 1e-3, "{0},{1}", x, y);
-				form.Close();
+				using (FormMain form = Open(new[] { Point.Empty }, output))
+				{
+					double[,] heights = LoadedHeights();
+					double offset = ext == ".tdr" ? Height(0, 0) : 0;
+					bool corrected = output == outputs[0];
+					// Uncorrected, the second tile keeps its 3 um; TDR tiles load without their base, each
+					// from its lowest (2 and 7 um), which leaves the second 2 um low. The overlap blends.
+					double high = ext == ".tdr" ? -2.0 : 3.0;
+					Assert.AreEqual(new[] { 380, 230 }, new[] { heights.GetLength(0), heights.GetLength(1) });
+					for (int y = 0; y < 230; y++)
+						for (int x = 0; x < 380; x++)
+						{
+							int count = places.Count(p => new Rectangle(p, TileSize).Contains(x, y));
+							if (corrected ? count > 0 : count == 1)
+								Assert.AreEqual(Height(x, y) + (!corrected && new Rectangle(places[1], TileSize).Contains(x, y) ? high : 0),
+									heights[x, y] + offset, 1e-3, "{0} {1},{2}", output, x, y);
+						}
+					form.Close();
+				}
 			}
 		}
 
