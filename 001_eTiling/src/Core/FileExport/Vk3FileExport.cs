@@ -134,6 +134,12 @@ namespace eTiling.Core.FileExport
                         return;
                     }
                 }
+                else if (exportColorLightImage)
+                {
+                    // The texture (the VK loader keeps it as Gray16) is written as the colour layer
+                    // it stands for, 3 bytes a pixel, as TryAllocImage counts it.
+                    pColorLight = TilingUtility.ConvertPixelFormat(Utility.MarshalPtrToImageData(textureImage), JaldanixPixelFormat.Bgr24);
+                }
 
                 if (exportLightImage)
                 {
