@@ -1447,6 +1447,17 @@ namespace eTiling
                 }
             }
 
+            // When the files have height data, the calibration their branch recorded becomes the
+            // current one, as a calibration text's does, named after the format.
+            if (this._bExist3DData && imageFiles != null && bgw.Result != BackgroundWorkerResults.Failuer)
+            {
+                bgw.Invoke(new MethodInvoker(delegate()
+                {
+                    this.SelectCalibrationValueAddNew(new eTiling.Calibration.CalibrationItem(strBaseExtension.TrimStart('.').ToUpper(),
+                        this.fileCalibration, this.fileCalibration, this.fileCalibrationUnit));
+                }));
+            }
+
             // Generic path for formats without a branch above, and for TIFFs whose branch failed.
             if (imageFiles == null)
             {

@@ -152,10 +152,10 @@ namespace eTiling.GateTests
 		}
 
 		/// <summary>
-		/// Two tiles of the scene (the second 3 um too high) written as TDV, TDR or FRN height data
-		/// load, show at their places and are tiled with the height adjustment, then from the same
-		/// dialog without it; the exports open again with the scene's heights (TDR files carry no
-		/// base: heights above the lowest).
+		/// Two tiles of the scene (the second 3 um too high, 0.5 um a pixel) written as TDV, TDR or
+		/// FRN height data load, show at their places and are tiled with the height adjustment, then
+		/// from the same dialog without it; the exports open again with the scene's heights (TDR
+		/// files carry no base: heights above the lowest) and the tiles' XY calibration.
 		/// </summary>
 		[TestCase(".tdv")]
 		[TestCase(".tdr")]
@@ -180,9 +180,9 @@ namespace eTiling.GateTests
 							p[0] = p[2] = cells[(place.Y + y) / 8 * 64 + (place.X + x) / 8];
 							p[1] = (byte)(255 - p[0]);
 						}
-					using (IFileExport export = ext == ".tdr" ? new TdrFileExport(height.ImageDataPointer, texture.ImageDataPointer, 1.0, "um", "um")
-						: ext == ".frn" ? (IFileExport)new FrnFileHeightDataExport(height.ImageDataPointer, 1.0, "um")
-						: new TdvFileExport(height.ImageDataPointer, texture.ImageDataPointer, 1.0, "um", "um"))
+					using (IFileExport export = ext == ".tdr" ? new TdrFileExport(height.ImageDataPointer, texture.ImageDataPointer, 0.5, "um", "um")
+						: ext == ".frn" ? (IFileExport)new FrnFileHeightDataExport(height.ImageDataPointer, 0.5, "um")
+						: new TdvFileExport(height.ImageDataPointer, texture.ImageDataPointer, 0.5, "um", "um"))
 					{
 						export.Do(path, Rectangle.Empty);
 					}
@@ -208,6 +208,7 @@ namespace eTiling.GateTests
 					// from its lowest (2 and 7 um), which leaves the second 2 um low. The overlap blends.
 					double high = ext == ".tdr" ? -2.0 : 3.0;
 					Assert.AreEqual(new[] { 380, 230 }, new[] { heights.GetLength(0), heights.GetLength(1) });
+					Assert.AreEqual(new object[] { 0.5, "um" }, new object[] { Panel(form).SourceImageCalibration, Panel(form).ScaleAppear.ScaleUnit });
 					for (int y = 0; y < 230; y++)
 						for (int x = 0; x < 380; x++)
 						{
@@ -216,6 +217,8 @@ namespace eTiling.GateTests
 								Assert.AreEqual(Height(x, y) + (!corrected && new Rectangle(places[1], TileSize).Contains(x, y) ? high : 0),
 									heights[x, y] + offset, 1e-3, "{0} {1},{2}", output, x, y);
 						}
+					// The selection is kept in the settings; the next start takes the saved one.
+					form.SelectCalibration("default");
 					form.Close();
 				}
 			}
