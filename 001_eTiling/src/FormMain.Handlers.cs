@@ -624,8 +624,8 @@ namespace eTiling
 
         #region Calibration
         /// <summary>
-        /// Measures a calibration on the selected image (the live image in camera modes) and
-        /// adds it in the calibration manager.
+        /// Measures a calibration on the selected image (the live image in camera modes), shown as
+        /// the display range shows it, and adds it in the calibration manager.
         /// </summary>
         private void setCalibrationMenuItem_Click(object sender, EventArgs e)
         {
@@ -635,9 +635,12 @@ namespace eTiling
             {
                 return;
             }
+            var display = new ETImageData(data, false);
             try
             {
-                using (var form = new FormCalibration(data, this.currentCalibration.CalibrationName,
+                display.DisplayRange = CommonProperties.DisplayRange;
+                display.UpdateImage();
+                using (var form = new FormCalibration(display.DisplayImage, this.currentCalibration.CalibrationName,
                     this.calibrations.Select(c => c.CalibrationName).ToArray()))
                 {
                     if (form.ShowDialog(this) != DialogResult.OK)
@@ -657,6 +660,7 @@ namespace eTiling
             }
             finally
             {
+                display.Dispose();
                 image?.ReleaseImageData(data);
             }
         }
