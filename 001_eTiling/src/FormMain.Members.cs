@@ -1434,8 +1434,8 @@ namespace eTiling
         }
 
         /// <summary>
-        /// Opens a project: its images are loaded and placed at the stored offsets; matched again
-        /// when asked or set so.
+        /// Opens a project: its images are loaded and placed at the stored offsets, its calibration
+        /// selected; matched again when asked or set so.
         /// </summary>
         public bool OpenProject(string path, bool match)
         {
@@ -1466,6 +1466,15 @@ namespace eTiling
             {
                 this.multiImageStandard.ScaleAppear = this.multiImageThumbnail.ScaleAppear = reader.ScaleAppearance;
                 this.multiImageStandard.VisibleScale = this.multiImageThumbnail.VisibleScale = reader.IsVisibleScale;
+                if (this._projectInfomation.HasCalibrationX)
+                {
+                    // In the unit of the scale bar; a calibration of the list with these values is
+                    // selected under its own name, else one named after the project is added.
+                    var item = new CalibrationItem(this._projectInfomation.ProjectName, this._projectInfomation.CalibrationX,
+                        this._projectInfomation.CalibrationY, reader.ScaleAppearance.ScaleUnit);
+                    this.SelectCalibrationValueAddNew(this.calibrations.Find(c => item.Equals(new CalibrationItem(
+                        item.CalibrationName, c.CalibrationValueX, c.CalibrationValueY, c.CalibrationUnit))) ?? item);
+                }
             }
             if (match || this.commonProps.TilingProperty.MatchAfterOpenProject)
             {

@@ -173,7 +173,7 @@ namespace eTiling.Test
 		/// <summary>
 		/// Start scan takes 5 slices at each of the four positions and composes each position from
 		/// its own slices; tiling after the scan opens the scan's project in file mode with the
-		/// images 400 px (2000 pulses) apart.
+		/// images 400 px (2000 pulses) apart and the scan's calibration, which Save project keeps.
 		/// </summary>
 		[Test]
 		public void ZStackScanComposesEachPositionAndOpensItsProjectForTiling()
@@ -192,7 +192,8 @@ namespace eTiling.Test
 
 				// Matching after opening moves an image by less than the search size (32 px).
 				var project = new ProjectFile.ProjectImageDataList();
-				new ProjectFile.ProjectFileReader().Open(Path.Combine(ScanFolder, "Image.eproj"), null, false, project);
+				var reader = new ProjectFile.ProjectFileReader();
+				reader.Open(Path.Combine(ScanFolder, "Image.eproj"), null, false, project);
 				FormMain main = menu.FormMainInstance;
 				var panel = (MultiImagePanel)main.Controls.Find("multiImageStandard", true).Single();
 				Assert.IsTrue(main.Visible);
@@ -207,6 +208,12 @@ namespace eTiling.Test
 					Assert.That(Math.Abs(placed.Offset.Y - stored.OffsetY), Is.LessThanOrEqualTo(32));
 				}
 				Assert.AreEqual(new[] { -720, -640 }, new[] { project[2].OffsetX, project[2].OffsetY });
+
+				Assert.AreEqual(5.0, reader.ProjectInformation.CalibrationX, 1e-9);
+				Assert.AreEqual(5.0, panel.SourceImageCalibration, 1e-9);
+				((ToolStripItem)typeof(FormMain).GetField("saveProjectMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main)).PerformClick();
+				reader.Open(Path.Combine(ScanFolder, "Image.eproj"), null, false, new ProjectFile.ProjectImageDataList());
+				Assert.AreEqual(5.0, reader.ProjectInformation.CalibrationX, 1e-9);
 			});
 		}
 	}
