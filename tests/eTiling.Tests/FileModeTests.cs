@@ -226,7 +226,8 @@ namespace eTiling.Test
 		/// <summary>
 		/// Auto grid tiling with two sets of four files (ProfileAutoGridTiling.ini) on a saved 2 x 2
 		/// grid: the output name is asked and each set is written tiled (out_1.bmp, out_2.bmp); run
-		/// again, the replace question answered No writes nothing.
+		/// again with the last set shown, the replace question answered Yes to all writes every set
+		/// again, answered No writes nothing.
 		/// </summary>
 		[Test]
 		public void AutoGridTilingWritesEachSet()
@@ -249,6 +250,11 @@ namespace eTiling.Test
 					Answering("Save", Item(form, "openFileAutoGridTilingMenuItem").PerformClick);
 					foreach (int i in new[] { 1, 2 })
 						Pixels(Path.Combine(dir, "out", "out_" + i + ".bmp"), new Size(1020, 780));
+
+					File.Delete(Path.Combine(dir, "out", "out_2.bmp"));
+					dialog.FileName = output;
+					Answering("OK", () => Answering("Yes to all", () => Answering("Save", Item(form, "openFileAutoGridTilingMenuItem").PerformClick)));
+					Pixels(Path.Combine(dir, "out", "out_2.bmp"), new Size(1020, 780));
 
 					File.Delete(Path.Combine(dir, "out", "out_2.bmp"));
 					dialog.FileName = output;
