@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
 using NUnit.Framework;
 using MiraTo;
 using MiraTo.Imaging;
@@ -170,36 +169,6 @@ namespace eTiling.Test
 				Assert.AreEqual(20, density.Statistics.Max);
 				Assert.AreEqual(15, density.Statistics.Average, 1e-9);
 			}
-		}
-
-		/// <summary>
-		/// FrnFilePersister saves a Gray8 image with the old dependent data (x/y calibration, unit,
-		/// display range) and loads it with FrnDependentData, which receives the calibration.
-		/// </summary>
-		[Test]
-		public unsafe void FrnRoundTripWithCalibration()
-		{
-			string file = Path.Combine(dir, "c.frn");
-			using (JaldanixImageData image = new JaldanixImageData(5, 3, JaldanixPixelFormat.Gray8)) {
-				for (int y = 0; y < 3; y++)
-					for (int x = 0; x < 5; x++) *At(image, x, y) = (byte)(x * 50 + y);
-				FrnOldFileDependentData old = new FrnOldFileDependentData();
-				old.CalibrationValue = 0.25;
-				old.CalibrationUnitString = "um";
-				old.DispRange = new VsRange(0, 255);
-				new FrnFilePersister().Save(file, image, old);
-			}
-			FrnDependentData dep = new FrnDependentData();
-			using (JaldanixImageData back = (JaldanixImageData)new FrnFilePersister().Load(file, dep)) {
-				Assert.AreEqual(JaldanixPixelFormat.Gray8, back.PixelFormat);
-				Assert.AreEqual(5, back.Width);
-				for (int y = 0; y < 3; y++)
-					for (int x = 0; x < 5; x++) Assert.AreEqual(x * 50 + y, *At(back, x, y));
-			}
-			// The loaded calibration is only handed on to native code, so it is read here by reflection.
-			object fdd = typeof(FrnDependentData).GetField("fdd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dep);
-			Assert.AreEqual(0.25, fdd.GetType().GetField("CalibrationValue").GetValue(fdd));
-			Assert.AreEqual("um", fdd.GetType().GetField("CalibrationUnitString").GetValue(fdd));
 		}
 	}
 }

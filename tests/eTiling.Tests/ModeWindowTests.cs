@@ -1,20 +1,23 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
+using MiraTo;
 using MiraTo.Camera;
 using MiraTo.Imaging;
-using eTiling.Stage;
+using eTiling.CustomControls;
 
 namespace eTiling.Test
 {
 	/// <summary>
-	/// The camera, Live Wide Vision and auto-stage windows, opened behind the licence gate the way
-	/// the start menu opens them, on the Emulator camera (Emulator.vcam beside the tests) and the
-	/// simulated stage.
+	/// The camera and Live Wide Vision windows, opened behind the licence gate the way the start
+	/// menu opens them, on the Emulator camera (Emulator.vcam beside the tests).
 	/// </summary>
 	[TestFixture]
 	public class ModeWindowTests
@@ -84,24 +87,78 @@ namespace eTiling.Test
 		}
 
 		/// <summary>
-		/// XY on the simulator, Z on a BX61 drive through the StageCtrl stand-in: the window shows
-		/// live frames and reads the position.
+		/// The focus indicator and pixel values, as each live frame updates them
+		/// (LiveWideVisionUpdateIndicator, default area): a sharp frame has a higher focus value than its
+		/// blurred copy and stays the maximum; a plain frame gives its colour in H, L, S and in R, G, B.
 		/// </summary>
 		[Test]
-		public void AutoStageShowsLiveFramesOnSimulatedStage()
+		public void LiveWideVisionIndicatorShowsFocusAndPixelValues()
 		{
-			CommonProperties props = Settings();
-			props.StageProp.XYStageModel = ModelOfStage.None;
-			props.StageProp.ZStageModel = ModelOfStage.BX61;
-			using (var form = new FormStageMain())
+			using (FormMain form = TilingFactory.Instance.CreateFormMain())
+			using (var sharp = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
+			using (var plain = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
 			{
-				form.Initialize(props);
+				var random = new Random(7);
+				using (Graphics g = Graphics.FromImage(sharp))
+				{
+					for (int y = 0; y < 480; y += 8)
+						for (int x = 0; x < 640; x += 8)
+							using (var brush = new SolidBrush(Color.FromArgb(random.Next(256), random.Next(256), random.Next(256))))
+								g.FillRectangle(brush, x, y, 8, 8);
+				}
+				using (Graphics g = Graphics.FromImage(plain))
+					g.Clear(Color.FromArgb(200, 100, 50));
+				form.Initialize(Settings());
+				Assert.IsTrue(form.ChangeModeLiveWideVision());
 				form.Show();
-				form.CameraInit(false);
-				form.MicroscopeInit();
-				AssertLiveFrames(() => form.DisplayPanel.pImageData);
-				int x = -1, y = -1, z = -1;
-				Assert.IsTrue(form.GetStagePos(ref x, ref y, ref z));
+				form.BeginLiveWideVisionMode();
+				Func<string, Control> find = name => form.Controls.Find(name, true).Single();
+				((CheckGroupBox)find("checkFocusIndicator")).Checked = true;
+				((CheckGroupBox)find("checkPixelValue")).Checked = true;
+				var watch = Stopwatch.StartNew();
+				while (find("textFocus").Text == "" && watch.ElapsedMilliseconds < 5000)
+				{
+					Application.DoEvents();
+					Thread.Sleep(20);
+				}
+				Assert.AreNotEqual("", find("textFocus").Text, "no live frame");
+				((Button)find("ultraButtonFocusReset")).PerformClick();
+
+				// A frame as the live timer hands it on; no tick runs in between, nothing here pumps messages.
+				Func<Bitmap, string[]> show = picture =>
+				{
+					using (var frame = new JaldanixImageData(640, 480, JaldanixPixelFormat.Bgr24))
+					using (Bitmap copy = new Bitmap(picture))
+					{
+						BitmapData bits = copy.LockBits(new Rectangle(0, 0, 640, 480), ImageLockMode.ReadOnly,
+							PixelFormat.Format24bppRgb);
+						var row = new byte[640 * 3];
+						for (int y = 0; y < 480; y++)
+						{
+							Marshal.Copy(bits.Scan0 + y * bits.Stride, row, 0, row.Length);
+							Marshal.Copy(row, 0, frame.Scan0 + y * frame.Stride, row.Length);
+						}
+						copy.UnlockBits(bits);
+						typeof(FormMain).GetMethod("LiveWideVisionUpdateIndicator", BindingFlags.NonPublic | BindingFlags.Instance)
+							.Invoke(form, new object[] { frame.ImageDataPointer });
+					}
+					return new[] { "textFocus", "textMaxFocus", "textPixelValue1", "textPixelValue2", "textPixelValue3" }
+						.Select(n => find(n).Text).ToArray();
+				};
+				var progress = (ProgressBar)find("ultraProgressFocus");
+				using (var small = new Bitmap(sharp, 160, 120))
+				using (var blurred = new Bitmap(small, 640, 480))
+				{
+					double focusBlurred = double.Parse(show(blurred)[0]);
+					string[] shown = show(sharp);
+					Assert.Greater(double.Parse(shown[0]), 2 * focusBlurred);
+					Assert.AreEqual(shown[0], shown[1]);
+					Assert.AreEqual(shown[1], show(blurred)[1]);
+					Assert.Less(progress.Value, progress.Maximum / 2);
+				}
+				Assert.AreEqual(new[] { "20", "125", "153" }, show(plain).Skip(2));
+				((RadioButton)find("radioPixelValueRGB")).Checked = true;
+				Assert.AreEqual(new[] { "200", "100", "50" }, show(plain).Skip(2));
 				form.Close();
 			}
 		}

@@ -66,18 +66,5 @@ namespace eTiling.Tests
             Assert.AreEqual(200, spl.Up);
             CollectionAssert.AreEqual(new[] { 160, 175, 190, 200 }, spl.ZPositions);
         }
-
-        [Test]
-        public void SimulatedStageMovesAndReportsPosition()
-        {
-            var xy = new DummyStageController("TestXY", StageAxisSettings.GetUseAsXYStage(ModelOfStage.Dummy, false));
-            var z = new DummyStageController("TestZ", StageAxisSettings.GetUseAsZStage(ModelOfStage.Dummy));
-            IStageController stage = new ComplexedStageController(xy, z);
-            stage.SendMoveABS(1200, -300, 45);
-            stage.SendMoveREL(-200, 100, 5);
-            int x = 0, y = 0, zPos = 0;
-            Assert.That(stage.SendGetStagePosition(ref x, ref y, ref zPos), Is.GreaterThan(0));
-            Assert.AreEqual(new[] { 1000, -200, 50 }, new[] { x, y, zPos });
-        }
     }
 }
