@@ -264,5 +264,55 @@ namespace eTiling.GateTests
 				form.Close();
 			}
 		}
+
+		/// <summary>
+		/// Level correction refuses four reference points that lie in one block of two TDV tiles with
+		/// a gap: the message says so and the points and their markers are cleared.
+		/// </summary>
+		[Test]
+		public void LevelCorrectionRefusesPointsInOneBlock()
+		{
+			Point[] places = { new Point(0, 0), new Point(300, 0) };
+			string[] tiles = places.Select(place =>
+			{
+				string path = Path.Combine(dir, "b" + place.X + ".tdv");
+				using (var height = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Float))
+				using (var texture = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Bgr24))
+				using (IFileExport export = new TdvFileExport(height.ImageDataPointer, texture.ImageDataPointer, 1.0, "um", "um"))
+				{
+					export.Do(path, Rectangle.Empty);
+				}
+				return path;
+			}).ToArray();
+			// The refusal is read here, not failed by the fixture's timer.
+			timer.Stop();
+			var shown = new List<string>();
+			using (var answer = new Timer { Interval = 100 })
+			{
+				answer.Tick += (s, e) =>
+				{
+					foreach (ETMessageBoxForm box in Application.OpenForms.OfType<ETMessageBoxForm>().ToArray())
+					{
+						shown.Add((string)typeof(ETMessageBoxForm).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+						box.Close();
+					}
+				};
+				answer.Start();
+				using (FormMain form = Open(places, tiles))
+				{
+					((CheckBox)form.Controls.Find("chkLevelCorrection", true).Single()).Checked = true;
+					((Button)form.Controls.Find("btnLevelCorrectionSpecify", true).Single()).PerformClick();
+					MethodInfo mouseDown = typeof(MultiImagePanel).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+					foreach (int x in new[] { 30, 80, 130, 180 })
+					{
+						Point screen = Panel(form).ImagePosToScreenPos(new Point(x, 100));
+						mouseDown.Invoke(Panel(form), new object[] { new MouseEventArgs(MouseButtons.Left, 1, screen.X, screen.Y, 0) });
+					}
+					Assert.AreEqual(new[] { "The reference points for level correction are not valid." }, shown);
+					Assert.AreEqual(0, Panel(form).D2Figures.Count);
+					form.Close();
+				}
+			}
+		}
 	}
 }

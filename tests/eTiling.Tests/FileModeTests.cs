@@ -263,5 +263,61 @@ namespace eTiling.Test
 				File.Delete(settings);
 			}
 		}
+
+		/// <summary>
+		/// Open refuses images of different sizes (a tile and a smaller cut of it, as sizes/ of
+		/// filemode-tiles.sh): the file selector's OK says so and nothing is placed.
+		/// </summary>
+		[Test]
+		public void OpenRefusesImagesOfDifferentSizes()
+		{
+			string small = Path.Combine(dir, "z2.bmp");
+			using (Bitmap tile = new Bitmap(files[0]))
+			using (Bitmap cut = tile.Clone(new Rectangle(0, 0, 400, 300), PixelFormat.Format24bppRgb))
+				cut.Save(small, ImageFormat.Bmp);
+			var shown = new List<string>();
+			bool seen = false, pressed = false;
+			using (FormMain form = FileModeWindow())
+			using (var timer = new Timer { Interval = 300 })
+			{
+				timer.Tick += (s, e) =>
+				{
+					Form[] dialogs = Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray();
+					ETMessageBoxForm box = dialogs.OfType<ETMessageBoxForm>().FirstOrDefault();
+					FormFileSelecter selector = dialogs.OfType<FormFileSelecter>().FirstOrDefault();
+					if (box != null)
+					{
+						shown.Add((string)typeof(ETMessageBoxForm).GetField("message", System.Reflection.BindingFlags.NonPublic
+							| System.Reflection.BindingFlags.Instance).GetValue(box));
+						box.Close();
+					}
+					else if (selector != null && !seen)
+					{
+						seen = true;
+					}
+					else if (selector != null && !pressed)
+					{
+						pressed = true;
+						Find<ThumbnailView>(selector, "thumbViewSelected").AddFileList(new[] { files[0], small });
+						// Pressed after this tick: Mono runs no tick while a tick's handler waits on a dialog.
+						selector.BeginInvoke((MethodInvoker)Find<Button>(selector, "buttonOK").PerformClick);
+					}
+					else if (pressed)
+					{
+						// The selector left open by the refusal, or the tiling mode question were the files taken.
+						foreach (Form dialog in dialogs.Where(d => (d == selector && shown.Count > 0) || d is FormTilingModeSelection))
+						{
+							dialog.Close();
+						}
+					}
+				};
+				timer.Start();
+				form.OpenFile();
+				Assert.AreEqual(new[] { "Please select images of the same size." }, shown);
+				Assert.AreEqual(0, Find<MultiImagePanel>(form, "multiImageStandard").Count);
+				Assert.AreEqual(0, Find<ThumbnailPanel>(form, "imageTray").ThumbImageCount);
+				form.Close();
+			}
+		}
 	}
 }
