@@ -1,3 +1,4 @@
+// Licence stand-in for the network licence files: it never finds a WinROOF free licence.
 namespace eTiling
 {
     /// <summary>
