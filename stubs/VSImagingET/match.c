@@ -154,7 +154,7 @@ static double ncc(const F *A, const F *B, int ox, int oy, double minov)
     double d = (n * saa - sa * sa) * (n * sbb - sb * sb);
     return d > 0 ? (n * sab - sa * sb) / sqrt(d) : 0;
 }
-#define K 8
+#define K 64
 typedef struct { double *map; int mx, my, mw, n; int bx[K], by[K]; double bs[K]; } S;  /* best K, best first */
 static void keep(S *s, int x, int y, double v)
 {

@@ -24,31 +24,50 @@ namespace eTiling.Test
 		// The tiles in serpentine order: each overlaps the one before.
 		private static readonly Point[] Places = { new Point(0, 0), new Point(420, 0), new Point(420, 330), new Point(0, 330) };
 		private static readonly Size TileSize = new Size(600, 450);
+		// A 2 x 2 serpentine set of smaller tiles: a1 a2 a3 a4 = top left, top right, bottom right, bottom left.
+		private static readonly Point[] SnakePlaces = { new Point(0, 0), new Point(430, 8), new Point(436, 338), new Point(6, 330) };
 		private string dir;
-		private List<string> files;
+		private List<string> files, snake;
+		private Dictionary<string, Point> places;
 
 		[SetUp]
 		public void SetUp()
 		{
 			dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(dir);
-			// Random colour discs on a slope: texture everywhere and an uneven background.
-			Random random = new Random(13);
+			// Random colour at five scales, each finer grid drawn smoothed and half see-through over the
+			// coarser ones: texture everywhere, soft edges and an uneven background.
+			Random random = new Random(11);
 			using (Bitmap picture = new Bitmap(1020, 780, PixelFormat.Format24bppRgb))
 			{
 				using (Graphics g = Graphics.FromImage(picture))
 				{
-					using (var slope = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(1020, 780), Color.White, Color.DimGray))
-						g.FillRectangle(slope, 0, 0, 1020, 780);
-					for (int i = 0; i < 3000; i++)
-						using (SolidBrush brush = new SolidBrush(Color.FromArgb(random.Next(256), random.Next(256), random.Next(256))))
-							g.FillEllipse(brush, random.Next(1020) - 10, random.Next(780) - 10, 8 + random.Next(16), 8 + random.Next(16));
+					g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+					for (int k = 0; k < 5; k++)
+						using (Bitmap grid = new Bitmap(4 << 2 * k, 3 << 2 * k, PixelFormat.Format32bppArgb))
+						{
+							for (int i = 0; i < grid.Width * grid.Height; i++)
+								grid.SetPixel(i % grid.Width, i / grid.Width, Color.FromArgb(k == 0 ? 255 : 110, random.Next(256), random.Next(256), random.Next(256)));
+							g.DrawImage(grid, new Rectangle(0, 0, 1020, 780), 0, 0, grid.Width, grid.Height, GraphicsUnit.Pixel);
+						}
 				}
-				files = Places.Select((p, i) => Path.Combine(dir, (i + 1) + ".bmp")).ToList();
-				for (int i = 0; i < Places.Length; i++)
-					using (Bitmap tile = picture.Clone(new Rectangle(Places[i], TileSize), PixelFormat.Format24bppRgb))
-						tile.Save(files[i], ImageFormat.Bmp);
+				places = new Dictionary<string, Point>();
+				files = Cut(picture, Places, TileSize, "");
+				snake = Cut(picture, SnakePlaces, new Size(500, 400), "a");
 			}
+		}
+
+		/// <summary>Saves the tiles of picture at places as name1.bmp, name2.bmp, ... and notes their places.</summary>
+		private List<string> Cut(Bitmap picture, Point[] at, Size size, string name)
+		{
+			List<string> paths = at.Select((p, i) => Path.Combine(dir, name + (i + 1) + ".bmp")).ToList();
+			for (int i = 0; i < at.Length; i++)
+			{
+				using (Bitmap tile = picture.Clone(new Rectangle(at[i], size), PixelFormat.Format24bppRgb))
+					tile.Save(paths[i], ImageFormat.Bmp);
+				places[paths[i]] = at[i];
+			}
+			return paths;
 		}
 
 		[TearDown]
@@ -149,18 +168,25 @@ namespace eTiling.Test
 		{
 			Assert.AreEqual(count, panel.Count);
 			for (int i = 0; i < count; i++)
-				Assert.AreEqual(Places[files.IndexOf(panel[i].SourceFilePath)], panel[i].Offset, panel[i].SourceFilePath);
+				Assert.AreEqual(places[panel[i].SourceFilePath], panel[i].Offset, panel[i].SourceFilePath);
 		}
 
-		/// <summary>Open (free tiling) matches each tile to the one before and puts all four at their places.</summary>
+		/// <summary>
+		/// Open (free tiling) matches each tile to the one before and puts all four at their places, in
+		/// both serpentine sets (the 2 x 2 set's a3 below a2, not right of it).
+		/// </summary>
 		[Test]
 		public void FreeTilingPlacesSerpentineSet()
 		{
-			using (FormMain form = FileModeWindow())
+			foreach (List<string> set in new[] { files, snake })
 			{
-				Answering("ultraButtonFreeMode", form.OpenFile);
-				AssertPlaced(Find<MultiImagePanel>(form, "multiImageStandard"), 4);
-				form.Close();
+				files = set;
+				using (FormMain form = FileModeWindow())
+				{
+					Answering("ultraButtonFreeMode", form.OpenFile);
+					AssertPlaced(Find<MultiImagePanel>(form, "multiImageStandard"), 4);
+					form.Close();
+				}
 			}
 		}
 
