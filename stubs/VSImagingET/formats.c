@@ -10,7 +10,8 @@
  *  TDV/VK1: "JTDV", int32 w, h, texture format (-1 none), height format, double xyCalib, zCalib,
  *           offset, uint16 xyUnit[32], zUnit[32], texture rows, height rows; height = offset + v*zCalib.
  *  FRN: "JFRN", int32 w, h, format, double calib, uint16 unit[32], the 84-byte JaldanixFrnCalibration,
- *       rows. SaveFrnRawData writes "JFRR": its raw image (the height data FrnFileImport reads) is Float levels. */
+ *       rows. SaveFrnRawData writes "JFRR": its raw image (the height data FrnFileImport reads) is Float levels.
+ *       The VSImaging replacement (stubs/VSImaging/frn.c) reads and writes FRN in this same layout. */
 #include <stdio.h>
 #include <sys/stat.h>
 #include <tiffio.h>
