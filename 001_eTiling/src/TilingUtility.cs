@@ -66,6 +66,11 @@ namespace eTiling
                     {
                         JaldanixCommon.JaldanixFreeImageData(texture);
                     }
+                case ".frn":
+                    using (JaldanixImageData image = LoadImageData(fileName))
+                    {
+                        return new Size(image.Width, image.Height);
+                    }
                 default:
                     using (FileStream stream = File.OpenRead(fileName))
                     using (Image image = Image.FromStream(stream, false, false))

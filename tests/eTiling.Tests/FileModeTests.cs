@@ -88,7 +88,8 @@ namespace eTiling.Test
 
 		/// <summary>
 		/// Runs action while a timer answers the dialogs it opens: the file selector gets the
-		/// files, other dialogs the button with the text answer (or named answer). A dialog is
+		/// files in its selected list (it makes their thumbnails) and OK (it checks their sizes),
+		/// other dialogs the button with the text answer (or named answer). A dialog is
 		/// answered a tick after it was first seen: Mono's file dialog locks up when its button is
 		/// pressed while it still makes thumbnails.
 		/// </summary>
@@ -104,8 +105,10 @@ namespace eTiling.Test
 						var selector = dialog as FormFileSelecter;
 						if (selector != null)
 						{
-							selector.FileList = files;
-							selector.DialogResult = DialogResult.OK;
+							if (seen.Add(dialog))
+								Find<ThumbnailView>(selector, "thumbViewSelected").AddFileList(files.ToArray());
+							else
+								Find<Button>(selector, "buttonOK").PerformClick();
 							continue;
 						}
 						if (seen.Add(dialog))
@@ -247,6 +250,34 @@ namespace eTiling.Test
 				CollectionAssert.AreNotEqual(a, Pixels(removed, size));
 				form.Close();
 			}
+		}
+
+		/// <summary>
+		/// A 2D FRN export of the tiled set opens again in file mode (Open) as one image with the
+		/// pixels of the export.
+		/// </summary>
+		[Test]
+		public void FrnExportOpensAgain()
+		{
+			Size size = new Size(1020, 780);
+			string frn = Path.Combine(dir, "tiled.frn"), plain = Path.Combine(dir, "plain.bmp"), again = Path.Combine(dir, "again.bmp");
+			using (FormMain form = FileModeWindow())
+			{
+				Answering("ultraButtonFreeMode", form.OpenFile);
+				Export(form, plain, false);
+				Export(form, frn, false);
+				form.Close();
+			}
+			files = new List<string> { frn };
+			places[frn] = Point.Empty;
+			using (FormMain form = FileModeWindow())
+			{
+				Answering("ultraButtonFreeMode", form.OpenFile);
+				AssertPlaced(Find<MultiImagePanel>(form, "multiImageStandard"), 1);
+				Export(form, again, false);
+				form.Close();
+			}
+			CollectionAssert.AreEqual(Pixels(plain, size), Pixels(again, size));
 		}
 
 		/// <summary>

@@ -279,62 +279,12 @@ namespace eTiling.Core.FileImport
                 try
                 {
                     JaldanixCommon.JaldanixLoadFrn(this.file, rawImg);
-                    ImageData d = Utility.MarshalPtrToImageData(rawImg);
-                    // 24bpp is the fallback for any frnFormat not listed below.
-                    PixelFormat pf = PixelFormat.Format24bppRgb;
-                    switch (this.frnFormat)
+                    JaldanixCommon.JaldanixFlipVertical(rawImg);
+                    // The pixels are copied (8-bit through the image's palette, or a gray ramp
+                    // without one) into a 24bpp bitmap that owns its own memory, so textureBitmap
+                    // stays valid after rawImg is freed.
+                    using (Bitmap bmp = TilingUtility.ImageDataToBitmap(rawImg))
                     {
-                        case JaldanixPixelFormat.VisPixelFormatPalette8:
-                        case JaldanixPixelFormat.VisPixelFormatGray8:
-                            pf = PixelFormat.Format8bppIndexed;
-                            break;
-                        case JaldanixPixelFormat.VisPixelFormatPalette16:
-                        case JaldanixPixelFormat.VisPixelFormatPaletteGray16:
-                            pf = PixelFormat.Format8bppIndexed;
-                            break;
-                        case JaldanixPixelFormat.VisPixelFormat24bppRGB24:
-                            pf = PixelFormat.Format24bppRgb;
-                            break;
-                    }
-                    // This bitmap wraps rawImg's memory directly, so it must not outlive rawImg,
-                    // which is freed in the finally block.
-                    using (Bitmap bmp = new Bitmap((int)d.Width, (int)d.Height, d.Stride, pf, d.Scan0))
-                    {
-                        try
-                        {
-                            if ((bmp.PixelFormat != PixelFormat.Format24bppRgb) && (bmp.Palette != null))
-                            {
-                                // With no source palette, a gray ramp is built in which entry i is
-                                // (i, i, i).
-                                if (d.Palette == IntPtr.Zero)
-                                {
-                                    ColorPalette cp = bmp.Palette;
-                                    for (int i = 0; i < cp.Entries.Length; i++)
-                                    {
-                                        cp.Entries[i] = Color.FromArgb(i, i, i);
-                                    }
-                                    bmp.Palette = cp;
-                                }
-                                else
-                                {
-                                    ETColorPalette etp = ETColorPalette.CreateFromVisColorPalette(d.Palette);
-                                    ColorPalette cp = bmp.Palette;
-                                    for (int i = 0; i < cp.Entries.Length; i++)
-                                    {
-                                        GDI32.RGBQUAD c = etp.GetColor(i);
-                                        cp.Entries[i] = Color.FromArgb(c.Red, c.Green, c.Blue);
-                                    }
-                                    bmp.Palette = cp;
-                                }
-                            }
-                        }
-                        catch(Exception ex)
-                        {
-                            TraceLog.WriteExceptionInfo(ex);
-                        }
-
-                        // The pixels are copied into a 24bpp bitmap that owns its own memory, so
-                        // textureBitmap stays valid after rawImg is freed.
                         this.textureBitmap = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format24bppRgb);
                         using (Graphics g = Graphics.FromImage(this.textureBitmap))
                         {
