@@ -105,10 +105,12 @@ namespace eTiling.Test
 						var selector = dialog as FormFileSelecter;
 						if (selector != null)
 						{
-							if (seen.Add(dialog))
-								Find<ThumbnailView>(selector, "thumbViewSelected").AddFileList(files.ToArray());
-							else
+							// Nested answerers each see the selector: the first fills it.
+							var selected = Find<ThumbnailView>(selector, "thumbViewSelected");
+							if (!seen.Add(dialog))
 								Find<Button>(selector, "buttonOK").PerformClick();
+							else if (selected.Items.Count == 0)
+								selected.AddFileList(files.ToArray());
 							continue;
 						}
 						if (seen.Add(dialog))
