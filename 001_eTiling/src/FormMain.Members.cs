@@ -1519,10 +1519,11 @@ namespace eTiling
                 this._projectInfomation.ProjectPath = cas.ProjectFileName;
                 cas.SaveProject(this.multiImageStandard.Images.ToArray());
             }
-            if (!saveAs && this._projectInfomation != null && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
+            this._projectInfomation = this._projectInfomation ?? new ProjectInformation();
+            this._projectInfomation.CalibrationX = this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueX;
+            if (!saveAs && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
                 && (File.Exists(this._projectInfomation.ProjectPath) || cas != null))
             {
-                this._projectInfomation.CalibrationX = this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueX;
                 new ProjectFileWriter(this.multiImageStandard.Images, this._projectInfomation,
                     visibleScale, scale, this.fileType).WriteProjectFile(true);
                 return;

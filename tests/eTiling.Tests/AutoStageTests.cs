@@ -33,7 +33,7 @@ namespace eTiling.Test
 
 		/// <summary>
 		/// What the previous run left: the coordinates (only "default" among the calibrations),
-		/// four positions 2000 pulses apart with 5 Z slices each, TIFF captures into ScanFolder and
+		/// a "Half" calibration (0.5 um per pixel) in the main window's list, four positions 2000 pulses apart with 5 Z slices each, TIFF captures into ScanFolder and
 		/// tiling after a scan.
 		/// </summary>
 		[SetUp]
@@ -45,6 +45,8 @@ namespace eTiling.Test
 			calibration.AddCoordinates("CoordA", 0.2, 0, 0, 0.2);
 			calibration.SelectCoordinates("CoordA");
 			calibration.Save();
+			Calibration.CalibrationListPersister.Save(AppData("CalibrationLists.xml"),
+				new[] { new Calibration.CalibrationItem("Half", 0.5, 0.5, "um") }, null);
 			ScanningManager positions = ScanningManager.Load(AppData("no such list.xml"), calibration);
 			foreach (int[] xy in new[] { new[] { 0, 0 }, new[] { 2000, 0 }, new[] { 2000, 2000 }, new[] { 0, 2000 } })
 			{
@@ -68,8 +70,8 @@ namespace eTiling.Test
 		}
 
 		/// <summary>
-		/// Runs the auto-stage mode from the start menu; the scan's project dialog is confirmed and a
-		/// file selector (file mode without a project) is cancelled.
+		/// Runs the auto-stage mode from the start menu; the scan's project dialog and the save project
+		/// dialog are confirmed and a file selector (file mode without a project) is cancelled.
 		/// </summary>
 		static void InAutoStageMode(Action<FormStartMenu, FormStageMain> use)
 		{
@@ -78,7 +80,7 @@ namespace eTiling.Test
 			{
 				timer.Tick += (s, e) =>
 				{
-					foreach (Form dialog in Application.OpenForms.OfType<FormCreateProject>().ToArray())
+					foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f is FormCreateProject || f is FormSaveProject).ToArray())
 					{
 						((Button)dialog.Controls["buttonOK"]).PerformClick();
 					}
@@ -173,7 +175,8 @@ namespace eTiling.Test
 		/// <summary>
 		/// Start scan takes 5 slices at each of the four positions and composes each position from
 		/// its own slices; tiling after the scan opens the scan's project in file mode with the
-		/// images 400 px (2000 pulses) apart and the scan's calibration, which Save project keeps.
+		/// images 400 px (2000 pulses) apart and the scan's calibration, which Save project keeps;
+		/// Save project as writes a new project with the calibration selected then.
 		/// </summary>
 		[Test]
 		public void ZStackScanComposesEachPositionAndOpensItsProjectForTiling()
@@ -214,6 +217,11 @@ namespace eTiling.Test
 				((ToolStripItem)typeof(FormMain).GetField("saveProjectMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main)).PerformClick();
 				reader.Open(Path.Combine(ScanFolder, "Image.eproj"), null, false, new ProjectFile.ProjectImageDataList());
 				Assert.AreEqual(5.0, reader.ProjectInformation.CalibrationX, 1e-9);
+
+				main.SelectCalibration("Half");
+				((ToolStripItem)typeof(FormMain).GetField("saveProjectAsMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main)).PerformClick();
+				reader.Open(Path.Combine(ScanFolder, "NewProject1", "NewProject1.eproj"), null, false, new ProjectFile.ProjectImageDataList());
+				Assert.AreEqual(new[] { 0.5, 0.5 }, new[] { reader.ProjectInformation.CalibrationX, reader.ProjectInformation.CalibrationY });
 			});
 		}
 	}
