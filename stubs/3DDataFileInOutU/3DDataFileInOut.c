@@ -41,7 +41,7 @@ static int dibView(View *v, uint8_t *p)
     if (b->biSize != 40 || b->biPlanes != 1 || b->biBitCount < 8 || b->biBitCount % 8 || b->biBitCount > 32) return 0;
     v->kind = b->biBitCount == 8 ? 2 : b->biBitCount == 16 ? 3 : b->biBitCount == 24 ? 6 : 7;
     v->w = b->biWidth; v->h = abs(b->biHeight); v->up = b->biHeight > 0;
-    v->stride = (v->w * b->biBitCount + 31) / 32 * 4;
+    v->stride = dibstride(b);
     v->pal = (RGBQUAD *)(p + 40); v->bits = p + 40 + 4 * n;
     return 1;
 }

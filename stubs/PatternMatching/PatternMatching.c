@@ -19,7 +19,7 @@ static int srcX, srcY, levels = 1;
 static int load(Img *o, const uint8_t *dib, int top, int bottom, int left, int right)
 {
     const BITMAPINFOHEADER *bi = (const BITMAPINFOHEADER *)dib;
-    int W = bi->biWidth, H = abs(bi->biHeight), bpp = bi->biBitCount, stride = (W * bpp + 31) / 32 * 4;
+    int W = bi->biWidth, H = abs(bi->biHeight), bpp = bi->biBitCount, stride = dibstride(bi);
     if (bpp != 8 && bpp != 16 && bpp != 24 && bpp != 32 && bpp != 48) return 0;
     top = MAX(top, 0); left = MAX(left, 0); bottom = MIN(bottom, H - 1); right = MIN(right, W - 1);
     if (bottom < top || right < left) return 0;

@@ -2,7 +2,8 @@
  * conversions, VIM temporary files, block (disk-backed) images.
  * An ImageData from JaldanixAlloc* is one malloc block: header, palette (256 entries, set for formats
  * of 8 bits or less, else Palette = 0), then the pixels, zeroed. Default origin is bottom-left.
- * A DIB is a packed BITMAPINFOHEADER + colour table + bottom-up rows (4-byte aligned).
+ * A DIB is a packed BITMAPINFOHEADER + colour table + bottom-up rows (4-byte aligned, or
+ * packed where biSizeImage counts them so: see dibstride).
  * VIM (own layout, little endian): "VIM1", int32 width, height, pixel format, origin, palette count,
  * RGBQUAD[palette count], then the rows in memory order, (width*bits+7)/8 bytes each.
  * A block image keeps its blocks (BlockWidth x BlockHeight each, row-major, top-down rows, 4-byte
@@ -120,7 +121,7 @@ API BITMAPINFOHEADER *JaldanixAllocDibHeaderFromImageDataEx(ImageData *m) { retu
 API int JaldanixGetDIBProperty(BITMAPINFOHEADER *h, int *w, int *hh, int *bits, int *rowBytes)
 {
     if (!h) return 0;
-    *w = h->biWidth; *hh = abs(h->biHeight); *bits = h->biBitCount; *rowBytes = (h->biWidth * h->biBitCount + 31) / 32 * 4;
+    *w = h->biWidth; *hh = abs(h->biHeight); *bits = h->biBitCount; *rowBytes = dibstride(h);
     return 1;
 }
 /* Header-only view over the DIB's bits (and colour table); freed with JaldanixFreeImageDataHeader. */
@@ -144,7 +145,7 @@ API ImageData *JaldanixDibToImageData(BITMAPINFOHEADER *h)
     Blob *b = calloc(1, sizeof(Blob));
     if (!b) return NULL;
     b->cp = (JaldanixColorPalette){ n, q };
-    return iview(&b->d, h->biWidth, abs(h->biHeight), f, JaldanixFindDIBBits(h), (h->biWidth * bits + 31) / 32 * 4,
+    return iview(&b->d, h->biWidth, abs(h->biHeight), f, JaldanixFindDIBBits(h), dibstride(h),
                  h->biHeight > 0 ? OriginBottomLeft : OriginTopLeft, n ? &b->cp : NULL);
 }
 /* 16-bit grey mapped over [lo,hi] into 8-bit DIB rows (same row order as the image). */

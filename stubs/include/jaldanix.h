@@ -74,6 +74,13 @@ typedef struct {
     uint32_t biClrUsed, biClrImportant;
 } BITMAPINFOHEADER;
 #pragma pack(pop)
+/* Bytes a DIB row takes: the rows biSizeImage counts where it is set and holds the packed rows
+ * (Vk3.ReadDib hands rows unpadded), else rows padded to 4 bytes as GDI lays them out. */
+static inline int dibstride(const BITMAPINFOHEADER *h)
+{
+    int packed = (h->biWidth * h->biBitCount + 7) / 8, n = h->biHeight < 0 ? -h->biHeight : h->biHeight;
+    return n && h->biSizeImage && (int)(h->biSizeImage / n) >= packed ? (int)(h->biSizeImage / n) : (packed + 3) & ~3;
+}
 
 /* The native image header (natural alignment, as C#'s default Sequential layout). */
 typedef struct {

@@ -227,7 +227,8 @@ namespace eTiling.GateTests
 		/// <summary>
 		/// Level correction: two flat VK4 tiles, 1 um and 4 um high, with a gap between them. Four
 		/// reference points clicked after Specify reach the VK4 export, which levels both blocks to
-		/// the middle of the reference heights (LevelCorrection), 2.5 um; the export opens again.
+		/// the middle of the reference heights (LevelCorrection), 2.5 um; the export opens again,
+		/// with the tiles' colour layer (rows of 726 bytes, not a multiple of 4) at their places.
 		/// </summary>
 		[Test]
 		public unsafe void LevelCorrectionPointsReachVk4Export()
@@ -249,17 +250,23 @@ namespace eTiling.GateTests
 				stream.Write(new byte[8], 0, 8);
 			}
 			Point[] places = { new Point(0, 0), new Point(300, 0) };
+			Size size = new Size(242, TileSize.Height);
+			Func<int, int, int, byte> colour = (x, y, c) => (byte)(x * 7 + y * 13 + c * 50);
 			string[] tiles = new[] { 1.0, 4.0 }.Select((level, i) =>
 			{
 				string path = Path.Combine(dir, "v" + i + ".vk4");
-				using (var height = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.JaldanixPixelFormat32U))
-				using (var texture = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Bgr24))
+				using (var height = new JaldanixImageData(size.Width, size.Height, JaldanixPixelFormat.JaldanixPixelFormat32U))
+				using (var texture = new JaldanixImageData(size.Width, size.Height, JaldanixPixelFormat.Bgr24))
 				{
-					ImageData h = height.ImageDataPointer.MarshalPtrToImageData();
-					for (int y = 0; y < TileSize.Height; y++)
-						for (int x = 0; x < TileSize.Width; x++)
+					ImageData h = height.ImageDataPointer.MarshalPtrToImageData(), t = texture.ImageDataPointer.MarshalPtrToImageData();
+					for (int y = 0; y < size.Height; y++)
+						for (int x = 0; x < size.Width; x++)
+						{
 							*(uint*)At(h, x, y) = (uint)(level * 1000);
-					Vk3.Save(path, null, texture.ImageDataPointer.MarshalPtrToImageData(), h, null, new Vk3(template, true), 1.0, "um");
+							for (int c = 0; c < 3; c++)
+								At(t, x, y)[c] = colour(places[i].X + x, y, c);
+						}
+					Vk3.Save(path, t, t, h, null, new Vk3(template, true), 1.0, "um");
 				}
 				return path;
 			}).ToArray();
@@ -284,6 +291,22 @@ namespace eTiling.GateTests
 				Assert.AreEqual(2.5, heights[100, 100], 1e-3);
 				Assert.AreEqual(2.5, heights[400, 100], 1e-3);
 				form.Close();
+			}
+			var vk3 = new Vk3(output, true);
+			IntPtr dib = vk3.ReadColorDib(Rectangle.Empty), view = JaldanixCommon.JaldanixDibToImageData(dib);
+			try
+			{
+				ImageData image = view.MarshalPtrToImageData();
+				foreach (Point place in places)
+					for (int y = 0; y < size.Height; y++)
+						for (int x = place.X; x < place.X + size.Width; x++)
+							for (int c = 0; c < 3; c++)
+								Assert.AreEqual(colour(x, y, c), At(image, x, y)[c], "{0},{1}", x, y);
+			}
+			finally
+			{
+				JaldanixCommon.JaldanixFreeImageDataHeader(view);
+				vk3.ReleaseDib(dib);
 			}
 		}
 
