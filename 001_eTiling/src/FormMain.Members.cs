@@ -1520,7 +1520,8 @@ namespace eTiling
                 cas.SaveProject(this.multiImageStandard.Images.ToArray());
             }
             this._projectInfomation = this._projectInfomation ?? new ProjectInformation();
-            this._projectInfomation.CalibrationX = this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueX;
+            this._projectInfomation.CalibrationX = this.currentCalibration.CalibrationValueX;
+            this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueY;
             if (!saveAs && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
                 && (File.Exists(this._projectInfomation.ProjectPath) || cas != null))
             {
