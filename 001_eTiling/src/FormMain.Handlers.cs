@@ -239,7 +239,7 @@ namespace eTiling
 
         /// <summary>
         /// Lays the tray images out in the grid dialog (confirmed at once when auto), on the grid
-        /// of a circuit-analysis session when there is one, and opens the project it writes.
+        /// of a circuit-analysis session when there is one, and opens the project it writes as a new one.
         /// </summary>
         private void GridAlignTrayImages(bool auto)
         {
@@ -268,7 +268,11 @@ namespace eTiling
                 projectPath = form.ProjectPath;
             }
             this.CloseProject();
-            this.OpenProject(projectPath, this.commonProps.TilingProperty.MatchAfterGrid);
+            if (this.OpenProject(projectPath, this.commonProps.TilingProperty.MatchAfterGrid))
+            {
+                // The grid dialog's file is its own; the set is a new project, saved where the user says.
+                this._projectInfomation.ProjectPath = this._projectInfomation.ProjectName = null;
+            }
         }
 
         /// <summary>

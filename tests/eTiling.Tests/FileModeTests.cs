@@ -284,7 +284,8 @@ namespace eTiling.Test
 
 		/// <summary>
 		/// Auto grid tiling with two sets of four files (ProfileAutoGridTiling.ini) on a saved 2 x 2
-		/// grid: the output name is asked and each set is written tiled (out_1.bmp, out_2.bmp); run
+		/// grid: the output name is asked and each set is written tiled (out_1.bmp, out_2.bmp), and Save
+		/// project asks where to write the set shown; run
 		/// again with the last set shown, the replace question answered Yes to all writes every set
 		/// again, answered No writes nothing.
 		/// </summary>
@@ -309,6 +310,13 @@ namespace eTiling.Test
 					Answering("Save", Item(form, "openFileAutoGridTilingMenuItem").PerformClick);
 					foreach (int i in new[] { 1, 2 })
 						Pixels(Path.Combine(dir, "out", "out_" + i + ".bmp"), new Size(1020, 780));
+
+					// The set shown is a new project: Save project asks where, in the capture folder.
+					((CommonProperties)typeof(FormMain).GetField("commonProps", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)).CaptureProp.FolderPath = dir;
+					Answering("buttonOK", Item(form, "saveProjectMenuItem").PerformClick);
+					var project = new ProjectFile.ProjectImageDataList();
+					new ProjectFile.ProjectFileReader().Open(Path.Combine(dir, "NewProject1", "NewProject1.eproj"), null, false, project);
+					Assert.AreEqual(4, project.Count);
 
 					File.Delete(Path.Combine(dir, "out", "out_2.bmp"));
 					dialog.FileName = output;
