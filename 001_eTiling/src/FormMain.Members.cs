@@ -1512,14 +1512,13 @@ namespace eTiling
             bool visibleScale = this.multiImageStandard.VisibleScale;
             ScaleAppearance scale = this.multiImageStandard.ScaleAppear;
             CircuitAnalysisSystemBridge cas = CircuitAnalysisSystemBridge.Instance;
+            this._projectInfomation = this._projectInfomation ?? new ProjectInformation();
             if (cas != null)
             {
-                this._projectInfomation = this._projectInfomation ?? new ProjectInformation();
                 this._projectInfomation.ProjectName = Path.GetFileNameWithoutExtension(cas.ProjectFileName);
                 this._projectInfomation.ProjectPath = cas.ProjectFileName;
                 cas.SaveProject(this.multiImageStandard.Images.ToArray());
             }
-            this._projectInfomation = this._projectInfomation ?? new ProjectInformation();
             this._projectInfomation.CalibrationX = this.currentCalibration.CalibrationValueX;
             this._projectInfomation.CalibrationY = this.currentCalibration.CalibrationValueY;
             if (!saveAs && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
@@ -1529,7 +1528,7 @@ namespace eTiling
                     visibleScale, scale, this.fileType).WriteProjectFile(true);
                 return;
             }
-            string folder = this._projectInfomation != null && !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
+            string folder = !string.IsNullOrEmpty(this._projectInfomation.ProjectPath)
                 ? Path.GetDirectoryName(this._projectInfomation.ProjectPath) : this.commonProps.CaptureProp.FolderPath;
             using (var form = new FormSaveProject(folder, this.multiImageStandard.Images, this._projectInfomation,
                 visibleScale, scale, this.fileType))
