@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Threading;
 using eTiling.Logging;
@@ -279,7 +280,7 @@ namespace eTiling.AutoFocus
             try
             {
                 // 移動
-                String command = String.Format(CommandMoveAbs, pos);
+                String command = String.Format(CultureInfo.InvariantCulture, CommandMoveAbs, pos);
                 // "G" only acknowledges the command; completion comes as a separate line
                 // afterwards.
                 if (SendCommand(command) != ResponseMoveAbs)
@@ -340,7 +341,7 @@ namespace eTiling.AutoFocus
             {
                 // Any reply that does not parse as a decimal is reported as failure with pos left
                 // at 0.
-                return Decimal.TryParse(SendCommand(CommandGetZPos), out pos);
+                return Decimal.TryParse(SendCommand(CommandGetZPos), NumberStyles.Number, CultureInfo.InvariantCulture, out pos);
             }
             catch (Exception error)
             {
