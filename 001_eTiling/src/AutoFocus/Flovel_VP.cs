@@ -177,9 +177,8 @@ namespace eTiling.AutoFocus
 
         private void SendCommand(String _command)
         {
-            // WriteLine appends the port's NewLine after this, so the delimiter is followed by
-            // that terminator as well.
-            serialPort.WriteLine(_command + Delimiter);
+            // Write sends the command with the delimiter as its only terminator.
+            serialPort.Write(_command + Delimiter);
         }
 
         private String ReceiveMessage()
