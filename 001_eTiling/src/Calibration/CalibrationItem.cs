@@ -112,9 +112,15 @@ namespace eTiling.Calibration
         /// </summary>
         public override int GetHashCode()
         {
-            // The hash is based on identity, so two items that are Equal can still hash
-            // differently in dictionaries and sets.
-            return base.GetHashCode();
+            // The hash uses only name and unit, since X and Y are compared with a tolerance,
+            // so two items that are Equal always hash the same in dictionaries and sets.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (this.CalibrationName?.GetHashCode() ?? 0);
+                hash = hash * 31 + (this.CalibrationUnit?.GetHashCode() ?? 0);
+                return hash;
+            }
         }
 
         /// <summary>
