@@ -113,9 +113,7 @@ namespace eTiling.Core
             foreach (var even in this.releaseEvents)
             {
                 even.Set();
-                even.Close();
             }
-            this.releaseEvents = null;
 
             foreach (var even in this.threadFinishEvents)
             {
@@ -123,6 +121,12 @@ namespace eTiling.Core
                 even.Close();
             }
             this.threadFinishEvents = null;
+
+            foreach (var even in this.releaseEvents)
+            {
+                even.Close();
+            }
+            this.releaseEvents = null;
 
             foreach (var set in this.datasetList)
             {
