@@ -37,7 +37,7 @@ namespace eTiling.Core.FileExport
                     this.calib *= 1e3;
                     break;
                 case "cm":
-                    this.calib *= 1e5;
+                    this.calib *= 1e4;
                     break;
                 case "m":
                     this.calib *= 1e6;
