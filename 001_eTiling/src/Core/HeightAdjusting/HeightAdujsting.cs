@@ -269,7 +269,7 @@ namespace eTiling.Core.HeightAdjusting {
 					Logging.TraceLog.WriteLine("失敗");
 					_toAdjust.Add(_toAdjust[0]);
 					_toAdjust.RemoveAt(0);
-					// After a full round with no success, the upper pass gives up if nothing
+					// After a full round with no success, the pass gives up if nothing
 					// overlapped. Otherwise countThreshold drops to 0 for the rest of the run,
 					// including the lower pass, so any overlap yields a shift.
 					if (retryFirstIndex == _toAdjust[0]) {
@@ -277,7 +277,7 @@ namespace eTiling.Core.HeightAdjusting {
 
 						// 前に補正できた画像が重なりを持たないなら、スキップして
 						// 以降の補正を試行する
-						if (_isUpper && !hasOverlapImages) {
+						if (!hasOverlapImages) {
 							break;
 						}
 
