@@ -191,7 +191,7 @@ namespace eTiling.Core.HeightAdjusting
             int c = 0;
             // Neighbours are sampled every focusRange/10 pixels. For example, focusRange 20 gives
             // step 2, so the offsets run from -20 to 20 and give up to 21x21 = 441 samples.
-            int step = this.focusRange / 10;
+            int step = Math.Max(1, this.focusRange / 10);
             for (int iy = -this.focusRange; iy <= this.focusRange; iy += step)
             {
                 for (int ix = -this.focusRange; ix <= this.focusRange; ix += step)
@@ -262,7 +262,7 @@ namespace eTiling.Core.HeightAdjusting
             // exceed the int range.
             long total = 0;
             int c = 0;
-            int step = this.focusRange / 10;
+            int step = Math.Max(1, this.focusRange / 10);
             for (int iy = -this.focusRange; iy <= this.focusRange; iy += step)
             {
                 for (int ix = -this.focusRange; ix <= this.focusRange; ix += step)
@@ -340,7 +340,7 @@ namespace eTiling.Core.HeightAdjusting
             int total = 0;
             int c = 0;
             // The sampling pattern is the same as in the 8-bit and 16-bit versions.
-            int cstep = this.focusRange / 10;
+            int cstep = Math.Max(1, this.focusRange / 10);
             for (int iy = -this.focusRange; iy <= this.focusRange; iy += cstep)
             {
                 int ly = (y + iy);
