@@ -88,7 +88,10 @@ namespace eTiling.Core.ImageProvider
             // Opens the file on each check, so repeated calls re-read it.
             get
             {
-                return SourceLext.Type == LextType.ColorLightHeight;
+                using (Lext lext = SourceLext)
+                {
+                    return lext.Type == LextType.ColorLightHeight;
+                }
             }
         }
 
@@ -155,7 +158,14 @@ namespace eTiling.Core.ImageProvider
                         IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
                         JaldanixCommon.JaldanixFreeImageData(imageData);
                         imageData = IntPtr.Zero;
-                        return TilingUtility.ImageDataToDib(clippedData);
+                        try
+                        {
+                            return TilingUtility.ImageDataToDib(clippedData);
+                        }
+                        finally
+                        {
+                            JaldanixCommon.JaldanixFreeImageData(clippedData);
+                        }
 
                     }
                 }
@@ -240,7 +250,14 @@ namespace eTiling.Core.ImageProvider
                         IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
                         JaldanixCommon.JaldanixFreeImageData(imageData);
                         imageData = IntPtr.Zero;
-                        return TilingUtility.ImageDataToDib(clippedData);
+                        try
+                        {
+                            return TilingUtility.ImageDataToDib(clippedData);
+                        }
+                        finally
+                        {
+                            JaldanixCommon.JaldanixFreeImageData(clippedData);
+                        }
 
                     }
                 }
@@ -288,7 +305,14 @@ namespace eTiling.Core.ImageProvider
                         IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
                         JaldanixCommon.JaldanixFreeImageData(imageData);
                         imageData = IntPtr.Zero;
-                        return TilingUtility.ImageDataToDib(clippedData);
+                        try
+                        {
+                            return TilingUtility.ImageDataToDib(clippedData);
+                        }
+                        finally
+                        {
+                            JaldanixCommon.JaldanixFreeImageData(clippedData);
+                        }
                     }
                 }
                 finally
