@@ -167,11 +167,11 @@ namespace eTiling.Core
 				// the right of the point.
 				for ( int i = ( pointList[0].X + 1 ); i < this.maskImageData.Width ; i++ )
 				{
-					if ( pMask[i] == 0 )
+					if ( pMask[i] != 0 )
 					{
+						targetLeft = i;
 						break;
 					}
-					targetLeft = i;
 				}
 			}
 
@@ -206,11 +206,11 @@ namespace eTiling.Core
 				// wrong.
 				for ( int i = ( pointList[1].X - 1 ); i >= 0 ; i-- )
 				{
-					if ( pMask[i] == 0 )
+					if ( pMask[i] != 0 )
 					{
+						targetRight = i;
 						break;
 					}
-					targetRight = i;
 				}
 			}
 
