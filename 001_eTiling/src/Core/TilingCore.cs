@@ -374,6 +374,11 @@ namespace eTiling.Core
                     tilingComplementation.ComplementHeightImage(pOutHeightImageData, pMaskHeightImage, progressManagedImages);
                 }
             }
+            catch
+            {
+                JaldanixFreeImageData(pOutHeightImageData);
+                throw;
+            }
             finally
             {
                 if (myResizeImage != null)
@@ -910,7 +915,8 @@ namespace eTiling.Core
                                                 JaldanixFreeBlockImageData(pOutImageData);
                                                 if (!tilingEvent.ImageHandled)
                                                 {
-                                                    JaldanixFreeBlockImageData(pTilingImageData);
+                                                    JaldanixFreeImageData(pTilingImageData);
+                                                    pTilingImageData = IntPtr.Zero;
                                                 }
                                                 return IntPtr.Zero;
                                             }
@@ -1085,7 +1091,8 @@ namespace eTiling.Core
                                             JaldanixFreeBlockImageData(pThumbnailImageData);
                                             if (!tilingEvent.ImageHandled)
                                             {
-                                                JaldanixFreeBlockImageData(pTilingImageData);
+                                                JaldanixFreeImageData(pTilingImageData);
+                                                pTilingImageData = IntPtr.Zero;
                                             }
                                             return IntPtr.Zero;
                                         }
@@ -1118,15 +1125,20 @@ namespace eTiling.Core
             {
                 if (pTilingImageData != IntPtr.Zero && !tilingEvent.ImageHandled)
                 {
-                    JaldanixFreeBlockImageData(pTilingImageData);
+                    JaldanixFreeImageData(pTilingImageData);
+                    pTilingImageData = IntPtr.Zero;
                 }
                 throw;
             }
             finally
             {
-                // The preview mask is freed on every path. On success, the preview image stays
-                // alive because an event handler may still hold it.
+                // The preview mask is freed on every path. The preview image is freed unless an
+                // event handler has claimed it.
                 JaldanixFreeImageData(pTilingMask);
+                if (pTilingImageData != IntPtr.Zero && !tilingEvent.ImageHandled)
+                {
+                    JaldanixFreeImageData(pTilingImageData);
+                }
             }
         }
 
@@ -1428,11 +1440,11 @@ namespace eTiling.Core
                 }
                 if (pExportMask != IntPtr.Zero)
                 {
-                    JaldanixFreeImageData(pExportMask);
+                    JaldanixFreeBlockImageData(pExportMask);
                 }
                 if (pOutImageData != IntPtr.Zero)
                 {
-                    JaldanixFreeImageData(pOutImageData);
+                    JaldanixFreeBlockImageData(pOutImageData);
                 }
                 if (pOrgPixcelData != IntPtr.Zero)
                 {
