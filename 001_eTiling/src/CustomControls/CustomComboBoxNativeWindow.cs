@@ -388,6 +388,7 @@ namespace eTiling.CustomControls
         {
             ReleaseHandle();
             comboBox.HandleCreated -= new EventHandler(ComboBox_HandleCreated);
+            comboBox.HandleCreated += new EventHandler(ComboBox_HandleCreated);
             comboBox.HandleDestroyed -= new EventHandler(ComboBox_HandleDestroyed);
             comboBox.EnabledChanged -= new EventHandler(ComboBox_EnabledChanged);
             comboBox.VisibleChanged -= new EventHandler(ComboBox_VisibleChanged);
