@@ -98,12 +98,12 @@ namespace eTiling.CustomControls
                     if (image == null)
                     {
                         image = new Bitmap(rect.Width, rect.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                        this.drawingValue = int.MinValue;
                     }
 
-                    // The bitmap is only redrawn when Value differs from the last drawn value. A
-                    // change of DisplayValueText, font or size alone does not repaint the
-                    // contents; a size change only makes a new blank bitmap while Value stays the
-                    // same.
+                    // The bitmap is only redrawn when Value differs from the last drawn value or a
+                    // new bitmap was made. A change of DisplayValueText or font alone does not
+                    // repaint the contents.
                     if (this.drawingValue != this.Value)
                     {
                         using (var g = Graphics.FromImage(image))
@@ -1084,13 +1084,17 @@ namespace eTiling.CustomControls
 
         /// <summary>
         /// Each item's font size is worked out once and cached in itemFontSizeList, indexed by item
-        /// position, so Items must not change after construction. Drawing uses the index straight
-        /// away, so a negative e.Index, which owner-draw raises when there is no item, would throw
-        /// here.
+        /// position, so Items must not change after construction. A negative e.Index, which
+        /// owner-draw raises when there is no item, draws only the background.
         /// </summary>
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             e.DrawBackground();
+
+            if (e.Index < 0)
+            {
+                return;
+            }
 
             var fontName = this.Items[e.Index].ToString();
 
