@@ -411,9 +411,12 @@ namespace eTiling.FileIO {
 
 						int hi = this.odd.IntensityRange.Hi;
 						int lo = this.odd.IntensityRange.Lo;
-						// A range of 0, where Hi equals Lo, makes this integer division throw
-						// DivideByZeroException.
+						// A range of 0, where Hi equals Lo, is treated as 1 so the integer
+						// division below does not divide by zero.
 						int range = hi - lo;
+						if (range == 0) {
+							range = 1;
+						}
 						unsafe {
 							byte* ai0 = (byte*)textureImage.Scan0.ToPointer();
 							byte* bi0 = (byte*)src.Scan0.ToPointer();
