@@ -455,7 +455,9 @@ namespace eTiling.FileIO {
 							// Searches up to 16 pixels along the main axis, with a side margin of
 							// 2. A gap with no neighbour found returns NaN, and casting NaN to
 							// ushort gives an unspecified value.
-							ushort hg = (ushort)((DoLinearInterpolation(pSelfHeightData, pHeightMask, imageSize.Width, imageSize.Height, j, i, 16, 2, 16, 2) - heightMin) / heightRange);
+							int p = (imageSize.Height - 1 - i) * imageSize.Width + j;
+							double h = (pHeightMask[p] == 255) ? pSelfHeightData[p] : DoLinearInterpolation(pSelfHeightData, pHeightMask, imageSize.Width, imageSize.Height, j, i, 16, 2, 16, 2);
+							ushort hg = (ushort)((h - heightMin) / heightRange);
 							hgp[j] = hg;
 						}
 					}
