@@ -1157,7 +1157,16 @@ namespace FileSelector
 
             if (di.Exists == true)
             {
-                DirectoryInfo[] dis = di.GetDirectories();
+                DirectoryInfo[] dis;
+                try
+                {
+                    dis = di.GetDirectories();
+                }
+                catch (Exception ee)
+                {
+                    ee.Message.ToString();
+                    return;
+                }
                 foreach (DirectoryInfo diInfo in dis)
                 {
                     try
