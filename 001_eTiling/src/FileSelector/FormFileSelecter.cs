@@ -1135,7 +1135,16 @@ namespace eTiling.FileSelector
 			// CD-ROMとか、フロッピーなどの場合でドライブがないと例外が返る
 			if (di.Exists)
 			{
-				foreach (DirectoryInfo diChild in di.GetDirectories())
+				DirectoryInfo[] children;
+				try
+				{
+					children = di.GetDirectories();
+				}
+				catch (UnauthorizedAccessException)
+				{
+					children = new DirectoryInfo[0];
+				}
+				foreach (DirectoryInfo diChild in children)
 				{
 					try
 					{
@@ -1529,7 +1538,7 @@ namespace eTiling.FileSelector
 
 					// Space already used by the temporary folder is subtracted from the free space
 					// before comparing.
-					ulong remainingAmount = freeBytesAvailableToCaller - TemporaryFolder.GetSize();
+					double remainingAmount = (double)freeBytesAvailableToCaller - (double)TemporaryFolder.GetSize();
 
 					spaceEnough = (remainingAmount > requestedAmount);
 				};
