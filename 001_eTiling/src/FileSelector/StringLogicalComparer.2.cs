@@ -5,8 +5,7 @@ namespace FileSelector
 	public class StringLogicalComparer
 	{
 		/// <summary>
-		/// Null sorts before any string and empty before non-empty, but an empty s2 also returns
-		/// -1, so the order is not symmetric for empty strings.
+		/// Null sorts before any string and empty before non-empty.
 		/// </summary>
 		public static int Compare(String s1, String s2)
 		{
@@ -29,7 +28,7 @@ namespace FileSelector
 				return -1;
 			}
 			if (s2.Equals(string.Empty)) {
-				return -1;
+				return 1;
 			}
 
 			// A string starting with a symbol sorts before one starting with a letter or digit.
@@ -104,7 +103,7 @@ namespace FileSelector
 					return -1;
 				}
 				else if (i2 >= s2.Length) {
-					return -1;
+					return 1;
 				}
 			}
 			while (true);
