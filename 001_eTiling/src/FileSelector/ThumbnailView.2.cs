@@ -925,6 +925,14 @@ namespace FileSelector
                 // with image k + 1.
                 this.BeginInvoke(new System.Windows.Forms.MethodInvoker(delegate()
                 {
+                    // An item removed by a reload no longer belongs to this view, so its image is
+                    // dropped and loading continues with the current items.
+                    if (item.ListView != this)
+                    {
+                        image.Dispose();
+                        timUpdateThumbnail.Enabled = true;
+                        return;
+                    }
                     this.LargeImageList.Images.Add(image);
                     item.ImageIndex = LargeImageList.Images.Count - 1;
 
