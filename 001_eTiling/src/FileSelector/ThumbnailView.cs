@@ -187,9 +187,9 @@ namespace eTiling.FileSelector {
 				// Loaded images sit at item index + 1. After removals, the items from the lowest
 				// removed index onward are renumbered, but only as far as images exist. For
 				// example, with 5 items, 3 loaded, and item 1 removed: Images.Count = 3, last =
-				// min(3, 1) = 1, so nothing is renumbered.
+				// min(3, 1) = 1, so item 1 is renumbered to image 2.
 				var last = Math.Min(Items.Count - 1, LargeImageList.Images.Count - 2);
-				for (int idx = removeStartIndex; idx < last; idx++) {
+				for (int idx = removeStartIndex; idx <= last; idx++) {
 					this.Items[idx].ImageIndex = idx + 1;
 				}
 			} finally {
@@ -859,6 +859,8 @@ namespace eTiling.FileSelector {
 				String[] TempList = Directory.GetFiles(folderName, item);
 				tempFileList.AddRange(TempList);
 			}
+
+			tempFileList = tempFileList.Distinct().ToList();
 
 			//内部クラス実装 (Numeric Container/Sort)
 			tempFileList.Sort(NumericCompare);
