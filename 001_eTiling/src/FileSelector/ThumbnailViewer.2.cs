@@ -35,6 +35,7 @@ namespace FileSelector
 		private EventHandler ee;
 
 		BackgroundWorker myWorker = new BackgroundWorker();
+		private ArrayList _pendingFiles = new ArrayList();
 
 		///////////////////////////////////////////////////////////////////////////
 		public ThumbnailViewer()
@@ -300,11 +301,18 @@ namespace FileSelector
 				Invalidate();
 			}
 
-			// RunWorkerAsync throws if the worker is still busy, so calling this again during a
-			// load is not guarded here.
+			// A list added while the worker is still busy is queued and loaded when the current
+			// run completes.
 			if (myWorker != null && !myWorker.CancellationPending)
 			{
-				myWorker.RunWorkerAsync(fileList);
+				if (myWorker.IsBusy)
+				{
+					_pendingFiles.AddRange(fileList);
+				}
+				else
+				{
+					myWorker.RunWorkerAsync(fileList);
+				}
 			}
 
 		}
@@ -331,6 +339,10 @@ namespace FileSelector
 			ThumbImage thumb = new ThumbImage(bmp, filePath, fileName);
 
 			_thumbImages.Insert(index, thumb);
+			if (0 <= selectedIndex && index <= selectedIndex)
+			{
+				selectedIndex++;
+			}
 			updateRowsCols();
 
 			Invalidate();
@@ -345,12 +357,7 @@ namespace FileSelector
 		public void AddThumbImage(ThumbImage thumb)
 		{
 			_thumbImages.Add(thumb);
-			if (0 <= selectedIndex)
-			{
-				// The new item goes at the end, yet an existing selection index is shifted as if
-				// it were inserted in front.
-				selectedIndex++;
-			}
+			// The new item goes at the end, so an existing selection index stays valid.
 			Invalidate();
 		}
 
@@ -388,12 +395,15 @@ namespace FileSelector
 			graphics.Clear(Color.White);
 			graphics.Dispose();
 
-			foreach (ThumbImage image in _thumbImages)
+			lock (_thumbImages)
 			{
-				image.Dispose();
-			}
+				foreach (ThumbImage image in _thumbImages)
+				{
+					image.Dispose();
+				}
 
-			_thumbImages.Clear();
+				_thumbImages.Clear();
+			}
 
 			selectedIndex = -1;
 			updateRowsCols();
@@ -574,7 +584,15 @@ namespace FileSelector
 				}
 
 				ExifDependentData exif = null;
-				Bitmap thumbnail = GetThumbnail(file, ref exif) as Bitmap;    //v4.7
+				Bitmap thumbnail;
+				try
+				{
+					thumbnail = GetThumbnail(file, ref exif) as Bitmap;    //v4.7
+				}
+				catch (Exception)
+				{
+					continue;
+				}
 
 				ThumbImage thumb = new ThumbImage(thumbnail, file, Path.GetFileName(file), exif);
 
@@ -614,6 +632,12 @@ namespace FileSelector
 			// Runs on the UI thread after loading ends, which brings the scroll extent in line
 			// with the final list.
 			updateRowsCols();
+			if (_pendingFiles.Count > 0 && !e.Cancelled)
+			{
+				string[] next = (string[])_pendingFiles.ToArray(typeof(string));
+				_pendingFiles.Clear();
+				myWorker.RunWorkerAsync(next);
+			}
 		}
 
 		///////////////////////////////////////////////////////////////////////////
