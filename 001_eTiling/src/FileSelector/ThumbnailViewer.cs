@@ -229,6 +229,7 @@ namespace eTiling.FileSelector
 			// A new thread is started each time. It rescans the whole list for dummies, so items
 			// added while it was stopped are picked up.
 			thread = new Thread(AsyncLoadImages);
+			imageLoading = true;
 			thread.Start();
 		}
 
@@ -357,6 +358,10 @@ namespace eTiling.FileSelector
 				ThumbImage thumbImg = new ThumbImage(bitmap, srcImageFileData);
 				_thumbImages.Insert(index, thumbImg);
 				_thumbImageTable.Add(thumbImg.SrcImageFileData.SrcFilePath, thumbImg);
+				if (-1 < selectedIndex && index <= selectedIndex)
+				{
+					++selectedIndex;
+				}
 				updateRowsCols();
 				Invalidate();
 				using (Graphics g = this.CreateGraphics())
@@ -395,12 +400,7 @@ namespace eTiling.FileSelector
 					}
 				}
 				updateRowsCols();
-				// The selected index is moved by one, as if a single item had been placed before
-				// it. This does not match how many items were appended.
-				if (-1 < selectedIndex)
-				{
-					++selectedIndex;
-				}
+				// Items are appended after the end, so the selected index stays as it is.
 
 				Invalidate();
 			}
@@ -637,13 +637,20 @@ namespace eTiling.FileSelector
 					{
 						lock (thumbImg)
 						{
-							ExifDependentData exifData = thumbImg.ExtractExif();
-							if (null != exifData)
+							try
 							{
-								exifData.Dispose();
+								ExifDependentData exifData = thumbImg.ExtractExif();
+								if (null != exifData)
+								{
+									exifData.Dispose();
+								}
+								thumbImg.Image = (Bitmap) GetThumbnail(imageFileData.TextureFilePath, ref exifData);
+								thumbImg.IsDummy = false;
 							}
-							thumbImg.Image = (Bitmap) GetThumbnail(imageFileData.TextureFilePath, ref exifData);
-							thumbImg.IsDummy = false;
+							catch (Exception)
+							{
+								// The placeholder is kept for a file that cannot be loaded.
+							}
 						}
 
 						Invalidate();
