@@ -10,7 +10,7 @@ namespace eTiling
         {
             // Fixed header plus three pointer-sized fields plus 2 bytes per pixel. For example,
             // 100x50 in a 64-bit process gives 30+24+10000 = 10054.
-            return 30 + IntPtr.Size * 3 + (width * height * 2);
+            return 30 + IntPtr.Size * 3 + ((long)width * height * 2);
         }
 
         public static long GetD2ImageSize(JaldanixPixelFormat format, int width, int height)
@@ -22,7 +22,7 @@ namespace eTiling
                 sz += (1 << 8) * 4;
                 
             int stride = GetStride(format, width);
-            sz += stride * height;
+            sz += (long)stride * height;
 
             return sz;
         }
@@ -46,10 +46,10 @@ namespace eTiling
                     length = width; 
                     break;
             }
-            sz += length * height;
+            sz += (long)length * height;
 
             // Plus one 2-byte value per pixel, stored separately from the image plane.
-            sz += (width * height * sizeof(ushort));
+            sz += ((long)width * height * sizeof(ushort));
 
             return sz;
         }
