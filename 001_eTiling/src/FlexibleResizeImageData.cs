@@ -29,7 +29,7 @@ namespace eTiling
 
 		public FlexibleResizeImageData(IntPtr pImageData, bool dispose)
 		{
-			Initialize(new ETImageData(pImageData, false));
+			Initialize(new ETImageData(pImageData, dispose));
 		}
 
 		public virtual void Dispose()
@@ -138,7 +138,8 @@ namespace eTiling
 				AllocMemory((int)data.Width, (int)data.Height, data.PixelFormat, palette);
 				// The range is set before the pixels are copied. No UpdateImage follows, because
 				// the display buffer is copied directly.
-				imageData.DisplayRange = srcImageData.DisplayRange;
+				displayRange = srcImageData.DisplayRange;
+				imageData.DisplayRange = displayRange;
 				JaldanixCommon.JaldanixCopyImageData(srcImageData.SrcImagePtr, SrcImagePtr);
 				// The display buffer is copied only when it is separate from the source buffer.
 				if (SrcImagePtr != DisplayImagePtr)
