@@ -445,7 +445,8 @@ namespace eTiling
                             if (_pBgImageData == null)
                             {
                                 // On a failed load the form is left without a background image,
-                                // and the preview is not refreshed.
+                                // and the preview is refreshed to drop the freed image.
+                                this.UpdatePreview();
                                 return;
                             }
                             this.DoProcessing();
@@ -658,8 +659,8 @@ namespace eTiling
                         _pDstImageData = new ETImageData((int)pb.Width, (int)pb.Height, pb.PixelFormat, p);
                         _pDstImageData.DisplayRange = CommonProperties.DisplayRange;
                         this.DoProcessing();
-                        this.UpdatePreview();
                     }
+                    this.UpdatePreview();
                 }
             }
         }
