@@ -29,6 +29,8 @@ namespace eTiling
 		{
 			InitializeComponent();
 
+			this.range = range;
+
 			rangeMin = 0;
 			rangeMax = 65535;
 
