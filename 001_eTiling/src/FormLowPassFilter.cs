@@ -304,10 +304,13 @@ namespace eTiling
 				}
 			}
 
-			// Reached even when no source image was given, so it requires the destination image to
-			// exist.
-			_staticImagePanel.pImageData = _pDstImageData.DisplayImage;
-			_staticImagePanel.UpdateImage();
+			// Reached even when no source image was given, so the destination image is checked
+			// first.
+			if (_pDstImageData != null)
+			{
+				_staticImagePanel.pImageData = _pDstImageData.DisplayImage;
+				_staticImagePanel.UpdateImage();
+			}
 		}
 		
 		private void UpdatePreview()
