@@ -428,6 +428,9 @@ namespace eTiling
                     {
                         TraceLog.WriteExceptionInfo(ex);
                         bgw.Failed(ex);
+                        ETMessageBox.Show(MessageResource.LoadImageFileFailed, MessageResource.Error,
+                            MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return false;
                     }
 
                     // The smallest scale over all textures is used, so the largest image decides
@@ -559,13 +562,10 @@ namespace eTiling
             }
             else
             {
-                // The clip keeps the source's pixel format and is drawn 1:1 into a new bitmap of
-                // the clip size.
-                using (var wrkbtmp = new Bitmap(clippingRect.Width, clippingRect.Height, bmp.PixelFormat))
-                using (Graphics wrkg = Graphics.FromImage(wrkbtmp))
+                // The clip keeps the source's pixel format and palette and is copied 1:1 into a
+                // new bitmap of the clip size.
+                using (var wrkbtmp = bmp.Clone(clippingRect, bmp.PixelFormat))
                 {
-                    wrkg.DrawImage(bmp, new Rectangle(0, 0, wrkbtmp.Width, wrkbtmp.Height),
-                        clippingRect, GraphicsUnit.Pixel);
                     wrkbtmp.Save(outputFile, ImageFormat.Bmp);
                 }
             }
