@@ -167,11 +167,11 @@ namespace eTiling.GridAlignment
 
 			// With no images the rest of setup is skipped, including the limits, synchronizers,
 			// font and scaling. OnFormClosing tolerates the null synchronizer array.
+            this.imageFiles = imageFiles;
 			if (_imageNum == 0)
 			{
 				return;
 			}
-            this.imageFiles = imageFiles;
             for (int i = 0; i < imageFiles.Count; i++)
             {
                 ImageFileData ifd = imageFiles[i];
@@ -252,7 +252,8 @@ namespace eTiling.GridAlignment
             if (iCol > 0 && iRow > 0)
             {
                 //Row,Columnの組み合わせが使用可能なImageNum以上であればイベントを切ってから値をセットする
-                if (iCol * iRow > _imageNum)
+                bool handlersDetached = iCol * iRow > _imageNum;
+                if (handlersDetached)
                 {
                     // When rows times columns exceed the image count, the handlers are detached so
                     // each spinner keeps the value given. For example, 10 images at 3 by 4 stays 3
@@ -270,7 +271,7 @@ namespace eTiling.GridAlignment
                 iCol = (int)Math.Max(iCol, numericW.Minimum);
                 numericH.Value = iRow;
                 numericW.Value = iCol;
-                if (iCol * iRow > _imageNum)
+                if (handlersDetached)
                 {
                     numericH.ValueChanged += new System.EventHandler(this.numericH_ValueChanged);
                     numericW.ValueChanged += new System.EventHandler(this.numericW_ValueChanged);
