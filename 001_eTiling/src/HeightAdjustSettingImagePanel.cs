@@ -74,6 +74,13 @@ namespace eTiling
             {
                 this.heightMapImageInfos = value;
 
+                //マスクを作り直す
+                if (pDestMaskImage != IntPtr.Zero)
+                {
+                    JaldanixCommon.JaldanixFreeImageData(pDestMaskImage);
+                    pDestMaskImage = IntPtr.Zero;
+                }
+
                 //作業ファルダを削除
                 string workPath = this.WorkFolder;
                 if (Directory.Exists(workPath))
