@@ -308,13 +308,15 @@ namespace eTiling
                     Point templateAreaOffset;
                     if (ImageMatchingTemplateAreaDecider.Decide(pBaseSobelDib, data.OverlapRect, templateSize, quality, out templateAreaOffset) == 0)
                     {
-                        // No usable template area: this pair is skipped. Its MatchingResult stays
-                        // null, so the same pair will be picked again on the next pass; the loop
-                        // relies on Decide giving a different answer or on cancellation.
-                        continue;
+                        // No usable template area: this pair is recorded as a failed match, so it
+                        // is not picked again and the floating image returns to its start.
+                        matchingResult = new ImageMapMatchingResult(data.BaseImage, data.OverlapImage);
                     }
-                    // ここでテンプレートマッチング
-                    matchingResult = DoMatching(bgw, data.BaseImage, data.OverlapImage, templateAreaOffset, searchWidth);
+                    else
+                    {
+                        // ここでテンプレートマッチング
+                        matchingResult = DoMatching(bgw, data.BaseImage, data.OverlapImage, templateAreaOffset, searchWidth);
+                    }
                 }
                 finally
                 {
@@ -444,13 +446,15 @@ namespace eTiling
                     Point templateAreaOffset;
                     if (ImageMatchingTemplateAreaDecider.Decide(pBaseSobelDib, overlapData.OverlapRect, templateSize, matchingQuality, out templateAreaOffset) == 0)
                     {
-                        // A pair with no template area keeps a null MatchingResult, so the search
-                        // picks it again on the next loop; the loop depends on this changing or on
-                        // cancellation.
-                        continue;
+                        // A pair with no template area is recorded as a failed match, so the
+                        // search does not pick it again.
+                        matchingResult2 = new ImageMapMatchingResult(overlapData.BaseImage, overlapData.OverlapImage);
                     }
-                    // ここでテンプレートマッチング
-                    matchingResult2 = DoMatching(bgw, overlapData.BaseImage, overlapData.OverlapImage, templateAreaOffset, searchWidth);
+                    else
+                    {
+                        // ここでテンプレートマッチング
+                        matchingResult2 = DoMatching(bgw, overlapData.BaseImage, overlapData.OverlapImage, templateAreaOffset, searchWidth);
+                    }
                 }
                 finally
                 {
