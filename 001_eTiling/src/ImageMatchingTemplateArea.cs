@@ -206,7 +206,7 @@ namespace eTiling
 			{
 				for (int y = roiY; y < roiY + roiHeight - templateHeight; y++)
 				{
-					for (int x = roiX; x < roiX + roiWidth - templateWidth; x++)
+					for (int x = roiX; x < roiX + roiWidth; x++)
 					{
 						// The first row of each column is summed in full. Each later row reuses
 						// the row above and adjusts it by one pixel leaving the window and one
@@ -241,7 +241,7 @@ namespace eTiling
 			{
 				for (int y = roiY; y < roiY + roiHeight - templateHeight; y++)
 				{
-					for (int x = roiX; x < roiX + roiWidth - templateWidth; x++)
+					for (int x = roiX; x < roiX + roiWidth; x++)
 					{
 						if (y == roiY)
 						{
@@ -573,7 +573,7 @@ namespace eTiling
 			}
 			else if (image.PixelFormat == JaldanixPixelFormat.Npv_Mono16)
 			{
-				byte* scanP2_1 = srcPtr + ((ulong)(image.Height - 1) - (ulong)(rect.Top)) * (ulong)srcStride + rect.Left;
+				byte* scanP2_1 = srcPtr + ((ulong)(image.Height - 1) - (ulong)(rect.Top)) * (ulong)srcStride + rect.Left * 2;
 				// In 16-bit data the next pixel is 2 bytes ahead.
 				byte* scanP2_2 = scanP2_1 + 2;
 
@@ -623,7 +623,7 @@ namespace eTiling
 
 			for (int y = 0; y < h; y++)
 			{
-				for (int x = 1; x < w; x++)
+				for (int x = 0; x < w; x++)
 				{
 					Point point = new Point(x + rect.Left, y + rect.Top);
 					CharacteristicsData characteristics;
