@@ -83,7 +83,11 @@ namespace eTiling.Imaging
             set
             {
                 // The old source is released before the new one is taken; assigning zero only
-                // clears the source and leaves the display data as it was.
+                // clears the source and leaves a separate display buffer as it was.
+                if (pDispImage == pSrcImage)
+                {
+                    pDispImage  = IntPtr.Zero;
+                }
                 DisposeSrcImage();
                 if (value != IntPtr.Zero)
                 {
