@@ -170,7 +170,7 @@ namespace eTiling.Imaging
 			var clonedBmp = new Bitmap(this.tiff.Width, this.tiff.Height, PixelFormat.Format24bppRgb);
 			using(Graphics gr = Graphics.FromImage(clonedBmp))
 			{
-				gr.DrawImage(this.tiff, new Point(0, 0));
+				gr.DrawImage(this.tiff, new Rectangle(0, 0, this.tiff.Width, this.tiff.Height));
 			}
 			return clonedBmp;
 		}
