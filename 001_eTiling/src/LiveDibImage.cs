@@ -339,15 +339,15 @@ namespace eTiling
             finally
             {
                 // The bitmap is released after the DC that held it, and the old object is selected
-                // back into hDC, not memDC.
+                // back into memDC before that DC is deleted.
+                if (hOld != IntPtr.Zero)
+                    GDI32.SelectObject(memDC, hOld);
+
                 if (memDC != IntPtr.Zero)
                     GDI32.DeleteDC(memDC);
 
                 if (hBitmap != IntPtr.Zero)
                     GDI32.DeleteObject(hBitmap);
-
-                if (hOld != IntPtr.Zero)
-                    GDI32.SelectObject(hDC, hOld);
             }
         }
 
