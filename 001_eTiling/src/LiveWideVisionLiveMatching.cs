@@ -626,6 +626,7 @@ namespace eTiling
         public void UpdateImageData(IntPtr pNewImage)
         {
             var newImageData = Utility.MarshalPtrToImageData(pNewImage);
+            var sizeChanged = (this.ImageSize.Width != newImageData.Width) || (this.ImageSize.Height != newImageData.Height);
 
             // Derived buffers are freed only when the shape changes; otherwise they are reused and
             // just marked stale below.
@@ -664,8 +665,8 @@ namespace eTiling
             // The pixels are new, so every derived image must be recomputed on next access.
             this.reductionSobelCreated = false;
 
-            // 初期化していない場合の初期化
-            if (this.srcImage == IntPtr.Zero)
+            // 初期化していない場合、またはサイズが変わった場合の初期化
+            if (this.srcImage == IntPtr.Zero || sizeChanged)
             {
                 this.SetTilingProperty(this.GrayScaleComponent, thumbnailResolution);
             }
