@@ -154,9 +154,7 @@ namespace eTiling.Microscope
         {
             var devShutter = this.EpiShutter;
             var devFilter = this.NDFilter;
-            // Both devices must be set, even though only the shutter is read. If either is
-            // missing, the shutter display is not refreshed.
-            if (devShutter == null || devFilter == null) return;
+            if (devShutter == null) return;
 
             bool saveIsUpdating = isUpdating;
             try
@@ -164,7 +162,7 @@ namespace eTiling.Microscope
                 isUpdating = true;
 
                 // The group stays enabled while either device is usable.
-                grpFiber.Enabled = devShutter.EpiShutterEnabled || devFilter.NDFilterEnabled;
+                grpFiber.Enabled = devShutter.EpiShutterEnabled || (devFilter != null && devFilter.NDFilterEnabled);
                 bool isOpen = devShutter.IsEpiShutterOpend;
                 // This raises CheckedChanged. The isUpdating guard stops chkShutter_CheckedChanged
                 // from moving the shutter.
@@ -184,15 +182,14 @@ namespace eTiling.Microscope
         {
             var devShutter = this.EpiShutter;
             var devFilter = this.NDFilter;
-            // As with the shutter, both devices must be set before anything is refreshed.
-            if (devShutter == null || devFilter == null) return;
+            if (devFilter == null) return;
 
             bool saveIsUpdating = isUpdating;
             try
             {
                 isUpdating = true;
 
-                grpFiber.Enabled = devShutter.EpiShutterEnabled || devFilter.NDFilterEnabled;
+                grpFiber.Enabled = (devShutter != null && devShutter.EpiShutterEnabled) || devFilter.NDFilterEnabled;
                 lblND.Enabled = devFilter.NDFilterEnabled;
                 cmbND.Enabled = devFilter.NDFilterEnabled;
                 // The entry is matched by Transmissivity.No, not by list index. If nothing
@@ -268,8 +265,8 @@ namespace eTiling.Microscope
         {
             var devShutter = this.EpiShutter;
             var devFilter = this.NDFilter;
-            // The shutter is switched only when both devices are set.
-            if (devShutter == null || devFilter == null) return;
+            // The shutter is switched whenever a shutter device is set.
+            if (devShutter == null) return;
             if (isUpdating) return;
 
             Cursor preWaitCursor = Cursor.Current;
@@ -308,7 +305,7 @@ namespace eTiling.Microscope
         {
             var devShutter = this.EpiShutter;
             var devFilter = this.NDFilter;
-            if (devShutter == null || devFilter == null) return;
+            if (devFilter == null) return;
             if (isUpdating) return;
 
             Cursor preWaitCursor = Cursor.Current;
