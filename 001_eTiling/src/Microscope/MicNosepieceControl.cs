@@ -185,7 +185,8 @@ namespace eTiling.Microscope
                 int position = nosepiece.NosepiecePosition;
                 for (int i = 0; i < cmbNosepiece.Items.Count; i++)
                 {
-                    if (((NosepieceItem)cmbNosepiece.Items[i]).Lens.No == position)
+                    Lens itemLens = ((NosepieceItem)cmbNosepiece.Items[i]).Lens;
+                    if ((itemLens != null) && (itemLens.No == position))
                     {
                         // This raises SelectedIndexChanged. Because isUpdating is set, the handler
                         // only refreshes the label and does not move the turret.
@@ -300,7 +301,7 @@ namespace eTiling.Microscope
                 NosepieceItem item = (NosepieceItem)cmbNosepiece.SelectedItem;
                 // A disabled lens cannot be chosen. The else branch puts the combo back to the
                 // device's current position.
-                if ((item != null) && item.Lens.Enabled)
+                if ((item != null) && (item.Lens != null) && item.Lens.Enabled)
                 {
                     try
                     {
@@ -309,7 +310,8 @@ namespace eTiling.Microscope
                     catch (MicroscopeException ex)
                     {
                         string message = MessageResource.MicroscopeError + "\n" + ex.Message;
-                        ShowErrorMessage(ex.Message);
+                        ShowErrorMessage(message);
+                        UpdateNosepieceStatus();
                     }
                     catch (Exception ex)
                     {
