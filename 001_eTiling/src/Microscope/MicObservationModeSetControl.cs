@@ -147,7 +147,8 @@ namespace eTiling.Microscope
                 int mode = modeSet.ObservationMode;
                 for (int i = 0; i < cmbObservationMode.Items.Count; i++)
                 {
-                    if (((ObservationModeItem)cmbObservationMode.Items[i]).ObservationMode.Value == mode)
+                    ObservationMode itemMode = ((ObservationModeItem)cmbObservationMode.Items[i]).ObservationMode;
+                    if (itemMode != null && itemMode.Value == mode)
                     {
                         cmbObservationMode.SelectedIndex = i;
                         break;
