@@ -176,16 +176,14 @@ namespace eTiling.Microscope
                 // culture-sensitive TryParse in GetLens.
                 lensElement.SetAttribute(AttrLensMagnification, _lens.Magnification.ToString());
             }
-            // Without a calibration name neither Calibration nor Depth is written, so the depth of
-            // such a lens is lost on the next load.
-            if (string.IsNullOrEmpty(_lens.CalibrationName))
+            // Without a calibration name no Calibration element is written; Depth is always written.
+            if (!string.IsNullOrEmpty(_lens.CalibrationName))
             {
-                return lensElement;
+                // Calibration
+                var calib = _document.CreateElement(ElementLensCalib);
+                calib.InnerText = _lens.CalibrationName;
+                lensElement.AppendChild(calib);
             }
-            // Calibration
-            var calib = _document.CreateElement(ElementLensCalib);
-            calib.InnerText = _lens.CalibrationName;
-            lensElement.AppendChild(calib);
             // Depth
             var depth = _document.CreateElement(ElementDepthOfFocus);
             if (!double.IsNaN(_lens.DepthOfFocus))
