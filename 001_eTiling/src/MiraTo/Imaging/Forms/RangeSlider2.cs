@@ -268,13 +268,13 @@ namespace MiraTo.Imaging.Forms
             // drawing an inverted thumb.
             if (this.rangeLo <= this.rangeHi && this.nMin <= this.rangeLo && this.nMax >= this.rangeHi)
             {
-                // rangeLo is scaled without subtracting nMin, so the position only matches the
-                // value when Minimum is 0. Example: range 0-100, track 200 px wide, rangeLo 25
+                // rangeLo is scaled relative to nMin across the track width. Example: range 0-100,
+                // track 200 px wide, rangeLo 25
                 // gives an offset of 50 px.
-                int num = (int)((((double)this.rangeLo) * this.thumbRect.Width) / ((double)(this.nMax - this.nMin)));
+                int num = (int)((((double)(this.rangeLo - this.nMin)) * this.thumbRect.Width) / ((double)(this.nMax - this.nMin)));
                 // Thumb width is the scaled rangeHi minus the scaled rangeLo. With the numbers
                 // above, rangeHi 75 gives 150 - 50 = 100 px.
-                this.ctrlRects[IndexThumb] = new Rectangle(this.thumbRect.Left + num, IndexLeft1, ((int)((((double)this.rangeHi) * this.thumbRect.Width) / ((double)(this.nMax - this.nMin)))) - num, this.Height);
+                this.ctrlRects[IndexThumb] = new Rectangle(this.thumbRect.Left + num, IndexLeft1, ((int)((((double)(this.rangeHi - this.nMin)) * this.thumbRect.Width) / ((double)(this.nMax - this.nMin)))) - num, this.Height);
                 // IndexThumb2 is always emptied here; MoveBox and SliderLButtonDown test its Top
                 // and Bottom, so those branches do not fire after this.
                 this.ctrlRects[IndexThumb2] = new Rectangle(0, 0, 0, 0);
@@ -360,7 +360,7 @@ namespace MiraTo.Imaging.Forms
         }
 
         private int GetValue(Point pt) =>
-            ((int)((((double)(pt.X - this.thumbRect.Left)) * (this.nMax - this.nMin)) / ((double)this.thumbRect.Width)));
+            ((int)((((double)(pt.X - this.thumbRect.Left)) * (this.nMax - this.nMin)) / ((double)this.thumbRect.Width))) + this.nMin;
 
         private void OnChangedSlider()
         {
@@ -414,11 +414,17 @@ namespace MiraTo.Imaging.Forms
                         break;
 
                     case IndexRight1:
-                        this.rangeLo++;
+                        if (this.rangeLo < this.rangeHi)
+                        {
+                            this.rangeLo++;
+                        }
                         break;
 
                     case IndexLeft2:
-                        this.rangeHi--;
+                        if (this.rangeHi > this.rangeLo)
+                        {
+                            this.rangeHi--;
+                        }
                         break;
 
                     case IndexRight2:
