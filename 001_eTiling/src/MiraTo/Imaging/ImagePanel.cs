@@ -347,6 +347,7 @@ namespace MiraTo.Imaging
 				return _hDIB;
 			}
 			set{
+				ClearImage();
 				_hDIB = value;
 				// The handle itself serves as the bitmap info header and the pixel bits are
 				// located inside it. This path sets no allocation flag, so this memory is never
