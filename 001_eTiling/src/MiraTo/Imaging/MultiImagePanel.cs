@@ -1901,9 +1901,9 @@ namespace MiraTo.Imaging
 						}
 						else
 						{
-							// An offset of exactly (0,0) reads as "no selected tile yet", so the
-							// group does not follow a selected tile sitting at the origin.
-							if(isLastMove && (lastSelectedOffset != Point.Empty))
+							// The group follows only after a selected tile has been moved without
+							// Shift.
+							if(isLastMove)
 							{
 								Point offset = item.Offset;
 								ThumbDibImage.OffsetWatcher.Operation = "グループ移動(MultiImagePanel)";
