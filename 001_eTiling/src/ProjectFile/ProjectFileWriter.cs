@@ -171,6 +171,7 @@ namespace eTiling.ProjectFile
 
       writer.WriteEndElement();
 
+      bool bCanceled = false;
       // Three layouts: copy the source images, save converted bitmaps, or list file names only.
       // All three write the same ImageLists entries, apart from the file extension.
       if (!bProjectFileOnly)
@@ -218,6 +219,7 @@ namespace eTiling.ProjectFile
                 bgw.ReportProgress((int)(((float)i / (float)(_images.Count - 1)) * 100f));
                 if (bgw.Canceled)
                 {
+                  bCanceled = true;
                   break;
                 }
                 ThumbDibImage image = _images[i];
@@ -274,6 +276,7 @@ namespace eTiling.ProjectFile
                 bgw.ReportProgress((int)(((float)i / (float)(_images.Count - 1)) * 100f));
                 if (bgw.Canceled)
                 {
+                  bCanceled = true;
                   break;
                 }
                 ThumbDibImage image = _images[i];
@@ -327,13 +330,16 @@ namespace eTiling.ProjectFile
       }
 
       // The modified flags are cleared only after the file is closed successfully. Any exception
-      // earlier leaves them set, and a cancelled image save still clears them.
+      // earlier leaves them set, and a cancelled image save leaves them set too.
       writer.WriteEndElement();
       writer.WriteEndDocument();
       writer.Close();
 
-      _projectInformation.ModifiedImage = false;
-      _projectInformation.ModifiedLocation = false;
+      if (!bCanceled)
+      {
+        _projectInformation.ModifiedImage = false;
+        _projectInformation.ModifiedLocation = false;
+      }
     }
 
     private void WriteColorElement(XmlTextWriter writer, string elmName, Color color)
