@@ -215,6 +215,7 @@ namespace eTiling
 				this.isFoundScaleAppearance = isFoundScaleAppearance;
 				this.isVisibleSclae = isVisibleSclae;
 				this.format3D = loadFormat;
+				this.canceled = false;
 
 				//ここから先が画像情報の読み込み
 
