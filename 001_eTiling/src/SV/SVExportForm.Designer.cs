@@ -36,7 +36,7 @@ namespace eTiling.SV
 			Array.Copy(m_feacherName, feacherName,//実行シェルの特徴
 				Math.Min(m_feacherName.Length, feacherName.Length));
 			char[] m_temp = SVTilingConfig.Instance.D2FileFooterText.ToCharArray();
-			Array.Copy(m_temp, HeaderTextBuff, Math.Min(m_temp.Length, HeaderTextBuff.Length));
+			Array.Copy(m_temp, FooterText, Math.Min(m_temp.Length, FooterText.Length));
 			using (System.IO.FileStream fs = new System.IO.FileStream(filePath, System.IO.FileMode.Append))
 			using (System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs))
 			{
