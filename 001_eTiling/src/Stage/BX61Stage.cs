@@ -40,9 +40,10 @@ namespace eTiling.Stage
 			// The delegate stays referenced through initStruct for as long as this object lives,
 			// so it remains reachable while the driver may call back into it.
 			initStruct.MoveStage = Stage_MoveStage;
-			// Unmanaged copy of initStruct; it is filled only in SendOpenComPort and freed in
-			// Dispose.
+			// Unmanaged copy of initStruct; it is filled here, refreshed in SendOpenComPort and
+			// freed in Dispose.
 			pInitStruct = Marshal.AllocHGlobal(Marshal.SizeOf(initStruct));
+			Marshal.StructureToPtr(initStruct, pInitStruct, false);
 		}
 		#endregion
 
