@@ -412,7 +412,8 @@ namespace eTiling.Stage
 					this.dPixelXPerPulseY = 0;
 					this.dPixelYPerPulseY = 0;
 
-					if (double.IsInfinity(this.dPixelXPerPulseX) || double.IsInfinity(this.dPixelYPerPulseX))
+					if (double.IsInfinity(this.dPixelXPerPulseX) || double.IsNaN(this.dPixelXPerPulseX) ||
+						double.IsInfinity(this.dPixelYPerPulseX) || double.IsNaN(this.dPixelYPerPulseX))
 					{
 						ETMessageBox.Show("Coordinates error.", "Alert");
 						return false;
