@@ -761,6 +761,9 @@ namespace eTiling.Stage
             catch (Exception ex)
             {
                 ETMessageBox.Show(this, ex.Message, MessageResource.Error);
+                scanManager.RestoreBackup();
+                ShowMapGrid();
+                mapViewPanel.Invalidate();
                 return;
             }
             finally
@@ -863,6 +866,9 @@ namespace eTiling.Stage
             catch (Exception ex)
             {
                 ETMessageBox.Show(this, ex.Message, MessageResource.Error);
+                scanManager.RestoreBackup();
+                ShowMapGrid();
+                mapViewPanel.Invalidate();
                 return;
             }
             finally
