@@ -325,7 +325,7 @@ namespace eTiling.Stage
 				}
 			}
 
-			_iCaptureCount = projReader.NumOfLoadingImage;
+			_iCaptureCount = mapViewPanel.Count;
 
 			ScanDataCompleted();
 		}
