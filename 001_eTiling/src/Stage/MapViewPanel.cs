@@ -35,7 +35,7 @@ namespace eTiling.Stage
         Rectangle roi = Rectangle.Empty;
         StageCalibration imageCoordinates = null;
         /// <summary>
-        /// Indices into images; they are not shifted when an earlier image is removed.
+        /// Indices into images; they are shifted down when an earlier image is removed.
         /// </summary>
         List<int> selectedMapImageIndexList = new List<int>();
 
@@ -177,8 +177,8 @@ namespace eTiling.Stage
                 images.RemoveAt(_index);
                 DeleteImage(_index);
 
-                // Only the matching entry is dropped; selected indices above _index are left as
-                // they were.
+                // The matching entry is dropped; selected indices above _index are shifted down
+                // by one.
                 for (int i = 0; i < selectedMapImageIndexList.Count; ++i)
                 {
                     if (selectedMapImageIndexList[i] == _index)
@@ -186,6 +186,11 @@ namespace eTiling.Stage
                         selectedMapImageIndexList.RemoveAt(i);
                         break;
                     }
+                }
+                for (int i = 0; i < selectedMapImageIndexList.Count; ++i)
+                {
+                    if (selectedMapImageIndexList[i] > _index)
+                        selectedMapImageIndexList[i]--;
                 }
             }
         }
