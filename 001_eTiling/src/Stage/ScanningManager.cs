@@ -180,6 +180,7 @@ namespace eTiling.Stage
                 {
                     SoapFormatter formatter = new SoapFormatter();
                     formatter.FilterLevel = TypeFilterLevel.Low;
+                    formatter.Binder = new ScanFileBinder();
                     FileStream stream = new FileStream(_fileName, FileMode.Open, FileAccess.Read);
                     try
                     {
@@ -1019,6 +1020,35 @@ namespace eTiling.Stage
                 newPosition.Y += yPulseOffset;
                 newPosition.GroupNo = groupNo;
                 newPositions.Add(newPosition);
+            }
+        }
+
+        /// <summary>
+        /// スキャンファイル読込時に許可された型のみを解決する
+        /// </summary>
+        private sealed class ScanFileBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException(typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType)
+                    return type.GetGenericTypeDefinition() == typeof(List<>) && Array.TrueForAll(type.GetGenericArguments(), IsAllowed);
+                if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                    || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(ArrayList))
+                    return true;
+                string ns = type.Namespace ?? string.Empty;
+                if (ns == "System.Drawing")
+                    return type.IsValueType;
+                return ns == "eTiling" || ns.StartsWith("eTiling.", StringComparison.Ordinal);
             }
         }
     }
