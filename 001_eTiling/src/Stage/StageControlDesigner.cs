@@ -31,7 +31,7 @@ namespace eTiling.Stage
         /// </summary>
         private void ResizeControl(Control _control, int _resize)
         {
-            if (_control.Parent != null)
+            if (_control.Parent != null && _control != container)
             {
                 MoveControl(_control.Parent, _control.Bottom, _resize);
             }
