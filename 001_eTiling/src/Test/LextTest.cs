@@ -101,6 +101,7 @@ namespace eTiling.Test
 			try
 			{
 				Console.WriteLine("start");
+				string description;
 
 				using (Lext lext = new Lext(path))
 				{
@@ -110,8 +111,9 @@ namespace eTiling.Test
 
 					// 保存
 					TilingUtility.FlipRgb(pData);		// RGB⇔BGR反転
+					description = lext.ImageDescription;
 					bool ret = JaldanixCommon.JaldanixSaveLext(new IntPtr[] { pData }, 1,
-						path, lext.ImageDescription, dest);
+						path, description, dest);
 					JaldanixCommon.JaldanixFreeImageData(pData);
 					Assert.IsTrue(ret);
 				}
@@ -119,8 +121,8 @@ namespace eTiling.Test
 				using (Lext lext2 = new Lext(dest))
 				{
 					Console.WriteLine(lext2.ImageDescription);
-					// Reads back the saved file and expects this description in it.
-					Assert.AreEqual("test", lext2.ImageDescription);
+					// Reads back the saved file and expects the written description in it.
+					Assert.AreEqual(description, lext2.ImageDescription);
 				}
 			}
 			catch (AssertionException)
