@@ -411,9 +411,8 @@ namespace eTiling
                                         this.calibrationName = elmName.InnerText;
 
                                         this.calibrationValueX = valueX;
-                                        // Y is set from X, so the parsed ValueY is validated but
-                                        // its value is not used.
-                                        this.calibrationValueY = this.calibrationValueX;
+                                        // Y is set from the parsed ValueY.
+                                        this.calibrationValueY = valueY;
                                         this.calibrationUnit = elmUnit.InnerText;
 
                                         hasCalibration = true;
