@@ -201,9 +201,9 @@ namespace eTiling.XD
         /// <param name="rcDest">`܂`ʒu</param>
         public void Draw(nint hDc, Rectangle rcDest)
         {
-            // The preview is used only for destinations larger than the threshold and only when
+            // The preview is used only for destinations no larger than the threshold and only when
             // one exists. Otherwise the full image is drawn.
-            bool isUseReducedImage = Math.Max(rcDest.Width, rcDest.Height) > reducedImageThreshold
+            bool isUseReducedImage = Math.Max(rcDest.Width, rcDest.Height) <= reducedImageThreshold
                 && reducedImage != IntPtr.Zero;
 
             nint hDib = IntPtr.Zero;
