@@ -190,8 +190,8 @@ namespace eTiling.XD
         /// </summary>
         public void Dispose()
         {
-            // The bits are freed before the header that they were derived from.
-            JaldanixCommon.JaldanixFreeDibData(pDibBits);
+            // The image data header is freed before the DIB that it was derived from.
+            JaldanixCommon.JaldanixFreeImageDataHeader(pDibBits);
             JaldanixCommon.JaldanixFreeDIB(hDib);
         }
 
@@ -242,7 +242,7 @@ namespace eTiling.XD
             }
             imageSize = new Size(width, height);
             hDib = JaldanixCommon.JaldanixAllocDIB(width, height, (int)format);
-            // The bits handle comes from the DIB, so it is freed with JaldanixFreeDibData in Dispose.
+            // The bits handle comes from the DIB, so only its header is freed with JaldanixFreeImageDataHeader in Dispose.
             pDibBits = JaldanixCommon.JaldanixDibToImageData(hDib);
         }
     }
