@@ -69,13 +69,13 @@ namespace eTiling.XD
             double[] g;
             double th;
             int j, a;
-            // The window half-width is the cutoff truncated to int; a cutoff below 1 is raised to
-            // 1 so the window always holds at least one neighbour on each side.
+            // The window half-width is the cutoff truncated to int; a cutoff below 2 is raised to
+            // 2 so the one-sided windows at the ends still hold three points for the quadratic fit.
             int tps = (int)_cutoff;
-            if (tps < 1)
+            if (tps < 2)
             {
-                tps = 1;
-                _cutoff = 1;
+                tps = 2;
+                _cutoff = 2;
             }
             g = new double[_motions.Length + 2];
             // The kernel needs indices 0..tps, so the array length must be at least tps + 1.
