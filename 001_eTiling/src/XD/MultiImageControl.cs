@@ -205,7 +205,7 @@ public partial class MultiImageControl : UserControl {
 		if (magnification < 1.0) {
 			_location = new Point((int)(screenLocation.X / magnification), (int)(screenLocation.Y / magnification));
 		} else {
-			_location = new Point((int)(screenLocation.X * magnification), (int)(screenLocation.Y * magnification));
+			_location = new Point((int)(screenLocation.X / magnification), (int)(screenLocation.Y / magnification));
 		}
 		return _location;
 	}
