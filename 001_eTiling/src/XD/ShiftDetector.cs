@@ -130,7 +130,8 @@ namespace eTiling.XD
                 int matchX;
                 int matchY;
 
-                PatternMatching.PMMatchingExecute(out match, out matchX, out matchY);
+                if (!PatternMatching.PMMatchingExecute(out match, out matchX, out matchY))
+                    return new ShiftResult(new Size(0, 0), 0.0, matchThreshold);
 
                 // The shift is the template's position minus the match position. A match at X 420
                 // for a template at 400 gives -20.
