@@ -142,7 +142,15 @@ namespace eTiling.XD
 				// removal.
 				image.Invalidate();
 				imageSourceList.Remove( image );
+				image.LocationChange
+					-= new LocationChangeEnventHandler( image_LocationChange );
+				if( ImageSourceRemove != null )
+				{
+					ImageSourceRemove( this, 
+						new ImageSourceListEventArgs( image ) );
+				}
 				image.Dispose();
+				UpdateStatus();
 			}
 		}
 		// } Addition end
