@@ -28,6 +28,10 @@ namespace MiraTo.Camera {
         /// </summary>
         /// <param name="disposing">マネージ リソースが破棄される場合 true、破棄されない場合は false です。</param>
         protected override void Dispose(bool disposing) {
+            if(disposing) {
+                cancelCapture = true;
+                this.timer.Dispose();
+            }
             if(disposing && (this.components != null)) {
                 this.components.Dispose();
             }
@@ -93,6 +97,7 @@ namespace MiraTo.Camera {
                 // tick stops the timer during its grab, so the real period is 10 ms plus capture
                 // and paint time.
                 this.timer.Interval = 10;
+                cancelCapture = false;
                 this.timer.Start();
             }
             else {
@@ -113,6 +118,7 @@ namespace MiraTo.Camera {
         public void StopLive() {
             this.camera.StopLive();
             if(!this.threadProc) {
+                cancelCapture = true;
                 this.timer.Stop();
             }
             else {
@@ -151,6 +157,7 @@ namespace MiraTo.Camera {
             int width = 0, height = 0;
             JaldanixPixelFormat pixelFormat = JaldanixPixelFormat.Unknown;
             MethodInvoker repainter = null;
+            JaldanixImageData current = ImageData;
             // A failure does not end the loop. Each one is reported through FailedCapture and
             // retried after the next sleep.
             while(!cancelCapture) {
@@ -162,27 +169,30 @@ namespace MiraTo.Camera {
                         // The size is read again every frame, so a change of width, height or
                         // pixel format replaces the buffer before the grab.
                         if(!this.camera.GetSize(out width, out height, out pixelFormat)) throw new Exception();
-                        JaldanixImageData image = ImageData;
+                        JaldanixImageData image = current;
                         if(image == null) {
                             image = new JaldanixImageData(width, height, pixelFormat);
+                            current = image;
                             if(proc1 == null) {
                                 proc1 = new MethodInvoker(delegate() {
                                     ImageData = image;
                                 });
                             }
-                            // Invoke is synchronous, so ImageData already holds the new image
-                            // before Capture writes into it.
-                            base.Invoke(proc1);
+                            // BeginInvoke queues this ahead of the repaint below, so ImageData
+                            // holds the new image before it is painted.
+                            base.BeginInvoke(proc1);
                         }
                         else if(image.Width != width || image.Height != height || image.PixelFormat != pixelFormat) {
-                            image.Dispose();
+                            JaldanixImageData old = image;
                             image = new JaldanixImageData(width, height, pixelFormat);
+                            current = image;
                             if(proc2 == null) {
                                 proc2 = new MethodInvoker(delegate() {
                                     ImageData = image;
+                                    old.Dispose();
                                 });
                             }
-                            base.Invoke(proc2);
+                            base.BeginInvoke(proc2);
                         }
                         result = this.camera.Capture(image);
                     }
@@ -220,8 +230,8 @@ namespace MiraTo.Camera {
 
         private void timer_Tick(object sender, EventArgs e) {
             // The timer is stopped during the grab so ticks cannot pile up while capture and
-            // repaint run. The finally block restarts it even after a failure, so FailedCapture
-            // may fire on every tick.
+            // repaint run. Unless StopLive ran, the finally block restarts it even after a
+            // failure, so FailedCapture may fire on every tick.
             this.timer.Stop();
             try {
                 {
@@ -251,7 +261,7 @@ namespace MiraTo.Camera {
                 }
             }
             finally {
-                this.timer.Start();
+                if(!cancelCapture) this.timer.Start();
             }
         }
 
