@@ -191,11 +191,14 @@ namespace MiraTo.Camera
         public IntPtr Handle
         {
             get { return this.hCamera; }
-            // Detaches whatever handle is currently held, even one that was supplied from outside,
-            // and then marks the new one as not owned.
+            // Detaches the current handle only if this class attached it, and then marks the new
+            // one as not owned.
             set
             {
-                Detach();
+                if (autoDetach)
+                {
+                    Detach();
+                }
                 this.hCamera = value;
                 this.autoDetach = false;
             }
