@@ -174,6 +174,7 @@ namespace MiraTo.Camera {
 
         public delegate double VsCameraCalculateBrightness(IntPtr pImageData, IntPtr pArgs);
 
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void VsCameraCalculatedBrightnessProc(ref VsCameraCalculatedBrightnessEventArgs pEventArgs, IntPtr pArgs);
 
         public delegate void VsCameraOnCapture(IntPtr args);
