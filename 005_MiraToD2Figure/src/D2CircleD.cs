@@ -169,8 +169,8 @@ namespace MiraTo.D2Figure
 		/// <returns>このインスタンスのハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			// Uses the base hash, not the centre and radius that Equals compares.
-			return base.GetHashCode ();
+			// Uses the centre and radius that Equals compares.
+			return circle.Center.X.GetHashCode() ^ (circle.Center.Y.GetHashCode() * 31) ^ (circle.Radius.GetHashCode() * 17);
 		}
 
 		/// <summary>
