@@ -236,9 +236,11 @@ namespace MiraTo.D2Figure
 
         public override int GetHashCode()
         {
-            // The hash comes from object identity, which is inconsistent with the value-based
-            // Equals.
-            return base.GetHashCode();
+            // The hash comes from position and size, matching the value-based Equals.
+            unchecked
+            {
+                return ((ellipse.X * 31 + ellipse.Y) * 31 + ellipse.Width) * 31 + ellipse.Height;
+            }
         }
 
         public object Clone()
