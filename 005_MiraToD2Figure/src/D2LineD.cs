@@ -61,9 +61,10 @@ namespace MiraTo.D2Figure
 		/// <param name="b">Y軸方向の変化量となる Double の値。</param>
 		/// <param name="c">定数項の変化量となる Double の値。</param>
 		public D2LineD(double a, double b, double c)
+			: this()
 		{
-			// This constructor does not call this(), so segment stays null, and Segment, Move and
-			// Clone throw NullReferenceException.
+			// This constructor calls this(), so segment starts empty, as no defining points are
+			// given.
 			line.A = a;
 			line.B = b;
 			line.C = c;
@@ -146,7 +147,7 @@ namespace MiraTo.D2Figure
 		/// <returns>このインスタンスのハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return line.A.GetHashCode() ^ (line.B.GetHashCode() * 31) ^ (line.C.GetHashCode() * 17);
 		}
 		/// <summary>
 		/// このインスタンスの複製を作成します。
