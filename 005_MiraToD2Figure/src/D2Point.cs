@@ -111,9 +111,9 @@ namespace MiraTo.D2Figure
 
 		public override int GetHashCode() 
 		{
-			// The hash comes from object identity while Equals compares coordinates, so two equal
-			// points may land in different hash buckets.
-			return base.GetHashCode ();
+			// The hash comes from the coordinates, matching Equals, so two equal
+			// points land in the same hash bucket.
+			return point.X * 31 + point.Y;
 		}
 
 		public object Clone()
