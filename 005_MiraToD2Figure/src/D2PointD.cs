@@ -97,8 +97,11 @@ namespace MiraTo.D2Figure
 
         public override int GetHashCode()
         {
-            // The hash comes from object identity and is not consistent with Equals.
-            return base.GetHashCode();
+            // The hash comes from the coordinates and is consistent with Equals.
+            unchecked
+            {
+                return (point.X.GetHashCode() * 397) ^ point.Y.GetHashCode();
+            }
         }
 
         public object Clone()
