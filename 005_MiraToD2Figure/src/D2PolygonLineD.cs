@@ -36,10 +36,9 @@ namespace MiraTo.D2Figure
 		/// <param name="polygon"></param>
 		public D2PolygonLineD(D2PolygonLineD polygon)
 		{
-			// Copies the point references, so the copy and the original share vertex objects;
-			// SetVertex on one changes both.
+			// Copies each point into a new object, so the copy and the original are independent.
 			for (int i=0; i<polygon.vertexes.Count; i++)
-				this.vertexes.Add(polygon.vertexes[i]);
+				this.vertexes.Add(new D2PointD(polygon.vertexes[i].X, polygon.vertexes[i].Y));
 			this.bClosed  = polygon.bClosed;
 		}
 
@@ -266,10 +265,8 @@ namespace MiraTo.D2Figure
 
 				for (int i=0; i<poly.vertexes.Count; i++)
 				{
-					// Vertices are compared by reference, so copies made through the copy
-					// constructor compare equal but separately built points at the same
-					// coordinates do not.
-					if (object.ReferenceEquals(this.vertexes[i], poly.vertexes[i]) == false)
+					// Vertices are compared by coordinates.
+					if (this.vertexes[i].X != poly.vertexes[i].X || this.vertexes[i].Y != poly.vertexes[i].Y)
 						return false;
 				}
 				
@@ -287,8 +284,14 @@ namespace MiraTo.D2Figure
 		/// <returns>このインスタンスのハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			// Uses the base hash, not the fields that Equals compares.
-			return base.GetHashCode ();
+			// Uses the same fields that Equals compares.
+			unchecked
+			{
+				int hash = this.bClosed ? 1 : 0;
+				for (int i=0; i<this.vertexes.Count; i++)
+					hash = (hash * 31 + this.vertexes[i].X.GetHashCode()) * 31 + this.vertexes[i].Y.GetHashCode();
+				return hash;
+			}
 		}
 
 		/// <summary>
@@ -393,10 +396,21 @@ namespace MiraTo.D2Figure
 		/// <returns></returns>
 		public bool Contains(D2PointD point)
 		{
-            // Tests only the bounding rectangle, so points in the rectangle but outside the
-            // polygon also return true.
+            // Tests the bounding rectangle first, then the polygon area.
             D2RectangleD rect = this.Rect;
-			return rect.Contains(point);
+			if (!rect.Contains(point))
+				return false;
+			bool inside = false;
+			int n = this.vertexes.Count;
+			for (int i = 0, j = n - 1; i < n; j = i++)
+			{
+				D2PointD a = this.vertexes[i];
+				D2PointD b = this.vertexes[j];
+				if (((a.Y > point.Y) != (b.Y > point.Y)) &&
+					(point.X < (b.X - a.X) * (point.Y - a.Y) / (b.Y - a.Y) + a.X))
+					inside = !inside;
+			}
+			return inside;
 		}
 	}
 }
