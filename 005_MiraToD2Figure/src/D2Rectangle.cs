@@ -15,7 +15,7 @@ namespace MiraTo.D2Figure
 		/// <summary>
 		/// VsRect is copied by value in the copy constructor, so copies share no state. Width and
 		/// Height are never negative when set through SetPosition, but the X, Y, Width and Height
-		/// setters accept any value and do not raise Changed.
+		/// setters accept any value and raise Changed when the value differs.
 		/// </summary>
 		VsRect rectangle;
 		/// <summary>
@@ -75,7 +75,7 @@ namespace MiraTo.D2Figure
 		public int X
 		{
 			get { return this.rectangle.X; }
-			set { this.rectangle.X = value; }
+			set { if (this.rectangle.X != value) { this.rectangle.X = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の左上隅の y 座標を取得または設定します。
@@ -83,7 +83,7 @@ namespace MiraTo.D2Figure
 		public int Y
 		{
 			get { return this.rectangle.Y; }
-			set { this.rectangle.Y = value; }
+			set { if (this.rectangle.Y != value) { this.rectangle.Y = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の幅を取得または設定します。
@@ -91,7 +91,7 @@ namespace MiraTo.D2Figure
 		public int Width
 		{
 			get { return this.rectangle.Width; }
-			set { this.rectangle.Width = value; }
+			set { if (this.rectangle.Width != value) { this.rectangle.Width = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の高さを取得または設定します。
@@ -99,7 +99,7 @@ namespace MiraTo.D2Figure
 		public int Height
 		{
 			get { return this.rectangle.Height; }
-			set { this.rectangle.Height = value; }
+			set { if (this.rectangle.Height != value) { this.rectangle.Height = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の左辺の x 座標を取得します。
@@ -225,9 +225,9 @@ namespace MiraTo.D2Figure
 		/// <returns>このインスタンスのハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			// The hash is based on reference identity while Equals compares values, so equal
-			// rectangles may hash differently. Do not use them as keys in a hash-based collection.
-			return base.GetHashCode();
+			// The hash is based on the same values that Equals compares, so equal rectangles hash
+			// alike. Do not change a rectangle while it is a key in a hash-based collection.
+			return this.rectangle.X ^ (this.rectangle.Y << 8) ^ (this.rectangle.Width << 16) ^ (this.rectangle.Height << 24);
 		}
 		/// <summary>
 		/// このインスタンスの複製を作成します。
