@@ -80,7 +80,7 @@ namespace MiraTo.D2Figure
 		public double X
 		{
 			get { return this.rectangle.X; }
-			set { this.rectangle.X = value; }
+			set { if (this.rectangle.X != value) { this.rectangle.X = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の左上隅の y 座標を取得または設定します。
@@ -88,7 +88,7 @@ namespace MiraTo.D2Figure
 		public double Y
 		{
 			get { return this.rectangle.Y; }
-			set { this.rectangle.Y = value; }
+			set { if (this.rectangle.Y != value) { this.rectangle.Y = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の幅を取得または設定します。
@@ -96,7 +96,7 @@ namespace MiraTo.D2Figure
 		public double Width
 		{
 			get { return this.rectangle.Width; }
-			set { this.rectangle.Width = value; }
+			set { if (this.rectangle.Width != value) { this.rectangle.Width = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の高さを取得または設定します。
@@ -104,7 +104,7 @@ namespace MiraTo.D2Figure
 		public double Height
 		{
 			get { return this.rectangle.Height; }
-			set { this.rectangle.Height = value; }
+			set { if (this.rectangle.Height != value) { this.rectangle.Height = value; FireChanged(); } }
 		}
 		/// <summary>
 		/// 矩形の左辺の x 座標を取得します。
@@ -278,7 +278,8 @@ namespace MiraTo.D2Figure
 		/// <returns>このインスタンスのハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.rectangle.X.GetHashCode() ^ (this.rectangle.Y.GetHashCode() << 7) ^
+				(this.rectangle.Width.GetHashCode() << 13) ^ (this.rectangle.Height.GetHashCode() << 19);
 		}
 		/// <summary>
 		/// このインスタンスの複製を作成します。
