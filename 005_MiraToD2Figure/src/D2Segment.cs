@@ -123,8 +123,7 @@ namespace MiraTo.D2Figure
 			}
 
 			D2Segment target = (D2Segment)obj;
-			// Equality ignores direction, so A-B equals B-A. GetHashCode is reference-based and
-			// does not follow this rule.
+			// Equality ignores direction, so A-B equals B-A. GetHashCode follows this rule.
 			if (target.Start.Equals(this.Start) && target.End.Equals(this.end))
 			{
 				return true;
@@ -142,7 +141,7 @@ namespace MiraTo.D2Figure
 		/// <returns>このインスタンスのハッシュ コード。</returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return start.GetHashCode() ^ end.GetHashCode();
 		}
 		/// <summary>
 		/// 線分の情報を文字列で出力します。
@@ -206,9 +205,10 @@ namespace MiraTo.D2Figure
 		/// <param name="y">線分を移動する垂直方向の量。</param>
 		public void Move(int x, int y)
 		{
-			// Changing the points in place does not raise this segment's Changed event.
+			// Changed is raised after both points are moved in place.
 			start.Move(x, y);
 			end.Move(x, y);
+			FireChanged();
 		}
 
 		private VsSegmentD GetVsSegmentD()
