@@ -57,7 +57,9 @@ namespace MiraTo.D2Figure.Drawing
 		public void Draw(Graphics g, D2DrawArgs args)
 		{
 			// A single D2DrawPolygonLineD is reused for the outer outline and every hole, so all
-			// outlines share its color and width. A null Figure throws here.
+			// outlines share its color and width. Nothing is drawn while Figure is null.
+			if (this.figure == null)
+				return;
 			this.draw.Figure = this.figure.OuterPolygon;
 			this.draw.Draw(g, args);
 			foreach (D2PolygonLineD item in this.figure.HolePolygons)
