@@ -243,12 +243,12 @@ namespace MiraTo.D2Figure.Drawing
 					imgSize = args.ImageSize;
 					right = (int)NumUtil.HalfAdjust(args.OffsetX + imgSize.Width * args.Magnification);
 					underEdge = (int)NumUtil.HalfAdjust(args.OffsetY + imgSize.Height * args.Magnification);
-					// Left and top overflow shift the text to screen X or Y of 0, not to
-					// args.OffsetX or args.OffsetY. Right and bottom overflow are checked only
-					// when left or top did not apply, so text wider than the image stays at 0.
+					// Left and top overflow shift the text to args.OffsetX or args.OffsetY.
+					// Right and bottom overflow are checked only when left or top did not
+					// apply, so text wider than the image stays at the left or top image edge.
 					if (ptDraw.X < args.OffsetX)
 					{
-						ptDraw.Offset(-ptDraw.X, 0);
+						ptDraw.Offset((int)NumUtil.HalfAdjust(args.OffsetX) - ptDraw.X, 0);
 					}
 					else if (ptDraw.X + sizeE.Width > right)
 					{
@@ -256,7 +256,7 @@ namespace MiraTo.D2Figure.Drawing
 					}
 					if (ptDraw.Y < args.OffsetY)
 					{
-						ptDraw.Offset(0, -ptDraw.Y);
+						ptDraw.Offset(0, (int)NumUtil.HalfAdjust(args.OffsetY) - ptDraw.Y);
 					}
 					else if (ptDraw.Y + sizeE.Height > underEdge)
 					{
