@@ -44,7 +44,9 @@ namespace MiraTo.Imaging.Filter {
 			}
 			FilterFillHoleParameter p = (FilterFillHoleParameter)parameter;
 			//t^s
-			JaldanixFilterFillHole(pSrc, pDest, pRect, ref p.parameter);
+			if (!JaldanixFilterFillHole(pSrc, pDest, pRect, ref p.parameter)) {
+				throw new InvalidOperationException();
+			}
 		}
 	}
 }
