@@ -49,8 +49,9 @@ namespace MiraTo.Imaging.Filter {
          // covers the whole image.
          VsRect rect =roi==null?new VsRect():roi.GetOuterRectangle(src.Width, src.Height).VsRect;
          
-         JaldanixResizing( srcData, destData, ref ((ImageResizingParameters)parameter).parameter
-                        , parallelProc);
+         if (!JaldanixResizing( srcData, destData, ref ((ImageResizingParameters)parameter).parameter
+                        , parallelProc))
+            throw new JaldanixException(JaldanixException.Errors.JALDANIX_E_INVALIDPARAM);
       }
 
       #endregion
