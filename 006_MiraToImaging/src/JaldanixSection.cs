@@ -126,9 +126,9 @@ namespace MiraTo.Imaging {
 
       public void Dispose() {
 
-         // Frees the native buffers without zeroing the struct, so a second Dispose passes the
-         // same pointers again.
+         // Frees the native buffers and zeroes the struct, so later calls see null pointers.
          JaldanixFreeSection( ref section);
+         Initialize();
 
       }
       #endregion
