@@ -65,6 +65,7 @@ namespace MiraTo.Imaging.Particle
 			JaldanixBaseOfHeights baseOfHeights,int baseCorrectValue,VsRange th,JaldanixParticleFeaturesMountOrValley morv)
 		{
 			HeightData=imageData;
+			parameter.Channel=channel;
 			// The table has one entry per depth level of the height image, filled from the
 			// calibration.
 			double[] gClbTable=new double[ imageData.Depth ];
