@@ -364,6 +364,8 @@ namespace MiraTo.Imaging.Particle
                 {
                     // The origin is clamped into the image. For a 100x80 image and X = -5, X
                     // becomes 0; for X = 120, X becomes 99.
+                    rect->Width += Math.Min(rect->X, 0);
+                    rect->Height += Math.Min(rect->Y, 0);
                     rect->X = Math.Max(rect->X, 0);
                     rect->Y = Math.Max(rect->Y, 0);
                     rect->X = Math.Min(rect->X, imageData.Width - 1);
