@@ -158,12 +158,13 @@ namespace MiraTo.Imaging.Particle
 
         #region Destructor
         /// <summary>
-        /// This releases the handle that InitMeasure obtained, but it does not reset the field, so
-        /// a later measurement would keep using the same value.
+        /// This releases the handle that InitMeasure obtained and resets the field, so a later
+        /// measurement obtains a new handle.
         /// </summary>
         public void Dispose()
         {
             JaldanixReleaseParticleFeaturesHandle(handle);
+            handle = IntPtr.Zero;
         }
         #endregion
 
