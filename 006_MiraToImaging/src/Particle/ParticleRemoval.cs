@@ -101,7 +101,7 @@ namespace MiraTo.Imaging.Particle
 			param.ExtractParameter = removalParams.ExtractParticleParameter.parameter;
 			// Each call makes a new delegate; the local param keeps it reachable until the native
 			// call returns.
-			param.IsRemoveParticleProc = new JaldanixIsRemoveParticleProc( IsRemoveParticleProc );
+			param.IsRemoveParticleProc = ( IsRemoveParticle != null ) ? new JaldanixIsRemoveParticleProc( IsRemoveParticleProc ) : null;
 			param.Args = IntPtr.Zero;
 
 			VsRect* pRoi = null;
@@ -119,6 +119,8 @@ namespace MiraTo.Imaging.Particle
 					// Clamps the origin into the image, then trims width and height so the
 					// rectangle ends at the image edge. For example, on a 640-wide image with X =
 					// 600 and Width = 100, Width becomes 40.
+					pRoi->Width += Math.Min( pRoi->X, 0 );
+					pRoi->Height += Math.Min( pRoi->Y, 0 );
 					pRoi->X = Math.Max( pRoi->X, 0 );
 					pRoi->Y = Math.Max( pRoi->Y, 0 );
 					pRoi->X = Math.Min( pRoi->X, src.Width - 1 );
