@@ -55,12 +55,15 @@ namespace MiraTo.Imaging.Persister
 			if( pImage == IntPtr.Zero ) {
 				throw new NotSupportedException();
 			}
-			// The native result of the save below is ignored, so a failed write raises no
-			// exception here, unlike the PNG and TIFF persisters.
+			// A failed native save raises an exception here, as in the PNG and TIFF
+			// persisters.
 			IntPtr pFileName = Marshal.StringToHGlobalUni( fileName );
 			try {
 				// Save image
-				JaldanixSaveBitmap( pFileName, pImage );
+				bool bRt = JaldanixSaveBitmap( pFileName, pImage );
+				if( bRt == false ) {
+					throw new Exception();
+				}
 			} finally {
 				Marshal.FreeHGlobal( pFileName );
 			}
