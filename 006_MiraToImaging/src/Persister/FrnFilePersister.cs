@@ -93,6 +93,7 @@ namespace MiraTo.Imaging.Persister
 					// 旧バージョンのマトロックスファイルで保存
 					if(!JaldanixSaveFrnOld(pFileName,pImageData,ref ((FrnOldFileDependentData)dependentData).data))
 					{
+						throw new Exception();
 					}
 				}
 				else {
