@@ -291,6 +291,10 @@ namespace MiraTo.Imaging.Profile
 					((double*)p->Data)[i] = ((double*)p->Data)[p->Length-1-i];
 					((double*)p->Data)[p->Length - 1 - i] = val;
 				}
+				if (0 < profile.Length) {
+					profile.MinIndex = profile.Length - 1 - profile.MinIndex;
+					profile.MaxIndex = profile.Length - 1 - profile.MaxIndex;
+				}
 				Marshal.FreeHGlobal((IntPtr)p);
 			}
 		}
