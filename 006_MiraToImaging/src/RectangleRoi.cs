@@ -78,9 +78,12 @@ namespace MiraTo.Imaging {
 		/// </summary>
 		/// <param name="rect">`</param>
 		public void SetRectangle(D2Rectangle rect) {
-			// The new rectangle gets no Changed handler, so later edits to it raise no ROI change
+			// The new rectangle gets the Changed handler, so later edits to it raise an ROI change
 			// event.
+			this.rect.Changed -= new EventHandler(rect_Changed);
 			this.rect = new D2Rectangle(rect);
+			this.rect.Changed += new EventHandler(rect_Changed);
+			FireChagnedRoi();
 		}
 
 		private void rect_Changed(object sender, EventArgs e) {
