@@ -33,8 +33,11 @@ namespace MiraTo.Imaging
 		{
 			// The Exif data is released before the block is freed, because it lives inside that
 			// block.
+			if (pData == null)
+				return;
 			ExifDependentData.JaldanixReleaseExifDependentData(ref pData->Exif);
 			Marshal.FreeHGlobal((IntPtr)pData);
+			pData = null;
 		}
 	}
 }
