@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 
 namespace eTiling.AutoFocus
@@ -127,7 +128,7 @@ namespace eTiling.AutoFocus
                     default:
                         // VP_5 and any other model keep the decimal fraction, e.g. -12.7 is sent
                         // as "#MVA -12.7".
-                        command = $"{CommandMoveAbs} {sign}{Math.Abs(pos)}";
+                        command = $"{CommandMoveAbs} {sign}{Math.Abs(pos).ToString(CultureInfo.InvariantCulture)}";
                         break;
                 }
 
@@ -164,7 +165,7 @@ namespace eTiling.AutoFocus
                     default:
                         // VP_5 replies with a "#RP " prefix; any reply that is not a plain number
                         // after removing the prefix fails to parse.
-                        return decimal.TryParse(messageString.Replace(ReceiveGetZPos_VP5, ""), out pos);
+                        return decimal.TryParse(messageString.Replace(ReceiveGetZPos_VP5, ""), NumberStyles.Number, CultureInfo.InvariantCulture, out pos);
                 }
             }
             catch
