@@ -96,7 +96,14 @@ namespace eTiling.Core.ImageProvider
                     JaldanixCommon.JaldanixFreeImageData(imageData);
                     imageData = IntPtr.Zero;
 
-                    return TilingUtility.ImageDataToDib(clippedData);
+                    try
+                    {
+                        return TilingUtility.ImageDataToDib(clippedData);
+                    }
+                    finally
+                    {
+                        JaldanixCommon.JaldanixFreeImageData(clippedData);
+                    }
                 }
             }
             finally
