@@ -310,6 +310,7 @@ namespace eTiling.ProjectFile
                 this.isFoundScaleAppearance = isFoundScaleAppearance;
                 this.isVisibleSclae = isVisibleSclae;
                 this.format3D = format3D;
+                this.canceled = false;
 
                 // 画像情報を初期化
                 // 各パラメータが、プロジェクトファイルに存在しない可能性があるので
@@ -449,8 +450,7 @@ namespace eTiling.ProjectFile
                                     this.FindImageFile(this, e);
                                     
                                     // Cancelling stops reading further images, and
-                                    // NumOfLoadingImage still includes the cancelled image. The
-                                    // canceled flag is never cleared by a later Open.
+                                    // NumOfLoadingImage still includes the cancelled image.
                                     if (e.Cancel)
                                     {
                                         this.canceled = true;
