@@ -53,9 +53,9 @@ namespace MiraTo.D2Figure
 		{
             for (int i = 0; i < polygon.vertexes.Count; ++i)
             {
-                // Vertex objects are shared rather than duplicated, so SetVertex or Move on the
-                // copy also changes the original; Clone has this behaviour too.
-                vertexes.Add(polygon.vertexes[i]);
+                // Each vertex is copied, so SetVertex or Move on the copy leaves the original
+                // unchanged; Clone has this behaviour too.
+                vertexes.Add(new D2Point(polygon.vertexes[i]));
             }
 			bClosed = polygon.bClosed;
 		}
@@ -255,9 +255,8 @@ namespace MiraTo.D2Figure
 				if( vertexes.Count != polygon.vertexes.Count)
 					return false;
 				for(int i = 0; i < polygon.vertexes.Count; ++i)  {
-					// This compares references, not coordinates, because D2Point does not overload
-					// ==, so equal-valued but distinct vertices make the polygons unequal.
-					if( vertexes[i] != polygon.vertexes[i] )
+					// Vertices are compared by coordinates.
+					if( !vertexes[i].Equals(polygon.vertexes[i]) )
 						return false;
 				}
 				return true;
@@ -267,7 +266,11 @@ namespace MiraTo.D2Figure
 
 		public override int GetHashCode() 
 		{
-			return base.GetHashCode ();
+			// Uses the same fields that Equals compares.
+			int hash = bClosed ? 1 : 0;
+			for(int i = 0; i < vertexes.Count; ++i)
+				hash = hash * 31 + vertexes[i].GetHashCode();
+			return hash;
 		}
 
 		public object Clone()
