@@ -119,11 +119,11 @@ namespace MiraTo.D2Figure
         }
 
         /// <summary>
-        /// The hash comes from object identity and is not consistent with the value-based Equals.
+        /// The hash comes from the end points and is consistent with the value-based Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return start.GetHashCode() * 31 + end.GetHashCode();
         }
 
         public object Clone()
