@@ -30,8 +30,11 @@ namespace MiraTo.Imaging
 		public unsafe void Dispose()
 		{
 			// The Exif data must be released before the block that contains it is freed.
+			if (pData == null)
+				return;
 			ExifDependentData.JaldanixReleaseExifDependentData(ref pData->Exif);
 			Marshal.FreeHGlobal((IntPtr)pData);
+			pData = null;
 		}
 	}
 }
