@@ -37,9 +37,11 @@ namespace MiraTo.Imaging
 		public unsafe void Dispose()
 		{
 			// Native Exif buffers are released before the block that contains them is freed.
-			// Calling Dispose twice frees the same block twice.
+			if( pData == null )
+				return;
 			ExifDependentData.JaldanixReleaseExifDependentData(ref pData->Exif);
 			Marshal.FreeHGlobal( (IntPtr)pData );
+			pData = null;
 		}
 
 		/// <summary>
