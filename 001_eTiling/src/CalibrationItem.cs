@@ -26,8 +26,7 @@ namespace eTiling
 
 		/// <summary>
 		/// Names and units must match exactly, and the X and Y values within 1e-7, so two items can
-		/// be equal without identical doubles. GetHashCode is not overridden, which makes these
-		/// items unfit as hash keys.
+		/// be equal without identical doubles.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
@@ -42,6 +41,14 @@ namespace eTiling
 						(Math.Abs(this.CalibrationValueY - anotherItem.CalibrationValueY) < 0.0000001) &&
 						(this.CalibrationUnit == anotherItem.CalibrationUnit) ;
 			}
+		}
+
+		/// <summary>
+		/// Uses only name and unit, since X and Y are compared with a tolerance.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return ((this.CalibrationName == null) ? 0 : this.CalibrationName.GetHashCode()) * 31 + ((this.CalibrationUnit == null) ? 0 : this.CalibrationUnit.GetHashCode());
 		}
 
 		/// <summary>
