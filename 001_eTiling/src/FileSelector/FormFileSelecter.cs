@@ -1403,7 +1403,16 @@ namespace eTiling.FileSelector
 							Size targetSize = Size.Empty;
 							for (int i = 0;  i < this.thumbViewSelected.FileList.Count; ++i)
 							{
-								Size size = TilingUtility.GetImageSize(this.thumbViewSelected.FileList[i]);
+								Size size;
+								try
+								{
+									size = TilingUtility.GetImageSize(this.thumbViewSelected.FileList[i]);
+								}
+								catch (Exception)
+								{
+									bgw.Failed(string.Format("{0}\n{1}", MessageResource.LoadImageFileFailed, this.thumbViewSelected.FileList[i]));
+									return;
+								}
 
 								if (targetSize.IsEmpty)
 								{
