@@ -339,15 +339,19 @@ namespace eTiling.Test
 
 		/// <summary>
 		/// Open refuses images of different sizes (a tile and a smaller cut of it, as sizes/ of
-		/// filemode-tiles.sh): the file selector's OK says so and nothing is placed.
+		/// filemode-tiles.sh), and an image file that can't be read: the file selector's OK says so
+		/// and nothing is placed.
 		/// </summary>
-		[Test]
-		public void OpenRefusesImagesOfDifferentSizes()
+		[TestCase(false)]
+		[TestCase(true)]
+		public void OpenRefusesImagesOfDifferentSizesOrUnreadable(bool unreadable)
 		{
 			string small = Path.Combine(dir, "z2.bmp");
 			using (Bitmap tile = new Bitmap(files[0]))
 			using (Bitmap cut = tile.Clone(new Rectangle(0, 0, 400, 300), PixelFormat.Format24bppRgb))
 				cut.Save(small, ImageFormat.Bmp);
+			if (unreadable)
+				File.WriteAllBytes(small, new byte[10]);
 			var shown = new List<string>();
 			bool seen = false, pressed = false;
 			using (FormMain form = FileModeWindow())
@@ -386,10 +390,50 @@ namespace eTiling.Test
 				};
 				timer.Start();
 				form.OpenFile();
-				Assert.AreEqual(new[] { "Please select images of the same size." }, shown);
+				Assert.AreEqual(new[] { unreadable ? "The image file could not be loaded.\n" + small : "Please select images of the same size." }, shown);
 				Assert.AreEqual(0, Find<MultiImagePanel>(form, "multiImageStandard").Count);
 				Assert.AreEqual(0, Find<ThumbnailPanel>(form, "imageTray").ThumbImageCount);
 				form.Close();
+			}
+		}
+
+		/// <summary>
+		/// The image tray makes the thumbnails of the images it is given: a file that cannot be read
+		/// keeps its placeholder and the good image after it gets its thumbnail.
+		/// </summary>
+		[Test]
+		public void ImageTrayKeepsPlaceholderForUnreadableFile()
+		{
+			string junk = Path.Combine(dir, "junk.bmp");
+			File.WriteAllBytes(junk, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
+			using (var form = new Form())
+			using (var tray = new ThumbnailPanel { Dock = DockStyle.Fill })
+			{
+				form.Controls.Add(tray);
+				form.Show();
+				tray.AddFileList(new[] { new ImageFileData(junk, new Size(600, 450)), new ImageFileData(files[0], TileSize) });
+				DateTime end = DateTime.Now.AddSeconds(5);
+				while (tray[1].IsDummy && DateTime.Now < end)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(50);
+				}
+				Assert.AreEqual(2, tray.ThumbImageCount);
+				Assert.AreEqual(new[] { true, false }, new[] { tray[0].IsDummy, tray[1].IsDummy });
+				form.Close();
+			}
+		}
+
+		/// <summary>
+		/// The display range dialog gives back the range it was opened with when nothing is changed,
+		/// also when that range is where its slider starts (0 to 100).
+		/// </summary>
+		[Test]
+		public void DisplayRangeDialogKeepsGivenRange()
+		{
+			using (var dialog = new FormImageDisplayRange(IntPtr.Zero, new MiraTo.VsRange(0, 100)))
+			{
+				Assert.AreEqual(new[] { 0, 100 }, new[] { dialog.DisplayRange.Lo, dialog.DisplayRange.Hi });
 			}
 		}
 	}
