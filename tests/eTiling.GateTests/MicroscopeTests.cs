@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -55,6 +56,38 @@ namespace eTiling.GateTests
 				form.Close();
 			}
 			MicroscopeManager.TerminateControl();
+		}
+
+		/// <summary>
+		/// A lens without a calibration keeps its depth of focus when the settings are saved and
+		/// read back. The settings file is put back as it was afterwards.
+		/// </summary>
+		[Test]
+		public void LensWithoutCalibrationKeepsDepthOfFocus()
+		{
+			string file = ApplicationSetting.CombineAppDataFolder("MicroscopeSettings.xml");
+			byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
+			try
+			{
+				MicroscopeSettingsPersister.Save(new MicroscopeSettings
+				{
+					Lenses = new[] { new Lens(1, "Lens1_x5", 5) { DepthOfFocus = 3.5 } }
+				});
+				Lens lens = MicroscopeSettingsPersister.Load().Lenses.Single();
+				Assert.IsNull(lens.CalibrationName);
+				Assert.AreEqual(3.5, lens.DepthOfFocus);
+			}
+			finally
+			{
+				if (before == null)
+				{
+					File.Delete(file);
+				}
+				else
+				{
+					File.WriteAllBytes(file, before);
+				}
+			}
 		}
 	}
 }

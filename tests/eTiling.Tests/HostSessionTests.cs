@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using NUnit.Framework;
 using MiraTo.Imaging;
 using MiraTo.Imaging.Persister;
+using eTiling.Calibration;
 using eTiling.CircuitAnalysisSystem;
 using eTiling.FileSelector;
 using eTiling.GridAlignment;
@@ -90,7 +91,8 @@ namespace eTiling.Test
 		/// WinROOF file command with three tiles of a strip and a calibration: the window selects
 		/// the command's calibration, Tile all and the export's Send to hand the tiled image to the
 		/// bridge, and Exit's transfer writes result.frn in the command folder with the tiled size
-		/// and that calibration; the exit code becomes 1.
+		/// and that calibration; the exit code becomes 1. The selection kept in the settings has
+		/// the command's own Y value.
 		/// </summary>
 		[Test]
 		public void WinROOFFileSessionWritesResultFrn()
@@ -98,7 +100,7 @@ namespace eTiling.Test
 			string command = Path.Combine(dir, "cmd.xml");
 			File.WriteAllText(command, "<WinROOFCommand command=\"3\"><ImageFiles>"
 				+ string.Concat(Enumerable.Range(0, 3).Select(i => string.Format("<Image{0}>{1}</Image{0}>", i, Tile("t" + i + ".bmp", new Point(i * 160, 60)))))
-				+ "</ImageFiles><Calibration><Name>WR</Name><ValueX>0.5</ValueX><ValueY>0.5</ValueY><Unit>um</Unit></Calibration></WinROOFCommand>");
+				+ "</ImageFiles><Calibration><Name>WR</Name><ValueX>0.5</ValueX><ValueY>0.25</ValueY><Unit>um</Unit></Calibration></WinROOFCommand>");
 			HostStarts("-WinROOF", command, "WinROOF Tiling", "0", "100");
 			WinROOFBridge bridge = new WinROOFBridge();
 			var props = new CommonProperties();
@@ -122,6 +124,9 @@ namespace eTiling.Test
 				timer.Start();
 				form.WinROOFBridge = bridge;
 				form.Initialize(props);
+				CalibrationItem selected = CalibrationListPersister.LoadSelectedItem(ApplicationSetting.CombineAppDataFolder("CalibrationLists.xml"));
+				Assert.AreEqual(0.5, selected.CalibrationValueX);
+				Assert.AreEqual(0.25, selected.CalibrationValueY);
 				Assert.IsTrue(form.ChangeModeFile());
 				form.Show();
 				var tray = (ThumbnailPanel)form.Controls.Find("imageTray", true).Single();
