@@ -78,7 +78,7 @@ namespace eTiling.Microscope
             }
             else
             {
-                int deviceType = -1;
+                int deviceIndex = -1;
 
                 // CiMicに接続可能な機器の取得
                 uint nDeviceCount = 0;                          // Number of devices in device list
@@ -93,11 +93,11 @@ namespace eTiling.Microscope
                 int[] availableDevice = new int[(int)nDeviceCount];
                 Marshal.Copy(pnDeviceList, availableDevice, 0, (int)nDeviceCount);
 
-                // Keeps the index of 103 in the list and passes it to MIC_Open as the device type.
-                deviceType = Array.IndexOf(availableDevice, 103);
+                // Keeps the index of 103 in the list and passes it to MIC_Open as the device index.
+                deviceIndex = Array.IndexOf(availableDevice, 103);
                 
                 // 接続可能な機器がなければ、Exceptionをスローする
-                if (deviceType < 0)
+                if (deviceIndex < 0)
                 {
                     TraceLog.WriteLine(string.Format("[CiMic] Decive type count {0}", availableDevice.Length));
                     if (availableDevice.Length != 0)
@@ -112,7 +112,7 @@ namespace eTiling.Microscope
                 }
 
                 StringBuilder errorReport = new StringBuilder(256);
-                ret = CiMicAPI.MIC_Open(deviceType, ref deviceInfoMask, 256, errorReport);
+                ret = CiMicAPI.MIC_Open(deviceIndex, ref deviceInfoMask, 256, errorReport);
                 if (ret != NikonMicResult.Success)
                 {
                     throw new MicroscopeException(string.Format("{0}\nMIC_Open failure. {1}",
