@@ -706,8 +706,8 @@ namespace eTiling
 			IntPtr  heightImageData     = JaldanixCommon.JaldanixAllocImageData( imageWidth, imageHeight, JaldanixPixelFormat.PIXEL16_RAW );
 
 			JaldanixCommon.JaldanixLoad3DDataVK1( _fileName, brightnessImageData, heightImageData,
-				out int calibNum, out int colorMin, out int colorMax, out int pixBytes,
-				out double xCalib, out double yCalib, out double zCalib, clipping );
+				out int textureMin, out int textureMax, out int heightMin, out int heightMax,
+				out double realLowPos, out double xyCalib, out double zCalib, clipping );
 
 			JaldanixCommon.JaldanixFreeImageData( heightImageData );
 
@@ -763,8 +763,8 @@ namespace eTiling
 			IntPtr  heightImageData     = JaldanixCommon.JaldanixAllocImageData( imageWidth, imageHeight, JaldanixPixelFormat.PIXEL16_RAW );
 
 			JaldanixCommon.JaldanixLoad3DDataVK1( _fileName, brightnessImageData, heightImageData,
-				out int calibNum, out int colorMin, out int colorMax, out int pixBytes,
-				out double xCalib, out double yCalib, out double zCalib, clipping);
+				out int textureMin, out int textureMax, out int heightMin, out int heightMax,
+				out double realLowPos, out double xyCalib, out double zCalib, clipping);
 
 			// Both buffers are only needed to obtain the calibration values and are freed before
 			// the info object is built. The units are always reported as "um".
@@ -775,7 +775,7 @@ namespace eTiling
 				System.IO.Path.GetFileName(_vimFileName),
 				System.IO.Path.GetFileName(_textureFileName),
 				imageWidth, imageHeight,
-				colorMax, pixBytes, calibNum, colorMin, xCalib, yCalib, yCalib, zCalib,
+				heightMin, heightMax, textureMin, textureMax, realLowPos, xyCalib, xyCalib, zCalib,
 				 "um",  "um",  "um" );
 
 			return imageInfo;
@@ -891,7 +891,7 @@ namespace eTiling
 			try
 			{ 
 				System.Text.StringBuilder sbUnitY = new System.Text.StringBuilder(255);
-				// The fourth-from-last out value of the brightness load is the XY calibration, and
+				// The fourth out value of the brightness load is the XY calibration, and
 				// its first unit buffer is reused for both the X and Y units.
 				JaldanixCommon.JaldanixLoad3DDataVK3(_fileName, (int)VkImageType.BrightnessImage, pBrightnessImage, out _, out _, out _,
 				out xyCalib, out _, out brightnessMax, sbCalibUnit, sbUnitY, clipping);
