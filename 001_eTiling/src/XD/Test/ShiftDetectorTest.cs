@@ -215,8 +215,8 @@ namespace eTiling.XD.Test
 				int width = 0;
 				int height = 0;
 				int bits = 0;
-				int bitsPerPixel = 0;
-				MiraTo.Imaging.JaldanixCommon.JaldanixGetDIBProperty(livePtr, ref width, ref height, ref bits, ref bitsPerPixel);
+				int widthBytes = 0;
+				MiraTo.Imaging.JaldanixCommon.JaldanixGetDIBProperty(livePtr, ref width, ref height, ref bits, ref widthBytes);
 				// The canvas grows by the absolute shift. For example, 1024x768 with shift (-20,
 				// 15) gives 1044x783.
 				Size resultSize = new Size(width + Math.Abs(result1.ShiftSize.Width), height + Math.Abs(result1.ShiftSize.Height));
@@ -225,7 +225,7 @@ namespace eTiling.XD.Test
 				try {
 					using (Graphics g = Graphics.FromImage(bmp)) {
 						IntPtr liveBitsPtr = MiraTo.Imaging.JaldanixCommon.JaldanixFindDIBBits(basePtr);
-						using (Bitmap liveBmp = new Bitmap(width, height, bitsPerPixel, System.Drawing.Imaging.PixelFormat.Format24bppRgb, liveBitsPtr)) {
+						using (Bitmap liveBmp = new Bitmap(width, height, widthBytes, System.Drawing.Imaging.PixelFormat.Format24bppRgb, liveBitsPtr)) {
 							// DIB rows are stored bottom-up, and this flip turns them upright.
 							liveBmp.RotateFlip(RotateFlipType.Rotate180FlipX);
 							// The two images are placed the shift apart. A negative component
@@ -234,7 +234,7 @@ namespace eTiling.XD.Test
 						} 
 						
 						IntPtr baseBitsPtr = MiraTo.Imaging.JaldanixCommon.JaldanixFindDIBBits(livePtr);
-						using (Bitmap baseBmp = new Bitmap(width, height, bitsPerPixel, System.Drawing.Imaging.PixelFormat.Format24bppRgb, baseBitsPtr)) {
+						using (Bitmap baseBmp = new Bitmap(width, height, widthBytes, System.Drawing.Imaging.PixelFormat.Format24bppRgb, baseBitsPtr)) {
 							baseBmp.RotateFlip(RotateFlipType.Rotate180FlipX);
 							g.DrawImage(baseBmp, Math.Max(result1.ShiftSize.Width, 0), Math.Max(result1.ShiftSize.Height, 0));
 						}
