@@ -30,7 +30,7 @@ namespace eTiling.Stage
 
         const string SectionStageMain = "StageMain";
 
-        // State of the running scan, shared with the capture helpers of FormStageMain.6.
+        // State of the running scan, shared with the capture helpers in FormStageMain.OneShotCapture.cs.
         private BackgroundWorkerET bgw;
         private int capturePosX, capturePosY;
         private decimal capturePosZUm;
