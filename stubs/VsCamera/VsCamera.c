@@ -1,5 +1,5 @@
 /* VsCamera.dll stand-in: a plain stand-in for the maker's camera device host
- * (004_MiraToCamera/src/VsCameraDLL.2.cs). It knows one camera, "Emulator": a folder lists it when
+ * (MiraTo.Camera/src/VsCameraDLL.2.cs). It knows one camera, "Emulator": a folder lists it when
  * the folder holds Emulator.vcam, and any camera file that exists opens it. The camera reports a
  * fixed 640x480 Bgr24 frame (live and one-shot), fills the caller's ImageData with a test pattern
  * that moves with every frame and keeps the property values set on it, of which the exposure

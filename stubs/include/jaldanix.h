@@ -1,7 +1,7 @@
 /* Types shared by the native replacements of the maker's imaging libraries (stubs/).
- * They mirror the C# side: MiraTo.JaldanixPixelFormat (007_MiraTo), the native ImageData
+ * They mirror the C# side: MiraTo.JaldanixPixelFormat (MiraTo), the native ImageData
  * header read through Marshal.PtrToStructure, JaldanixColorPalette, JaldanixRect/Point,
- * BlockImageData (001_eTiling/src/MiraTo/Imaging). Change both sides together. */
+ * BlockImageData (eTiling/src/MiraTo/Imaging). Change both sides together. */
 #ifndef JALDANIX_H
 #define JALDANIX_H
 #include <stdint.h>
