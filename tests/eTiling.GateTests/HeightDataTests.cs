@@ -6,12 +6,16 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using NUnit.Framework;
 using MiraTo;
 using MiraTo.Imaging;
+using eTiling.Core;
 using eTiling.Core.FileExport;
+using eTiling.Core.HeightAdjusting;
+using eTiling.FileIO;
 using eTiling.Imaging;
 
 namespace eTiling.GateTests
@@ -72,8 +76,14 @@ namespace eTiling.GateTests
 		/// <summary>The main window in file mode with the files opened as a project at the places.</summary>
 		private FormMain Open(Point[] places, params string[] files)
 		{
+			return Open("", places, files);
+		}
+
+		/// <summary>As Open, with the project's own settings (elements of its ProjectInformation).</summary>
+		private FormMain Open(string information, Point[] places, params string[] files)
+		{
 			string project = Path.Combine(dir, Path.GetRandomFileName() + ".eproj");
-			File.WriteAllText(project, "<Project><ProjectInformation><ImageNum>" + files.Length + "</ImageNum></ProjectInformation>"
+			File.WriteAllText(project, "<Project><ProjectInformation><ImageNum>" + files.Length + "</ImageNum>" + information + "</ProjectInformation>"
 				+ string.Concat(files.Select((f, i) => "<Image><FilePath>" + f + "</FilePath><OffsetX>" + places[i].X
 					+ "</OffsetX><OffsetY>" + places[i].Y + "</OffsetY></Image>")) + "</Project>");
 			var props = new CommonProperties();
@@ -358,6 +368,108 @@ namespace eTiling.GateTests
 					form.Close();
 				}
 			}
+		}
+
+		/// <summary>
+		/// An OLS tile whose texture has one grey value and whose XY calibration is in cm: its size is
+		/// read (through the 8-bit texture), it opens in a project calibrated 0.0002 cm a pixel, is
+		/// exported as OLS and the export opens again with 2 um a pixel.
+		/// </summary>
+		[Test]
+		public unsafe void OlsTileInCentimetresExportsInMicrometres()
+		{
+			string tile = Path.Combine(dir, "tile.ols");
+			using (var texture = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Gray16))
+			using (var height = new JaldanixImageData(TileSize.Width, TileSize.Height, JaldanixPixelFormat.Gray16))
+			{
+				ImageData t = texture.ImageDataPointer.MarshalPtrToImageData(), h = height.ImageDataPointer.MarshalPtrToImageData();
+				for (int y = 0; y < TileSize.Height; y++)
+					for (int x = 0; x < TileSize.Width; x++)
+					{
+						*(ushort*)At(t, x, y) = 1000;
+						*(ushort*)At(h, x, y) = (ushort)(x + 2 * y);
+					}
+				using (var ols = new OlsFileData(texture.ImageDataPointer, height.ImageDataPointer, "tile"))
+				{
+					ols.SetXYCalibration(0.0002, JaldanixCalibrationUnit.Cm);
+					ols.SetZCalibration(0.01, 2.0, JaldanixCalibrationUnit.Um);
+					ols.Save(tile);
+				}
+			}
+			Assert.AreEqual(TileSize, TilingUtility.GetImageSize(tile));
+			string output = Path.Combine(dir, "tiled.ols");
+			string calibration = "<ProjectName>cm</ProjectName><CalibrationX>0.0002</CalibrationX><ScaleAppearance Visible=\"1\"><ScaleUnit>cm</ScaleUnit></ScaleAppearance>";
+			using (FormMain form = Open(calibration, new[] { Point.Empty }, tile))
+			{
+				Assert.AreEqual(new object[] { 0.0002, "cm" }, new object[] { Panel(form).SourceImageCalibration, Panel(form).ScaleAppear.ScaleUnit });
+				Export(form, output);
+				form.Close();
+			}
+			// The export has a colour image beside its light image; the texture question is answered OK.
+			using (var answer = new Timer { Interval = 100 })
+			{
+				answer.Tick += (s, e) => Application.OpenForms.OfType<TextureImageSelectingForm>().ToList().ForEach(f => f.DialogResult = DialogResult.OK);
+				answer.Start();
+				using (FormMain form = Open(new[] { Point.Empty }, output))
+				{
+					Assert.AreEqual(2.0, Panel(form).SourceImageCalibration, 1e-9);
+					Assert.AreEqual("um", Panel(form).ScaleAppear.ScaleUnit);
+					form.SelectCalibration("default");
+					form.Close();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reference points on the gap just beside a level correction block (mask 255 on columns 3 to
+		/// 8): the left point at column 2 gives the block's left edge, the right point at column 9 its
+		/// right edge.
+		/// </summary>
+		[Test]
+		public unsafe void LevelCorrectionBlockBesidePoints()
+		{
+			using (var height = new JaldanixImageData(20, 4, JaldanixPixelFormat.GrayFloat32))
+			using (var mask = new JaldanixImageData(20, 4, JaldanixPixelFormat.Gray8))
+			{
+				ImageData h = height.ImageDataPointer.MarshalPtrToImageData(), m = mask.ImageDataPointer.MarshalPtrToImageData();
+				for (int y = 0; y < 4; y++)
+					for (int x = 0; x < 20; x++)
+					{
+						*(float*)At(h, x, y) = 1.0f;
+						*At(m, x, y) = (byte)(x >= 3 && x <= 8 ? 255 : 0);
+					}
+				var block = new LevelCorrectionBlockData(new Point(2, 1), new Point(9, 1), 1.0, 1.0, h, m);
+				block.Initialize();
+				Assert.AreEqual(new[] { 3, 8 }, new[] { block.BlockLeft, block.BlockRight });
+			}
+		}
+
+		/// <summary>
+		/// The focus check of a chequered 24-bit image with a focus range of 5 (below 10, as the
+		/// export settings may give) finishes and finds the image in focus.
+		/// </summary>
+		[Test]
+		public void FocusCheckWithSmallRangeFinishes()
+		{
+			string path = Path.Combine(dir, "focus.bmp");
+			using (var bitmap = new Bitmap(64, 48, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+			{
+				for (int y = 0; y < bitmap.Height; y++)
+					for (int x = 0; x < bitmap.Width; x++)
+						bitmap.SetPixel(x, y, (x / 4 + y / 4) % 2 == 0 ? Color.Black : Color.White);
+				bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Bmp);
+			}
+			var image = new ThumbDibImage(new FileMapDIB(path), Point.Empty, 0, new ImageFileData(path, Size.Empty));
+			Task<bool> check = Task.Run(() =>
+			{
+				using (var checker = new SimpleFocusImageChecker(image, new Rectangle(0, 0, image.Width, image.Height), 5, 30))
+				{
+					return checker.CheckImage(0.5);
+				}
+			});
+			Assert.IsTrue(check.Wait(5000), "the focus check does not finish");
+			Assert.IsTrue(check.Result);
+			image.Dispose();
 		}
 	}
 }
