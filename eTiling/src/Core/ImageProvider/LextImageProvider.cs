@@ -140,8 +140,8 @@ namespace eTiling.Core.ImageProvider
                 IntPtr imageData = lext.ReadColorImage();
 
 
-                // The raw image data is freed in finally unless it was already freed and set to
-                // zero in the clipping branch, so it is never freed twice.
+                // The image data is freed in finally. The clipping branch frees the source at once
+                // and leaves the clipped copy there instead.
                 try
                 {
 
@@ -157,15 +157,8 @@ namespace eTiling.Core.ImageProvider
                         // clipped copy is what becomes the DIB.
                         IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
                         JaldanixCommon.JaldanixFreeImageData(imageData);
-                        imageData = IntPtr.Zero;
-                        try
-                        {
-                            return TilingUtility.ImageDataToDib(clippedData);
-                        }
-                        finally
-                        {
-                            JaldanixCommon.JaldanixFreeImageData(clippedData);
-                        }
+                        imageData = clippedData;
+                        return TilingUtility.ImageDataToDib(clippedData);
 
                     }
                 }
@@ -249,15 +242,8 @@ namespace eTiling.Core.ImageProvider
                     {
                         IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
                         JaldanixCommon.JaldanixFreeImageData(imageData);
-                        imageData = IntPtr.Zero;
-                        try
-                        {
-                            return TilingUtility.ImageDataToDib(clippedData);
-                        }
-                        finally
-                        {
-                            JaldanixCommon.JaldanixFreeImageData(clippedData);
-                        }
+                        imageData = clippedData;
+                        return TilingUtility.ImageDataToDib(clippedData);
 
                     }
                 }
@@ -304,15 +290,8 @@ namespace eTiling.Core.ImageProvider
                     {
                         IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
                         JaldanixCommon.JaldanixFreeImageData(imageData);
-                        imageData = IntPtr.Zero;
-                        try
-                        {
-                            return TilingUtility.ImageDataToDib(clippedData);
-                        }
-                        finally
-                        {
-                            JaldanixCommon.JaldanixFreeImageData(clippedData);
-                        }
+                        imageData = clippedData;
+                        return TilingUtility.ImageDataToDib(clippedData);
                     }
                 }
                 finally

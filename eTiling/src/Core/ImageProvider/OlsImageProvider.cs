@@ -77,8 +77,8 @@ namespace eTiling.Core.ImageProvider
         public IntPtr GetColorImage()
         {
 
-            // The clipping branch frees the source and sets it to zero so the finally block does
-            // not free it again.
+            // The clipping branch frees the source at once and leaves the clipped copy for the
+            // finally block to free.
             IntPtr imageData = ImageFileLoader.LoadTextureImage(this.fileName);
 
             try
@@ -94,16 +94,8 @@ namespace eTiling.Core.ImageProvider
                     IntPtr clippedData = TilingUtility.ClipImageData(imageData, clippingRect);
 
                     JaldanixCommon.JaldanixFreeImageData(imageData);
-                    imageData = IntPtr.Zero;
-
-                    try
-                    {
-                        return TilingUtility.ImageDataToDib(clippedData);
-                    }
-                    finally
-                    {
-                        JaldanixCommon.JaldanixFreeImageData(clippedData);
-                    }
+                    imageData = clippedData;
+                    return TilingUtility.ImageDataToDib(clippedData);
                 }
             }
             finally
