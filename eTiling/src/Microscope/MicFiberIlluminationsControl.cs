@@ -264,7 +264,6 @@ namespace eTiling.Microscope
         private void chkShutter_CheckedChanged(object sender, EventArgs e)
         {
             var devShutter = this.EpiShutter;
-            var devFilter = this.NDFilter;
             // The shutter is switched whenever a shutter device is set.
             if (devShutter == null) return;
             if (isUpdating) return;
@@ -303,7 +302,6 @@ namespace eTiling.Microscope
         /// <param name="e"></param>
         private void cmbND_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var devShutter = this.EpiShutter;
             var devFilter = this.NDFilter;
             if (devFilter == null) return;
             if (isUpdating) return;
