@@ -255,6 +255,46 @@ namespace eTiling.Test
 		}
 
 		/// <summary>
+		/// Tiles in an 8-bit palette format, which the border lines don't draw in, export with
+		/// Draw border checked.
+		/// </summary>
+		[Test]
+		public void PaletteTilesExportWithBorder()
+		{
+			// Each pixel takes the palette entry of its green value (the palette Mono gives a new bitmap).
+			for (int i = 0; i < files.Count; i++)
+				using (Bitmap palette = new Bitmap(TileSize.Width, TileSize.Height, PixelFormat.Format8bppIndexed))
+				{
+					byte[] bgr = Pixels(files[i], TileSize), indexes = new byte[TileSize.Width];
+					BitmapData data = palette.LockBits(new Rectangle(Point.Empty, TileSize), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+					for (int y = 0; y < TileSize.Height; y++)
+					{
+						for (int x = 0; x < TileSize.Width; x++)
+							indexes[x] = bgr[(y * TileSize.Width + x) * 3 + 1];
+						System.Runtime.InteropServices.Marshal.Copy(indexes, 0, data.Scan0 + y * data.Stride, TileSize.Width);
+					}
+					palette.UnlockBits(data);
+					palette.Save(files[i], ImageFormat.Bmp);
+				}
+			string output = Path.Combine(dir, "border.bmp");
+			using (FormMain form = FileModeWindow())
+			{
+				Answering("ultraButtonFreeMode", form.OpenFile);
+				var panel = Find<MultiImagePanel>(form, "multiImageStandard");
+				Assert.AreEqual(MiraTo.JaldanixPixelFormat.PixelFormat8bppIndexed, panel[0].PixelFormat);
+				using (FormExport export = TilingFactory.Instance.CreateFormExport(new ArrayList(panel.Images.ToArray()), null, panel.ScaleAppear, "default", 1.0, "pixel"))
+				{
+					((CheckBox)typeof(FormExport).GetField("chkDrawBorderFixedValue", System.Reflection.BindingFlags.NonPublic
+						| System.Reflection.BindingFlags.Instance).GetValue(export)).Checked = true;
+					// A failed export says so in a message box, which OK closes.
+					Answering("OK", () => export.Export2DFile(output));
+				}
+				form.Close();
+			}
+			Assert.IsTrue(File.Exists(output));
+		}
+
+		/// <summary>
 		/// A 2D FRN export of the tiled set opens again in file mode (Open) as one image with the
 		/// pixels of the export.
 		/// </summary>

@@ -218,8 +218,8 @@ namespace eTiling.Core
 		}
 
 		/// <summary>
-		/// With Float or an unknown format, fill stays null and is still handed on to the drawing
-		/// helper.
+		/// With Float or an unknown format (a palette image) there is no fill, and no border is
+		/// drawn.
 		/// </summary>
 		private unsafe void FillImageBoundary( IntPtr pImage, IEnumerable<Rectangle> imageBounds, int lineWidth )
 		{
@@ -288,10 +288,10 @@ namespace eTiling.Core
 					break;
 
 				case JaldanixPixelFormat.Float:
-					break;
+					return;
 
 				default:
-					break;
+					return;
 			}
 
 			int width = (int) image.Width;
