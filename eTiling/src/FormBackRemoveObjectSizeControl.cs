@@ -34,8 +34,7 @@ namespace eTiling
 
             if (!UIDesignMode.IsDesignMode)
             {
-                // These raised maxima let Initialize assign Value before narrowing Maximum, so the
-                // new value is not rejected against the designer's limit of 1024.
+                // Raised from the designer's limit of 1024; Initialize sets the range it is given.
                 this.trackBarSize.Maximum = int.MaxValue;
                 this.nudObjectSize.Maximum = Decimal.MaxValue;
             }
@@ -107,13 +106,15 @@ namespace eTiling
 
                 this.calibration = calibration;
 
+                // The limits come before the values: setting the track bar's value updates the
+                // numeric box, which must already take the calibrated range.
+                this.nudObjectSize.Minimum = Convert.ToDecimal(this.calibration);
+                this.nudObjectSize.Maximum = Convert.ToDecimal(this.calibration * maxValue);
                 this.trackBarSize.Minimum = 1;
-                this.trackBarSize.Value = defaultValue;
                 this.trackBarSize.Maximum = maxValue;
 
-                this.nudObjectSize.Minimum = Convert.ToDecimal(this.calibration);
+                this.trackBarSize.Value = defaultValue;
                 this.nudObjectSize.Value = Convert.ToDecimal(this.calibration * defaultValue);
-                this.nudObjectSize.Maximum = Convert.ToDecimal(this.calibration * maxValue);
 
                 // Adds decimal places until one step of the last digit is no larger than
                 // calibration. For example, 0.0005 goes from 2 places to 4. Places are never

@@ -465,6 +465,22 @@ namespace eTiling.Test
 		}
 
 		/// <summary>
+		/// The background removal dialog opens at a calibration below one unit a pixel (0.001 mm, so
+		/// the object size of 100 pixels is 0.1 mm), and its size control takes a second, wider range.
+		/// </summary>
+		[Test]
+		public void BackgroundRemovalSizeAtSmallCalibrationAndNewRange()
+		{
+			using (var dialog = new FormBackRemove(null, new ParamBackRemove { ObjectSize = 100 }, 0.001, "mm"))
+			{
+				var size = Find<FormBackRemoveObjectSizeControl>(dialog, "objectSizeControl");
+				Assert.AreEqual(100, size.Value);
+				size.Initialize(0.001, "mm", 2000, 1500);
+				Assert.AreEqual(1500, size.Value);
+			}
+		}
+
+		/// <summary>
 		/// The display range dialog gives back the range it was opened with when nothing is changed,
 		/// also when that range is where its slider starts (0 to 100).
 		/// </summary>
