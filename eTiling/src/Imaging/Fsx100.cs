@@ -1,4 +1,6 @@
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Garnet.BusinessEntity.Common;
 using System;
@@ -69,6 +71,7 @@ namespace eTiling.Imaging
 						try
 						{
 							BinaryFormatter formatter = new BinaryFormatter();
+							formatter.Binder = new GarnetHeadBinder();
 							stream.Write(serializedHead, 0, serializedHead.Length);
 							stream.Seek(0, SeekOrigin.Begin);
 							this.head = (GarnetHead)formatter.Deserialize(stream);
@@ -84,6 +87,30 @@ namespace eTiling.Imaging
 			catch(Exception err)
 			{
 				Logging.TraceLog.WriteExceptionInfo(err);
+			}
+		}
+
+		/// <summary>
+		/// GarnetHead の復元で、GarnetHead とそのメンバーの型だけを許すバインダーです。
+		/// ほかの型は作らずに例外にします。
+		/// </summary>
+		private sealed class GarnetHeadBinder : SerializationBinder
+		{
+			/// <summary>
+			/// 復元してよい型。
+			/// </summary>
+			private static readonly Type[] HeadTypes = { typeof(GarnetHead), typeof(ObjectiveLensData), typeof(GAMSObjective), typeof(GACAMImageSize) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				foreach(Type type in HeadTypes)
+				{
+					if(type.FullName == typeName && type.Assembly.GetName().Name == new AssemblyName(assemblyName).Name)
+					{
+						return type;
+					}
+				}
+				throw new SerializationException(typeName);
 			}
 		}
 
