@@ -866,6 +866,11 @@ namespace eTiling
                                 rect.Width = (uint)clippingRect.Width;
                                 rect.Height = (uint)clippingRect.Height;
                             }
+                            else
+                            {
+                                imageWidth = imageFileWidth;
+                                imageHeight = imageFileHeight;
+                            }
 
                             IntPtr heightImage = JaldanixCommon.JaldanixAllocImageData(imageWidth, imageHeight, heightPixelFormat);
 

@@ -234,16 +234,9 @@ namespace eTiling.GateTests
 			}
 		}
 
-		/// <summary>
-		/// Level correction: two flat VK4 tiles, 1 um and 4 um high, with a gap between them. Four
-		/// reference points clicked after Specify reach the VK4 export, which levels both blocks to
-		/// the middle of the reference heights (LevelCorrection), 2.5 um; the export opens again,
-		/// with the tiles' colour layer (rows of 726 bytes, not a multiple of 4) at their places.
-		/// </summary>
-		[Test]
-		public unsafe void LevelCorrectionPointsReachVk4Export()
+		/// <summary>The base of Vk3.Save: a VK4 without images, 1 um per pixel and 1 nm per height digit.</summary>
+		private string Vk4Template()
 		{
-			// The base of Vk3.Save: a VK4 without images, 1 um per pixel and 1 nm per height digit.
 			string template = Path.Combine(dir, "base.vk4");
 			int[] sizes = { 12, 68, 4, Marshal.SizeOf(typeof(Vk3ConditionBlock)), Marshal.SizeOf(typeof(Vk4ConditionBlock)), 16 };
 			var offsets = new Vk3OffsetTable { PatchWorkOffset = (uint)(sizes.Sum() - 16), Height0Offset = (uint)sizes.Sum() };
@@ -259,6 +252,45 @@ namespace eTiling.GateTests
 				}
 				stream.Write(new byte[8], 0, 8);
 			}
+			return template;
+		}
+
+		/// <summary>
+		/// A VK4 tile whose height layer is half the size of its colour layer loads the heights at
+		/// their own size.
+		/// </summary>
+		[Test]
+		public unsafe void Vk4HeightOfItsOwnSizeLoads()
+		{
+			string path = Path.Combine(dir, "half.vk4");
+			using (var height = new JaldanixImageData(121, 100, JaldanixPixelFormat.JaldanixPixelFormat32U))
+			using (var texture = new JaldanixImageData(242, 200, JaldanixPixelFormat.Bgr24))
+			{
+				ImageData h = height.ImageDataPointer.MarshalPtrToImageData(), t = texture.ImageDataPointer.MarshalPtrToImageData();
+				for (int y = 0; y < h.Height; y++)
+					for (int x = 0; x < h.Width; x++)
+						*(uint*)At(h, x, y) = (uint)(100 * (x + y));
+				Vk3.Save(path, t, t, h, null, new Vk3(Vk4Template(), true), 1.0, "um");
+			}
+			using (FormMain form = Open(new[] { Point.Empty }, path))
+			{
+				double[,] heights = LoadedHeights();
+				Assert.AreEqual(new[] { 121, 100 }, new[] { heights.GetLength(0), heights.GetLength(1) });
+				Assert.AreEqual(0.1 * (120 + 99), heights[120, 99], 1e-3);
+				form.Close();
+			}
+		}
+
+		/// <summary>
+		/// Level correction: two flat VK4 tiles, 1 um and 4 um high, with a gap between them. Four
+		/// reference points clicked after Specify reach the VK4 export, which levels both blocks to
+		/// the middle of the reference heights (LevelCorrection), 2.5 um; the export opens again,
+		/// with the tiles' colour layer (rows of 726 bytes, not a multiple of 4) at their places.
+		/// </summary>
+		[Test]
+		public unsafe void LevelCorrectionPointsReachVk4Export()
+		{
+			string template = Vk4Template();
 			Point[] places = { new Point(0, 0), new Point(300, 0) };
 			Size size = new Size(242, TileSize.Height);
 			Func<int, int, int, byte> colour = (x, y, c) => (byte)(x * 7 + y * 13 + c * 50);
