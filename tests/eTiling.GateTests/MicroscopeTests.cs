@@ -58,6 +58,17 @@ namespace eTiling.GateTests
 			MicroscopeManager.TerminateControl();
 		}
 
+		/// <summary>The window place the microscope profile saves is the one the persister reads.</summary>
+		[Test]
+		public void PersisterReadsWindowPlaceOfProfile()
+		{
+			var profile = new ProfileMicroscope();
+			profile.Reload();
+			profile.Location = new System.Drawing.Point(12, 34);
+			profile.Save();
+			Assert.AreEqual(profile.Location, ProfileMicroscopePersister.Load().Location);
+		}
+
 		/// <summary>
 		/// A lens without a calibration keeps its depth of focus when the settings are saved and
 		/// read back. The settings file is put back as it was afterwards.

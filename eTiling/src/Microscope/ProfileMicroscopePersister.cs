@@ -16,9 +16,9 @@ namespace eTiling.Microscope
         public static ProfileMicroscope Load()
         {
             var result = new ProfileMicroscope();
-            // The settings file lives beside the executable and is shared under the common profile
-            // name.
-            string _path = Application.StartupPath + "\\" + FileName;
+            // The settings file is the common profile in the application data folder, which
+            // ProfileMicroscope reads and writes too.
+            string _path = ApplicationSetting.CombineAppDataFolder(FileName);
             var ini = new Ini(_path);
             string strTop = ini.GetValue(SectionForm, EntryFormLocationTop, "");
             string strLeft = ini.GetValue(SectionForm, EntryFormLocationLeft, "");
@@ -42,7 +42,7 @@ namespace eTiling.Microscope
 
         public static void Save(ProfileMicroscope _profile)
         {
-            string _path = Application.StartupPath + "\\" + FileName;
+            string _path = ApplicationSetting.CombineAppDataFolder(FileName);
             var ini = new Ini(_path);
 
             // Point.Empty means no stored position, so saving it removes both entries and a window
