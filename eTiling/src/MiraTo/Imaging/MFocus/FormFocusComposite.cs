@@ -825,6 +825,9 @@ namespace MiraTo.Imaging.MFocus
             }
             buttonMultiComposition.Enabled = false;
             timerLive.Stop();
+            // The panel lets go of the shown result here, on the UI thread, before the worker
+            // frees it.
+            imagePanelFocus.pImageData = IntPtr.Zero;
 
             // ShowDialog blocks until the progress form is closed; its Shown event starts the
             // worker, and the completion handler closes it, so the worker never starts before the
@@ -846,7 +849,7 @@ namespace MiraTo.Imaging.MFocus
 
         /// <summary>
         /// Runs on a worker thread. On any early return e.Result stays null and _pFocusImageData
-        /// may still be null or the previous result, which the completion handler then reads.
+        /// may still be null or the previous result, which the completion handler then doesn't show.
         /// </summary>
         private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -885,8 +888,17 @@ namespace MiraTo.Imaging.MFocus
 
         private void backgroundWoker_RunWokerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Reads DisplayImage without a null check; this relies on DoWork having produced or
-            // kept a result image.
+            // A composition that gave no result (DoWork returned early or threw) shows no image,
+            // says so and keeps the captured shots, so composing can be tried again.
+            if (e.Error != null || e.Result == null)
+            {
+                _formProgress.Close();
+                timerLive.Start();
+                UpdateControl();
+                ETMessageBox.Show(this, MessageResource.StringFocusImageIsNotCreated, MessageResource.StringMessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
             imagePanelFocus.pImageData = _pFocusImageData.DisplayImage;
             imagePanelFocus.UpdateImage();
 
