@@ -151,6 +151,27 @@ namespace eTiling.Test
 			});
 		}
 
+		/// <summary>
+		/// The one-push length of the BX61 Z drive takes a whole number from its box; an empty box or
+		/// a decimal leaves the length as it was.
+		/// </summary>
+		[Test]
+		public void OnepushLengthTakesWholeNumbersOnly()
+		{
+			InAutoStageMode((menu, stage) =>
+			{
+				Control box = stage.Controls.Find("cmbOnepushLength", true).Single();
+				MethodInfo apply = typeof(FormStageMain).GetMethod("ApplyOnepushLength", BindingFlags.NonPublic | BindingFlags.Instance);
+				var drive = (BX61Stage)typeof(FormStageMain).GetField("_stageCtrlerZ", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stage);
+				foreach (string text in new[] { "25", "", "2.5" })
+				{
+					box.Text = text;
+					apply.Invoke(stage, null);
+					Assert.AreEqual(25, drive.OnepushLength);
+				}
+			});
+		}
+
 		/// <summary>A click on the map moves the stage to the clicked position (to the pulse).</summary>
 		[Test]
 		public void ClickOnTheMapMovesTheStageThere()

@@ -665,10 +665,13 @@ namespace eTiling.Stage
         {
             if (_stageCtrlerZ is BX61Stage stageZ)
             {
-                // Convert.ToInt32 throws on text that is not a whole number, such as an empty box
-                // or a decimal.
-                int onepushLength = Convert.ToInt32(this.cmbOnepushLength.Text);
-                stageZ.OnepushLength = onepushLength;
+                // Text that is not a whole number, such as an empty box or a decimal, leaves the
+                // length as it was.
+                int onepushLength;
+                if (int.TryParse(this.cmbOnepushLength.Text, out onepushLength))
+                {
+                    stageZ.OnepushLength = onepushLength;
+                }
             }
         }
 
