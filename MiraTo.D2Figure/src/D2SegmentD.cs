@@ -26,10 +26,10 @@ namespace MiraTo.D2Figure
         /// <param name="value">Second-dimensional plane clip to copy</param>
         public D2SegmentD(D2SegmentD value)
         {
-            // start and end are shared with the source rather than duplicated, so moving a point
-            // of the copy also moves the original, and Clone relies on this constructor.
-            start = value.start;
-            end = value.end;
+            // start and end are copied, so moving a point of the copy leaves the original
+            // unchanged; Clone relies on this constructor.
+            start = new D2PointD(value.start);
+            end = new D2PointD(value.end);
         }
         public D2SegmentD(D2PointD s, D2PointD e)
         {
@@ -191,11 +191,12 @@ namespace MiraTo.D2Figure
             VsPointD vspoint = point.VsPoint;
             VsSegmentD seg = this.GetVsSegment();
             double distance = 0;
-            // A false result from the native call becomes an exception with no message, so callers
-            // cannot receive a partial distance.
+            // When the perpendicular foot falls outside the segment, the distance to the nearer
+            // end point is used instead, as D2Segment does.
             if (VsMathDLL.VsmCalcPointToSegmentDistance(ref vspoint, ref seg, ref distance) == false)
             {
-                throw new Exception();
+                distance = Math.Min(VsMathDLL.VsmCalc2PointsDistance(ref vspoint, ref seg.Point1),
+                    VsMathDLL.VsmCalc2PointsDistance(ref vspoint, ref seg.Point2));
             }
             return distance;
         }

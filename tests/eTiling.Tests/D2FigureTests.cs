@@ -32,6 +32,20 @@ namespace eTiling.Test
 		}
 
 		/// <summary>
+		/// A segment's clone moves apart from it, and the distance to a point beyond an end is the
+		/// distance to that end.
+		/// </summary>
+		[Test]
+		public void SegmentCloneAndDistanceBeyondEnd()
+		{
+			D2SegmentD segment = new D2SegmentD(new D2PointD(0, 0), new D2PointD(10, 0));
+			D2SegmentD clone = (D2SegmentD)segment.Clone();
+			clone.MoveStartPos(0, 5);
+			Assert.AreEqual(0.0, segment.Start.Y);
+			Assert.AreEqual(5.0, segment.GetDistance(new D2PointD(13, 4)), 1e-9);
+		}
+
+		/// <summary>
 		/// Least-squares line (orthogonal distances) through scattered points; a vertical set
 		/// gives B = 0 exactly, the case D2LineD.Move and DeltaYX treat apart.
 		/// </summary>
