@@ -320,6 +320,7 @@ namespace eTiling.Core.HeightAdjusting
             finally
             {
                 _image.ReleaseImageData(p);
+                JaldanixCommon.JaldanixFreeDIB(pDib);
             }
         }
         
