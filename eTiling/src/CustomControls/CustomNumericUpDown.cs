@@ -135,10 +135,8 @@ namespace eTiling.CustomControls
                                 g = Graphics.FromHdc(hdc);
                                 using (PaintEventArgs e = new PaintEventArgs(g, clientRectangle))
                                 {
-                                    // Ownership of the Graphics passes to the PaintEventArgs,
-                                    // which disposes it; clearing g keeps the finally block from
-                                    // disposing it a second time.
-                                    g = null;
+                                    // The PaintEventArgs doesn't dispose a Graphics it is given;
+                                    // the finally block does.
                                     Paint(this, e);
                                 }
                             }
