@@ -255,9 +255,13 @@ namespace eTiling.XD
         /// </summary>
         public void Dispose()
         {
-            // Only the thumbnail image is released here. The reducedImage DIB is not freed in this
-            // class.
+            // The thumbnail image and the reduced preview DIB are released here.
             image.Dispose();
+            if (reducedImage != IntPtr.Zero)
+            {
+                JaldanixCommon.JaldanixFreeDIB(reducedImage);
+                reducedImage = IntPtr.Zero;
+            }
         }
 
         /// <summary>
