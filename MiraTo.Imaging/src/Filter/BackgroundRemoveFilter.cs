@@ -47,6 +47,10 @@ namespace MiraTo.Imaging.Filter {
 			VsError e = new VsError();
 			FilterSplineParameter p = (FilterSplineParameter)parameter;
 			JaldanixFilterBackgroundRemove(pSrc, pDest, pRect, ref p.parameter, parallelProc, ref e);
+			// An error the native call reports leaves the destination unprocessed.
+			if (e != VsError.VsErrNone) {
+				throw new JaldanixException(JaldanixException.Errors.Unknown, e.ToString());
+			}
 		}
 	}
 }
