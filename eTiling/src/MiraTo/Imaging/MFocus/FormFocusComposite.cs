@@ -866,9 +866,8 @@ namespace MiraTo.Imaging.MFocus
                     return;
                 }
 
-                // The panel pointer is cleared before the old result is disposed so the panel
-                // never holds the display buffer of a freed image.
-                imagePanelFocus.pImageData = IntPtr.Zero;
+                // The compose click has already cleared the panel pointer on the UI thread, so the
+                // panel never holds the display buffer of the result freed here.
                 if (_pFocusImageData != null)
                 {
                     _pFocusImageData.Dispose();
