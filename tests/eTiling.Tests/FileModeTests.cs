@@ -147,13 +147,15 @@ namespace eTiling.Test
 		}
 
 		/// <summary>Writes the images of the window as one 2D file the way auto grid tiling does.</summary>
-		private static void Export(FormMain form, string path, bool fillOverlaps)
+		private static void Export(FormMain form, string path, bool fillOverlaps, bool drawBorders = false)
 		{
 			var panel = Find<MultiImagePanel>(form, "multiImageStandard");
 			using (FormExport export = TilingFactory.Instance.CreateFormExport(new ArrayList(panel.Images.ToArray()), null, panel.ScaleAppear, "default", 1.0, "pixel"))
 			{
 				var fill = (CheckBox)typeof(FormExport).GetField("chkFillOverlapFixedValue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(export);
 				fill.Checked = fillOverlaps;
+				((CheckBox)typeof(FormExport).GetField("chkDrawBorderFixedValue", System.Reflection.BindingFlags.NonPublic
+					| System.Reflection.BindingFlags.Instance).GetValue(export)).Checked = drawBorders;
 				export.Export2DFile(path);
 			}
 		}
@@ -280,15 +282,9 @@ namespace eTiling.Test
 			using (FormMain form = FileModeWindow())
 			{
 				Answering("ultraButtonFreeMode", form.OpenFile);
-				var panel = Find<MultiImagePanel>(form, "multiImageStandard");
-				Assert.AreEqual(MiraTo.JaldanixPixelFormat.PixelFormat8bppIndexed, panel[0].PixelFormat);
-				using (FormExport export = TilingFactory.Instance.CreateFormExport(new ArrayList(panel.Images.ToArray()), null, panel.ScaleAppear, "default", 1.0, "pixel"))
-				{
-					((CheckBox)typeof(FormExport).GetField("chkDrawBorderFixedValue", System.Reflection.BindingFlags.NonPublic
-						| System.Reflection.BindingFlags.Instance).GetValue(export)).Checked = true;
-					// A failed export says so in a message box, which OK closes.
-					Answering("OK", () => export.Export2DFile(output));
-				}
+				Assert.AreEqual(MiraTo.JaldanixPixelFormat.PixelFormat8bppIndexed, Find<MultiImagePanel>(form, "multiImageStandard")[0].PixelFormat);
+				// A failed export says so in a message box, which OK closes.
+				Answering("OK", () => Export(form, output, false, true));
 				form.Close();
 			}
 			Assert.IsTrue(File.Exists(output));
